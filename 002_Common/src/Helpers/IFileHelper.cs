@@ -1,0 +1,7 @@
+namespace Common.Helpers
+{
+    public interface IFileHelper
+    {
+        string GetLocalFilePath(string filename);
+    }
+}

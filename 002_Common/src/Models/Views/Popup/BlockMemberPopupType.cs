@@ -1,0 +1,12 @@
+namespace Common.Models.Views.Popup
+{
+    public enum BlockMemberPopupType
+    {
+        /// <summary>
+        /// Block is zero, the default popup.
+        /// </summary>
+        Block = 0,
+        Report = 1,
+        RateAndBlock = 2,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Common.Services
+{
+    /// <summary>
+    /// Check IsSettingsAvailable before calling OpenSettings.
+    /// </summary>
+    public interface INotification
+    {
+        bool IsEnabled();
+        bool IsSettingsAvailable();
+        void OpenSettings();
+    }
+}

@@ -1,0 +1,12 @@
+namespace Common.Services
+{
+    /// <summary>
+    /// Success is zero, the default status.
+    /// </summary>
+    public enum PurchaseStatus
+    {
+        Success,
+        Canceled,
+        AlreadyOwned
+    }
+}
