@@ -8,7 +8,7 @@ namespace MessagePack.Formatters.Common {
     /// <summary>
     /// Formatter for the button to rate a conversation.
     /// </summary>
-    public sealed class RateConversationButtonFormatter : global::MessagePack.IMessagePackFormatter<global::Common.RateConversationButton>
+    public sealed class RateConversationButtonFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.RateConversationButton>
     {
         /// <summary>
         /// Writes a map keyed by property name, so the order of keys does not matter to a reader

@@ -10,7 +10,7 @@ namespace MessagePack.Formatters.Common.DataModels {
     /// <summary>
     /// Formatter for album list entries, written as a sixteen-entry map keyed by property name.
     /// </summary>
-    public sealed class AlbumListItemFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.AlbumListItem>
+    public sealed class AlbumListItemFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.AlbumListItem>
     {
         public void Serialize(ref global::MessagePack.MessagePackWriter writer, global::Common.DataModels.AlbumListItem value, global::MessagePack.MessagePackSerializerOptions options)
         {

@@ -18,7 +18,7 @@ namespace MessagePack.Formatters.Common.DataModels
     /// arrive in any order, and keys it does not know are skipped, so older and newer peers can
     /// exchange maps with different fields.
     /// </summary>
-    public sealed class PhotoListPaginatorFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.PhotoListPaginator>
+    public sealed class PhotoListPaginatorFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.PhotoListPaginator>
     {
         /// <summary>
         /// Each span is a complete MessagePack string: a header byte followed by the key's bytes.
@@ -208,7 +208,7 @@ namespace MessagePack.Formatters.Common.DataModels
     /// Reads and writes PreWriteCheckupResponse as a 3-entry map keyed by property name, with the
     /// same nil, skip and depth rules as the formatter above.
     /// </summary>
-    public sealed class PreWriteCheckupResponseFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.PreWriteCheckupResponse>
+    public sealed class PreWriteCheckupResponseFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.PreWriteCheckupResponse>
     {
         static ReadOnlySpan<byte> GetSpan_Result() => new byte[] { 166, 82, 101, 115, 117, 108, 116 };
         static ReadOnlySpan<byte> GetSpan_DontWantToCommunicateId() => new byte[] { 183, 68, 111, 110, 116, 87, 97, 110, 116, 84, 111, 67, 111, 109, 109, 117, 110, 105, 99, 97, 116, 101, 73, 100 };
@@ -282,7 +282,7 @@ namespace MessagePack.Formatters.Common.DataModels
     /// Reads and writes QuestionGameResponse as a map keyed by property name. Unknown keys are
     /// skipped and missing keys leave constructor defaults.
     /// </summary>
-    public sealed class QuestionGameResponseFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.QuestionGameResponse>
+    public sealed class QuestionGameResponseFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.QuestionGameResponse>
     {
         static ReadOnlySpan<byte> GetSpan_CurrentAgeRange() => new byte[] { 175, 67, 117, 114, 114, 101, 110, 116, 65, 103, 101, 82, 97, 110, 103, 101 };
         static ReadOnlySpan<byte> GetSpan_AgeRangeLimits() => new byte[] { 174, 65, 103, 101, 82, 97, 110, 103, 101, 76, 105, 109, 105, 116, 115 };
@@ -440,7 +440,7 @@ namespace MessagePack.Formatters.Common.DataModels
     /// Reads and writes QuestionGameUser as an 8-entry map keyed by property name. Photos reuses
     /// the AlbumListItem list formatter from the paginator.
     /// </summary>
-    public sealed class QuestionGameUserFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.QuestionGameUser>
+    public sealed class QuestionGameUserFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.QuestionGameUser>
     {
         static ReadOnlySpan<byte> GetSpan_Id() => new byte[] { 162, 73, 100 };
         static ReadOnlySpan<byte> GetSpan_Photo() => new byte[] { 165, 80, 104, 111, 116, 111 };

@@ -9,7 +9,7 @@ namespace MessagePack.Formatters.Common.DataModels {
     /// <summary>
     /// MessagePack formatter that serializes <see cref="FromTo"/> objects.
     /// </summary>
-    public sealed class FromToFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.FromTo>
+    public sealed class FromToFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.FromTo>
     {
 
         /// <summary>

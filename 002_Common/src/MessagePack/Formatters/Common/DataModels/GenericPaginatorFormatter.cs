@@ -10,7 +10,7 @@ namespace MessagePack.Formatters.Common.DataModels {
     /// <summary>
     /// Formatter for a paged result with its page navigation info.
     /// </summary>
-    public sealed class GenericPaginatorFormatter<T> : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.GenericPaginator<T>> where T : class
+    public sealed class GenericPaginatorFormatter<T> : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.GenericPaginator<T>> where T : class
     {
         /// <summary>
         /// Writes a page of items together with its navigation fields as a nine-entry map.

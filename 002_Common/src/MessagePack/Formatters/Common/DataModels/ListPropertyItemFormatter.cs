@@ -10,7 +10,7 @@ namespace MessagePack.Formatters.Common.DataModels {
     /// <summary>
     /// Formatter for list properties.
     /// </summary>
-    public sealed class ListPropertyItemFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.ListPropertyItem>
+    public sealed class ListPropertyItemFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.ListPropertyItem>
     {
         /// <summary>
         /// Writes the selection and the three int-keyed text tables as a four-entry map.

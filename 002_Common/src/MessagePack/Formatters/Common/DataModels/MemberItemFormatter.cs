@@ -10,7 +10,7 @@ namespace MessagePack.Formatters.Common.DataModels
     /// match fields by key and not by position, so fields may come in any order and unknown keys
     /// are skipped.
     /// </summary>
-    public sealed class MemberItemFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.MemberItem>
+    public sealed class MemberItemFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.MemberItem>
     {
     
         /// <summary>

@@ -12,7 +12,7 @@ namespace MessagePack.Formatters.Common.DataModels
 
     using MessagePack;
 
-    public sealed class MemberTagListItemFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.MemberTagListItem>
+    public sealed class MemberTagListItemFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.MemberTagListItem>
     {
         private static ReadOnlySpan<byte> GetSpan_TagId() => new byte[6] { 165, 84, 97, 103, 73, 100 };
         private static ReadOnlySpan<byte> GetSpan_Intersects() => new byte[11] { 170, 73, 110, 116, 101, 114, 115, 101, 99, 116, 115 };
@@ -103,7 +103,7 @@ namespace MessagePack.Formatters.Common.DataModels
         }
     }
 
-    public sealed class MessagePackTypeHintsFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.MessagePackTypeHints>
+    public sealed class MessagePackTypeHintsFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.MessagePackTypeHints>
     {
         private static ReadOnlySpan<byte> GetSpan_MainPage() => new byte[9] { 168, 77, 97, 105, 110, 80, 97, 103, 101 };
         private static ReadOnlySpan<byte> GetSpan_MemberListPaginator() => new byte[20] { 179, 77, 101, 109, 98, 101, 114, 76, 105, 115, 116, 80, 97, 103, 105, 110, 97, 116, 111, 114 };
@@ -299,7 +299,7 @@ namespace MessagePack.Formatters.Common.DataModels
         }
     }
 
-    public sealed class NotificationItemFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.NotificationItem>
+    public sealed class NotificationItemFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.NotificationItem>
     {
         private static ReadOnlySpan<byte> GetSpan_Type() => new byte[5] { 164, 84, 121, 112, 101 };
         private static ReadOnlySpan<byte> GetSpan_NotificationType() => new byte[17] { 176, 78, 111, 116, 105, 102, 105, 99, 97, 116, 105, 111, 110, 84, 121, 112, 101 };

@@ -8,7 +8,7 @@ namespace MessagePack.Formatters.Common.DataModels
     /// Writes and reads a ThreadAdBannerListItem as a MessagePack map keyed by property name.
     /// Reading accepts keys in any order and skips keys it does not recognise.
     /// </summary>
-    public sealed class ThreadAdBannerListItemFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.ThreadAdBannerListItem>
+    public sealed class ThreadAdBannerListItemFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.ThreadAdBannerListItem>
     {
         /// <summary>
         /// Each GetSpan_ helper returns a key that is already MessagePack-encoded, string header

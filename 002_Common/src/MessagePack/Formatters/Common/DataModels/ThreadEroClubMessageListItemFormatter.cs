@@ -8,7 +8,7 @@ namespace MessagePack.Formatters.Common.DataModels
     /// Formatter for ThreadEroClubMessageListItem. Each field is written as a map entry keyed by
     /// its property name, so the reader matches by name and does not depend on field order.
     /// </summary>
-    public sealed class ThreadEroClubMessageListItemFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.ThreadEroClubMessageListItem>
+    public sealed class ThreadEroClubMessageListItemFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.ThreadEroClubMessageListItem>
     {
         
         /// <summary>

@@ -8,7 +8,7 @@ namespace MessagePack.Formatters.Common.DataModels
     /// Formatter for ThreadLock. It writes five name-keyed entries: one bool and four strings that
     /// may be null.
     /// </summary>
-    public sealed class ThreadLockFormatter : global::MessagePack.IMessagePackFormatter<global::Common.DataModels.ThreadLock>
+    public sealed class ThreadLockFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::Common.DataModels.ThreadLock>
     {
         
         /// <summary>
