@@ -170,7 +170,7 @@ namespace Common
             // The device token must exist before the main UI appears.
             await DeviceTokenModel.EnsureTokenExists();
 
-            var navigationPage = new CustomNavigationPage(new MainPage());
+            var navigationPage = new CustomNavigationPage(new Pages.MainPage());
 
             // On Android the navigation page is the only gesture listener, so a listener from a
             // previous session is dropped.

@@ -87,5 +87,18 @@ namespace Common.Extensions
 
             return currentPage as MainPage;
         }
+
+        /// <summary>
+        /// The nearest page of type T on the navigation stack, searched from the top; the action
+        /// runs on it when there is one. Called while a page closes, it reaches the page beneath.
+        /// </summary>
+        public static T GetPreviousPage<T>(this INavigation navigation, Action<T> action) where T : Page
+        {
+            var page = navigation?.NavigationStack.Reverse().OfType<T>().FirstOrDefault();
+            if (page != null)
+                action?.Invoke(page);
+
+            return page;
+        }
     }
 }

@@ -22,7 +22,7 @@ namespace Common.Helpers
     /// unexpected exceptions are reported, while IO, HTTP and cancellation failures are swallowed
     /// silently.
     /// </summary>
-    public class GenericRestService<T> where T : class
+    public class GenericRestService<T> : IRestService<T> where T : class
     {
         #region Constant Fields
 

@@ -82,7 +82,7 @@ namespace Common.Helpers
             return $"verify_pose_{sex}_{pose}.jpg";
         }
 
-        public static string Giphy(string name, int width = 200)
+        public static string Giphy(this string name, int width = 200)
         {
             return "//i.giphy.com".FixSchema("https") + "/media/" + name + $"/{width}.gif";
         }
@@ -120,7 +120,7 @@ namespace Common.Helpers
             return Gallery(name, placeholderWidth, Math.Round(placeholderWidth * ratio), ActionPreview, prefix);
         }
 
-        public static string Gallery(string name, double? width = null, double? height = null, string action = ActionProfile, string prefix = "", int? blurRadius = null, int? blurSigma = null)
+        public static string Gallery(this string name, double? width = null, double? height = null, string action = ActionProfile, string prefix = "", int? blurRadius = null, int? blurSigma = null)
         {
             if (string.IsNullOrEmpty(name))
             {

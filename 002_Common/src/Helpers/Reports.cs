@@ -49,13 +49,13 @@ namespace Common.Helpers
             Firebase.Call(obj, action, url, title);
         }
 
-        public static void Click(Type obj, string title)
+        public static void Click(Type sender, string button)
         {
-            var eventName = string.Format(EventClickFormat, obj.FullName, title);
+            var eventName = string.Format(EventClickFormat, sender.FullName, button);
             var properties = new Dictionary<string, string>();
 
             Gemius.Action(eventName, properties);
-            Firebase.Click(obj, title);
+            Firebase.Click(sender, button);
         }
 
         public static void Exception(Exception e, string details = null)

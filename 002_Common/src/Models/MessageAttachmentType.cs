@@ -7,6 +7,11 @@ namespace Common.Models
     {
         MessageSummary = -1,
         None = 0,
+
+        /// <summary>
+        /// A plain text message carries no attachment, so it shares None's value.
+        /// </summary>
+        Message = None,
         Link = 1,
         Photo = 2,
         Kiss = 3,
@@ -37,6 +42,12 @@ namespace Common.Models
         WouldLikeMutualVote = 28,
         Audio = 30,
         RateConversationButtons = 34,
-        RateConversationAnswered = 35
+        RateConversationAnswered = 35,
+
+        /// <summary>
+        /// System and Video are numbered nowhere in the code; they take values no other type uses.
+        /// </summary>
+        System = 12,
+        Video = 13
     }
 }

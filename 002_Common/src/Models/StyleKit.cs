@@ -618,6 +618,10 @@ namespace Common.Models
         /// </summary>
         public static Color StatusIndicatorOnline = Color.FromRgb(22, 187, 51);
         public static Color StatusIndicatorSleeping = ColorPalette.Grey400.Background;
+        /// <summary>
+        /// The tabbed pages' title bar icon, the same transparent icon the other pages use.
+        /// </summary>
+        public static string CustomNavigationPageBarImage = "icon_transparent.png";
 
         public static Color NavigationBarBackgroundColor
         {

@@ -10,6 +10,7 @@ namespace Common.Models
         Deleted = 2,
         Basic = 3,
         Anonymous = 4,
-        PureFlirt = 5
+        PureFlirt = 5,
+        Unconfirmed = 6
     }
 }

@@ -29,7 +29,6 @@ using ImageUtils = Common.Models.Gallery.ImageUtils;
 using Locale = Common.Models.Locale;
 using Page = Xamarin.Forms.Page;
 using Service = Common.Models.Service;
-using TaskExtensions = FFImageLoading.TaskExtensions;
 
 namespace Common.Pages
 {

@@ -10,7 +10,6 @@ using Common.Models.Views;
 using Common.Extensions;
 using Common.Pages.Gallery;
 using Common.Pages.Account;
-using Common.Pages.Info;
 using Common.Pages.MemberTests;
 using Common.Pages.Messages;
 using Common.Pages.QuestionGame;

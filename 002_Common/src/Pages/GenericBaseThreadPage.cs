@@ -161,7 +161,7 @@ namespace Common.Pages
             _isMicEnabled = mic;
             _type = GetType();
             _typeGalleryComments = typeof(CommentsPage);
-            _typeGalleryItem = typeof(ItemPage);
+            _typeGalleryItem = typeof(Pages.Gallery.ItemPage);
             _typeNewsfeedComments = typeof(Pages.Newsfeed.CommentsPage);
             _typeNewsfeedItem = typeof(Pages.Newsfeed.ItemPage);
             _isMultipleSenderMode = isMultipleSenderMode;
@@ -336,7 +336,7 @@ namespace Common.Pages
         protected async Task DropListCache()
         {
             // Only ProfilePage drops the message list caches; other thread pages return at once.
-            if (GetType() != typeof(ProfilePage))
+            if (GetType() != typeof(Messages.ProfilePage))
             {
                 return;
             }
@@ -518,7 +518,7 @@ namespace Common.Pages
 
                 async void performDontWantToCommunicate()
                 {
-                    var profilePage = this as ProfilePage;
+                    var profilePage = this as Messages.ProfilePage;
 
                     await MessageModel.DontWantToCommunicateProfile(paginator.Member.Id);
 
@@ -1089,7 +1089,7 @@ namespace Common.Pages
                 {
                     var adsViewTypes = new List<Type>
                     {
-                        typeof(ProfilePage)
+                        typeof(Messages.ProfilePage)
                     };
 
                     if (adsViewTypes.Contains(GetType()) && !_isAdBannerInitialized && !item.OtherUser.IsAdmin)
@@ -1317,7 +1317,7 @@ namespace Common.Pages
 
                 if (!isMe)
                 {
-                    if (GetType() == typeof(ProfilePage))
+                    if (GetType() == typeof(Messages.ProfilePage))
                     {
                         actionSheet.Insert(0, ActionSheetReply);
                     }
@@ -1414,7 +1414,7 @@ namespace Common.Pages
                             {
                                 ExtendedMainThread.BeginInvokeOnMainThread(async () =>
                                 {
-                                    await Navigation.PushAsync(BasePage.CreateVipPage(false));
+                                    await Navigation.PushAsync(Payments.BasePage.CreateVipPage(false));
                                 });
                             }));
                         });
@@ -1529,7 +1529,7 @@ namespace Common.Pages
                             {
                                 ExtendedMainThread.BeginInvokeOnMainThread(async () =>
                                 {
-                                    await Navigation.PushAsync(BasePage.CreateVipPage(false));
+                                    await Navigation.PushAsync(Payments.BasePage.CreateVipPage(false));
                                 });
                             }));
                         });
@@ -1812,7 +1812,7 @@ namespace Common.Pages
 
         private AppImage _Photo(MemberListItem user, bool isMe)
         {
-            return new PhotoView(user, isMe, async () => { await ProfilePhotoTapped(user); });
+            return new Models.Views.Thread.PhotoView(user, isMe, async () => { await ProfilePhotoTapped(user); });
         }
 
         protected virtual Action GiftEventCallback(MemberListItem member)
@@ -1881,7 +1881,7 @@ namespace Common.Pages
                                     _editor.Text = text;
                                 }), async () =>
                                 {
-                                    await Navigation.PushAsync(BasePage.CreateVipPage(false));
+                                    await Navigation.PushAsync(Payments.BasePage.CreateVipPage(false));
                                 }));
 
                             _isAgentEventTriggered = false;
@@ -2461,7 +2461,7 @@ namespace Common.Pages
             {
                 var currentViewTypes = new List<Type>
                 {
-                    typeof(ProfilePage)
+                    typeof(Messages.ProfilePage)
                 };
 
                 if (currentViewTypes.Contains(GetType()))

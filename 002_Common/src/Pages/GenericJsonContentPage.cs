@@ -487,7 +487,7 @@ namespace Common.Pages
 						{
 							await Navigation.ClosePopupAsync();
 
-							await Navigation.PushAsync(BasePage.CreateVipPage(false));
+							await Navigation.PushAsync(Payments.BasePage.CreateVipPage(false));
 						});
 					});
 
@@ -533,7 +533,7 @@ namespace Common.Pages
 						{
 							await Navigation.ClosePopupAsync();
 
-							await Navigation.PushAsync(BasePage.CreateVipPage(false));
+							await Navigation.PushAsync(Payments.BasePage.CreateVipPage(false));
 						});
 					});
 

@@ -1,19 +1,7 @@
-using Common.Components.Widgets;
-using Common.Data.Notifications;
 using Common.Helpers;
 using Common.Models;
-using Common.Models.Color;
-using Common.Models.Emoji;
-using Common.Models.Icons;
 using Common.Models.Locale;
-using Common.Models.Notire;
 using Common.Models.Route;
-using Common.Models.Scheme;
-using Common.Pages.Interfaces;
-using Common.Views;
-using Common.Views.Bindings;
-using Common.Views.Notification;
-using Common.Views.Order;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
 

@@ -1,9 +1,6 @@
 using System;
 using Common.Extensions;
 using Common.Helpers;
-using Common.Models.Color;
-using Common.Models.SingleRun;
-using Common.Styles.Fonts;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

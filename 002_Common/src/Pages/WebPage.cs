@@ -818,7 +818,7 @@ namespace Common.Pages
 					await SemaphoreSlimLocker.WaitAsync();
 					try
 					{
-						await Navigation.PushAsync(new MyPage());
+						await Navigation.PushAsync(new Gallery.MyPage());
 						return true;
 					}
 					finally

@@ -1,11 +1,9 @@
 using Common.DataModels;
 using Common.Helpers;
 using Common.Models.Views;
-using Common.Routers;
 using FFImageLoading.Forms;
 using System;
 using System.Runtime.CompilerServices;
-using Xamarin.CommunityToolkit.Effects.Text;
 using Xamarin.Forms;
 
 namespace Common.Models.DataTemplates

@@ -1,9 +1,5 @@
 using System;
 using System.Linq;
-using AppMali.Resources;
-using AppMali.Services;
-using Common.CommonServices.Http.Responses;
-using Common.Main;
 using Common.Models.Locale;
 using Common.Models.Views;
 using Common.Pages.Members;
@@ -12,10 +8,10 @@ using FFImageLoading.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Shapes;
-using static AppMali.Resources.StyleKit;
+using static Common.Models.StyleKit;
 using AppImage = Common.Models.Views.AppImage;
 using Color = Xamarin.Forms.Color;
-using TinderView = Common.Models.Views.TinderView.TinderView;
+using TinderView = Common.Models.Views.TinderView;
 using RowDefinition = Xamarin.Forms.RowDefinition;
 
 namespace Common.Models.DataTemplates

@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.Helpers;
-using DialogHelper = Common.Helpers.Dialog.DialogHelper;
 using FFImageLoading;
 using FFImageLoading.Work;
 using FFImageLoading.Transformations;

@@ -44,7 +44,7 @@ namespace Common.Models.Locale
         /// returned; in debug mode a non-default locale appends " [!]" to mark the missing entry.
         /// Null input gives an empty string.
         /// </summary>
-        public static string T(string input)
+        public static string T(this string input)
         {
             if (string.IsNullOrEmpty(input))
             {

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Common.Helpers;
 using Common.Models.Service;
-using Common.Models.Storage;
 using Common.Services;
 using Plugin.InAppBilling;
 using Xamarin.Forms;

@@ -230,7 +230,7 @@ namespace Common.Models.Route
             Add("darkmode", typeof(DarkModePage));
 
             Add("members/all", typeof(Pages.Members.MainPage));
-            Add("members/new", typeof(NewestPage));
+            Add("members/new", typeof(Pages.Members.NewestPage));
             Add("members/online", typeof(Pages.Members.MainPage));
             Add("members/popular", typeof(PopularPage));
             Add("members/unseen", typeof(UnseenTabbedPage));
@@ -253,14 +253,14 @@ namespace Common.Models.Route
 
             Add("messages/open", typeof(Pages.Messages.MainPage));
             Add("newsfeed/my", typeof(Pages.Messages.MainPage));
-            Add("messages/profile", typeof(ProfilePage));
+            Add("messages/profile", typeof(Pages.Messages.ProfilePage));
 
             Add("friendship/online", typeof(Pages.Friendship.MainPage));
             Add("friendship/friends", typeof(Pages.Friendship.MainPage));
             Add("friendship/followed", typeof(Pages.Friendship.MainPage));
             Add("friendship/invites", typeof(InvitesPage));
 
-            Add("comments/index", typeof(CommentsPage));
+            Add("comments/index", typeof(Pages.Stats.CommentsPage));
 
             Add("account/vipsettings", typeof(VipSettingsPage));
             

@@ -2,6 +2,7 @@ using Common.Helpers;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 namespace Common.Models.Service
 {

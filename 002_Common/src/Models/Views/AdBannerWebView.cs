@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Common.Models;
+using Common.Models.Locale;
 using Common.Models.Route;
 using Common.Pages.Payments;
 using Xamarin.Essentials;

@@ -4,9 +4,9 @@ using System.Linq;
 using Common.Helpers;
 using Common.DataModels;
 using Common.Pages.Gallery;
-using Common.Resources.Fonts;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Connectivity = Common.Helpers.Connectivity;
 
 namespace Common.Models.Views
 {

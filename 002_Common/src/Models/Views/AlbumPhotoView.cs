@@ -1,7 +1,6 @@
 using System;
 using Common.DataModels;
 using Common.Helpers;
-using Common.Resources.Fonts;
 using FFImageLoading.Cache;
 using Xamarin.Forms;
 

@@ -1,6 +1,5 @@
 using System;
 using Common.Helpers;
-using Common.Resources.Fonts;
 using Xamarin.Forms;
 
 namespace Common.Models.Views

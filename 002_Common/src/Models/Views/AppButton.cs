@@ -2,7 +2,6 @@ using Common.DataModels;
 using Common.Helpers;
 using Common.Models.Locale;
 using Common.Models.Service;
-using Plugin.Badge.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -20,7 +20,7 @@ namespace Common.Models.Views
         /// Adds a stack holding an optional title label and the entry to the parent, and returns
         /// the entry.
         /// </summary>
-        public static AppEntry Entry(StackLayout parent, string title, string value = null, int? maxLength = null, Keyboard keyboard = null, bool password = false, string placeholder = null)
+        public static AppEntry Entry(this StackLayout parent, string title, string value = null, int? maxLength = null, Keyboard keyboard = null, bool password = false, string placeholder = null)
         {
             var parentStack = new StackLayout();
             var entry = new AppEntry {HorizontalOptions = LayoutOptions.FillAndExpand, Style = StyleKit.ContentEntryStyle(), MaxChars = maxLength, Keyboard = keyboard, IsPassword = password, Placeholder = placeholder, Text = value};
@@ -79,7 +79,7 @@ namespace Common.Models.Views
             return auto;
         }
         
-        public static void LocationChooseAutocomplete(StackLayout parent, string title, string text, Action<LocationChooseItem> tappedAction = null, Action<string> textChangedAction = null)
+        public static void LocationChooseAutocomplete(this StackLayout parent, string title, string text, Action<LocationChooseItem> tappedAction = null, Action<string> textChangedAction = null)
         {
             var stack = new StackLayout();
             var auto = new LocationAutocompleteView().Choose(text, tappedAction, textChangedAction);
@@ -126,7 +126,7 @@ namespace Common.Models.Views
         /// Builds a tinted grid row with the switch in column 0 and the title and optional
         /// description in column 1.
         /// </summary>
-        public static Switch Switcher(StackLayout parent, string title, bool isToggled, EventHandler<ToggledEventArgs> handler = null, bool isEnabled = true, Color? backgroundColor = null, string description = null)
+        public static Switch Switcher(this StackLayout parent, string title, bool isToggled, EventHandler<ToggledEventArgs> handler = null, bool isEnabled = true, Color? backgroundColor = null, string description = null)
         {
             var element = new Switch {IsToggled = isToggled, IsEnabled = isEnabled, HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.CenterAndExpand};
 
@@ -212,7 +212,7 @@ namespace Common.Models.Views
         /// Adds a stack holding an optional title label and a picker filled from values, with the
         /// first match to selected chosen.
         /// </summary>
-        public static Picker Picker(StackLayout parent, string title, IList<string> values = null, string selected = null)
+        public static Picker Picker(this StackLayout parent, string title, IList<string> values = null, string selected = null)
         {
             var stack = new StackLayout {HorizontalOptions = LayoutOptions.FillAndExpand};
             var picker = new Picker {HorizontalOptions = LayoutOptions.FillAndExpand, Style = StyleKit.ContentPickerStyle()};

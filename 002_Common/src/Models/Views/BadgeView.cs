@@ -1,5 +1,4 @@
 using Common.DataModels;
-using Common.Models.Content;
 using Common.Models.Service;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
@@ -12,6 +11,12 @@ namespace Common.Models.Views
     public class BadgeView : PancakeView
     {
         public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(BadgeValue), typeof(BadgeView), null, BindingMode.OneWay, null, OnValuePropertyChanged);
+
+        public BadgeValue Value
+        {
+            get => (BadgeValue) GetValue(ValueProperty);
+            set => SetValue(ValueProperty, value);
+        }
      
         private readonly Label _label;
 

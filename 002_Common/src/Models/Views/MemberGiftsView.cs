@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Common.DataModels;
 using Common.Helpers;
+using Common.Models.Locale;
 using Xamarin.Forms;
 
 namespace Common.Models.Views

@@ -1,5 +1,4 @@
 using System;
-using Common.Helpers.Extensions;
 using Common.Models;
 using Common.Pages.Messages;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Common.DataModels;
-using Common.Ext;
 using Common.Models;
 using Common.Models.Locale;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using System;
 using Common.DataModels;
-using Common.Helpers.Extensions;
 using Common.Models;
 using Common.Models.Locale;
 using Common.Models.Route;

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Common.DataModels;
 using Common.Helpers;
 using System.Threading.Tasks;
-using Common.Managers;
 using Common.Extensions;
 using Common.Models.DataTemplates;
 
@@ -90,7 +89,7 @@ namespace Common.Models.Views
             {
                 Command = SingleRunCommand.Create(() =>
                 {
-                    _ = ExtendedMainThread.BeginInvokeOnMainThread(async () =>
+                    ExtendedMainThread.BeginInvokeOnMainThread(async () =>
                     {
                         // Passes the badge text as it is at tap time, which is the count set by
                         // the latest Load.
@@ -172,7 +171,7 @@ namespace Common.Models.Views
 
             if (response.GotFreePoint)
             {
-                _ = ExtendedMainThread.BeginInvokeOnMainThread(async () =>
+                ExtendedMainThread.BeginInvokeOnMainThread(async () =>
                 {
                     await _DisplayAlert(title: "Nemokami atvertimai".T(), message: "Gavai nemokamą žaidimo kortelės atvertimą!".T(), cancel: "Žaisti toliau".T());
                 });

@@ -21,6 +21,14 @@ namespace Common.Models.Views
 
         #endregion
 
+        #region init
+
+        public QuickieTinderView(System.Action<TinderViewData> swipeLeftCallback, System.Action<TinderViewData> swipeRightCallback, System.Action photoClickCallback) : base(swipeLeftCallback, swipeRightCallback, photoClickCallback)
+        {
+        }
+
+        #endregion
+
         #region end game
 
         public override void EndGame()

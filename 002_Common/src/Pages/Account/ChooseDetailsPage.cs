@@ -1,6 +1,6 @@
 using Common.Models;
-using Common.Models.Auth;
 using Common.Models.Locale;
+using Common.Helpers;
 using Common.Models.Route;
 
 namespace Common.Pages.Account

@@ -1,7 +1,7 @@
 using System;
 using Common.Models;
-using Common.Models.Auth;
 using Common.Models.Locale;
+using Common.Helpers;
 using Common.Models.Route;
 
 namespace Common.Pages.Account

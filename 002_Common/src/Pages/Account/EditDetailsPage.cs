@@ -8,7 +8,6 @@ using Common.Models.Db;
 using Common.Models.Locale;
 using Common.Models.Route;
 using Common.Models.Service;
-using Common.Models.TinyMessage;
 using Common.Models.Views;
 using Common.Pages.Messages;
 using Xamarin.Forms;
@@ -200,7 +199,7 @@ namespace Common.Pages.Account
                             // When the user came from a MainPage whose current tab is the messages
                             // main page, the chats list is flagged for reload and the user returns
                             // there.
-                            if (previousPage is MainPage mainPage &&
+                            if (previousPage is Pages.MainPage mainPage &&
                                 mainPage.CurrentPage.GetType() == typeof(Messages.MainPage))
                             {
                                 PropertyStorage.SetShouldReloadPage(typeof(ChatsPage));

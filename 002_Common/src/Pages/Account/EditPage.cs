@@ -7,7 +7,6 @@ using Common.Models.Db;
 using Common.Models.Locale;
 using Common.Models.Route;
 using Common.Models.Service;
-using Common.Models.TinyMessage;
 using Common.Models.Views;
 using Xamarin.Forms;
 using static Common.Models.Locale.Translation;

@@ -33,7 +33,7 @@ namespace Common.Pages.Account
             : base(new RouteRequest("account/maininfo"))
         {
             Reports.Page(GetType(),
-                TitleReports: "Pagrindinių profilio duomenų redagavimas");
+                TitleReports = "Pagrindinių profilio duomenų redagavimas");
             
             Title = Translation.T("Pagrindiniai duomenys");
         }

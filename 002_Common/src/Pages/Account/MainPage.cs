@@ -44,7 +44,7 @@ namespace Common.Pages.Account
         private void _Constructor()
         {
             Reports.Page(GetType(),
-                TitleReports: "Mano anketa");
+                TitleReports = "Mano anketa");
 
             // Reloads the profile whenever the account page reload message arrives.
             Messaging.AccountPageReload(async obj =>

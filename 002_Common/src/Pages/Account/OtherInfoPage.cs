@@ -149,7 +149,7 @@ namespace Common.Pages.Account
         private void _Constructor()
         {
             Reports.Page(GetType(),
-                TitleReports: "Kitų profilio duomenų redagavimas");
+                TitleReports = "Kitų profilio duomenų redagavimas");
 
             Title = Translation.T("Papildoma informacija");
         }

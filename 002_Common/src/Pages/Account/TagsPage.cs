@@ -24,7 +24,7 @@ namespace Common.Pages.Account
             : base(new RouteRequest("account/tags",
                 cache: new RouteRequestCache(RouterRequestCacheKey.AccountProfileTag)))
         {
-            Reports.Page(GetType(), TitleReports: "Profilio žymių redagavimas");
+            Reports.Page(GetType(), TitleReports = "Profilio žymių redagavimas");
             
             Title = Translation.T("Pomėgiai");
         }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Common.Models;
 using Xamarin.Forms;
+using Db = Common.Models.Db;
 
 namespace Common.Pages.Friendship
 {

@@ -8,7 +8,6 @@ using Common.Models;
 using Common.Models.DataTemplates;
 using Common.Models.Gallery;
 using Common.Models.Locale;
-using Common.Models.Messaging;
 using Common.Models.Route;
 using Common.Models.Service;
 using Common.Models.Views;

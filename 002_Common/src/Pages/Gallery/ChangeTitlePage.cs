@@ -5,11 +5,10 @@ using Common.Models.Locale;
 using Common.Models.Route;
 using Common.Models.Service;
 using Common.Models.Views;
-using Common.Pages.Feedback;
-using Common.Pages.Shared;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using static Common.Models.Locale.Translation;
 
 namespace Common.Pages.Gallery
 {

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using static Common.Models.Locale.Translation;
 
 namespace Common.Pages.Gallery
 {

@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using Common.DataModels;
 using Common.Models;
 using Common.Models.Locale;
-using Common.Models.Navigation;
-using Common.Models.Popup;
 using Common.Models.Route;
 using Common.Models.Service;
 using Common.Models.Views;

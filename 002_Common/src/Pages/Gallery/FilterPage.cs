@@ -4,7 +4,6 @@ using Common.DataModels;
 using Common.Models;
 using Common.Models.Db;
 using Common.Models.Locale;
-using Common.Models.Popup;
 using Common.Models.Route;
 using Common.Models.Service;
 using Common.Models.Views;

@@ -10,7 +10,6 @@ using Common.Models.Locale;
 using Common.Models.Route;
 using Common.Models.Service;
 using Common.Models.Views;
-using Common.Resources;
 using Xamarin.Forms;
 
 namespace Common.Pages.Gallery

@@ -1,4 +1,3 @@
-using Common.Assets.Fonts;
 using Common.Models;
 using Common.Models.Db;
 using Common.Models.Route;
@@ -13,7 +12,6 @@ using Common.Extensions;
 using Common.Helpers;
 using Common.Models.Locale;
 using Common.Models.Gallery;
-using Common.Pages.Chat;
 using Common.Pages.Members;
 using Newtonsoft.Json;
 using Xamarin.Forms;

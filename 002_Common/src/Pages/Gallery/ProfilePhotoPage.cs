@@ -1,4 +1,3 @@
-using Common.Assets.Fonts;
 using Common.Models;
 using Common.Models.Route;
 using Common.Models.Service;
@@ -11,7 +10,6 @@ using Common.Helpers;
 using Common.Models.Locale;
 using Common.Models.Gallery;
 using static Common.Models.RouterRequestCacheKey;
-using Common.Pages.Chat;
 using Common.Pages.Members;
 using static Common.Models.Settings;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using Common.Assets.Fonts;
 using Common.Models;
 using Common.Models.Db;
 using Common.Models.Route;

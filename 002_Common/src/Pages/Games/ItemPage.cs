@@ -1,5 +1,6 @@
 using Common.Helpers;
 using Xamarin.Forms;
+using Locale = Common.Models.Locale;
 
 namespace Common.Pages.Games
 {

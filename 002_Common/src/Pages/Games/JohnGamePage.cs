@@ -4,6 +4,7 @@ using Common.Models;
 using Common.Models.Db;
 using Common.Models.Route;
 using Xamarin.Forms;
+using Locale = Common.Models.Locale;
 
 namespace Common.Pages.Games
 {

@@ -5,6 +5,7 @@ using Common.Models.Route;
 using Common.Pages.Gallery;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Locale = Common.Models.Locale;
 
 namespace Common.Pages.Games
 {

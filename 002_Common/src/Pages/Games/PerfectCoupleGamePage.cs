@@ -3,6 +3,7 @@ using Common.Helpers;
 using Common.Models;
 using Common.Models.Db;
 using Common.Models.Route;
+using Locale = Common.Models.Locale;
 
 namespace Common.Pages.Games
 {

@@ -1,23 +1,11 @@
 using Xamarin.Forms;
-using Common.Helpers.Controllers;
 using Common.Models;
 using Common.Models.Locale;
 using Common.Models.Route;
-using Common.Models.Firebase;
-using Common.Components.Views;
-using Common.Components.Views.Chat;
-using Common.Components.Views.Widgets;
-using static Common.Components.Views.Widgets.FlexButton;
 using Plugin.Media;
 using Newtonsoft.Json;
-using Common.Components.Easing;
 using MR.Gestures;
-using Common.Models.Route.Request;
 using Xamarin.Essentials;
-using Common.Helpers.Cache;
-using Common.Components.Buttons;
-using Common.Models.Ads;
-using Common.Components.Cards.Chat;
 
 namespace Common.Pages.Games
 {

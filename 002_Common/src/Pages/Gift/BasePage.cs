@@ -2,7 +2,6 @@ using Common.Models;
 using Common.Models.DataTemplates;
 using Common.Models.Locale;
 using Common.Models.Route;
-using Common.Pages.More;
 using Xamarin.Forms;
 
 namespace Common.Pages.Gift

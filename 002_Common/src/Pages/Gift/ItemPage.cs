@@ -12,6 +12,7 @@ using Common.Pages.Payments;
 using System;
 using System.Linq;
 using Xamarin.Forms;
+using Locale = Common.Models.Locale;
 
 namespace Common.Pages.Gift
 {

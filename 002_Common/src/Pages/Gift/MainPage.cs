@@ -7,6 +7,7 @@ using Common.Models.Views;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Locale = Common.Models.Locale;
 
 namespace Common.Pages.Gift
 {

@@ -94,7 +94,7 @@ namespace Common.Pages.Guest
         private static void _SuccessCallback(Action callback)
         {
             // ReSharper disable once AsyncVoidLambda
-            _ = ExtendedMainThread.BeginInvokeOnMainThread(async () =>
+            ExtendedMainThread.BeginInvokeOnMainThread(async () =>
             {
                 await ExtendedTask.Delay(1000);
 

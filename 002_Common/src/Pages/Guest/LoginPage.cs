@@ -48,7 +48,7 @@ namespace Common.Pages.Guest
             // Focus is dropped.
             _email.Completed += (sender, e) =>
             {
-                _ = ExtendedMainThread.BeginInvokeOnMainThread(() =>
+                ExtendedMainThread.BeginInvokeOnMainThread(() =>
                 {
                     try
                     {
@@ -124,7 +124,7 @@ namespace Common.Pages.Guest
             var output = new StackLayout();
 
             // ReSharper disable once AsyncVoidLambda
-            _ = ExtendedMainThread.BeginInvokeOnMainThread(async () =>
+            ExtendedMainThread.BeginInvokeOnMainThread(async () =>
             {
                 var more = new StackLayout();
 
@@ -201,7 +201,7 @@ namespace Common.Pages.Guest
             _password.Completed += (sender, e) =>
             {
                 // ReSharper disable once AsyncVoidLambda
-                _ = ExtendedMainThread.BeginInvokeOnMainThread(async () =>
+                ExtendedMainThread.BeginInvokeOnMainThread(async () =>
                 {
                     var label = submit.Text;
 
@@ -254,7 +254,7 @@ namespace Common.Pages.Guest
             if (string.IsNullOrEmpty(_email.Text) || string.IsNullOrEmpty(_password.Text))
             {
                 // ReSharper disable once AsyncVoidLambda
-                _ = ExtendedMainThread.BeginInvokeOnMainThread(async () =>
+                ExtendedMainThread.BeginInvokeOnMainThread(async () =>
                 {
                     await Notify(Translation.T("Užpildyk visus prisijungimo laukelius!"), Title);
                 });

@@ -6,6 +6,7 @@ using Common.Models.Route;
 using Common.Models.Views;
 using Common.Pages.Texts;
 using Xamarin.Forms;
+using Service = Common.Models.Service;
 
 namespace Common.Pages.Guest
 {

@@ -3,11 +3,8 @@ using Common.Helpers;
 using Common.Models;
 using Common.Models.Locale;
 using Common.Models.Views;
-using Common.Pages.Dates;
 using Common.Pages.Gallery;
 using Common.Pages.Gift;
-using Common.Pages.More;
-using Common.Pages.Search;
 using Common.Pages.Texts;
 using Xamarin.Forms;
 

@@ -1,5 +1,4 @@
 using Common.Extensions;
-using Common.Globalization;
 using Common.Helpers;
 using Common.Models;
 using Common.Models.DataTemplates;

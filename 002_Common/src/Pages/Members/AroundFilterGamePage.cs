@@ -2,8 +2,6 @@ using Common.DataModels;
 using Common.Helpers;
 using Common.Models;
 using Common.Models.Db;
-using Common.Models.Endpoint;
-using Common.Models.Enums;
 using Common.Models.Locale;
 using Common.Models.Route;
 using Common.Models.Views;
@@ -12,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Xamarin.CommunityToolkit.Validations;
 using Button = Xamarin.Forms.Button;
 
 namespace Common.Pages.Members

@@ -1,5 +1,6 @@
 using Common.Models;
 using Common.Models.Locale;
+using Common.Helpers;
 using Common.Models.Route;
 
 namespace Common.Pages.Members

@@ -3,7 +3,6 @@ using Common.Helpers;
 using Common.Models;
 using Common.Models.DataTemplates;
 using Common.Models.Db;
-using Common.Models.Endpoint;
 using Common.Models.Locale;
 using Common.Models.Route;
 using Common.Pages.Members;

@@ -205,7 +205,7 @@ namespace Common.Pages.Members
                                     ExtendedMainThread.BeginInvokeOnMainThread(async () =>
                                     {
                                         await Navigation.ClosePopupAsync();
-                                        await Navigation.PushAsync(BasePage.CreateVipPage());
+                                        await Navigation.PushAsync(Payments.BasePage.CreateVipPage());
                                     });
                                 },
                                 Translation.T("\"Detalia paieška\" gali naudotis tik VIP nariai.")));

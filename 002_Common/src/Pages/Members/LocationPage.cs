@@ -3,7 +3,6 @@ using Common.Models.Locale;
 using Common.Models.Route;
 using Common.Helpers;
 using Xamarin.Forms.Xaml;
-using Request = Common.Models.Firebase.Request;
 using Common.Models.Route;
 using Common.Helpers;
 

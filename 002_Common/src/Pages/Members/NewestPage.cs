@@ -8,7 +8,6 @@ using Common.Models.Views;
 using Common.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Request = Common.Models.Firebase.Request;
 
 namespace Common.Pages.Members {
   /// <summary>

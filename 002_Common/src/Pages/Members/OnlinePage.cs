@@ -13,7 +13,6 @@ using Common.Pages.Subscriptions;
 using Common.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Request = Common.Models.Firebase.Request;
 
 namespace Common.Pages.Members {
   public class OnlinePage : BasePage {

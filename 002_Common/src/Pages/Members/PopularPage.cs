@@ -12,7 +12,6 @@ using Common.Pages.Subscriptions;
 using Common.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Request = Common.Models.Firebase.Request;
 
 namespace Common.Pages.Members {
   /// <summary>

@@ -3,7 +3,6 @@ using Common.Models.Route;
 using Common.DataModels;
 using Common.Helpers;
 using Xamarin.Forms.Xaml;
-using Request = Common.Models.Firebase.Request;
 using ProfileItem = Common.DataModels.MemberItem;
 using Common.Models.Route;
 

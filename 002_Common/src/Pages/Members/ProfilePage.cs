@@ -1,7 +1,6 @@
 using Common.Pages;
 using Common.Models;
 using Common.Models.Route;
-using Common.Models.Subscription.ErrorMessage;
 using Common.Helpers;
 using Common.DataModels;
 using Common.Models.Views;

@@ -6,7 +6,6 @@ using Common.Models;
 using Common.Helpers;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
-using Request = Common.Models.Firebase.Request;
 using Common.Models.Route;
 
 namespace Common.Pages.Members {

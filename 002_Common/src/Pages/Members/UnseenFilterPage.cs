@@ -8,7 +8,6 @@ using Common.DataModels;
 using Common.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Request = Common.Models.Firebase.Request;
 using Common.Models.Route;
 using System.Collections.Generic;
 using Common.Models.Db;

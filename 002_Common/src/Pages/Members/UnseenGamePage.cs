@@ -5,7 +5,6 @@ using Common.Models.Route;
 using Common.DataModels;
 using Common.Helpers;
 using Xamarin.Forms.Xaml;
-using Request = Common.Models.Firebase.Request;
 using Common.Models.Route;
 
 namespace Common.Pages.Members {

@@ -76,7 +76,7 @@ namespace Common.Pages.Members
             var ids = data.List.Select(x => x.Id).ToList();
 
             // ReSharper disable once AsyncVoidLambda
-            _ = ExtendedMainThread.BeginInvokeOnMainThread(async () =>
+            ExtendedMainThread.BeginInvokeOnMainThread(async () =>
             {
                 // With no connection the batch is not marked and nothing retries it, so these
                 // members can show up as unseen again.

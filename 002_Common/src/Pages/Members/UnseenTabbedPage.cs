@@ -41,7 +41,7 @@ namespace Common.Pages.Members
                         Reports.Click(GetType(), "Filtras");
 
                         // ReSharper disable once AsyncVoidLambda
-                        _ = ExtendedMainThread.BeginInvokeOnMainThread(async () =>
+                        ExtendedMainThread.BeginInvokeOnMainThread(async () =>
                         {
                             // The filter page depends on the selected tab, and each filter page
                             // gets this tabbed page as its argument.

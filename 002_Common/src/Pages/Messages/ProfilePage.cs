@@ -20,6 +20,7 @@ using Common.Pages.Account;
 using Common.Pages.Members;
 using Xamarin.Forms;
 using MembersProfilePage = Common.Pages.Members.ProfilePage;
+using NoticeView = Common.Models.Views.Thread.NoticeView;
 
 namespace Common.Pages.Messages
 {

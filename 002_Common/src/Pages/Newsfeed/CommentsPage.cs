@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Common.DataModels;
-using Common.DataModels.Types;
 using Common.Helpers;
 using Common.Models;
 using Common.Models.Locale;

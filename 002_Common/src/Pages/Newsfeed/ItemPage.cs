@@ -25,7 +25,7 @@ namespace Common.Pages.Newsfeed
 
         public ItemPage(long id, string title, MemberListItem item = null) : base(new RouteRequest("newsfeed/item", new RouteParams().Set("id", id)), Translation.T("Parašyk komentarą..."))
         {
-            Helpers.Reports.Page(GetType(), TitleReports: "Srautas - įrašas");
+            Helpers.Reports.Page(GetType(), TitleReports = "Srautas - įrašas");
 
             Title = title ?? Settings.DefaultTitle;
 

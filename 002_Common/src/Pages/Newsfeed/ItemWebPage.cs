@@ -13,7 +13,7 @@ namespace Common.Pages.Newsfeed
 
         public ItemWebPage(long id, string title, MemberListItem item = null) : base(Router.Authorized(Auth.Ident, Router.Url(new RouteRequest("newsfeed/item", new RouteParams().Set("id", id)))))
 		{
-            Helpers.Reports.Page(GetType(), TitleReports: "Srautas - įrašas");
+            Helpers.Reports.Page(GetType(), TitleReports = "Srautas - įrašas");
 
             Title = title ?? Translation.T("Srautas");
 

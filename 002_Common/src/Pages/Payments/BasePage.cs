@@ -18,6 +18,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Browser = Xamarin.Essentials.Browser;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 namespace Common.Pages.Payments; 
 

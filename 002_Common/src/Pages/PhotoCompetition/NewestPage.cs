@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Common.DataModels;
 using Common.Helpers;
 using Common.Models;
-using Common.Models.AdNative;
 using Common.Models.DataTemplates;
 using Common.Models.Locale;
 using Common.Models.Routes;
@@ -33,7 +32,7 @@ internal class NewestPage : BasePhotoCompetitionPage
     protected override void OnAppearing()
     {
         base.OnAppearing();
-        Reports.Page(GetType(), TitleReports: "Fotokonkursai - naujausi");
+        Reports.Page(GetType(), TitleReports = "Fotokonkursai - naujausi");
     }
     
     /// <summary>

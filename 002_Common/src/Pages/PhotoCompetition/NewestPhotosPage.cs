@@ -4,7 +4,6 @@ using Common.DataModels;
 using Common.Helpers;
 using Common.Models;
 using Common.Models.DataTemplates;
-using Common.Models.DataTemplates.Base;
 using Common.Models.Locale;
 using Common.Models.Route;
 using Common.Models.Views;
@@ -26,7 +25,7 @@ internal class NewestPhotosPage : BasePhotoCompetitionPage
     {
         // Reported once in the constructor rather than in OnAppearing, so returning to this page
         // from a photo does not report it again.
-        Reports.Page(GetType(), TitleReports: "Fotokonkursai - naujausi - nuotraukos");
+        Reports.Page(GetType(), TitleReports = "Fotokonkursai - naujausi - nuotraukos");
         _item = item;
         Title = item.Title ?? Settings.DefaultTitle;
     }

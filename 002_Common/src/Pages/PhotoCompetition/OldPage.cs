@@ -27,7 +27,7 @@ internal class OldPage : BasePhotoCompetitionPage
         base.OnAppearing();
         // The visit is reported on every appearance, including a return from a competition's
         // photos.
-        Reports.Page(GetType(), TitleReports: "Fotokonkursai - pasibaigę");
+        Reports.Page(GetType(), TitleReports = "Fotokonkursai - pasibaigę");
     }
     
     protected override async Task ItemTappedCallback(PhotoCompetitionItem data, IGenericPaginator<PhotoCompetitionItem> list)

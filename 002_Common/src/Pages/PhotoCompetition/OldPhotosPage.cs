@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Common.DataModels;
 using Common.Helpers;
 using Common.Models;
-using Common.Models.DataTemplates.Base;
 using Common.Models.Route;
 
 namespace Common.Pages.PhotoCompetition;
@@ -17,7 +16,7 @@ internal class OldPhotosPage : BasePhotoCompetitionPage
         "ico_vote_white.png")
     {
         // The visit is reported once per page instance, not on each appearance.
-        Reports.Page(GetType(), TitleReports: "Fotokonkursai - pasibaigę - nuotraukos");
+        Reports.Page(GetType(), TitleReports = "Fotokonkursai - pasibaigę - nuotraukos");
         _item = item;
         Title = item.Title ?? Settings.DefaultTitle;
     }

@@ -9,7 +9,6 @@ using Common.Models.Service;
 using Common.Models.Views;
 using Common.Models.Views.Popup;
 using FFImageLoading;
-using FFImageLoading.Helpers;
 using FFImageLoading.Work;
 using System;
 using System.Collections.Generic;

@@ -52,7 +52,7 @@ namespace Common.Pages.QuestionGame
       ReloadNavigationBadges(3000);
       // Opens the plain start path, so an id or navigation passed to the constructor only applies
       // to the first load.
-      _ = OpenUrl(Router.Authorized(Auth.Ident, Router.Url(new RouteRequest(RouterRequestPath))));
+      OpenUrl(Router.Authorized(Auth.Ident, Router.Url(new RouteRequest(RouterRequestPath))));
     }
 
     private void _Constructor()
@@ -67,7 +67,7 @@ namespace Common.Pages.QuestionGame
 
         ExtendedMainThread.BeginInvokeOnMainThread(() =>
         {
-          _ = OpenUrl(Router.Authorized(Auth.Ident, Router.Url(new RouteRequest(FilterRequestPath))));
+          OpenUrl(Router.Authorized(Auth.Ident, Router.Url(new RouteRequest(FilterRequestPath))));
         });
       }, ToolbarItemOrder.Primary));
     }

@@ -124,7 +124,7 @@ namespace Common.Pages.Stats
                         return;
                     }
 
-                    await Navigation.PushAsync(new ItemPage(data.SubId.Value, Title, data));
+                    await Navigation.PushAsync(new Gallery.ItemPage(data.SubId.Value, Title, data));
                     break;
                 case 2:
                     if (!data.SubId.HasValue)
@@ -146,10 +146,10 @@ namespace Common.Pages.Stats
                     }));
                     break;
                 case 6:
-                    await Navigation.PushAsync(new MyPage());
+                    await Navigation.PushAsync(new Gallery.MyPage());
                     break;
                 case 7:
-                    await Navigation.PushAsync(new ProfilePage(data));
+                    await Navigation.PushAsync(new Members.ProfilePage(data));
                     break;
                 case 8:
                     if (!data.SubId.HasValue)

@@ -1,10 +1,12 @@
 using System;
 using Xamarin.Forms;
+using Common.DataModels;
 using Common.Helpers;
 using Common.Models;
 using Common.Models.Locale;
 using Common.Models.Service;
 using Common.Pages.Guest;
+using Views = Common.Models.Views;
 
 namespace Common.Pages.UserSettings
 {

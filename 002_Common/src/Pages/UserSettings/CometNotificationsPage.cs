@@ -8,6 +8,7 @@ using Common.Models;
 using Common.Models.Locale;
 using Common.Models.Route;
 using Common.Models.Service;
+using Views = Common.Models.Views;
 
 namespace Common.Pages.UserSettings
 {

@@ -1,4 +1,3 @@
-using Common.DataModels.BackEndDataModels.QuestionGame;
 using Common.Models.Locale;
 using Common.Models.Service;
 using System;

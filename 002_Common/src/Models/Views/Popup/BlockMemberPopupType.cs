@@ -8,5 +8,9 @@ namespace Common.Models.Views.Popup
         Block = 0,
         Report = 1,
         RateAndBlock = 2,
+        Standard = 3,
+        Review = 4,
+        NewBlockPopup = 5,
+        ChangeBlockReasonPopup = 6,
     }
 }

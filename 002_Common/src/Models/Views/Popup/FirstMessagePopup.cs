@@ -8,8 +8,8 @@ using Common.Models.Service;
 using Common.Pages.Account;
 using Xamarin.Forms;
 using static Common.Models.PropertyStorage;
-using static Common.Models.RunOnMainThread.ExtendedMainThread;
-using static Common.Models.Style.StyleKit;
+using static Common.Models.ExtendedMainThread;
+using static Common.Models.StyleKit;
 
 namespace Common.Models.Views.Popup
 {

@@ -4,7 +4,7 @@ using Common.Extensions;
 using Common.Helpers;
 using Common.Pages.QuestionGame;
 using Xamarin.Forms;
-using static Common.Models.Style.StyleKit;
+using static Common.Models.StyleKit;
 
 namespace Common.Models.Views.Popup
 {

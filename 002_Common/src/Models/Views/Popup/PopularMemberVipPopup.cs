@@ -2,7 +2,7 @@ using Common.Extensions;
 using Common.Models.Locale;
 using Common.Pages.Payments;
 using Xamarin.Forms;
-using static Common.Models.Style.StyleKit;
+using static Common.Models.StyleKit;
 
 namespace Common.Models.Views.Popup
 {

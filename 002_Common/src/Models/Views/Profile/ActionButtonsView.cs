@@ -5,7 +5,6 @@ using Common.DataModels;
 using Common.Helpers;
 using Common.Models.Locale;
 using Common.Models.Views;
-using Common.Resources;
 using Xamarin.Forms;
 
 namespace Common.Models.Views.Profile

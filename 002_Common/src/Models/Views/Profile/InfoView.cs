@@ -5,8 +5,6 @@ using Common.DataModels;
 using Common.Helpers;
 using Common.Models.Locale;
 using Common.Pages.Account;
-using Common.Pages.Profile;
-using Common.Pages.Profile.Info;
 using Xamarin.Forms;
 
 namespace Common.Models.Views.Profile {

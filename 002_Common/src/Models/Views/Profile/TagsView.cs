@@ -1,7 +1,6 @@
 using Common.DataModels;
 using Common.Helpers;
 using Common.Models.Locale;
-using Common.Pages.Filters;
 using System;
 using System.Collections.Generic;
 using System.Linq;

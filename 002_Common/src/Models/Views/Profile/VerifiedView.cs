@@ -1,7 +1,4 @@
 using System;
-using Common.Pages.Main;
-using Common.Pages.Misc;
-using Common.Services.Version;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
 using Button = Xamarin.Forms.Button;

@@ -1,8 +1,5 @@
 using Common.DataModels;
 using Common.Helpers;
-using Common.Pages.Main;
-using Common.Pages.Misc;
-using Common.Services.Version;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
 using Button = Xamarin.Forms.Button;

@@ -1,6 +1,5 @@
 using Common.DataModels;
 using Common.Extensions;
-using Common.Handler;
 using Common.Helpers;
 using Common.Pages.QuestionGame;
 using System;
@@ -103,8 +102,8 @@ namespace Common.Models.Views.Thread
 
             // Game and test attachments replace the text box built above, which is then never
             // added.
-            if (item.AttachmentType == Enums.ThreadListItem.QuestionGameMutualVote) resultBoxView = MessageBoxView.AttachmentTypeQuestionGameMutualVote(false, false, async () => await Navigation.OpenPage(new MainPage()));
-            else if (item.AttachmentType == Enums.ThreadListItem.Test) resultBoxView = MessageBoxView.AttachmentTypeTest(item,false, false);
+            if (item.AttachmentType == (int) MessageAttachmentType.QuestionGameMutualVote) resultBoxView = MessageBoxView.AttachmentTypeQuestionGameMutualVote(false, false, async () => await Navigation.OpenPage(new MainPage()));
+            else if (item.AttachmentType == (int) MessageAttachmentType.Test) resultBoxView = MessageBoxView.AttachmentTypeTest(item,false, false);
 
             Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, Children = { resultBoxView }, Margin = new Thickness (0,10,0,0)});
         }

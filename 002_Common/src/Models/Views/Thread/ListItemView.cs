@@ -1,7 +1,5 @@
 using System;
-using Common.Controllers;
 using Common.DataModels;
-using Common.DataModels.Models.MessagingModels;
 using Common.Helpers;
 using Common.Models.Locale;
 using Xamarin.Essentials;

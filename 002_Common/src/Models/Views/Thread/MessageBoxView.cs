@@ -4,7 +4,6 @@ using System.Linq;
 using Common.DataModels;
 using Common.Extensions;
 using Common.Helpers;
-using Common.Managers;
 using Common.Models.Locale;
 using Xamarin.Forms;
 

@@ -5,7 +5,6 @@ using Common.DataModels;
 using Common.Extensions;
 using Common.Helpers;
 using Common.Models.Route;
-using Common.Models.User;
 using Common.Pages;
 using FFImageLoading.Forms;
 using MR.Gestures;

@@ -3,7 +3,6 @@ using System;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 
-using MR.Gestures;
 
 using Common.DataModels;
 using Common.Models.Locale;

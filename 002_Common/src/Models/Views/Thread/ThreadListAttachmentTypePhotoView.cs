@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 
-using MR.Gestures;
 
 using Common.Models.Locale;
 using Common.DataModels;

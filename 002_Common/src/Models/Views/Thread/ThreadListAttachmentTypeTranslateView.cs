@@ -2,7 +2,6 @@ using System;
 using Common.DataModels;
 using Common.Extensions;
 using Common.Models.Locale;
-using MR.Gestures;
 using Xamarin.Forms;
 using Common.Helpers;
 

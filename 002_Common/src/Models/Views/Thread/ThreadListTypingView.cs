@@ -1,5 +1,4 @@
 using Common.DataModels;
-using Common.Graphics;
 using Common.Helpers;
 using Common.Models.Locale;
 using Common.Models.Views;

@@ -1,0 +1,9 @@
+namespace Common.Pages
+{
+    /// <summary>
+    /// Marks the filter pages (GenericBaseFilterPage).
+    /// </summary>
+    public interface IGenericBaseFilterPage
+    {
+    }
+}
