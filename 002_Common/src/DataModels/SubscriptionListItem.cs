@@ -4,8 +4,8 @@ namespace Common.DataModels
 {
     /// <summary>
     /// One saved search subscription. Age, Gender, City, Photo and Period are display texts;
-    /// GenderValue is the sex code (1 or 2) behind Gender. SearchQuery is the member search query
-    /// string. The property names are the MessagePack keys.
+    /// GenderValue is the sex code (1 or 2) behind Gender. SearchQuery is the query string of the
+    /// member search it runs. The property names are the MessagePack keys.
     /// </summary>
     [MessagePackObject(keyAsPropertyName: true)]
     public class SubscriptionListItem

@@ -3,8 +3,8 @@ using MessagePack;
 namespace Common.DataModels
 {
     /// <summary>
-    /// The VIP filter of who may write to the member. Sex is null when any sex may write. The
-    /// property names are the MessagePack keys.
+    /// The VIP filter of who may write to the member. The property names are the MessagePack
+    /// keys.
     /// </summary>
     [MessagePackObject(keyAsPropertyName: true)]
     public class VipFilterFormItem

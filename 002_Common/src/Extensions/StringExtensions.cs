@@ -59,7 +59,7 @@ namespace Common.Extensions
             return Encoding.UTF8.GetString(data);
         }
 
-        public static int ParseIntOrDefault(this string text, int defaultValue)
+        public static int ParseIntOrDefault(this string text, int defaultValue = 0)
         {
             if (string.IsNullOrEmpty(text))
                 return defaultValue;

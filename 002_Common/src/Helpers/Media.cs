@@ -67,7 +67,7 @@ namespace Common.Helpers
             }
         }
 
-        public static bool IsAbsolute(string url)
+        public static bool IsAbsolute(this string url)
         {
             // Any address starting "http" matches, so the "https" check never changes the result.
             return !string.IsNullOrEmpty(url) && 

@@ -1150,7 +1150,7 @@ namespace Common.Pages
                 await App.Disconnect();
                 
                 App.Instance.DisplayAuthPage();
-            }), type: GetType(), AnalyticsLabel: "Atsijungti", analyticsThrottle: 1000);
+            }), reportsType: GetType(), reportsText: "Atsijungti", milliseconds: 1000);
 
             // The notification-sound switch appears only on Android. It stores the inverse of the
             // toggle as `IsNotificationsSoundDisabled`.
@@ -1307,7 +1307,7 @@ namespace Common.Pages
                 {
                     await Navigation.PushAsync(new Members.ProfileFriendPage(info));
                 },
-                null, null, 19, type: GetType(), AnalyticsLabel: "Draugai", analyticsThrottle: 1000);
+                null, null, 19, reportsType: GetType(), reportsText: "Draugai", milliseconds: 1000);
 
             var button2 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "menu_18_white.png" : "menu_18.png", Translation.T("Asmenybė pagal žvaigždes"),
                 imageSize,
@@ -1315,7 +1315,7 @@ namespace Common.Pages
                 {
                     await Navigation.PushAsync(new Fortuna.ProfilePage(info));
                 },
-                null, null, 19, type: GetType(), AnalyticsLabel: "Asmenybė pagal žvaigždes", analyticsThrottle: 1000);
+                null, null, 19, reportsType: GetType(), reportsText: "Asmenybė pagal žvaigždes", milliseconds: 1000);
             
             var button3 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "ico_travel_white.png" : "ico_travel.png", Translation.T("Pomėgiai"),
                 imageSize,
@@ -1327,7 +1327,7 @@ namespace Common.Pages
                 {
                     NotificationType = NotificationType.Red,
                     Value = Translation.T("Užpildyk")
-                } : null, null, 19, type: GetType(), AnalyticsLabel: "Pomėgiai", analyticsThrottle: 1000);
+                } : null, null, 19, reportsType: GetType(), reportsText: "Pomėgiai", milliseconds: 1000);
             
             var button4 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "menu_74_white.png" : "menu_74.png", Translation.T("10 svarbių klausimų"), imageSize,
                 async (sender, args) =>
@@ -1338,7 +1338,7 @@ namespace Common.Pages
                 {
                     NotificationType = NotificationType.Red,
                     Value = Translation.T("Užpildyk")
-                } : null, null, 19, type: GetType(), AnalyticsLabel: "Testai", analyticsThrottle: 1000);
+                } : null, null, 19, reportsType: GetType(), reportsText: "Testai", milliseconds: 1000);
             
             var button5 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "ico_friend_white.png" : "ico_friend.png", Translation.T("Su kuo noriu susipažinti"), imageSize,
                 async (sender, args) =>
@@ -1349,13 +1349,13 @@ namespace Common.Pages
                 {
                     NotificationType = NotificationType.Red,
                     Value = Translation.T("Užpildyk")
-                } : null, null, 19, type: GetType(), AnalyticsLabel: "Noriu susipažinti duomenys", analyticsThrottle: 1000);
+                } : null, null, 19, reportsType: GetType(), reportsText: "Noriu susipažinti duomenys", milliseconds: 1000);
             
             var button6 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "ico_user_white.png" : "ico_user.png", Translation.T("Pagrindiniai duomenys"), imageSize,
                 async (sender, args) =>
                 {
                     await Navigation.PushAsync(new Account.EditPage());
-                }, null, null, 19, type: GetType(), AnalyticsLabel: "Pagrindiniai duomenys", analyticsThrottle: 1000);
+                }, null, null, 19, reportsType: GetType(), reportsText: "Pagrindiniai duomenys", milliseconds: 1000);
             
             var button7 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "ico_user_info_white.png" : "ico_user_info.png", Translation.T("Daugiau apie mane"), imageSize,
                 async (sender, args) =>
@@ -1375,7 +1375,7 @@ namespace Common.Pages
                 {
                     NotificationType = NotificationType.Red,
                     Value = Translation.T("Užpildyk")
-                } : null, null, 19, type: GetType(), AnalyticsLabel: "Daugiau apie mane", analyticsThrottle: 1000);
+                } : null, null, 19, reportsType: GetType(), reportsText: "Daugiau apie mane", milliseconds: 1000);
            
            var button8 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "menu_9_white.png" : "menu_9.png", Translation.T("Fotogalerija"), imageSize,
                async (sender, args) =>
@@ -1386,7 +1386,7 @@ namespace Common.Pages
                {
                    NotificationType = NotificationType.Red,
                    Value = Translation.T("Užpildyk")
-               } : null, null, 19, type: GetType(), AnalyticsLabel: "Fotogalerija", analyticsThrottle: 1000);
+               } : null, null, 19, reportsType: GetType(), reportsText: "Fotogalerija", milliseconds: 1000);
            
            var button9 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "ico_user_more_white.png" : "ico_user_more.png", Translation.T("Papildoma informacija"), imageSize,
                async (sender, args) =>
@@ -1397,21 +1397,21 @@ namespace Common.Pages
                {
                    NotificationType = NotificationType.Red,
                    Value = Translation.T("Užpildyk")
-               } : null, null, 19, type: GetType(), AnalyticsLabel: "Papildoma informacija", analyticsThrottle: 1000);
+               } : null, null, 19, reportsType: GetType(), reportsText: "Papildoma informacija", milliseconds: 1000);
            
            var button10 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "menu_57_white.png" : "menu_57.png", Translation.T("Nustatymai"), imageSize,
                async (sender, args) =>
                {
                    await Navigation.PushAsync(new UserSettings.MainPage());
                }, 
-               null, null, 19, type: GetType(), AnalyticsLabel: "Nustatymai", analyticsThrottle: 1000);
+               null, null, 19, reportsType: GetType(), reportsText: "Nustatymai", milliseconds: 1000);
             var button11 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "menu_16_white.png" : "menu_16.png", Translation.T("Srautas"), imageSize,
                 async (sender, args) =>
                 {
                     await Navigation.PushAsync(new Newsfeed.MainPage(typeof(Newsfeed.MyPage)));
                 }, 
                 
-                null, null, 19, type: GetType(), AnalyticsLabel: "Srautas", analyticsThrottle: 1000);
+                null, null, 19, reportsType: GetType(), reportsText: "Srautas", milliseconds: 1000);
 
             var button12 = AppButton.ImageTextWithBadge(PropertyStorage.IsDarkModeEnabled ? "menu_59_white.png" : "menu_59.png", Translation.T("Dovanoti sau dovaną"), imageSize,
                 async (sender, args) =>
@@ -1420,7 +1420,7 @@ namespace Common.Pages
                         info.Id.ToString() == PropertyStorage.Id ? Translation.T("Dovanos") : Translation.T("Dovanoti dovaną")));
                 }, 
                 
-                null, null, 19, type: GetType(), AnalyticsLabel: "Dovanoti sau dovaną", analyticsThrottle: 1000);
+                null, null, 19, reportsType: GetType(), reportsText: "Dovanoti sau dovaną", milliseconds: 1000);
 
             var layoutRow = new StackLayout
             {

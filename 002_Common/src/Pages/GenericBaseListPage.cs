@@ -10,6 +10,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using static Common.Models.UI;
 
 namespace Common.Pages
 {
@@ -564,7 +565,7 @@ namespace Common.Pages
                 {
                     // Not found exception
                 }
-            }, 30, 30, type: "ImageButton");
+            }, 30, 30, automationId: "ImageButton");
             top.IsVisible = false;
             top.Rotation = 180;
             CollectionListView.Scrolled += (sender, args) =>

@@ -44,7 +44,7 @@ namespace Common.Models.Locale
         /// returned; in debug mode a non-default locale appends " [!]" to mark the missing entry.
         /// Null input gives an empty string.
         /// </summary>
-        public static string T(this string input)
+        public static string T(string input)
         {
             if (string.IsNullOrEmpty(input))
             {
@@ -85,5 +85,14 @@ namespace Common.Models.Locale
             {LocaleDefault, "lt-LT"},
             {LocaleEnglish, "lt-LT"},
         };
+    }
+
+    /// <summary>
+    /// The extension form of Translation.T, "…".T(); Translation.T itself stays a plain static
+    /// method so that files with `using static Common.Models.Locale.Translation;` can call T("…").
+    /// </summary>
+    public static class TranslationExtensions
+    {
+        public static string T(this string input) => Translation.T(input);
     }
 }

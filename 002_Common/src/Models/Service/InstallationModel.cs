@@ -40,10 +40,10 @@ namespace Common.Models.Service
         /// Fetches notification badge counts; forceReload and scope are sent to the server, and the
         /// short-lived badge cache entry applies to this request.
         /// </summary>
-        public static async Task UpdateBadges(bool forceReload, BadgeScope scope = BadgeScope.All, Action<List<NotificationItem>> loadedCallback = null)
+        public static async Task UpdateBadges(bool resetUpdatedAt, BadgeScope scope = BadgeScope.All, Action<List<NotificationItem>> loadedCallback = null)
         {
             var param = new RouteParams()
-                    .Set("forceReload", forceReload)
+                    .Set("forceReload", resetUpdatedAt)
                     .Set("scope", scope);
 
             // Adds the current "Message" filter parameters so the badge counts follow the filter

@@ -20,7 +20,8 @@ namespace Common.Models.Views
             string automationId = "ButtonPrimary",
             Type reportsType = null,
             string reportsText = null,
-            int milliseconds = 1000
+            int milliseconds = 1000,
+            int? cornerRadius = null
             ) => AppButton.Button(
                 title: title,
                 handler: handler,
@@ -31,7 +32,8 @@ namespace Common.Models.Views
                 automationId: automationId,
                 reportsType: reportsType,
                 reportsText: reportsText,
-                milliseconds: milliseconds
+                milliseconds: milliseconds,
+                cornerRadius: cornerRadius
                 );
 
         public static Xamarin.Forms.Button Danger(
@@ -42,7 +44,8 @@ namespace Common.Models.Views
             string automationId = "ButtonDanger",
             Type reportsType = null,
             string reportsText = null,
-            int milliseconds = 1000
+            int milliseconds = 1000,
+            int? cornerRadius = null
             ) => AppButton.Button(
                 title: title,
                 handler: handler,
@@ -53,7 +56,8 @@ namespace Common.Models.Views
                 automationId: automationId,
                 reportsType: reportsType,
                 reportsText: reportsText,
-                milliseconds: milliseconds
+                milliseconds: milliseconds,
+                cornerRadius: cornerRadius
                 );
 
         /// <summary>
@@ -90,7 +94,8 @@ namespace Common.Models.Views
             string automationId = "ButtonDefault",
             Type reportsType = null,
             string reportsText = null,
-            int milliseconds = 1000
+            int milliseconds = 1000,
+            int? cornerRadius = null
             ) => AppButton.Button(
                 title: title,
                 handler: handler,
@@ -101,7 +106,8 @@ namespace Common.Models.Views
                 automationId: automationId,
                 reportsType: reportsType,
                 reportsText: reportsText,
-                milliseconds: milliseconds
+                milliseconds: milliseconds,
+                cornerRadius: cornerRadius
                 );
 
         public static Xamarin.Forms.Button Simple(
@@ -386,7 +392,8 @@ namespace Common.Models.Views
             StackOrientation orientation = StackOrientation.Horizontal,
             int milliseconds = 1000,
             Thickness? imagePadding = null,
-            bool center = false
+            bool center = false,
+            Thickness? margin = null
             )
         {
             bgColor ??= StyleKit.ContentBackgroundColor;
@@ -488,6 +495,7 @@ namespace Common.Models.Views
             // appear only on tappable instances.
             if (handler == null)
             {
+                layout.Margin = margin ?? layout.Margin;
                 return layout;
             }
 
@@ -515,6 +523,7 @@ namespace Common.Models.Views
             return new Frame()
             {
                 Padding = new Thickness(5, 5, 5, 5),
+                Margin = margin ?? default,
                 HasShadow = false,
                 CornerRadius = 6,
                 BackgroundColor = bgColor.Value,
@@ -1098,7 +1107,8 @@ namespace Common.Models.Views
             string automationId = "Button",
             Type reportsType = null,
             string reportsText = null,
-            int milliseconds = 1000
+            int milliseconds = 1000,
+            int? cornerRadius = null
             )
         {
             fontSize ??= 15;
@@ -1113,7 +1123,7 @@ namespace Common.Models.Views
                 AutomationId = automationId,
                 FontSize = fontSize.Value,
                 HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand,
-                CornerRadius = 6,
+                CornerRadius = cornerRadius ?? 6,
             };
 
             if (handler == null)

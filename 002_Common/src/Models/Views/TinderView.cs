@@ -141,12 +141,10 @@ namespace Common.Models.Views
 
         private View _Button(string icon, bool swipeRight)
         {
-            return AppButton.Image(icon, (sender, args) =>
+            // AppButton.Image already calls the handler on the main thread.
+            return AppButton.Image(icon, async (sender, args) =>
             {
-                ExtendedMainThread.BeginInvokeOnMainThread(async () =>
-                {
-                    await _Swipe(swipeRight);
-                });
+                await _Swipe(swipeRight);
             }, ButtonSize, ButtonSize, "TinderButton", GetType());
         }
 
@@ -294,7 +292,10 @@ namespace Common.Models.Views
 
         #region swipe
 
-        private void _OnPanUpdated(object sender, PanUpdatedEventArgs e)
+        /// <summary>
+        /// Gestures come in on the main thread, so the swipe runs right here.
+        /// </summary>
+        private async void _OnPanUpdated(object sender, PanUpdatedEventArgs e)
         {
             if (sender != _front || !_isEnabled || _isSwiping || Data == null)
             {
@@ -315,21 +316,17 @@ namespace Common.Models.Views
                     // on completion.
                     if (Math.Abs(_front.TranslationX) > Width * SwipeThreshold)
                     {
-                        var right = _front.TranslationX > 0;
-                        ExtendedMainThread.BeginInvokeOnMainThread(async () =>
-                        {
-                            await _Swipe(right);
-                        });
+                        await _Swipe(_front.TranslationX > 0);
                     }
                     else
                     {
-                        _ = _Return(_front);
+                        await _Return(_front);
                     }
 
                     break;
 
                 case GestureStatus.Canceled:
-                    _ = _Return(_front);
+                    await _Return(_front);
                     break;
             }
         }

@@ -163,7 +163,7 @@ namespace Common.Pages.Account
 			};
 
 			BackgroundColor = StyleKit.ContentBackgroundColor;
-			var content = new NotifyLayoutView(this, scroll, position: NotifyLayoutPosition.Bottom, data: null, type: type);
+			var content = new NotifyLayoutView(this, scroll, position: NotifyLayoutPosition.Bottom, key: null, type: type);
 
 			if (Settings.IsDebugLogEnabled)
 			{

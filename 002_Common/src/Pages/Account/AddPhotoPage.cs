@@ -63,11 +63,11 @@ namespace Common.Pages.Account
 
 				Children =
 				{
-					AppButton.Text(text: Translation.T("Ne dabar"), onClicked: new EventHandler(async (sender, args) =>
+					AppButton.Text(title: Translation.T("Ne dabar"), handler: new EventHandler(async (sender, args) =>
 					{
 						// Skipping the upload leads to the same page a finished upload does.
 						await Navigation.OpenPage(typeof(Common.Pages.Messages.MainPage));
-					}), border: ColorPalette.Grey.Background, decoration: TextDecorations.Underline, textSize: 19),
+					}), color: ColorPalette.Grey.Background, decoration: TextDecorations.Underline, fontSize: 19),
 				},
 			});
 

@@ -38,7 +38,7 @@ namespace Common.Pages.Account
         /// The nav argument is accepted but never stored or read. This overload behaves like the
         /// warning-only constructor.
         /// </summary>
-        public EditDetailsPage(RouterNavigation nav = null, string warning = null) : base(new RouteRequest(RouterRequestPath))
+        public EditDetailsPage(RouterNavigation nav, string warning = null) : base(new RouteRequest(RouterRequestPath))
         {
             Reports.Page(GetType(), TitleReports = "Daugiau apie mane duomenų redagavimas");
             Title = T("Daugiau apie mane");
@@ -224,7 +224,7 @@ namespace Common.Pages.Account
                                 await NavigationPopAsync();
                             }
                         }
-                    }, null, FontAttributes.None, style: "ButtonPrimary", GetType(), debugTag: "Išsaugoti")
+                    }, null, FontAttributes.None, automationId: "ButtonPrimary", GetType(), reportsText: "Išsaugoti")
             );
 
             var scrollView = new ScrollView

@@ -167,7 +167,7 @@ namespace Common.Pages.Account
                         // Unlike the details page, a successful save here always returns to the
                         // previous page.
                         await NavigationPopAsync();
-                    }, null, FontAttributes.None, style: "ButtonPrimary", GetType(), debugTag: "Išsaugoti")
+                    }, null, FontAttributes.None, automationId: "ButtonPrimary", GetType(), reportsText: "Išsaugoti")
             );
 
             var scrollView = new ScrollView

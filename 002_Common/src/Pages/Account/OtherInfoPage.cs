@@ -135,7 +135,7 @@ namespace Common.Pages.Account
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Content = layout,
-            }, topSpace: null, bottomSpace: null, type, NotifyLayoutPosition.Bottom);
+            }, key: null, action: null, type, NotifyLayoutPosition.Bottom);
 
             if (Settings.IsDebugLogEnabled)
             {

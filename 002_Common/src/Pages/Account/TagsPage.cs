@@ -127,8 +127,8 @@ namespace Common.Pages.Account
 
             var view = new NotifyLayoutView(this,
                 new ScrollView { Content = layout },
-                topSpace: null,
-                bottomSpace: null,
+                key: null,
+                action: null,
                 type,
                 NotifyLayoutPosition.Bottom);
 

@@ -36,8 +36,8 @@ namespace Common.Pages.Friendship
         /// stays visible.
         /// </summary>
         protected override View EmptyView() => NoticeImageView(
-            imageName: PropertyStorage.IsDarkModeEnabled ? "ico_unknown_large.png" : "ico_unknown_large_white.png",
-            title: Translation.T("Kol kas nesi pažymėjęs nė vieno klubo nario."),
+            image: PropertyStorage.IsDarkModeEnabled ? "ico_unknown_large.png" : "ico_unknown_large_white.png",
+            text: Translation.T("Kol kas nesi pažymėjęs nė vieno klubo nario."),
             prepend: this.Prepend()
         );
     }

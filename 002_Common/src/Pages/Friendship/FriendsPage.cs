@@ -32,8 +32,8 @@ namespace Common.Pages.Friendship
         /// The empty view keeps the prepend header, the same as the other tabs.
         /// </summary>
         protected override View EmptyView() => NoticeImageView(
-            imageName: PropertyStorage.IsDarkModeEnabled ? "ico_unknown_large.png" : "ico_unknown_large_white.png",
-            title: Translation.T("Dar nesi susidraugavęs su nė vienu klubo nariu."),
+            image: PropertyStorage.IsDarkModeEnabled ? "ico_unknown_large.png" : "ico_unknown_large_white.png",
+            text: Translation.T("Dar nesi susidraugavęs su nė vienu klubo nariu."),
             prepend: this.Prepend()
         );
     }

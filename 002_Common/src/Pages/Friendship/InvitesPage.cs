@@ -114,15 +114,15 @@ namespace Common.Pages.Friendship
             if (filter.ContainsKey("fromfilter"))
             {
                 return NoticeImageView(
-                    imageName: PropertyStorage.IsDarkModeEnabled ? "ico_unknown_large.png" : "ico_unknown_large_white.png",
-                    title: Translation.T("Nėra klubo narių atitinkančių pasirinktus kriterijus."),
+                    image: PropertyStorage.IsDarkModeEnabled ? "ico_unknown_large.png" : "ico_unknown_large_white.png",
+                    text: Translation.T("Nėra klubo narių atitinkančių pasirinktus kriterijus."),
                     append: this.AppendButtons()
                 );
             }
 
             return NoticeImageView(
-                imageName: PropertyStorage.IsDarkModeEnabled ? "ico_unknown_large.png" : "ico_unknown_large_white.png",
-                title: Translation.T("Kvietimų draugauti kol kas nėra, tačiau tavęs laukia daugybė draugiškų klubo narių, su kuriais galėtum susipažinti!")
+                image: PropertyStorage.IsDarkModeEnabled ? "ico_unknown_large.png" : "ico_unknown_large_white.png",
+                text: Translation.T("Kvietimų draugauti kol kas nėra, tačiau tavęs laukia daugybė draugiškų klubo narių, su kuriais galėtum susipažinti!")
             );
         }
 

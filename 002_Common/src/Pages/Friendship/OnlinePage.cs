@@ -28,8 +28,8 @@ namespace Common.Pages.Friendship
         protected override string FilterPrefix() => "Default";
 
         protected override View EmptyView() => NoticeImageView(
-            imageName: PropertyStorage.IsDarkModeEnabled ? "ico_unknown_large.png" : "ico_unknown_large_white.png",
-            title: Translation.T("Šiuo metu nėra prisijungusių draugų ir pažymėtų narių."),
+            image: PropertyStorage.IsDarkModeEnabled ? "ico_unknown_large.png" : "ico_unknown_large_white.png",
+            text: Translation.T("Šiuo metu nėra prisijungusių draugų ir pažymėtų narių."),
             prepend: this.Prepend()
         );
     }

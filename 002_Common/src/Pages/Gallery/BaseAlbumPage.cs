@@ -102,7 +102,7 @@ namespace Common.Pages.Gallery
                         Router.SetFilter(FilterPrefix(), param);
 
                         await Update(filterChanged: true, dropCache: true);
-                    }, t: t, id: "Išjungti filtrą")
+                    }, reportsType: t, reportsText: "Išjungti filtrą")
                 }
             };
         }

@@ -191,7 +191,7 @@ namespace Common.Pages.Gallery
                         // still reloads and closes.
                         PropertyStorage.SetShouldReloadPage(typeof(MyPage));
                         await NavigationPopAsync();
-                    }, t: GetType(), id: "Išsaugoti"),
+                    }, reportsType: GetType(), reportsText: "Išsaugoti"),
                     AppButton.Default(Translation.T("Atšaukti"), async (sender, args) =>
                     {
                         // The cancel button is disabled so repeated taps do not pop the page
@@ -202,7 +202,7 @@ namespace Common.Pages.Gallery
                         }
 
                         await NavigationPopAsync();
-                    },t: GetType(), id: "Atšaukti")
+                    },reportsType: GetType(), reportsText: "Atšaukti")
                 }
             });
 

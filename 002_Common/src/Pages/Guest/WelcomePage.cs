@@ -230,7 +230,7 @@ namespace Common.Pages.Guest
                         }
                         await Navigation.PushAsync(new ContactsPage());
                     },
-                    size: 15)
+                    fontSize: 15)
                 }
             }, 1, 0);
             return footer;

@@ -620,7 +620,7 @@ namespace Common.Pages.Members
                             // the newly added blocks.
                             scrollView?.ForceLayout();
                         }
-                    }, s: GetType(), propertyName: moreCriteria)
+                    }, reportsType: GetType(), reportsText: moreCriteria)
                 );
             }
 

@@ -49,7 +49,7 @@ namespace Common.Pages.Members
         /// This overload has no filter toolbar item and does not set the reload flag or
         /// AutoUpdateFrequency.
         /// </summary>
-        public UnseenPage(RouterNavigation? nav = null)
+        public UnseenPage(RouterNavigation? nav)
             : base(new RouteRequest("members/unseen", null, new RouteRequestCache(RouterRequestCacheKey.MemberAround, RouteRequestCache.ShortCacheValidity)))
         {
             _Constructor();

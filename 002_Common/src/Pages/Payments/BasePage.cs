@@ -859,7 +859,7 @@ public class BasePage : GenericJsonContentPage<Dictionary<string, InAppBillProdu
                         // productId is captured per card, so the Buy button built here always
                         // purchases this card's product.
                         await PaySubscription(productId, Success, FailureAlreadyOwned);
-                    }, buttonClass: "ButtonDanger"));
+                    }, automationId: "ButtonDanger"));
 
                     _Selector(layout);
                 });
@@ -949,7 +949,7 @@ public class BasePage : GenericJsonContentPage<Dictionary<string, InAppBillProdu
                             SetIsLockedOnAppearing(false);
                             await Update(true);
                         });
-                    }, buttonClass: "ButtonDanger"));
+                    }, automationId: "ButtonDanger"));
 
                     _Selector(layout);
                 });

@@ -111,7 +111,7 @@ namespace Common.Pages.UserSettings
 
             BackgroundColor = StyleKit.ContentBackgroundColor;
 
-            var notifyLayout = new NotifyLayoutView(this, scrollView, type: type, notifyLayoutPosition: NotifyLayoutPosition.Bottom);
+            var notifyLayout = new NotifyLayoutView(this, scrollView, type: type, position: NotifyLayoutPosition.Bottom);
 
             // With debug logging on, the notify layout is wrapped in the log view instead of being
             // set directly.

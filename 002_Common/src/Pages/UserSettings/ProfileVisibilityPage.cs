@@ -108,7 +108,7 @@ namespace Common.Pages.UserSettings
 
             BackgroundColor = StyleKit.ContentBackgroundColor;
 
-            var notifyLayout = new NotifyLayoutView(this, scrollView, type: type, notifyLayoutPosition: NotifyLayoutPosition.Bottom);
+            var notifyLayout = new NotifyLayoutView(this, scrollView, type: type, position: NotifyLayoutPosition.Bottom);
 
             // In debug-log mode the layout is wrapped rather than set directly.
             if (Settings.IsDebugLogEnabled)

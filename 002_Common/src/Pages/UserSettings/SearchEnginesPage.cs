@@ -108,7 +108,7 @@ namespace Common.Pages.UserSettings
 
             BackgroundColor = StyleKit.ContentBackgroundColor;
 
-            var notifyLayout = new NotifyLayoutView(this, scrollView, type: type, notifyLayoutPosition: NotifyLayoutPosition.Bottom);
+            var notifyLayout = new NotifyLayoutView(this, scrollView, type: type, position: NotifyLayoutPosition.Bottom);
 
             if (Settings.IsDebugLogEnabled)
             {

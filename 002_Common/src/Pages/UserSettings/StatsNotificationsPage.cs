@@ -161,7 +161,7 @@ namespace Common.Pages.UserSettings
 
             content.Children.Add(AppButton.Primary(label, handler, null, FontAttributes.None, "ButtonPrimary", GetType(), "Išsaugoti"));
             BackgroundColor = StyleKit.ContentBackgroundColor;
-            NotifyLayoutView layout = new NotifyLayoutView(this, new ScrollView() { Content = new StackLayout() { Spacing = 5, Children = { content } } }, type: type, notifyLayoutPosition: NotifyLayoutPosition.Bottom);
+            NotifyLayoutView layout = new NotifyLayoutView(this, new ScrollView() { Content = new StackLayout() { Spacing = 5, Children = { content } } }, type: type, position: NotifyLayoutPosition.Bottom);
             if (Settings.IsDebugLogEnabled)
             {
                 Content = new DebugLogLayoutView(layout, GetType());

@@ -192,7 +192,7 @@ namespace Common.Models.Views.Popup
                 // never empty mid-switch.
                 next.IsVisible    = true;
                 visible.IsVisible = false;
-            }, debounceInMilis: 200);
+            }, milliseconds: 200);
 
             layout.Children.Add(content);
             layout.Children.Add(button);

@@ -225,7 +225,7 @@ namespace Common.Models.Views.Profile
                                 button.IsEnabled = true;
                             });
                         }
-                    }, style: "ButtonPrimary", type: GetType(), action: "Pridėti nuotrauką", analytics: 1000);
+                    }, automationId: "ButtonPrimary", reportsType: GetType(), reportsText: "Pridėti nuotrauką", milliseconds: 1000);
 
                     cancel.Margin = new Thickness(0, 0, 0, 15);
 

@@ -157,7 +157,7 @@ namespace Common.Models.Views.Thread
                     ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(20) });
                     Children.Add(
                         AppButton.Image("ico_cancel.png", item.OnDelete, 20, 20, "ImageButton",
-                            defaultClickWaitingTimeMillisec: LocaleSettings.Parameters
+                            milliseconds: LocaleSettings.Parameters
                                 .WaitingTimeSingleRunCommand), 2, 0);
                 }
             }
@@ -178,7 +178,7 @@ namespace Common.Models.Views.Thread
                     ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(20) });
                     Children.Add(
                         AppButton.Image("ico_cancel.png", item.OnDelete, 20, 20, "ImageButton",
-                            defaultClickWaitingTimeMillisec: LocaleSettings.Parameters
+                            milliseconds: LocaleSettings.Parameters
                                 .WaitingTimeSingleRunCommand), 2, 0);
                 }
             }

@@ -13,7 +13,7 @@ namespace Common.Models.Views.Thread
     /// </summary>
     internal class ThreadListAttachmentTypeLinkView : BaseThreadListView
     {
-        private View _TextWithPhoto(ThreadAttachmentTypeLink item)
+        private View _TextWithPhoto(NewsfeedAttachmentTypeLink item)
         {
             var grid = new Grid {RowSpacing = 0};
             // Single row with two auto-width columns, so the text column is only as wide as its
@@ -41,7 +41,7 @@ namespace Common.Models.Views.Thread
         /// Three stacked labels with no spacing; each is cut to one line with an ellipsis at the
         /// end.
         /// </summary>
-        private static View _Text(ThreadAttachmentTypeLink item)
+        private static View _Text(NewsfeedAttachmentTypeLink item)
         {
             var label = new StackLayout {Spacing = 0};
             label.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -60,7 +60,7 @@ namespace Common.Models.Views.Thread
                 Style = StyleKit.ContentLabelStyleH5(),
                 TextColor = ColorPalette.Grey.Background,
                 LineBreakMode = LineBreakMode.TailTruncation,
-                Text = item.Url
+                Text = item.Link
             });
 
             label.Children.Add(new Label

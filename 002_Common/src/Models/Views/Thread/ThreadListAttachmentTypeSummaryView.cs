@@ -57,10 +57,10 @@ namespace Common.Models.Views.Thread
                     // question text back through callbackMessage.
                     foreach (var sub in attachment.Questions)
                         stackRates.Children.Add(AppButton.Text(
-                            text: sub,
-                            callback: (sender, args) => callbackMessage?.Invoke(sub),
+                            title: sub,
+                            handler: (sender, args) => callbackMessage?.Invoke(sub),
                             color: PropertyStorage.IsDarkModeEnabled ? Color.White : StyleKit.PrimaryBackgroundColor,
-                            textDecorations: TextDecorations.Underline
+                            decoration: TextDecorations.Underline
                         ));
 
                     stack.Children.Add(stackRates);
@@ -134,8 +134,8 @@ namespace Common.Models.Views.Thread
             layout.Children.Add(
                 new HorizontalButtonsView(buttons: new System.Collections.Generic.List<Button> {
                     AppButton.Default(
-                        text: textNo,
-                        callback: (sender, args) =>
+                        title: textNo,
+                        handler: (sender, args) =>
                         {
                             // The callback runs before the layout is rebuilt, so the handler sees
                             // the answer even though this button is about to be removed.
@@ -144,8 +144,8 @@ namespace Common.Models.Views.Thread
                         }
                     ),
                     AppButton.Primary(
-                        text: textYes,
-                        callback: (sender, args) =>
+                        title: textYes,
+                        handler: (sender, args) =>
                         {
                             callback?.Invoke(textYes);
                             _UpdateRateLayoutSuccess(layout);
@@ -172,8 +172,8 @@ namespace Common.Models.Views.Thread
 
             var buttons = new string[] { Translation.T("Neteisingi faktai"), Translation.T("Nereikšmingi faktai"), Translation.T("Nesklandus tekstas") }
                 .Select(text => AppButton.Primary(
-                    text: text,
-                    callback: (sender, args) =>
+                    title: text,
+                    handler: (sender, args) =>
                     {
                         callback?.Invoke(text);
                         _UpdateRateLayoutSuccess(layout);

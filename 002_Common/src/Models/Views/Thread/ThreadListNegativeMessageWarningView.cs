@@ -35,7 +35,7 @@ internal class ThreadListNegativeMessageWarningView : BaseThreadListView
             if(senderButton != null ) senderButton.IsVisible = false;
 
             return;
-        }, style: "ButtonDefault");
+        }, automationId: "ButtonDefault");
         reportWrongAssesmentButton.IsVisible = false;
         
         // Revealing swaps the warning for the message: the label and this button hide, the message
@@ -48,7 +48,7 @@ internal class ThreadListNegativeMessageWarningView : BaseThreadListView
             reportWrongAssesmentButton.IsVisible = true;
             warningLabel.IsVisible = false;
             return;
-        }, style: "ButtonDefault");
+        }, automationId: "ButtonDefault");
 
         var content = new StackLayout
         {

@@ -1,0 +1,308 @@
+// Stands in for the Android phone: its main loop and platform, the app's lifecycle (start, sleep,
+// resume), the screen, and the user's touches and typing as commands read line by line:
+// show, tap N, type N TEXT, back, answer ..., go N URL, sleep, resume, wait MS, quit.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Host.Platform;
+using Xamarin.Forms;
+
+namespace Host
+{
+    public sealed class Phone
+    {
+        public const string DataFolderVariable = "HOST_DATA_DIR";
+
+        private readonly Dialogs _dialogs;
+        private readonly Screen _screen = new Screen();
+        private List<Page> _shown = new List<Page>();
+
+        public MainLoop Loop { get; }
+
+        public string DataFolder { get; }
+
+        /// <summary>
+        /// Makes the calling thread the phone's main thread and sets up Xamarin.Forms' platform.
+        /// The app's files live in the data folder (HOST_DATA_DIR, else "common-host" under the
+        /// local application data folder or the temp folder, as the Essentials stand-in takes
+        /// it): it is the app's home, as an Android app's files folder is.
+        /// </summary>
+        public Phone()
+        {
+            DataFolder = Environment.GetEnvironmentVariable(DataFolderVariable);
+            if (string.IsNullOrEmpty(DataFolder))
+            {
+                var local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                DataFolder = Path.Combine(string.IsNullOrEmpty(local) ? Path.GetTempPath() : local, "common-host");
+            }
+            Directory.CreateDirectory(DataFolder);
+            // The Essentials stand-in keeps Preferences and SecureStorage in the same folder.
+            Environment.SetEnvironmentVariable(DataFolderVariable, DataFolder);
+            Environment.SetEnvironmentVariable("HOME", DataFolder);
+            // Environment.SpecialFolder.MyDocuments, the app's files folder.
+            Directory.CreateDirectory(Path.Combine(DataFolder, "Documents"));
+
+            Loop = new MainLoop();
+            // Essentials' MainThread takes the loop it first sees on the main thread.
+            _ = Xamarin.Essentials.MainThread.IsMainThread;
+            FormsPlatform.Init(Loop, DataFolder);
+            _dialogs = new Dialogs();
+        }
+
+        public Screen Screen => _screen;
+
+        public Dialogs Dialogs => _dialogs;
+
+        /// <summary>
+        /// Starts the app as MainActivity does (the app, then its OnStart) and runs the commands
+        /// from input until quit or the end of input. Returns the exit code.
+        /// </summary>
+        public int Run(Func<Application> loadApplication, TextReader input, TextWriter output)
+        {
+            Start(loadApplication);
+            Settle();
+            _screen.Print(output, _dialogs);
+
+            var lines = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = input.ReadLine()) != null)
+                    lines.Add(line);
+                lines.Add("quit");
+            }) { IsBackground = true };
+            reader.Start();
+
+            while (true)
+            {
+                // Between commands the phone keeps running its main loop.
+                string line;
+                while (!lines.TryTake(out line))
+                    Loop.RunOnce(20);
+                line = line.Trim();
+                if (line.Length == 0)
+                    continue;
+                output.WriteLine("> " + line);
+                if (line == "quit")
+                    return 0;
+                try
+                {
+                    Execute(line, output);
+                }
+                catch (Exception e)
+                {
+                    output.WriteLine("host: " + e.Message);
+                }
+                Settle();
+                _screen.Print(output, _dialogs);
+            }
+        }
+
+        public void Start(Func<Application> loadApplication)
+        {
+            Application.Current = loadApplication();
+            Application.Current.SendStart();
+        }
+
+        /// <summary>
+        /// Runs the main loop until the app is idle, letting pages that came on screen appear.
+        /// </summary>
+        public void Settle(int idleMs = 400)
+        {
+            Loop.RunUntilIdle(idleMs);
+            for (var i = 0; i < 5 && _UpdateShown(); i++)
+                Loop.RunUntilIdle(idleMs);
+        }
+
+        /// <summary>
+        /// Pages that left the screen disappear, pages that came on it appear and get the screen's
+        /// size, as the platform's renderers do. True if anything changed.
+        /// </summary>
+        private bool _UpdateShown()
+        {
+            var chain = Screen.Chain();
+            if (chain.SequenceEqual(_shown))
+                return false;
+            foreach (var page in _shown.AsEnumerable().Reverse().Where(p => !chain.Contains(p)))
+                page.SendDisappearing();
+            foreach (var page in chain.Where(p => !_shown.Contains(p)))
+            {
+                page.IsPlatformEnabled = true;
+                page.SendAppearing();
+                page.Layout(new Rectangle(Point.Zero, FormsPlatform.ScreenSize));
+            }
+            _shown = chain;
+            return true;
+        }
+
+        public void Execute(string line, TextWriter output)
+        {
+            var parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            var command = parts[0];
+            var rest = line.Length > command.Length ? line.Substring(command.Length + 1) : "";
+            switch (command)
+            {
+                case "show":
+                    break;
+                case "tap":
+                    Tap(_Target(parts));
+                    break;
+                case "type":
+                    Type(_Target(parts), parts.Length > 2 ? parts[2] : "");
+                    break;
+                case "back":
+                    Back(output);
+                    break;
+                case "answer":
+                    if (!_dialogs.Answer(rest))
+                        output.WriteLine("host: no such answer");
+                    break;
+                case "go":
+                    Go(_Target(parts) as WebView ?? throw new ArgumentException("not a web view"), parts.Length > 2 ? parts[2] : "");
+                    break;
+                case "sleep":
+                    Application.Current.SendSleep();
+                    break;
+                case "resume":
+                    Application.Current.SendResume();
+                    break;
+                case "wait":
+                    Loop.RunFor(int.Parse(rest));
+                    break;
+                default:
+                    output.WriteLine("host: commands: show, tap N, type N TEXT, back, answer ..., go N URL, sleep, resume, wait MS, quit");
+                    break;
+            }
+        }
+
+        private object _Target(string[] parts)
+        {
+            if (parts.Length < 2 || !int.TryParse(parts[1], out var n) || _screen.Target(n) == null)
+                throw new ArgumentException("no such line");
+            return _screen.Target(n);
+        }
+
+        public void Tap(object target)
+        {
+            if (target is VisualElement visual && !visual.IsEnabled)
+                throw new ArgumentException("disabled");
+            switch (target)
+            {
+                case Button button:
+                    button.SendClicked();
+                    break;
+                case ImageButton imageButton:
+                    imageButton.SendClicked();
+                    break;
+                case Switch toggle:
+                    toggle.IsToggled = !toggle.IsToggled;
+                    break;
+                case CheckBox check:
+                    check.IsChecked = !check.IsChecked;
+                    break;
+                case RadioButton radio:
+                    radio.IsChecked = true;
+                    break;
+                case ToolbarItem item:
+                    ((IMenuItemController)item).Activate();
+                    break;
+                case FlyoutPage flyout:
+                    flyout.IsPresented = !flyout.IsPresented;
+                    break;
+                case Screen.Tab tab:
+                    if (tab.Parent is TabbedPage tabbed)
+                        tabbed.CurrentPage = tab.Child;
+                    else if (tab.Parent is CarouselPage carousel)
+                        carousel.CurrentPage = (ContentPage)tab.Child;
+                    break;
+                case Screen.ListRow row:
+                    if (row.Group >= 0)
+                        row.List.NotifyRowTapped(row.Group, row.Index, row.Cell);
+                    else
+                        row.List.NotifyRowTapped(row.Index, row.Cell);
+                    break;
+                case Screen.ItemsRow row when row.View is SelectableItemsView selectable:
+                    if (selectable.SelectionMode == SelectionMode.Multiple)
+                    {
+                        if (!selectable.SelectedItems.Remove(row.Item))
+                            selectable.SelectedItems.Add(row.Item);
+                    }
+                    else
+                        selectable.SelectedItem = row.Item;
+                    break;
+                case View view when Screen.Tappable(view):
+                    foreach (var recognizer in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                        recognizer.SendTapped(view);
+                    (view as MR.Gestures.IGestureAwareElement)?.RaiseTapped();
+                    break;
+                default:
+                    throw new ArgumentException("nothing to tap there");
+            }
+        }
+
+        public void Type(object target, string text)
+        {
+            switch (target)
+            {
+                case Entry entry:
+                    entry.Text = text;
+                    break;
+                case Editor editor:
+                    editor.Text = text;
+                    break;
+                case SearchBar search:
+                    search.Text = text;
+                    break;
+                case Picker picker:
+                    var index = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => string.Equals(i, text, StringComparison.OrdinalIgnoreCase)));
+                    picker.SelectedIndex = index >= 0 ? index : int.Parse(text) - 1;
+                    break;
+                case DatePicker date:
+                    date.Date = DateTime.Parse(text);
+                    break;
+                case TimePicker time:
+                    time.Time = TimeSpan.Parse(text);
+                    break;
+                default:
+                    throw new ArgumentException("nothing to type in there");
+            }
+        }
+
+        /// <summary>
+        /// Android's back button: the top modal page or MainPage handles it (a NavigationPage pops);
+        /// a modal page that doesn't is popped.
+        /// </summary>
+        public void Back(TextWriter output)
+        {
+            var main = Application.Current.MainPage;
+            if (main == null)
+                return;
+            if (main.Navigation.ModalStack.Count > 0)
+            {
+                if (!Screen.TopPage().SendBackButtonPressed())
+                    _ = main.Navigation.PopModalAsync();
+                return;
+            }
+            if (!main.SendBackButtonPressed())
+                output.WriteLine("host: back not handled (on a phone the app would go to the background)");
+        }
+
+        /// <summary>
+        /// The web view navigates to the address as when the user taps a link in it: the app's
+        /// Navigating handlers run first and may cancel; then the source changes and Navigated runs.
+        /// </summary>
+        public void Go(WebView web, string url)
+        {
+            var source = new UrlWebViewSource { Url = url };
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+            web.SendNavigating(navigating);
+            if (navigating.Cancel)
+                return;
+            web.Source = source;
+            web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
+        }
+    }
+}

@@ -1,0 +1,224 @@
+// The stand-in server's state: members with their accounts, sessions, profile visits, votes,
+// comments, "want to meet" game votes and the menu, kept in memory and seeded at start from
+// seed.json beside the server.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+
+namespace Server
+{
+    public sealed class Member
+    {
+        public int Id { get; set; }
+        public string Email { get; set; }
+        public string Password { get; set; }
+        public string Name { get; set; }
+        public int Sex { get; set; }
+        public int Age { get; set; }
+        public string City { get; set; }
+        public int CityId { get; set; }
+        public bool Online { get; set; }
+        /// <summary>
+        /// "diamond", "gold", "silver", or empty for none.
+        /// </summary>
+        public string Vip { get; set; }
+        public bool ProfileComplete { get; set; }
+        public int RegisteredDaysAgo { get; set; }
+        /// <summary>
+        /// "MM-dd", or empty.
+        /// </summary>
+        public string Birthday { get; set; }
+        public List<string> Photos { get; set; } = new List<string>();
+
+        public DateTime Registered { get; set; }
+        public string Locale { get; set; } = string.Empty;
+        public string PushToken { get; set; }
+        public HashSet<int> Seen { get; } = new HashSet<int>();
+        public int GameAgeFrom { get; set; }
+        public int GameAgeTo { get; set; }
+
+        public bool IsVip => !string.IsNullOrEmpty(Vip);
+        public bool Adult => Age >= 18 && Age <= 70;
+        /// <summary>
+        /// The profile photo's name, or the sex ("1"/"2") that the app shows as the default avatar.
+        /// </summary>
+        public string Photo => Photos.Count > 0 ? Photos[0] : Sex.ToString();
+    }
+
+    /// <summary>
+    /// One thing a member did to another: a profile visit, a vote, a comment, a game vote.
+    /// </summary>
+    public sealed class Activity
+    {
+        public int From { get; set; }
+        public int To { get; set; }
+        public int SubType { get; set; }
+        public long SubId { get; set; }
+        public string Text { get; set; }
+        public int MinutesAgo { get; set; }
+        public bool New { get; set; }
+
+        public DateTime Date { get; set; }
+    }
+
+    /// <summary>
+    /// One message of the thread between From and To.
+    /// </summary>
+    public sealed class Message
+    {
+        public long Id { get; set; }
+        public long ThreadId { get; set; }
+        public int From { get; set; }
+        public int To { get; set; }
+        public string Text { get; set; }
+        public int MinutesAgo { get; set; }
+        public bool Read { get; set; }
+
+        public DateTime Date { get; set; }
+    }
+
+    public sealed class MenuItem
+    {
+        public string Title { get; set; }
+        public string TitleEng { get; set; }
+        public string Icon { get; set; }
+        public string IconId { get; set; }
+        public string Url { get; set; }
+        public string UrlApp { get; set; }
+        public int BadgeType { get; set; }
+        public bool BackButtonVisible { get; set; }
+        public bool Featured { get; set; }
+    }
+
+    public sealed class Seed
+    {
+        public string SessionKey { get; set; }
+        public string MinAppVersion { get; set; }
+        public List<Member> Members { get; set; } = new List<Member>();
+        public List<Activity> Visits { get; set; } = new List<Activity>();
+        public List<Activity> Votes { get; set; } = new List<Activity>();
+        public List<Activity> Comments { get; set; } = new List<Activity>();
+        public List<Activity> GameVotes { get; set; } = new List<Activity>();
+        public List<Message> Messages { get; set; } = new List<Message>();
+        public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
+    }
+
+    public sealed class Store
+    {
+        private readonly byte[] _sessionKey;
+        private readonly HashSet<string> _ended = new HashSet<string>();
+
+        public object Gate { get; } = new object();
+        public Seed Data { get; }
+        /// <summary>
+        /// An app whose _ver is below this version gets User.IsAppExpired. Empty: none expires.
+        /// </summary>
+        public string MinAppVersion { get; set; }
+
+        public Store(string seedPath)
+        {
+            Data = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath), new JsonSerializerOptions { ReadCommentHandling = JsonCommentHandling.Skip });
+            _sessionKey = Encoding.UTF8.GetBytes(Data.SessionKey ?? string.Empty);
+            MinAppVersion = Data.MinAppVersion;
+
+            var now = DateTime.Now;
+            foreach (var member in Data.Members)
+            {
+                member.Registered = now.AddDays(-member.RegisteredDaysAgo);
+            }
+
+            foreach (var activity in Data.Visits.Concat(Data.Votes).Concat(Data.Comments).Concat(Data.GameVotes))
+            {
+                activity.Date = now.AddMinutes(-activity.MinutesAgo);
+            }
+
+            // One thread for each pair of members; ids in the order the seed lists them.
+            var threads = new Dictionary<(int, int), long>();
+            var messageId = 1L;
+            foreach (var message in Data.Messages)
+            {
+                var pair = (Math.Min(message.From, message.To), Math.Max(message.From, message.To));
+                if (!threads.TryGetValue(pair, out var threadId))
+                    threads[pair] = threadId = 1000 + threads.Count + 1;
+
+                message.Id = messageId++;
+                message.ThreadId = threadId;
+                message.Date = now.AddMinutes(-message.MinutesAgo);
+            }
+        }
+
+        public Member Find(int id)
+        {
+            return Data.Members.FirstOrDefault(x => x.Id == id);
+        }
+
+        public Member FindByEmail(string email)
+        {
+            return Data.Members.FirstOrDefault(x => string.Equals(x.Email, email?.Trim(), StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// A new session token for the member: a random nonce signed with the session key and the
+        /// member's id, so a session outlives a restart of the server until it is ended.
+        /// </summary>
+        public string StartSession(Member member)
+        {
+            var nonce = _Base64Url(RandomNumberGenerator.GetBytes(12));
+            return nonce + "." + _Sign(member.Id, nonce);
+        }
+
+        public void EndSession(string ident)
+        {
+            lock (Gate)
+            {
+                _ended.Add(ident);
+            }
+        }
+
+        /// <summary>
+        /// The member the session token belongs to; when id is given, only that member. Null for
+        /// a token that is forged, malformed or ended.
+        /// </summary>
+        public Member Identify(string id, string ident)
+        {
+            if (string.IsNullOrEmpty(ident))
+                return null;
+
+            var parts = ident.Split('.');
+            if (parts.Length != 2)
+                return null;
+
+            lock (Gate)
+            {
+                if (_ended.Contains(ident))
+                    return null;
+            }
+
+            foreach (var member in Data.Members)
+            {
+                if (id != null && id != member.Id.ToString())
+                    continue;
+
+                if (CryptographicOperations.FixedTimeEquals(Encoding.ASCII.GetBytes(_Sign(member.Id, parts[0])), Encoding.ASCII.GetBytes(parts[1])))
+                    return member;
+            }
+
+            return null;
+        }
+
+        private string _Sign(int id, string nonce)
+        {
+            using var hmac = new HMACSHA256(_sessionKey);
+            return _Base64Url(hmac.ComputeHash(Encoding.UTF8.GetBytes(id + ":" + nonce)));
+        }
+
+        private static string _Base64Url(byte[] data)
+        {
+            return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        }
+    }
+}
