@@ -33,6 +33,11 @@ namespace Server
         /// </summary>
         public string Birthday { get; set; }
         public List<string> Photos { get; set; } = new List<string>();
+        /// <summary>
+        /// VIP settings from the menu footer: browse profiles unseen, hide the online state.
+        /// </summary>
+        public bool InvisibleBrowse { get; set; }
+        public bool InvisibleOnlineStatus { get; set; }
 
         public DateTime Registered { get; set; }
         public string Locale { get; set; } = string.Empty;
@@ -42,6 +47,10 @@ namespace Server
         public int GameAgeTo { get; set; }
 
         public bool IsVip => !string.IsNullOrEmpty(Vip);
+        /// <summary>
+        /// Online as other members see it.
+        /// </summary>
+        public bool ShownOnline => Online && !InvisibleOnlineStatus;
         public bool Adult => Age >= 18 && Age <= 70;
         /// <summary>
         /// The profile photo's name, or the sex ("1"/"2") that the app shows as the default avatar.

@@ -21,7 +21,9 @@ namespace Common.Helpers.HttpClient
         private const string KeyCookieId = "CI";
         private const string KeyCookieIdent = "IDENT";
         private readonly TimeSpan _timeout;
-        private readonly Uri _baseAddress = new Uri("http://community.example");
+        // The identity cookies live under this address; with StringHelpers.ServerUrlVariable set it is
+        // that server, the host every request goes to.
+        private readonly Uri _baseAddress = new Uri("//community.example".FixSchema(Settings.SchemaHttp));
         private System.Net.Http.HttpClient _httpClient;
         private HttpClientHandler _httpClientHandler;
         private CookieContainer _cookieContainer = new CookieContainer();
@@ -295,7 +297,7 @@ namespace Common.Helpers.HttpClient
             var cookie = new Cookie(KeyCookieCPA, "1")
             {
                 Expires = DateTime.Now.AddYears(1),
-                Domain = "community.example"
+                Domain = _baseAddress.Host
             };
             _httpClientHandler.CookieContainer.Add(_baseAddress, cookie);
         }
@@ -306,14 +308,14 @@ namespace Common.Helpers.HttpClient
             var cookie = new Cookie(KeyCookieId, Auth.Id)
             {
                 Expires = DateTime.Now.AddYears(1),
-                Domain = "community.example"
+                Domain = _baseAddress.Host
             };
             _httpClientHandler.CookieContainer.Add(_baseAddress, cookie);
 
             cookie = new Cookie(KeyCookieIdent, Auth.Ident)
             {
                 Expires = DateTime.Now.AddYears(1),
-                Domain = "community.example"
+                Domain = _baseAddress.Host
             };
             _httpClientHandler.CookieContainer.Add(_baseAddress, cookie);
         }

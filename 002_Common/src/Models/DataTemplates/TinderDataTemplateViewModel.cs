@@ -11,6 +11,7 @@ using Xamarin.Forms.Shapes;
 using static Common.Models.StyleKit;
 using AppImage = Common.Models.Views.AppImage;
 using Color = Xamarin.Forms.Color;
+using Rectangle = Xamarin.Forms.Rectangle;
 using TinderView = Common.Models.Views.TinderView;
 using RowDefinition = Xamarin.Forms.RowDefinition;
 

@@ -292,15 +292,18 @@ namespace Common.Models.Route
                 .OrderBy(x => x.Key)
                 .Select(x => x.Key + "=" + WebUtility.UrlEncode(x.Value))); 
 
-            // Port -1 leaves the port out of the address, which keeps the scheme's default port.
-            var builder = new UriBuilder(req.Host ?? Settings.Host)
+            // Port -1 leaves the port out of the address, which keeps the scheme's default port. A
+            // host with a port of its own (the server of StringHelpers.ServerUrlVariable) keeps
+            // its port and scheme.
+            var host = new Uri(req.Host ?? Settings.Host);
+            var builder = new UriBuilder(host)
             {
                 Path = req.Path,
                 Query = pstr,
-                Port = -1
+                Port = host.IsDefaultPort ? -1 : host.Port
             };
 
-            if (req.Secured)
+            if (req.Secured && host.IsDefaultPort)
             {
                 builder.Scheme = SchemeHttps;
             }

@@ -115,7 +115,7 @@ namespace Common.Pages.Account
 
             BackgroundColor = StyleKit.ContentBackgroundColor;
 
-            var notifyLayout = new NotifyLayoutView(this, scrollView, type: type, notifyLayoutPosition: NotifyLayoutPosition.Bottom);
+            var notifyLayout = new NotifyLayoutView(this, scrollView, type: type, position: NotifyLayoutPosition.Bottom);
 
             if (Settings.IsDebugLogEnabled)
             {

@@ -1,0 +1,829 @@
+// Stands in for the site's web servers (the JSON API, the auth host, the image host): the
+// endpoints the app calls, on 127.0.0.1:5080 (--urls overrides), answering JSON in the shapes of
+// the app's DataModels from the state in Store.cs, seeded from seed.json beside it (--seed
+// overrides; --MinAppVersion marks older apps expired). Hosts are ignored and paths matched
+// case-insensitively, so the app reaches it for every host through COMMON_SERVER_URL.
+// Start: dotnet run --project stubs/Server
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Threading;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging;
+
+namespace Server
+{
+    public static class Program
+    {
+        public const string DefaultUrl = "http://127.0.0.1:5080";
+        public const string KeyCookieId = "CI";
+        public const string KeyCookieIdent = "IDENT";
+        /// <summary>
+        /// The path of the menu's NavigationItem.
+        /// </summary>
+        public const string NavigationPath = "/navigation/index";
+
+        private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions
+        {
+            PropertyNamingPolicy = null,
+            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
+        };
+
+        /// <summary>
+        /// The state of the server answering the current request (tests may run several).
+        /// </summary>
+        private static readonly AsyncLocal<Store> Current = new AsyncLocal<Store>();
+
+        private static Store _store => Current.Value;
+
+        public static void Main(string[] args)
+        {
+            Build(args).Run();
+        }
+
+        /// <summary>
+        /// The server, not yet started; tests may start it on a free port with --urls.
+        /// </summary>
+        public static WebApplication Build(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+            if (string.IsNullOrEmpty(builder.Configuration["urls"]))
+                builder.WebHost.UseUrls(DefaultUrl);
+
+            builder.Logging.SetMinimumLevel(LogLevel.Warning);
+
+            var seed = builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
+            var store = new Store(seed);
+            if (builder.Configuration["MinAppVersion"] != null)
+                store.MinAppVersion = builder.Configuration["MinAppVersion"];
+
+            var app = builder.Build();
+            app.Use(async (context, next) =>
+            {
+                Current.Value = store;
+                // "//account/login" and "/account/login" alike.
+                context.Request.Path = new PathString("/" + context.Request.Path.Value?.TrimStart('/'));
+                await next();
+            });
+            app.UseRouting();
+
+            // ---- Auth host ----
+            app.MapGet("/account/login", _Login);
+            app.MapGet("/account/redirect/encoded", _RedirectEncoded);
+
+            // ---- Service host ----
+            app.MapGet("/account/logout", _Logout);
+            app.MapGet("/account/setlocale", _SetLocale);
+            app.MapGet("/account/isvip", _IsVip);
+            app.MapGet("/account/setinvisiblebrowse", (HttpContext context) => _VipSetting(context, (me, value) => me.InvisibleBrowse = value));
+            app.MapGet("/account/setinvisibleonlinestatus", (HttpContext context) => _VipSetting(context, (me, value) => me.InvisibleOnlineStatus = value));
+            app.MapGet("/installation/token", _InstallationToken);
+            app.MapGet("/installation/badges", _Badges);
+            app.MapGet(NavigationPath, _Navigation);
+
+            app.MapGet("/members/all", (HttpContext context) => _MemberList(context, (me, all) => all.OrderByDescending(x => x.ShownOnline).ThenBy(x => x.Id)));
+            app.MapGet("/members/online", (HttpContext context) => _MemberList(context, (me, all) => all.Where(x => x.ShownOnline)));
+            app.MapGet("/members/onlineonly", (HttpContext context) => _MemberList(context, (me, all) => all.Where(x => x.ShownOnline)));
+            app.MapGet("/members/unseen", (HttpContext context) => _MemberList(context, (me, all) => all.Where(x => !me.Seen.Contains(x.Id)).OrderByDescending(x => x.Registered)));
+            app.MapGet("/members/new", (HttpContext context) => _MemberList(context, (me, all) => all.OrderByDescending(x => x.Registered)));
+            app.MapGet("/members/popular", (HttpContext context) => _MemberList(context, (me, all) => all.OrderByDescending(x => _store.Data.Visits.Count(v => v.To == x.Id)).ThenBy(x => x.Id)));
+            app.MapGet("/members/birthday", (HttpContext context) => _MemberList(context, (me, all) => all.Where(x => x.Birthday == DateTime.Now.ToString("MM-dd"))));
+            app.MapGet("/around/index", (HttpContext context) => _MemberList(context, (me, all) => all.Where(x => x.CityId == me.CityId)));
+            app.MapGet("/members/markmembersasseen", _MarkMembersAsSeen);
+
+            app.MapGet("/watchers/index2", (HttpContext context) => _ActivityList(context, _store.Data.Visits, true));
+            app.MapGet("/voting/index2", (HttpContext context) => _ActivityList(context, _store.Data.Votes, false));
+            app.MapGet("/comments/index", (HttpContext context) => _ActivityList(context, _store.Data.Comments, false));
+
+            app.MapGet("/statelessinstallation/questiongameversion", () => _Json("2"));
+            app.MapGet("/questiongameplus/mainv2", _QuestionGameMain);
+
+            app.MapGet("/messages/indexv2", _Threads);
+
+            // ---- Image host ----
+            app.MapGet("/{**path}", _Image);
+
+            return app;
+        }
+
+        #region === Auth ===
+
+        private static IResult _Login(HttpContext context)
+        {
+            var email = _Query(context, "email");
+            var password = _Query(context, "password");
+
+            if (string.IsNullOrWhiteSpace(email) || string.IsNullOrEmpty(password))
+                return _Json(new { Code = 1, Description = "Užpildyk visus prisijungimo laukelius!", Successful = false, Ident = (string)null, UserState = 0, Age = 0 });
+
+            var member = _store.FindByEmail(email);
+            if (member == null || member.Password != password)
+                return _Json(new { Code = 2, Description = "Neteisingi prisijungimo duomenys!", Successful = false, Ident = (string)null, UserState = 0, Age = 0 });
+
+            var ident = _store.StartSession(member);
+            lock (_store.Gate)
+            {
+                member.Locale = _Query(context, "locale") ?? string.Empty;
+            }
+            _SetIdentityCookies(context, member, ident);
+
+            // UserState 1: Active.
+            return _Json(new { Code = 0, Description = string.Empty, Successful = true, Ident = ident, UserState = 1, Age = member.Age });
+        }
+
+        /// <summary>
+        /// Signs the web view in with the ident and sends it on to the base64url-encoded address; an
+        /// unknown ident goes to the service host's root, where the app signs out.
+        /// </summary>
+        private static IResult _RedirectEncoded(HttpContext context)
+        {
+            var ident = _Query(context, "ident");
+            var member = _store.Identify(null, ident);
+            if (member == null)
+                return Results.Redirect(context.Request.Scheme + "://" + context.Request.Host + "/");
+
+            string target;
+            try
+            {
+                var url = (_Query(context, "url") ?? string.Empty).Replace('-', '+').Replace('_', '/');
+                target = Encoding.UTF8.GetString(Convert.FromBase64String(url.PadRight(url.Length + (4 - url.Length % 4) % 4, '=')));
+            }
+            catch (FormatException)
+            {
+                return Results.BadRequest();
+            }
+
+            if (!Uri.TryCreate(target, UriKind.Absolute, out _))
+                return Results.BadRequest();
+
+            _SetIdentityCookies(context, member, ident);
+            return Results.Redirect(target);
+        }
+
+        private static IResult _Logout(HttpContext context)
+        {
+            var ident = context.Request.Cookies[KeyCookieIdent];
+            if (_User(context) != null)
+                _store.EndSession(ident);
+
+            context.Response.Cookies.Delete(KeyCookieId);
+            context.Response.Cookies.Delete(KeyCookieIdent);
+
+            return _Json(new { Code = 0, Description = string.Empty, Successful = true, Ident = (string)null, UserState = 0, Age = 0 });
+        }
+
+        private static void _SetIdentityCookies(HttpContext context, Member member, string ident)
+        {
+            var options = new CookieOptions { Path = "/", Expires = DateTimeOffset.Now.AddYears(1), HttpOnly = true };
+            context.Response.Cookies.Append(KeyCookieId, member.Id.ToString(), options);
+            context.Response.Cookies.Append(KeyCookieIdent, ident, options);
+        }
+
+        /// <summary>
+        /// The member the CI and IDENT cookies name, or null.
+        /// </summary>
+        private static Member _User(HttpContext context)
+        {
+            return _store.Identify(context.Request.Cookies[KeyCookieId] ?? string.Empty, context.Request.Cookies[KeyCookieIdent]);
+        }
+
+        #endregion
+
+        #region === Account and installation ===
+
+        private static IResult _SetLocale(HttpContext context)
+        {
+            var me = _User(context);
+            if (me != null)
+            {
+                lock (_store.Gate)
+                {
+                    me.Locale = _Query(context, "locale") ?? string.Empty;
+                }
+            }
+
+            return _Container(context, me, string.Empty);
+        }
+
+        private static IResult _IsVip(HttpContext context)
+        {
+            var me = _User(context);
+            return _Container(context, me, me == null ? null : me.IsVip ? "true" : "false");
+        }
+
+        /// <summary>
+        /// A VIP setting from the menu footer (value=True/False); VIP members only.
+        /// </summary>
+        private static IResult _VipSetting(HttpContext context, Action<Member, bool> set)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            if (!me.IsVip)
+                return _Container(context, me, "Ši funkcija skirta tik VIP nariams.");
+
+            lock (_store.Gate)
+            {
+                set(me, _IsTrue(_Query(context, "value")));
+            }
+
+            return _Container(context, me, string.Empty);
+        }
+
+        /// <summary>
+        /// Keeps the device's push token (_token) for the signed-in member.
+        /// </summary>
+        private static IResult _InstallationToken(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return Results.Unauthorized();
+
+            lock (_store.Gate)
+            {
+                me.PushToken = _Query(context, "_token");
+            }
+
+            return _Json(string.Empty);
+        }
+
+        /// <summary>
+        /// Every BadgeType (1..25) once, counted from the state.
+        /// </summary>
+        private static IResult _Badges(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return Results.Unauthorized();
+
+            var counts = new Dictionary<int, int>();
+            lock (_store.Gate)
+            {
+                var data = _store.Data;
+                var visits = data.Visits.Count(x => x.To == me.Id && x.New);
+                var votes = data.Votes.Count(x => x.To == me.Id && x.New);
+                var comments = data.Comments.Count(x => x.To == me.Id && x.New);
+                var myGameVotes = data.GameVotes.Where(x => x.From == me.Id).Select(x => x.To).ToHashSet();
+                var covered = data.GameVotes.Where(x => x.To == me.Id && !myGameVotes.Contains(x.From)).ToList();
+                var threads = _ThreadsOf(me);
+
+                counts[1] = threads.Count(x => x.Unread > 0);                            // Messages
+                counts[2] = visits + votes + comments;                                    // Stats
+                counts[5] = comments;                                                     // Comments
+                counts[9] = covered.Count;                                                // QuestionGame
+                counts[17] = visits;                                                      // Watchers
+                counts[18] = votes;                                                       // ProfileVotes
+                counts[19] = covered.Count(x => x.New);                                   // QuestionGameNew
+                counts[20] = _Others(me).Count(x => !me.Seen.Contains(x.Id));             // UnseenMembers
+                counts[21] = data.GameVotes.Count(x => x.To == me.Id && myGameVotes.Contains(x.From)); // QuestionGameMutual
+                counts[22] = threads.Count(x => !x.IsRequest && x.Unread > 0);            // UnreadMessageChats
+                counts[23] = threads.Count(x => x.IsRequest && x.Unread > 0);             // UnreadMessageRequests
+                counts[24] = _Others(me).Count(x => x.ShownOnline);                       // OnlineMembers
+                counts[25] = threads.Count(x => x.IsRequest);                             // MessageRequests
+            }
+
+            var list = Enumerable.Range(1, 25).Select(type =>
+            {
+                counts.TryGetValue(type, out var count);
+                // NotificationType 1: Red, 0: None.
+                return new { Type = type, NotificationType = count > 0 ? 1 : 0, Value = count.ToString(), IntValue = count };
+            });
+
+            return _Json(list);
+        }
+
+        /// <summary>
+        /// The menu: the signed-in member and the seeded sections, titled in the member's locale.
+        /// </summary>
+        private static IResult _Navigation(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Json(new { User = (object)null });
+
+            var english = me.Locale == "eng";
+            var navigation = _store.Data.Navigation.ToDictionary(
+                x => x.Key,
+                x => x.Value.Select(item => new
+                {
+                    Title = english && !string.IsNullOrEmpty(item.TitleEng) ? item.TitleEng : item.Title,
+                    item.Icon,
+                    item.IconId,
+                    item.Url,
+                    item.UrlApp,
+                    item.BadgeType,
+                    item.BackButtonVisible,
+                    item.Featured
+                }).ToList());
+
+            return _Json(new
+            {
+                HideByVersion = false,
+                Debug = false,
+                WebTracking = false,
+                Version = new { },
+                Updatable = false,
+                Store = string.Empty,
+                User = _UserItem(context, me),
+                Navigation = navigation,
+                me.InvisibleBrowse,
+                me.InvisibleOnlineStatus
+            });
+        }
+
+        #endregion
+
+        #region === Members and stats ===
+
+        private static IResult _MemberList(HttpContext context, Func<Member, IEnumerable<Member>, IEnumerable<Member>> select)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            List<Member> members;
+            lock (_store.Gate)
+            {
+                members = select(me, _Filter(context, _Others(me))).ToList();
+            }
+
+            var page = _Page(context, members.Select(x => _ListItem(x, null)).ToList(), 24);
+            page["IsSubscribed"] = false;
+            page["SubscriptionTitle"] = null;
+            page["SubscriptionParams"] = null;
+            page["TotalOnline"] = members.Count(x => x.ShownOnline);
+            page["IsHidden"] = false;
+            page["SearchParams"] = _SearchParams(context);
+
+            return _Container(context, me, page);
+        }
+
+        private static IResult _MarkMembersAsSeen(HttpContext context)
+        {
+            var me = _User(context);
+            if (me != null)
+            {
+                lock (_store.Gate)
+                {
+                    foreach (var id in (_Query(context, "ids") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        if (int.TryParse(id, out var value))
+                            me.Seen.Add(value);
+                    }
+                }
+            }
+
+            return _Container(context, me, string.Empty);
+        }
+
+        /// <summary>
+        /// What others did to the signed-in member, newest first; a visitor counts once. Listing
+        /// them marks them seen. Parent: the number of listed members.
+        /// </summary>
+        private static IResult _ActivityList(HttpContext context, List<Activity> source, bool distinct)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            List<object> items;
+            lock (_store.Gate)
+            {
+                var activities = source.Where(x => x.To == me.Id && _store.Find(x.From) != null).OrderByDescending(x => x.Date).ToList();
+                if (distinct)
+                    activities = activities.GroupBy(x => x.From).Select(x => x.First()).ToList();
+
+                items = activities.Select(x => _ListItem(_store.Find(x.From), x)).ToList();
+                foreach (var activity in source.Where(x => x.To == me.Id))
+                {
+                    activity.New = false;
+                }
+            }
+
+            var page = _Page(context, items, 24);
+            page["IsSubscribed"] = false;
+            page["TotalOnline"] = null;
+            page["IsHidden"] = false;
+
+            return _Container(context, me, page, items.Count.ToString());
+        }
+
+        private static IEnumerable<Member> _Others(Member me)
+        {
+            return _store.Data.Members.Where(x => x.Id != me.Id);
+        }
+
+        /// <summary>
+        /// The member search filter: lytis (sex), amzius/amzius2 (age), vietove (city id),
+        /// prisijunge (online), nuotrauka (with a photo), vardas (name).
+        /// </summary>
+        private static IEnumerable<Member> _Filter(HttpContext context, IEnumerable<Member> members)
+        {
+            if (int.TryParse(_Query(context, "lytis"), out var sex) && sex > 0)
+                members = members.Where(x => x.Sex == sex);
+            if (int.TryParse(_Query(context, "amzius"), out var ageFrom) && ageFrom > 0)
+                members = members.Where(x => x.Age >= ageFrom);
+            if (int.TryParse(_Query(context, "amzius2"), out var ageTo) && ageTo > 0)
+                members = members.Where(x => x.Age <= ageTo);
+            if (int.TryParse(_Query(context, "vietove"), out var city) && city > 0)
+                members = members.Where(x => x.CityId == city);
+            if (_IsTrue(_Query(context, "prisijunge")))
+                members = members.Where(x => x.ShownOnline);
+            if (_IsTrue(_Query(context, "nuotrauka")))
+                members = members.Where(x => x.Photos.Count > 0);
+
+            var name = _Query(context, "vardas");
+            if (!string.IsNullOrWhiteSpace(name))
+                members = members.Where(x => x.Name.Contains(name.Trim(), StringComparison.CurrentCultureIgnoreCase));
+
+            return members;
+        }
+
+        private static string _SearchParams(HttpContext context)
+        {
+            var keys = new[] { "lytis", "amzius", "amzius2", "vietove", "prisijunge", "nuotrauka", "vardas" };
+            var parts = keys.Where(x => !string.IsNullOrEmpty(_Query(context, x))).Select(x => x + "=" + Uri.EscapeDataString(_Query(context, x)));
+            return string.Join("&", parts);
+        }
+
+        #endregion
+
+        #region === Question game ===
+
+        /// <summary>
+        /// Cards: members of the other sex in the age range (ageFrom/ageTo, else the member's saved
+        /// range) whom the member has not voted for yet; AroundMe keeps those of the same city. A
+        /// userId puts that member first.
+        /// </summary>
+        private static IResult _QuestionGameMain(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return Results.Unauthorized();
+
+            int.TryParse(_Query(context, "ageFrom"), out var ageFrom);
+            int.TryParse(_Query(context, "ageTo"), out var ageTo);
+            int.TryParse(_Query(context, "userId"), out var userId);
+            var aroundMe = string.Equals(_Query(context, "requestType"), "AroundMe", StringComparison.OrdinalIgnoreCase);
+
+            List<Member> cards;
+            lock (_store.Gate)
+            {
+                if (ageFrom > 0 && ageTo >= ageFrom)
+                {
+                    me.GameAgeFrom = ageFrom;
+                    me.GameAgeTo = ageTo;
+                }
+                else if (me.GameAgeFrom == 0)
+                {
+                    me.GameAgeFrom = Math.Max(18, me.Age - 15);
+                    me.GameAgeTo = Math.Min(70, me.Age + 15);
+                }
+
+                var voted = _store.Data.GameVotes.Where(x => x.From == me.Id).Select(x => x.To).ToHashSet();
+                cards = _Others(me)
+                    .Where(x => x.Sex != me.Sex && x.Adult && x.Age >= me.GameAgeFrom && x.Age <= me.GameAgeTo && !voted.Contains(x.Id))
+                    .Where(x => !aroundMe || x.CityId == me.CityId)
+                    .ToList();
+
+                var asked = _store.Find(userId);
+                if (asked != null && asked.Id != me.Id)
+                    cards = new[] { asked }.Concat(cards.Where(x => x.Id != asked.Id)).ToList();
+            }
+
+            return _Json(new
+            {
+                CurrentAgeRange = new { From = me.GameAgeFrom, To = me.GameAgeTo },
+                AgeRangeLimits = new { From = 18, To = 70 },
+                Users = cards.Take(10).Select(x => new
+                {
+                    x.Id,
+                    x.Photo,
+                    x.Name,
+                    x.Age,
+                    x.City,
+                    Distance = x.CityId == me.CityId ? 0 : 100,
+                    Photos = _Photos(x),
+                    PhotoVerified = false
+                }),
+                GoingToBeMutual = false,
+                GotDailyFreePoint = false,
+                HasNewCards = cards.Count > 0,
+                IsInterestedInDating = true,
+                HasPhotoWithFace = me.Photos.Count > 0,
+                FreePointsDisabled = true,
+                VotesUntilFreePoint = 0,
+                GotFreePoint = false,
+                TopVotes = new List<KeyValuePair<string, string>>()
+            });
+        }
+
+        #endregion
+
+        #region === Messages ===
+
+        private sealed class ThreadSummary
+        {
+            public Member Other;
+            public Message Last;
+            public int Unread;
+            /// <summary>
+            /// Only the other member wrote: a request until it is answered.
+            /// </summary>
+            public bool IsRequest;
+            public bool OtherAnswered;
+        }
+
+        private static List<ThreadSummary> _ThreadsOf(Member me)
+        {
+            return _store.Data.Messages
+                .Where(x => x.From == me.Id || x.To == me.Id)
+                .GroupBy(x => x.ThreadId)
+                .Select(thread => new ThreadSummary
+                {
+                    Other = _store.Find(thread.First().From == me.Id ? thread.First().To : thread.First().From),
+                    Last = thread.OrderByDescending(x => x.Date).First(),
+                    Unread = thread.Count(x => x.To == me.Id && !x.Read),
+                    IsRequest = thread.All(x => x.To == me.Id),
+                    OtherAnswered = thread.Any(x => x.From != me.Id)
+                })
+                .Where(x => x.Other != null)
+                .OrderByDescending(x => x.Last.Date)
+                .ToList();
+        }
+
+        /// <summary>
+        /// The member's threads, newest first: type Chats (the member has written) or Requests
+        /// (only the other member has), any other type both.
+        /// </summary>
+        private static IResult _Threads(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            var type = _Query(context, "type");
+            List<ThreadSummary> all;
+            lock (_store.Gate)
+            {
+                all = _ThreadsOf(me);
+            }
+
+            var threads = string.Equals(type, "Chats", StringComparison.OrdinalIgnoreCase) ? all.Where(x => !x.IsRequest).ToList()
+                : string.Equals(type, "Requests", StringComparison.OrdinalIgnoreCase) ? all.Where(x => x.IsRequest).ToList()
+                : all;
+
+            var items = threads.Select(x =>
+            {
+                var other = _ListItem(x.Other, null);
+                return (object)new
+                {
+                    User = other,
+                    OtherUser = other,
+                    x.Last.Id,
+                    Status = 0,
+                    x.Last.ThreadId,
+                    Message = x.Last.Text,
+                    Date = _DateText(x.Last.Date),
+                    DateTime = x.Last.Date,
+                    AttachmentType = 0,
+                    IsNew = x.Unread > 0,
+                    IsNewReceiver = x.Last.From == me.Id && !x.Last.Read,
+                    IsAnswered = x.Last.From == me.Id,
+                    IsAnsweredAtLeastOnce = x.OtherAnswered && !x.IsRequest,
+                    IsLastMessageOfTheThread = true
+                };
+            }).ToList();
+
+            var page = _Page(context, items, 20);
+            page["UnreadCount"] = all.Count(x => x.Unread > 0);
+            page["NotAnsweredCount"] = all.Count(x => x.Last.To == me.Id);
+            page["GameCount"] = 0;
+            page["ImportantCount"] = 0;
+            page["ChatsCount"] = all.Count(x => !x.IsRequest);
+            page["RequestsCount"] = all.Count(x => x.IsRequest);
+
+            return _Container(context, me, page);
+        }
+
+        #endregion
+
+        #region === Images ===
+
+        /// <summary>
+        /// Media paths: [/{profile|crop|preview}/{w}x{h} | /blur/{r}/{s}/{w}x{h}] then
+        /// /nuotraukos/dideles[2]/{xx}/{name} (a member's photo) or /images/app/... (the app's
+        /// static images); answered with a blank PNG of that size.
+        /// </summary>
+        private static IResult _Image(HttpContext context, string path)
+        {
+            var segments = (path ?? string.Empty).Split('/', StringSplitOptions.RemoveEmptyEntries).ToList();
+            int width = 200, height = 200;
+
+            var skip = segments.Count > 0 && segments[0].Equals("blur", StringComparison.OrdinalIgnoreCase) ? 3
+                : segments.Count > 0 && new[] { "profile", "crop", "preview" }.Contains(segments[0], StringComparer.OrdinalIgnoreCase) ? 1
+                : 0;
+            if (skip > 0)
+            {
+                if (segments.Count <= skip)
+                    return _NotFound(context);
+
+                var size = segments[skip].Split('x', 'X');
+                if (size.Length != 2 || !int.TryParse(size[0], out width) || !int.TryParse(size[1], out height))
+                    return _NotFound(context);
+
+                segments = segments.Skip(skip + 1).ToList();
+            }
+
+            if (segments.Count == 4 && segments[0].Equals("nuotraukos", StringComparison.OrdinalIgnoreCase))
+            {
+                var name = Path.GetFileNameWithoutExtension(segments[3]);
+                if (!_store.Data.Members.Any(x => x.Photos.Contains(name)))
+                    return _NotFound(context);
+            }
+            else if (!(segments.Count > 2 && segments[0].Equals("images", StringComparison.OrdinalIgnoreCase) && segments[1].Equals("app", StringComparison.OrdinalIgnoreCase)))
+            {
+                return _NotFound(context);
+            }
+
+            return Results.Bytes(Placeholder.Png(width, height), "image/png");
+        }
+
+        private static IResult _NotFound(HttpContext context)
+        {
+            Console.Error.WriteLine($"404 {context.Request.Method} {context.Request.Path}");
+            return Results.NotFound();
+        }
+
+        #endregion
+
+        #region === Shapes ===
+
+        /// <summary>
+        /// GenericContainer: User (null when nobody is signed in: the app then signs out), Data,
+        /// Parent.
+        /// </summary>
+        private static IResult _Container(HttpContext context, Member me, object data, string parent = null)
+        {
+            return _Json(new { User = me == null ? null : _UserItem(context, me), Data = data, Parent = parent });
+        }
+
+        /// <summary>
+        /// NavigationUserItem of the signed-in member.
+        /// </summary>
+        private static object _UserItem(HttpContext context, Member me)
+        {
+            var ident = context.Request.Cookies[KeyCookieIdent];
+            return new
+            {
+                me.Id,
+                me.Sex,
+                me.Age,
+                me.CityId,
+                Location = new { me.City, me.CityId, Country = "Lietuva", CountryId = 1 },
+                me.Name,
+                me.Photo,
+                HasPhotoWithFace = me.Photos.Count > 0,
+                IsEroClubMember = false,
+                IsVipShare = false,
+                IsBillingEnabled = false,
+                IsProfileComplete = me.ProfileComplete,
+                IsVipDiamond = me.Vip == "diamond",
+                IsVipGold = me.Vip == "gold",
+                IsVipSilver = me.Vip == "silver",
+                IsAdsEnabled = false,
+                AdsIndex = 0,
+                IsAdnetAdsEnabled = false,
+                IsInterstitialAdsEnabled = false,
+                Restrictions = 0,
+                Credits = 0,
+                CreditsShare = 0,
+                Ident = ident,
+                CookieToken = ident,
+                State = 1,
+                IsForeigner = false,
+                ShowRateAppRequest = false,
+                ShowWatchersPopup = false,
+                WatchersCount = _store.Data.Visits.Where(x => x.To == me.Id).Select(x => x.From).Distinct().Count(),
+                ShowVipSilver3Popup = false,
+                BannersUpdated = 0,
+                AppTheme = 0,
+                me.Registered,
+                IsImportFacebookPhotosEnabled = false,
+                IsWebViewAdsEnabled = false,
+                IsAppExpired = _IsAppExpired(context),
+                AdsVisibility = 0,
+                MembershipPricing = 0,
+                IsMessageSummaryEnabled = false,
+                IsGalleryEmpty = true
+            };
+        }
+
+        /// <summary>
+        /// True when MinAppVersion is set and the app's _ver is below it (or not a version).
+        /// </summary>
+        private static bool _IsAppExpired(HttpContext context)
+        {
+            if (string.IsNullOrEmpty(_store.MinAppVersion) || !Version.TryParse(_store.MinAppVersion, out var min))
+                return false;
+
+            return !Version.TryParse(_Query(context, "_ver"), out var version) || version < min;
+        }
+
+        /// <summary>
+        /// MemberListItem; with an activity, its date, kind and text.
+        /// </summary>
+        private static object _ListItem(Member member, Activity activity)
+        {
+            return new
+            {
+                member.Id,
+                SubId = activity?.SubId,
+                SubType = activity == null ? (long?)null : activity.SubType,
+                member.Name,
+                member.Age,
+                member.Sex,
+                Subtitle = activity?.Text ?? string.Empty,
+                Location = member.City,
+                member.Photo,
+                Photos = _Photos(member),
+                Status = member.ShownOnline ? 1 : 0,
+                StatusText = member.ShownOnline ? (member.Sex == 1 ? "Prisijungusi" : "Prisijungęs") : string.Empty,
+                IsNew = activity?.New ?? member.Registered > DateTime.Now.AddDays(-7),
+                IsVipDiamond = member.Vip == "diamond",
+                IsVipGold = member.Vip == "gold",
+                IsVipSilver = member.Vip == "silver",
+                Date = activity == null ? null : _DateText(activity.Date),
+                DateTime = activity?.Date,
+                IsProfileVisible = true,
+                HasPhotoWithFace = member.Photos.Count > 0,
+                Badges = 0,
+                IsPhotoVerified = false
+            };
+        }
+
+        /// <summary>
+        /// AlbumListItem for each photo; Type 1: Allowed.
+        /// </summary>
+        private static IEnumerable<object> _Photos(Member member)
+        {
+            return member.Photos.Select((photo, i) => new { Id = member.Id * 100L + i, UserId = (long)member.Id, member.Sex, Title = string.Empty, Photo = photo, Type = 1, IsAllowed = true });
+        }
+
+        /// <summary>
+        /// GenericPaginator fields: page (from 1; none or 0 is the first), perpage.
+        /// </summary>
+        private static Dictionary<string, object> _Page<T>(HttpContext context, List<T> all, int pageSize)
+        {
+            int.TryParse(_Query(context, "page"), out var page);
+            page = Math.Max(page, 1);
+            if (int.TryParse(_Query(context, "perpage"), out var perPage) && perPage > 0)
+                pageSize = perPage;
+
+            var hasNext = page * pageSize < all.Count;
+            return new Dictionary<string, object>
+            {
+                ["Member"] = null,
+                ["List"] = all.Skip((page - 1) * pageSize).Take(pageSize).ToList(),
+                ["CurrentPage"] = page,
+                ["PageSize"] = pageSize,
+                ["PreviousPage"] = page > 1 ? page - 1 : 0,
+                ["NextPage"] = hasNext ? page + 1 : 0,
+                ["HasPreviousPage"] = page > 1,
+                ["HasNextPage"] = hasNext,
+                ["TotalCount"] = all.Count
+            };
+        }
+
+        private static string _DateText(DateTime date)
+        {
+            return date.Date == DateTime.Today ? date.ToString("HH:mm") : date.ToString("yyyy-MM-dd");
+        }
+
+        private static string _Query(HttpContext context, string key)
+        {
+            var values = context.Request.Query[key];
+            return values.Count > 0 ? values[0] : null;
+        }
+
+        private static bool _IsTrue(string value)
+        {
+            return value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase) || string.Equals(value, "on", StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static IResult _Json(object data)
+        {
+            return Results.Json(data, JsonOptions, "application/json");
+        }
+
+        #endregion
+    }
+}
