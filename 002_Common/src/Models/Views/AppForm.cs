@@ -110,7 +110,7 @@ namespace Common.Models.Views
         /// <summary>
         /// Labels default to bold; pass bold false for regular weight.
         /// </summary>
-        public static Label Label(StackLayout layout, string text, Thickness? thickness = null, bool bold = true)
+        public static Label Label(StackLayout layout, string text = null, Thickness? thickness = null, bool bold = true)
         {
             var label = new Label {HorizontalOptions = LayoutOptions.StartAndExpand, Style = StyleKit.ContentLabelStyle(), Margin = thickness ?? new Thickness(0, 0), Text = text};
             if (bold)

@@ -92,12 +92,12 @@ namespace Common.Pages.Account
 				Spacing = 20,
 			};
 
-			var editorAbout = AppForm.Editor(layout, text: Translation.T("Užpildyk šį laukelį ir pasidalink savo lūkesčiais. Gali nurodyti, kokios asmeninės ar charakterio savybės, pomėgiai ar vertybės tau svarbios."), content: data.About, isValueTranslate: false);
+			var editorAbout = AppForm.Editor(layout, title: Translation.T("Užpildyk šį laukelį ir pasidalink savo lūkesčiais. Gali nurodyti, kokios asmeninės ar charakterio savybės, pomėgiai ar vertybės tau svarbios."), value: data.About);
 			// Keeps the editor length in step with the check on save, so both enforce the same
 			// 500-character limit.
 			editorAbout.MaxLength = TextMaxLength;
 
-			AppForm.Label(layout, text: Translation.T("Pasirink, kokios pažintys tave domina. Pagal tai galėsi matyti narius su tokiais pat tikslais narius sąrašuose."), isValueTranslate: false);
+			AppForm.Label(layout, text: Translation.T("Pasirink, kokios pažintys tave domina. Pagal tai galėsi matyti narius su tokiais pat tikslais narius sąrašuose."));
 
 			layout.Children.Add(_Interested(new StackLayout(), data.InterestedIn));
 
@@ -196,7 +196,7 @@ namespace Common.Pages.Account
 				var value = list.Values[key];
 				var desc = list.Descriptions[key];
 
-				var swtch = AppForm.Switcher(layout, text: Translation.T(value), isVisible: _selected.Contains(key), onToggled: new EventHandler<ToggledEventArgs>(async (sender, args) =>
+				var swtch = AppForm.Switcher(layout, title: Translation.T(value), isToggled: _selected.Contains(key), handler: new EventHandler<ToggledEventArgs>(async (sender, args) =>
 				{
 					if (args.Value)
 					{

@@ -72,7 +72,7 @@ namespace Common.Pages.Gallery
             var visible = AppForm.Picker(layout, Translation.T("Albumas matomas"), data.VisiblePermission.ToList(),
                 data.VisiblePermission.ListSelected() ?? data.VisiblePermission.Values.Select(x => x.Value).FirstOrDefault());
             
-            var visibleHelp = AppForm.Label(layout, message: null, padding: null, small: true);
+            var visibleHelp = AppForm.Label(layout, text: null, thickness: null);
             visibleHelp.TextColor = StyleKit.DangerBackgroundColor;
             visibleHelp.IsVisible = false;
             

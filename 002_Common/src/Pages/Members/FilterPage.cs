@@ -387,7 +387,7 @@ namespace Common.Pages.Members
                         FilterParams.Remove(key, prop.Key);
                         _UpdateBadge(badge, --total);
                     }
-                }, enabled: enabled);
+                }, isEnabled: enabled);
             }
 
             // The badge is drawn once with the starting count; after that, only the switch

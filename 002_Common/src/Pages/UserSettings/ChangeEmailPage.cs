@@ -47,8 +47,8 @@ namespace Common.Pages.UserSettings
 					},
 				}
 			};
-			Views.AppEntry email=Views.AppForm.Entry(layout: layout, placeholder: Translation.T("El. paštas"), textContentType: PropertyStorage.AuthEmail);
-			Views.AppEntry repeatEmail=Views.AppForm.Entry(layout: layout, placeholder: Translation.T("Pakartoti el. paštą"));
+			Views.AppEntry email=Views.AppForm.Entry(parent: layout, title: null, placeholder: Translation.T("El. paštas"), value: PropertyStorage.AuthEmail);
+			Views.AppEntry repeatEmail=Views.AppForm.Entry(parent: layout, title: null, placeholder: Translation.T("Pakartoti el. paštą"));
 			layout.Children.Add(
 				Views.AppButton.Primary(
 					Translation.T("Išsaugoti"),

@@ -64,13 +64,14 @@ namespace Common.Pages.UserSettings
 					Margin=new Thickness(4),
 				}
 			);
-			Views.AppEntry oldPassword=Views.AppForm.Entry(layout: layout, placeholder: Translation.T("Senas slaptažodis"), isPassword: true);
+			Views.AppEntry oldPassword=Views.AppForm.Entry(parent: layout, title: null, placeholder: Translation.T("Senas slaptažodis"), password: true);
 			Views.AppEntry newPassword=Views.AppForm.Entry(
-				layout: layout,
+				parent: layout,
+				title: null,
 				placeholder: Translation.T("Naujas slaptažodis"),
-				isPassword: true
+				password: true
 			);
-			Views.AppEntry confirmPassword=Views.AppForm.Entry(layout: layout, placeholder: Translation.T("Pakartoti slaptažodį"), isPassword: true);
+			Views.AppEntry confirmPassword=Views.AppForm.Entry(parent: layout, title: null, placeholder: Translation.T("Pakartoti slaptažodį"), password: true);
 			layout.Children.Add(
 				Views.AppButton.Primary(
 					Translation.T("Išsaugoti"),

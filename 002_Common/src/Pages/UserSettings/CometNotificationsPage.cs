@@ -81,9 +81,9 @@ namespace Common.Pages.UserSettings
 			Dictionary<string, Xamarin.Forms.Switch> inputs=new Dictionary<string, Switch>();
 			foreach(CometSettingsItem itm in data) {
 				Switch input=Views.AppForm.Switcher(
-					layout: layout,
-					placeholder: itm.Title,
-					isChecked: itm.IsChecked,
+					parent: layout,
+					title: itm.Title,
+					isToggled: itm.IsChecked,
 					isEnabled: itm.IsEnabled
 				);
 				inputs.Add(itm.SettingName, input);

@@ -74,9 +74,9 @@ namespace Common.Pages.UserSettings
 			// The picker starts on the service's current choice, and the empty placeholder means
 			// no extra hint text.
 			Picker picker=Views.AppForm.Picker(
-				layout: layout,
-				placeholder: String.Empty,
-				items: data.ToList(),
+				parent: layout,
+				title: String.Empty,
+				values: data.ToList(),
 				selected: data.ListSelected()
 			);
 			layout.Children.Add(
