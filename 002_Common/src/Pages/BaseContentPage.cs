@@ -25,6 +25,7 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Connectivity = Common.Helpers.Connectivity;
 using DeviceInfo = Common.Helpers.DeviceInfo;
 using EmailMessage = Xamarin.Essentials.EmailMessage;
+using FlyoutPage = Xamarin.Forms.FlyoutPage;
 using ImageUtils = Common.Models.Gallery.ImageUtils;
 using Locale = Common.Models.Locale;
 using Page = Xamarin.Forms.Page;
@@ -178,7 +179,7 @@ namespace Common.Pages
             }
         }
 
-        protected void SetIsLockedOnAppearing(bool value)
+        protected void SetIsLockedOnAppearing(bool value = true)
         {
             PropertyStorage.IsLockedOnAppearing = value;
         }
@@ -324,7 +325,7 @@ namespace Common.Pages
         /// <summary>
         /// Same rules as GoogleTokenAsync.
         /// </summary>
-        protected async Task FacebookTokenAsync(Action<string> successCallback, Action failedCallback)
+        protected async Task FacebookTokenAsync(Action<string> successCallback, Action failedCallback = null)
         {
             if (!Connectivity.IsConnected)
             {
@@ -883,7 +884,7 @@ namespace Common.Pages
                 Locale.Translation.T("Jokių rezultatų"));
         }
 
-        protected View NoResultsView(string text, View prepend = null, View append = null, View header = null,
+        protected View NoResultsView(string text = null, View prepend = null, View append = null, View header = null,
             View footer = null)
         {
             if (string.IsNullOrEmpty(text))
@@ -917,7 +918,7 @@ namespace Common.Pages
             return _NoticeView(new NoticeLayoutView(text, title, prepend, append), header, footer);
         }
 
-        protected void NoticePage(string text, string title, View prepend = null, View append = null, View header = null,
+        protected void NoticePage(string text, string title = null, View prepend = null, View append = null, View header = null,
             View footer = null)
         {
             BackgroundColor = StyleKit.ContentBackgroundColor;
@@ -1064,7 +1065,7 @@ namespace Common.Pages
             Content = layout;
         }
 
-        protected void OnPageLoaded(string url)
+        protected void OnPageLoaded(string url = null)
         {
             // Set on error too, so IsPageLoaded means loading finished, not that it succeeded.
             IsPageLoaded = true;

@@ -448,7 +448,7 @@ namespace Common.Pages
                             
                             ContentPageHelper.UpdateNavigationPage(this, Data());
 
-                        }, position, closeAfterChange: true, closeOnAfterChange: true, enabled: !me.IsGalleryEmpty);
+                        }, position, galleryAction: !me.IsGalleryEmpty);
                     }
                     else
                     {
@@ -465,7 +465,7 @@ namespace Common.Pages
                         {
                             finished?.Invoke();
                         }, 
-                        closeAfterChange: true, closeOnAfterChange: true, enabled: !me.IsGalleryEmpty, position: position);
+                        galleryAction: !me.IsGalleryEmpty, position: position);
                     }
                 });
 
@@ -750,8 +750,8 @@ namespace Common.Pages
                 await FacebookTokenAsync(async token =>
                     {
                         await Navigation.PushAsync(new WebPage(Router.Authorized(Auth.Ident, Router.Url(
-                            new RouteRequest(url: "facebook/token", parameters: new RouteParams().Set("token", token))
-                        ), true), title: title, showNavigationBar:true, cached: false));
+                            new RouteRequest(path: "facebook/token", param: new RouteParams().Set("token", token))
+                        ), true), title: title, navbar: true));
                     },
                     null
                 );

@@ -150,7 +150,7 @@ namespace Common.Pages
         private readonly string ActionSheetTranslate = Translation.T("Išversti");
 
 
-        protected GenericBaseThreadPage(RouteRequest req, string placeholder, string notifyKey, bool stickers = true, bool attachments = true, bool mic = true, bool isMultipleSenderMode = false)
+        protected GenericBaseThreadPage(RouteRequest req, string placeholder, string notifyKey = null, bool stickers = true, bool attachments = true, bool mic = true, bool isMultipleSenderMode = false)
             : base(req)
         {
             _req = req;

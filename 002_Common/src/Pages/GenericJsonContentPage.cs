@@ -451,7 +451,7 @@ namespace Common.Pages
 			{
 				ExtendedMainThread.BeginInvokeOnMainThread(async () =>
 				{
-					AppButton button = AppButton.Primary(Translation.T("Pildyti anketą"), (sender, args) =>
+					Button button = AppButton.Primary(Translation.T("Pildyti anketą"), (sender, args) =>
 					{
 						ExtendedMainThread.BeginInvokeOnMainThread(async () =>
 						{
@@ -481,7 +481,7 @@ namespace Common.Pages
 			{
 				ExtendedMainThread.BeginInvokeOnMainThread(async () =>
 				{
-					AppButton button = AppButton.Danger(Translation.T("Tapk VIP nariu!"), (sender, args) =>
+					Button button = AppButton.Danger(Translation.T("Tapk VIP nariu!"), (sender, args) =>
 					{
 						ExtendedMainThread.BeginInvokeOnMainThread(async () =>
 						{
@@ -527,7 +527,7 @@ namespace Common.Pages
 			{
 				ExtendedMainThread.BeginInvokeOnMainThread(async () =>
 				{
-					AppButton button = AppButton.Danger(Translation.T("Tapk VIP nariu!"), (sender, args) =>
+					Button button = AppButton.Danger(Translation.T("Tapk VIP nariu!"), (sender, args) =>
 					{
 						ExtendedMainThread.BeginInvokeOnMainThread(async () =>
 						{

@@ -967,7 +967,7 @@ namespace Common.Pages
 				{
 					var albums = (JsonConvert.DeserializeObject<List<AlbumListItem>>(json) ?? new List<AlbumListItem>()).Select(x =>
 					{
-						x.Photo = Media.Gallery(x.Photo, type: "profile");
+						x.Photo = Media.Gallery(x.Photo, action: "profile");
 						x.Liked = false;
 						return x;
 					}).ToList();

@@ -104,7 +104,7 @@ namespace Common.Helpers.HttpClient
             }
         }
 
-        public async Task<(byte[] data, string contentType)> GetBytesAsync(Uri uri, CancellationToken token, int attemptNumber = 1)
+        public async Task<(byte[] data, string contentType)> GetBytesAsync(Uri uri, CancellationToken token = default, int attemptNumber = 1, HttpClientTypes client = HttpClientTypes.Default)
         {
             token.ThrowIfCancellationRequested();
             _BeforeRequest();
@@ -118,7 +118,7 @@ namespace Common.Helpers.HttpClient
                     if (attemptNumber < 3)
                     {
                         attemptNumber += 1;
-                        return await GetBytesAsync(uri, token, attemptNumber);
+                        return await GetBytesAsync(uri, token, attemptNumber, client);
                     }
 
                     await _LogRedirectRequest(uri, response, null);

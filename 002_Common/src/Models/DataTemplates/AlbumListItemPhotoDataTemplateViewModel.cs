@@ -19,7 +19,7 @@ namespace Common.Models.DataTemplates
         private readonly Action<AlbumListItem> _actionSheetCallback;
 
         public AlbumListItemPhotoDataTemplateViewModel(Size screenSize, int size, string icon, bool isMe, bool hideTitle, 
-            Dictionary<long, string> totalLikesCache, Action<AlbumListItem> commentsCallback, Action<AlbumListItem> actionSheetCallback) 
+            Dictionary<long, string> totalLikesCache, Action<AlbumListItem> commentsCallback, Action<AlbumListItem> actionSheetCallback = null) 
             : base(screenSize, size, icon, isMe, hideTitle, false, totalLikesCache, commentsCallback)
         {
             _isMe = isMe;

@@ -16,6 +16,85 @@ namespace Common.Models.DataTemplates
 {
     public class MemberListItemDataTemplateViewModel : BaseDataTemplateViewModel
     {
+        private const double Ratio = 1.4;
+
+        /// <summary>
+        /// One card of the member grid: the photo over its placeholder fills the card, the corner
+        /// tags sit on top and the footer at the bottom. blur asks for blurred photos (hidden
+        /// lists) and forbidden hides the action area, badges and menu.
+        /// </summary>
+        public MemberListItemDataTemplateViewModel(Type type, Size screenSize, int size,
+            Func<MemberListItem, Task> actionSheetTapped, Action<MemberListItem> titleTapped,
+            bool blur, bool forbidden)
+            : base(StyleKit.ContentBackgroundColor, screenSize, size, Ratio)
+        {
+            _type = type;
+            _actionSheetTapped = actionSheetTapped;
+            _titleTapped = titleTapped;
+            _blur = blur;
+            _forbidden = forbidden;
+
+            _photo = new AppImage { BackgroundColor = Color.Transparent, Aspect = Aspect.AspectFill, IsOpaque = true };
+            _photoPlaceholder = new AppImage { BackgroundColor = StyleKit.NavigationBackgroundColor, Aspect = Aspect.AspectFill, IsOpaque = true };
+
+            _headerLeftLabel = new Label { Style = SubLabelStyle, FontAttributes = FontAttributes.Bold };
+            _headerRightLabel = new Label { Style = SubLabelStyle, FontAttributes = FontAttributes.Bold };
+            _headerRightCheckImage = new AppImage { WidthRequest = 12, HeightRequest = 12, Source = "ico_check_white.png", IsVisible = false };
+            _headerLeft = new Frame { HasShadow = false, CornerRadius = 5, Padding = new Thickness(5, 2), HorizontalOptions = LayoutOptions.Start, IsVisible = false };
+            _headerRight = new Frame { HasShadow = false, CornerRadius = 5, Padding = new Thickness(5, 2), HorizontalOptions = LayoutOptions.EndAndExpand, IsVisible = false };
+
+            _likelyToReplyBadge = new AppImage { WidthRequest = IconSize, HeightRequest = IconSize, Source = "ico_response_rate.png", IsVisible = false };
+            _friendlyMemberBadge = new AppImage { WidthRequest = IconSize, HeightRequest = IconSize, Source = "ico_friendly_member.png", IsVisible = false };
+            _footerStatusIndicator = new Ellipse { WidthRequest = 8, HeightRequest = 8, VerticalOptions = LayoutOptions.Center, IsVisible = false };
+            _footerActionSheetIcon = new AppImage { WidthRequest = IconSize, HeightRequest = IconSize, Source = "ico_settings_white.png" };
+            _footerActionSheetActivityIndicator = new ActivityIndicator { WidthRequest = IconSize, HeightRequest = IconSize, Color = Color.White, IsRunning = true, IsVisible = false };
+            _footerActionSheet = new Frame { HasShadow = false, CornerRadius = 10, Padding = 3, BackgroundColor = ColorPalette.Black.Background.MultiplyAlpha(AlphaValue) };
+
+            _footerTitleLayout = new StackLayout { HorizontalOptions = LayoutOptions.StartAndExpand, VerticalOptions = LayoutOptions.End };
+            _footer = new StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.EndAndExpand, Padding = 5 };
+            _footerText = new Frame { HasShadow = false, CornerRadius = 10, BackgroundColor = ColorPalette.Black.Background.MultiplyAlpha(AlphaValue) };
+            _footerTextTitleLabel = new Label { Style = LabelStyle, TextColor = Color.White, FontAttributes = FontAttributes.Bold, LineBreakMode = LineBreakMode.TailTruncation };
+            _footerTextSubtitleLabel = new Label { Style = SubLabelStyle, TextColor = Color.White, LineBreakMode = LineBreakMode.TailTruncation };
+            _footerTextDate = new StackLayout();
+            _footerTextDateLabel = new Label { Style = SubLabelStyle, TextColor = Color.White, LineBreakMode = LineBreakMode.TailTruncation };
+
+            var grid = new Grid
+            {
+                RowSpacing = 0,
+                WidthRequest = CalculatedWidth,
+                HeightRequest = CalculatedHeight,
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = new GridLength(1, GridUnitType.Star) }
+                }
+            };
+
+            grid.Children.Add(_photoPlaceholder, 0, 0);
+            grid.Children.Add(_photo, 0, 0);
+            Grid.SetRowSpan(_photoPlaceholder, 2);
+            Grid.SetRowSpan(_photo, 2);
+
+            var header = _Header();
+            header.Padding = 5;
+            grid.Children.Add(header, 0, 0);
+            grid.Children.Add(_footer, 0, 1);
+
+            Children.Add(Rounded(grid));
+
+            // ActionButton is virtual and the subclasses set what it returns in their own
+            // constructors, which run after this one, so the footer is filled on the first
+            // binding, before the binding steps read it.
+            BindingContextChanged += _FooterOnFirstBinding;
+        }
+
+        private void _FooterOnFirstBinding(object sender, EventArgs args)
+        {
+            BindingContextChanged -= _FooterOnFirstBinding;
+
+            _Footer();
+        }
+
         /// <summary>
         /// Cells are recycled, so each step below sets every control both ways for the new item;
         /// nothing from the previous member may survive. The action button step runs last and only

@@ -519,10 +519,10 @@ namespace Common.Models.DataTemplates
         private readonly DataTemplate _customSuggestionTemplate;
         private readonly DataTemplate _adBannerTemplate;
 
-        public ThreadListItemDataTemplateSelector(DataTemplate defaultTemplate, DataTemplate eroClubTempalte, DataTemplate customSuggestionTemplate, DataTemplate adBannerTemplate)
+        public ThreadListItemDataTemplateSelector(DataTemplate standardTemplate, DataTemplate eroClubMessageTemplate, DataTemplate customSuggestionTemplate, DataTemplate adBannerTemplate)
         {
-            _defaultTemplate = defaultTemplate;
-            _eroClubTemplate = eroClubTempalte;
+            _defaultTemplate = standardTemplate;
+            _eroClubTemplate = eroClubMessageTemplate;
             _customSuggestionTemplate = customSuggestionTemplate;
             _adBannerTemplate = adBannerTemplate;
         }

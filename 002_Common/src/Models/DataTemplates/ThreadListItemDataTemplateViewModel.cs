@@ -38,6 +38,17 @@ public class ThreadListItemDataTemplateViewModel : BaseDataTemplateViewModel
     private ThreadListItem? _item;
     private readonly RouteParams _filterParams;
 
+    /// <summary>
+    /// Row of a messages list page; the page type decides the reply hint and the date text, and
+    /// the filter parameters tell whether the archive is shown.
+    /// </summary>
+    public ThreadListItemDataTemplateViewModel(Type type, Action<ThreadListItem> itemLongPressedCallback, RouteParams filterParams) : this(StyleKit.ContentBackgroundColor)
+    {
+        _type = type;
+        _itemLongPressedCallback = itemLongPressedCallback;
+        _filterParams = filterParams;
+    }
+
     protected ThreadListItemDataTemplateViewModel(Color bgColor) : base(bgColor)
     {
         _date = new ()

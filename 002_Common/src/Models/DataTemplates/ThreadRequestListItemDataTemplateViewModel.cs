@@ -21,6 +21,7 @@ namespace Common.Models.DataTemplates {
 
         private const string CheckboxIcon = "ico_check_x_white.png";
         private const string CheckboxIconActive = "ico_check_x_blue.png";
+        private const double Ratio = 1.4;
 
         private readonly AppImage _photo;
         private readonly AppImage _photoPlaceholder;
@@ -43,6 +44,59 @@ namespace Common.Models.DataTemplates {
 
         private readonly Action<ThreadListItem> _checkboxTapped;
         private readonly Action<MemberListItem> _titleTapped;
+        #endregion
+
+        #region Constructor
+        /// <summary>
+        /// The photo over its placeholder fills the row, the tags sit on top and the footer frame
+        /// with the checkbox below them; photoLoaded runs each time a photo has loaded.
+        /// </summary>
+        public ThreadRequestListItemDataTemplateViewModel(Size screenSize, int size, Action<ThreadListItem> checkboxTapped, Action photoLoaded)
+            : base(StyleKit.ContentBackgroundColor, screenSize, size, Ratio) {
+            _checkboxTapped = checkboxTapped;
+
+            _photo = new AppImage { BackgroundColor = Color.Transparent, Aspect = Aspect.AspectFill, IsOpaque = true };
+            _photoPlaceholder = new AppImage { BackgroundColor = StyleKit.NavigationBackgroundColor, Aspect = Aspect.AspectFill, IsOpaque = true };
+            _photo.Success += (sender, args) => photoLoaded?.Invoke();
+
+            _headerLeftLabel = new Label { Style = SubLabelStyle, FontAttributes = FontAttributes.Bold };
+            _headerRightLabel = new Label { Style = SubLabelStyle, FontAttributes = FontAttributes.Bold };
+            _headerRightCheckImage = new AppImage { WidthRequest = 12, HeightRequest = 12, Source = "ico_check_white.png", IsVisible = false };
+            _headerLeft = new Frame { HasShadow = false, CornerRadius = 5, Padding = new Thickness(5, 2), HorizontalOptions = LayoutOptions.Start, IsVisible = false };
+            _headerRight = new Frame { HasShadow = false, CornerRadius = 5, Padding = new Thickness(5, 2), HorizontalOptions = LayoutOptions.EndAndExpand, IsVisible = false };
+
+            _verificationIndicator = new AppImage { WidthRequest = 14, HeightRequest = 14, Source = "ico_verify.png", VerticalOptions = LayoutOptions.Center, IsVisible = false };
+            _footerStatusIndicator = new Ellipse { WidthRequest = 8, HeightRequest = 8, VerticalOptions = LayoutOptions.Center, IsVisible = false };
+            _footerTitleLayout = new StackLayout();
+            _footer = new StackLayout { Spacing = 0 };
+            _footerRight = new StackLayout { VerticalOptions = LayoutOptions.Center };
+            _footerTextTitleLabel = new Label { Style = LabelStyle, TextColor = Color.White, FontAttributes = FontAttributes.Bold, LineBreakMode = LineBreakMode.TailTruncation };
+            _footerTextSubtitleLabel = new Label { Style = SubLabelStyle, TextColor = Color.White, LineBreakMode = LineBreakMode.TailTruncation };
+            _footerTextDate = new StackLayout();
+            _footerTextDateLabel = new Label { Style = SubLabelStyle, TextColor = Color.White, LineBreakMode = LineBreakMode.TailTruncation };
+            _footerTextLabel = new Label { Style = SubLabelStyle, TextColor = Color.White, LineBreakMode = LineBreakMode.TailTruncation };
+
+            _layout = new Grid {
+                RowSpacing = 0,
+                WidthRequest = CalculatedWidth,
+                HeightRequest = CalculatedHeight,
+                RowDefinitions = {
+                    new RowDefinition { Height = GridLength.Auto },
+                    new RowDefinition { Height = new GridLength(1, GridUnitType.Star) }
+                }
+            };
+            _layout.Children.Add(_photoPlaceholder, 0, 0);
+            _layout.Children.Add(_photo, 0, 0);
+            Grid.SetRowSpan(_photoPlaceholder, 2);
+            Grid.SetRowSpan(_photo, 2);
+
+            var header = _Header();
+            header.Padding = 5;
+            _layout.Children.Add(header, 0, 0);
+            _layout.Children.Add(_Footer(), 0, 1);
+
+            Children.Add(Rounded(_layout));
+        }
         #endregion
 
         #region Methods

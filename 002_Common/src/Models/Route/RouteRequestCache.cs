@@ -16,12 +16,12 @@ namespace Common.Models.Route
         public static readonly TimeSpan LongCacheValidity = new TimeSpan(1, 0, 0, 0);
 
         /// <summary>
-        /// Expires always has a value when created here, even though the property type allows null.
+        /// Expires is null when no lifetime is given; the database cache then skips the request.
         /// </summary>
-        public RouteRequestCache(RouterRequestCacheKey key, TimeSpan expires, long? pk = null)
+        public RouteRequestCache(RouterRequestCacheKey key, TimeSpan? expires = null, long? id = null)
         {
             Key = key;
-            PrimaryKey = pk;
+            PrimaryKey = id;
             Expires = expires;
         }
 

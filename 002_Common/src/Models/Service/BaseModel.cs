@@ -15,10 +15,15 @@ namespace Common.Models.Service
         #region Get
         private static readonly ConcurrentDictionary<string, SemaphoreSlim> SemaphoreSlimLocker = new ConcurrentDictionary<string, SemaphoreSlim>();
 
+        /// <summary>
+        /// Get hands GetAsync no RouteRequestCache, so the reply always comes from the server;
+        /// readFromCache: false lets a caller state that it needs a fresh reply.
+        /// </summary>
         protected static async Task<T> Get<T>(
             string url,
             bool deserialize = true,
-            CancellationToken token = default
+            CancellationToken token = default,
+            bool readFromCache = true
         )
             where T : class
         {

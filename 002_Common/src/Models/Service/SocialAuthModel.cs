@@ -16,7 +16,7 @@ namespace Common.Models.Service
             await _AuthAsync(Apple, callback);
         public static async Task<string> FacebookTokenAsync(Action<string> callback) =>
             await _AuthAsync(Facebook, callback);
-        public static async Task<string> GoogleTokenAsync(Action<string> callback) =>
+        public static async Task<string> GoogleTokenAsync(Action<string> callback = null) =>
             await _AuthAsync(Google, callback);
 
         /// <summary>

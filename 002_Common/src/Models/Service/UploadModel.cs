@@ -65,7 +65,7 @@ namespace Common.Models.Service
         /// Same flow as the byte-array overload, except that a null stream is reported and returns
         /// null.
         /// </summary>
-        public static async Task<GenericContainer<AlbumUploadResult>> AlbumUpload(long id, System.IO.Stream stream, bool justCreated) {
+        public static async Task<GenericContainer<AlbumUploadResult>> AlbumUpload(long id, System.IO.Stream stream, bool justCreated = false) {
             Reports.Assert(stream != null, typeof(UploadModel), "AlbumUpload", "stream == null");
             if (stream == null)
                 return null;

@@ -14,7 +14,7 @@ namespace Common.Models.Views
         public AlertView(string text, string button = null, EventHandler buttonHandler = null,
             Color? backgroundColor = null, Color? textColor = null,
             Color? buttonBackgroundColor = null, Color? buttonTextColor = null, Thickness? margin = null,
-            bool horizontal = false)
+            bool horizontal = false, Thickness? padding = null)
         {
             if (!margin.HasValue)
             {
@@ -24,7 +24,7 @@ namespace Common.Models.Views
             textColor ??= ColorPalette.Red.Text;
 
             Label label;
-            Padding = 10;
+            Padding = padding ?? 10;
             Margin = margin.Value;
             HorizontalOptions = LayoutOptions.FillAndExpand;
             BackgroundColor = backgroundColor.Value;

@@ -76,13 +76,13 @@ namespace Common.Models.Views
             
             if (nop != null)
             {
-                nop.Photo = Media.AlbumLockedPayImg(item.Sex, photoType: PhotoType.Profile);
+                nop.Photo = Media.AlbumLockedPayImg(item.Sex, action: Media.ActionProfile);
                 ret.Add(nop);
             }
             
             if (nop2 != null)
             {
-                nop2.Photo = Media.AlbumLockedImg(item.Sex, photoType: PhotoType.Profile);
+                nop2.Photo = Media.AlbumLockedImg(item.Sex, action: Media.ActionProfile);
                 ret.Add(nop2);
             }
             

@@ -44,7 +44,7 @@ namespace Common.Models.Views
         /// Resolves a pack and name pair to its smile image URL and then behaves like the URL
         /// constructor.
         /// </summary>
-        public GifView(long pack, long name, double width, double height, Color bgColor, Action longPressedCallback, Action doubleClickCallback) : this(Media.Smile(pack, name), width, height, bgColor, longPressedCallback, doubleClickCallback)
+        public GifView(long pack, long name, double width, double height, Color bgColor, Action longPressedCallback = null, Action doubleClickCallback = null) : this(Media.Smile(pack, name), width, height, bgColor, longPressedCallback, doubleClickCallback)
         {
         }
 

@@ -9,18 +9,19 @@ namespace Common.Models.Views
     /// </summary>
     public class HorizontalButtonsView : FlexLayout
     {
-        public HorizontalButtonsView(List<Button> list, double fontSize = 30)
+        public HorizontalButtonsView(List<Button> buttons, double fontSize = 30, double bottomMargin = 0)
         {
             // Throws on a null list; an empty list leaves a bare layout with default settings.
-            if (!list.Any())
+            if (!buttons.Any())
             {
                 return;
             }
             
             Direction = FlexDirection.Column;
             Wrap = FlexWrap.Wrap;
+            Margin = new Thickness(0, 0, 0, bottomMargin);
 
-            foreach (var button in list)
+            foreach (var button in buttons)
             {
                 // The fontSize parameter sets the button height, not the text size.
                 button.HeightRequest = fontSize;

@@ -60,16 +60,16 @@ namespace Common.Models.Views
             // with the stronger blur settings only when blur is requested, whatever size the view
             // is.
             var img = Media.IsAbsolute(url?.FixSchema()) ? url.FixSchema() : blur
-                ? Media.Profile(url, sex, width:100, height:100, photoType: PhotoType.Blur, blur: true,
+                ? Media.Profile(url, sex, width:100, height:100, action: Media.ActionBlur, scale: true,
                     blurRadius: 10, blurSigma: 20)
-                : Media.Profile(url, sex, width:100, height:100, photoType: PhotoType.Profile, blur: true);
+                : Media.Profile(url, sex, width:100, height:100, action: Media.ActionProfile, scale: true);
 
             var i = new AppImage
             {
                 Aspect = Aspect.AspectFill, IsOpaque = true,
                 WidthRequest = width, HeightRequest = height,
                 BackgroundColor = StyleKit.NavigationBackgroundColor,
-                LoadingPlaceholder = Media.PlaceholderImg(width,height, ratio: false, crop: false),
+                LoadingPlaceholder = Media.PlaceholderImg(width,height, Media.ActionProfile),
                 Source = img,
             };
 

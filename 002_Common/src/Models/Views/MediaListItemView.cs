@@ -7,7 +7,7 @@ namespace Common.Models.Views
     /// </summary>
     public class MediaListItemView : Grid
     {
-        public MediaListItemView(Label label, string image, double size)
+        public MediaListItemView(Label label, string image, double size = 40)
         {
             HorizontalOptions = LayoutOptions.FillAndExpand;
             // Width is in device units and matches the image request, so a size of 40 gives a

@@ -61,7 +61,7 @@ namespace Common.Models.Views
 
 	        // Absolute URLs are used as they are; relative ones are resolved through Gallery with
 	        // the profile mode. An empty URL gives a null source.
-	        var image = !string.IsNullOrEmpty(url) ? url.FixSchema().IsAbsolute() ? url.FixSchema() : url.Gallery(mode: "profile") : null;
+	        var image = !string.IsNullOrEmpty(url) ? url.FixSchema().IsAbsolute() ? url.FixSchema() : url.Gallery(action: "profile") : null;
 
 	        // Zoom goes through a WebView only on Android; other platforms use the pinch container
 	        // in _View.

@@ -228,7 +228,7 @@ namespace Common.Pages.Account
 							item.Value.IsToggled = isVisible;
 						}
 					}
-				}), isStacked: true, description: Translation.T(desc) + ".");
+				}), description: Translation.T(desc) + ".");
 
 				elements.Add(key, swtch);
 			}
@@ -242,7 +242,7 @@ namespace Common.Pages.Account
 			// Updates the earlier main page on every exit, whether or not anything was saved.
 			Navigation.GetPreviousPage<MainPage>(new Action<MainPage>(async page =>
 			{
-				await page.Update(automatically: true);
+				await page.Update();
 			}));
 
 			base.OnDisappearing();

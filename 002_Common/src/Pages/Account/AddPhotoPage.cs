@@ -47,7 +47,7 @@ namespace Common.Pages.Account
 			{
 				// The main page is opened only from the upload's done callback. Moving it to the
 				// main thread lets navigation run even if the callback comes from another thread.
-				await UploadProfilePicture(onDone: () =>
+				await UploadProfilePicture(uploaded: () =>
 				{
 					ExtendedMainThread.BeginInvokeOnMainThread(new Action(async () =>
 					{

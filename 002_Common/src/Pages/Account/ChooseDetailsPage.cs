@@ -13,28 +13,28 @@ namespace Common.Pages.Account
 		public const string RouterRequestPath = "account/choosedetails";
 
 		public ChooseDetailsPage(RouterNavigation nav = null) : base(
-			uri: Router.Authorized(
+			url: Router.Authorized(
 				Auth.Ident,
 				Router.Url(new RouteRequest(nav, null)),
 				true
 			),
 			title: Translation.T("Daugiau apie mane"),
-			isNavigationEnabled: true,
-			isNavigationAttached: false
+			navigation: null,
+			navbar: true
 		)
 		{
 			_Constructor();
 		}
 
 		public ChooseDetailsPage() : base(
-			uri: Router.Authorized(
+			url: Router.Authorized(
 				Auth.Ident,
 				Router.Url(new RouteRequest(RouterRequestPath, null, null, null, true)),
 				true
 			),
 			title: Translation.T("Daugiau apie mane"),
-			isNavigationEnabled: true,
-			isNavigationAttached: false
+			navigation: null,
+			navbar: true
 		)
 		{
 			_Constructor();
@@ -45,14 +45,14 @@ namespace Common.Pages.Account
 		/// is set.
 		/// </summary>
 		public ChooseDetailsPage(string returnUrl) : base(
-			uri: Router.Authorized(
+			url: Router.Authorized(
 				Auth.Ident,
-				Router.Url(new RouteRequest(RouterRequestPath, new RouteParams().Set("r", returnUrl, cleanup: true), null, null, true)),
+				Router.Url(new RouteRequest(RouterRequestPath, new RouteParams().Set("r", returnUrl, unique: true), null, null, true)),
 				true
 			),
 			title: Translation.T("Daugiau apie mane"),
-			isNavigationEnabled: true,
-			isNavigationAttached: false
+			navigation: null,
+			navbar: true
 		)
 		{
 			_Constructor();

@@ -18,42 +18,42 @@ namespace Common.Pages.Account
 		public const string RouterRequestUserPath = "kaledos/narys/{0}";
 
 		public ChristmasPage(RouterNavigation nav = null) : base(
-			uri: Router.Authorized(
+			url: Router.Authorized(
 				Auth.Ident,
 				Router.Url(new RouteRequest(nav, null)),
 				true
 			),
 			title: Translation.T(PageTitle),
-			isNavigationEnabled: true,
-			isNavigationAttached: false
+			navigation: null,
+			navbar: true
 		)
 		{
 			_Constructor();
 		}
 
 		public ChristmasPage(long userId) : base(
-			uri: Router.Authorized(
+			url: Router.Authorized(
 				Auth.Ident,
 				Router.Url(new RouteRequest(string.Format(RouterRequestUserPath, userId))),
 				true
 			),
 			title: Translation.T(PageTitle),
-			isNavigationEnabled: true,
-			isNavigationAttached: false
+			navigation: null,
+			navbar: true
 		)
 		{
 			_Constructor();
 		}
 
 		public ChristmasPage() : base(
-			uri: Router.Authorized(
+			url: Router.Authorized(
 				Auth.Ident,
 				Router.Url(new RouteRequest(RouterRequestPath)),
 				true
 			),
 			title: Translation.T(PageTitle),
-			isNavigationEnabled: true,
-			isNavigationAttached: false
+			navigation: null,
+			navbar: true
 		)
 		{
 			_Constructor();

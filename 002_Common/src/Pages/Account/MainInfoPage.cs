@@ -115,7 +115,7 @@ namespace Common.Pages.Account
                 Orientation = StackOrientation.Horizontal,
             };
 
-            var
+            Picker
                 year = AppForm.Picker(birthday, Translation.T("Gimimo metai"), data.Year.ToList(),
                     data.Year.ListSelected()),
                 month = AppForm.Picker(birthday, Translation.T("Mėnesis"), data.Month.ToList(),
@@ -149,7 +149,7 @@ namespace Common.Pages.Account
                      }
                  });
 
-            var
+            Picker
                 relationship = AppForm.Picker(layout, Translation.T("Šeimyninė padėtis"),
                     data.Relationship.ToList(),
                     data.Relationship.ListSelected()),

@@ -116,7 +116,7 @@ namespace Common.Pages.Account
                 },
                 null,
                 Translation.T("Įvesk pomėgį"),
-                fontColor:
+                textColor:
                     PropertyStorage.IsDarkModeEnabled
                         ? ColorPalette.Grey600.Background
                         : ColorPalette.White.Background));

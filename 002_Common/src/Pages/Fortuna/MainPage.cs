@@ -14,10 +14,9 @@ namespace Common.Pages.Fortuna
         private static readonly string PageTitle = "Fortūna";
 
         /// <summary>
-        /// The router constructor passes active and autoFit as true. The parameterless one leaves
-        /// them at their defaults and passes an extra true in the RouteRequest.
+        /// The parameterless constructor passes an extra true (secured) in the RouteRequest.
         /// </summary>
-        public MainPage(RouterNavigation nav = null) : base(Router.Authorized(Auth.Ident, Router.Url(new RouteRequest(nav))), Translation.T(PageTitle), active: true, autoFit: true)
+        public MainPage(RouterNavigation nav = null) : base(Router.Authorized(Auth.Ident, Router.Url(new RouteRequest(nav))), Translation.T(PageTitle))
         {
             this._Constructor();
         }

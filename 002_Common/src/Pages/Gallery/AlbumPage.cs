@@ -61,12 +61,12 @@ namespace Common.Pages.Gallery
             bool isMe = false,
             TabbedPage? parent = null
         ) : base(
-            request: new RouteRequest(
-                url: "gallery/album",
-                parameters: new RouteParams().Set("id", item.Id),
+            req: new RouteRequest(
+                path: "gallery/album",
+                param: new RouteParams().Set("id", item.Id),
                 cache: new RouteRequestCache(RouterRequestCacheKey.GalleryProfileAlbum, RouteRequestCache.ShortCacheValidity, id: item.Id)
             ),
-            optionsImageName: "ico_vote_white.png",
+            cellIcon: "ico_vote_white.png",
             isMe: isMe
         )
         {
@@ -88,12 +88,12 @@ namespace Common.Pages.Gallery
             string? title = null,
             bool justCreated = false
         ) : base(
-            request: new RouteRequest(
-                url: "gallery/album",
-                parameters: new RouteParams().Set("id", id),
+            req: new RouteRequest(
+                path: "gallery/album",
+                param: new RouteParams().Set("id", id),
                 cache: new RouteRequestCache(RouterRequestCacheKey.GalleryProfileAlbum, RouteRequestCache.ShortCacheValidity, id: id)
             ),
-            optionsImageName: "ico_vote_white.png",
+            cellIcon: "ico_vote_white.png",
             isMe: isMe
         )
         {
@@ -246,7 +246,7 @@ namespace Common.Pages.Gallery
                                 PropertyStorage.SetShouldReloadPage(typeof(MyPage));
                                 Messaging.SetAccountPageReload();
                                 await DropCache();
-                                await Update(reload: true);
+                                await Update(force: true);
                             }
                             catch (Exception exception)
                             {
@@ -304,15 +304,15 @@ namespace Common.Pages.Gallery
             if (_listRequest != null && _list != null && (_item == null || long.TryParse(Auth.Id, out var myId) == false || _item.UserId != myId))
             {
                 return new HorizontalScrollView(
-                    request: _listRequest,
-                    paginator: _list,
-                    paginatorCallback: callback =>
+                    req: _listRequest,
+                    data: _list,
+                    callbackAction: callback =>
                     {
                         // Keeps the latest page of the strip's paginator, so selection and the
                         // "just created" checks read the list as it is now loaded.
                         _list = callback;
                     },
-                    paginatorSelectedCallback: async (sender, id) =>
+                    tapAction: async (sender, id) =>
                     {
                         PreloaderPage();
 
@@ -342,7 +342,7 @@ namespace Common.Pages.Gallery
                         ))
                         {
                             UpdateRouteRequestParams(new RouteParams().Set("id", id));
-                            await Update(reload: true);
+                            await Update(force: true);
                         }
                         else if (_item.Type == AlbumPermissionType.NeedPermission)
                         {
@@ -370,7 +370,7 @@ namespace Common.Pages.Gallery
 
                                 await DropCache(_item.UserId);
 
-                                await Update(reload: false);
+                                await Update(force: false);
 
                                 // Runs the normal tap handling for the album just paid for. That
                                 // handling does nothing unless the item carries an AlbumId and the
@@ -387,12 +387,12 @@ namespace Common.Pages.Gallery
                             await Notify(Translation.T("Tu jau prašei leidimo peržiūrėti šį albumą. Pakartotinį prašymą galėsi išsiųsti po 24 val."), Title);
                         }
                     },
-                    errorCallback: async () =>
+                    tapActionCenter: async () =>
                     {
                         // If the strip fails to load, the whole page is closed.
                         await Navigation.PopAsync(animated: true);
                     },
-                    selectedItemId: _item?.Id
+                    selected: _item?.Id
                 );
             }
 
@@ -440,7 +440,7 @@ namespace Common.Pages.Gallery
                             // have changed through the strip selection.
                             var set = await GalleryModel.SetAlbumCover(obj.Id, _item!.Id);
                             await Notify(set, Title);
-                            await Update(reload: false);
+                            await Update(force: false);
                         }
                         else if (action == _actionSheetDelete)
                         {
@@ -460,7 +460,7 @@ namespace Common.Pages.Gallery
                             // Only this album's cache entries are dropped after a delete, unlike
                             // uploads, which clear all of them.
                             await DropCache(_item.Id);
-                            await Update(reload: false);
+                            await Update(force: false);
                         }
                     }
             ));

@@ -101,7 +101,7 @@ namespace Common.Pages.Gallery
                         Router.ResetFilter(FilterPrefix());
                         Router.SetFilter(FilterPrefix(), param);
 
-                        await Update(filterChanged: true, dropCache: true);
+                        await Update(force: true, clearData: true);
                     }, reportsType: t, reportsText: "Išjungti filtrą")
                 }
             };

@@ -265,7 +265,7 @@ namespace Common.Pages.Gallery
 			
 			// The notify wrapper receives the callback type so it can react to how the content was
 			// loaded.
-			ContentView create4 = new NotifyLayoutView(this, create3, null, null, type);
+			View create4 = new NotifyLayoutView(this, create3, null, null, type);
 
 			if (Settings.IsDebugLogEnabled)
 			{

@@ -44,7 +44,7 @@ namespace Common.Pages.Gallery
 				async () =>
 				{
 					Helpers.Reports.Click(GetType(), "Profilis");
-					await Navigation.PushAsync(new ProfilePage(item));
+					await Navigation.PushAsync(new Members.ProfilePage(item));
 				}));
 		}
 
@@ -105,7 +105,7 @@ namespace Common.Pages.Gallery
 				return;
 			}
 
-			ContentView photoView = new PhotoView(_Photo(data.Item.Photo), null, _Line(data.Item));
+			View photoView = new PhotoView(_Photo(data.Item.Photo), null, _Line(data.Item));
 
 			BackgroundColor = ColorPalette.Black.Background;
 

@@ -129,14 +129,14 @@ namespace Common.Pages.Gallery
             int currentIndex = Children.IndexOf(CurrentPage);
             if (currentIndex == -1)
                 return;
-            Page pageLeft = Children.ElementAtOrDefault(currentIndex - 1);
+            ContentPage pageLeft = Children.ElementAtOrDefault(currentIndex - 1);
             if (pageLeft != null)
             {
                 CurrentPage = pageLeft;
                 return;
             }
 
-            Page pageRight = Children.LastOrDefault();
+            ContentPage pageRight = Children.LastOrDefault();
             if (pageRight != null)
                 CurrentPage = pageRight;
         }
@@ -149,14 +149,14 @@ namespace Common.Pages.Gallery
             int currentIndex = Children.IndexOf(CurrentPage);
             if (currentIndex == -1)
                 return;
-            Page pageRight = Children.ElementAtOrDefault(currentIndex + 1);
+            ContentPage pageRight = Children.ElementAtOrDefault(currentIndex + 1);
             if (pageRight != null)
             {
                 CurrentPage = pageRight;
                 return;
             }
 
-            Page pageLeft = Children.FirstOrDefault();
+            ContentPage pageLeft = Children.FirstOrDefault();
             if (pageLeft != null)
                 CurrentPage = pageLeft;
         }

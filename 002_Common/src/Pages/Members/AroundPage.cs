@@ -98,7 +98,7 @@ namespace Common.Pages.Members
                         await Notify(Translation.T("Nepavyko nustatyti tavo vietos"), Title);
                         return;
                     }
-                    await Update(invalidate: true, refreshViews: true);
+                    await Update(force: true, clearData: true);
                 });
             }), null, FontAttributes.None, "ButtonPrimary", GetType(), "Nustatyti buvimo vietą", 1000));
             // The button that opens system settings is added only on platforms that support

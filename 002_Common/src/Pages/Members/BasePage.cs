@@ -152,7 +152,7 @@ public class BasePage : GenericBaseGridListPage<MemberListItem, MemberListPagina
 
                     await DropCache();
 
-                    await Update(silent: false, scrollToTop: true);
+                    await Update(force: false, clearData: true);
                 }));
         }
 
@@ -450,7 +450,7 @@ public class BasePage : GenericBaseGridListPage<MemberListItem, MemberListPagina
             await AccountModel.ToggleBlock(info.Id, BLockReason.Other, null);
             await DropCache(info.Id);
 
-            await Update(silent: false, scrollToTop: true);
+            await Update(force: false, clearData: true);
         }
         else if (threadIdResponse.HasValue)
         {
@@ -460,7 +460,7 @@ public class BasePage : GenericBaseGridListPage<MemberListItem, MemberListPagina
                 info.Id, threadIdResponse.Value, info.IsBlocked, threadIdResponse.Value > 0, async nextThreadId =>
                 {
                     await DropCache(info.Id);
-                    await Update(silent: false, scrollToTop: true);
+                    await Update(force: false, clearData: true);
 
                     // If the page beneath this one is a message thread, the app returns to the
                     // root so the thread with the blocked member stays closed.

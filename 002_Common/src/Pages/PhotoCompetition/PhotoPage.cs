@@ -95,8 +95,8 @@ namespace Common.Pages.PhotoCompetition
 
             // The photo view takes 0.9 of the width and is reduced by 0.1 in height, leaving room
             // for the overlaid actions and profile.
-            var photoView = new PhotoView(_Photo(data.Photo), null, _Line(data), widthRequestFactor: 0.9,
-                heightRequestMinus: 0.1);
+            var photoView = new PhotoView(_Photo(data.Photo), null, _Line(data), height1: 0.9,
+                height2: 0.1);
 
             if (list != null && list.Any())
             {

@@ -23,7 +23,7 @@ namespace Common.Pages.Stats
             _Constructor();
         }
 
-        public CommentsPage() : base(new RouteRequest(RouterRequestPath, requestCache: RequestCache))
+        public CommentsPage() : base(new RouteRequest(RouterRequestPath, cache: RequestCache))
         {
             _Constructor();
         }

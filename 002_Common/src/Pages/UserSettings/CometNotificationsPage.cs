@@ -111,7 +111,7 @@ namespace Common.Pages.UserSettings
 							await Notify(result, Title);
 							// Reloading without the cache shows the values the service really
 							// stored, not the toggles as left.
-							await Update(useCache: false);
+							await Update(force: true);
 						}
 				)
 			);

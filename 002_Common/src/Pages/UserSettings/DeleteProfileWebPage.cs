@@ -12,10 +12,7 @@ namespace Common.Pages.UserSettings
 	class DeleteProfileWebPage : WebPage
 	{
 		public DeleteProfileWebPage() : base(
-			url: Router.Authorized(Auth.Ident, Router.Url(new RouteRequest("usersettings/hideprofile", new RouteParams(), null, null, true)), true),
-			htmlData: null,
-			subscription: null,
-			showWebPageInformation: true
+			url: Router.Authorized(Auth.Ident, Router.Url(new RouteRequest("usersettings/hideprofile", new RouteParams(), null, null, true)), true)
 		)
 		{
 			// The report title differs from the shown title; Reports.Page is sent the literal

@@ -99,7 +99,7 @@ namespace Common.Pages.UserSettings
 							await Notify(result, Title);
 							// After saving, the page reloads without the cache, so the picker
 							// shows the stored choice. A null result skips this step.
-							await Update(useCache: false);
+							await Update(force: true);
 						}
 				)
 			);

@@ -172,7 +172,7 @@ namespace Common.Models.Views.Popup
         /// The reason trees are instance fields, so setting the title or IsSelected here touches
         /// only this popup's own copy.
         /// </summary>
-        public BlockMemberPopup(INavigation navigation, BlockMemberPopupType type, long id, long threadId, bool isBlocked, bool isAnswered, OnBlock onBlock)
+        public BlockMemberPopup(INavigation navigation, BlockMemberPopupType type, long id, long threadId = 0, bool isBlocked = false, bool isAnswered = false, OnBlock onBlock = null)
             : base(navigation)
         {
             CreateElements();

@@ -30,6 +30,32 @@ namespace Common.Models.Views.Popup
             _navigation = navigation;
         }
 
+        /// <summary>
+        /// Three equal columns 15 apart, which is the 30 of spacing UpdateContent takes off the
+        /// width; the previews are added once the width is known.
+        /// </summary>
+        private NewCardsPopup(INavigation navigation) : base(navigation)
+        {
+            _layout = new Grid
+            {
+                ColumnSpacing = 15,
+                RowSpacing = 0,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) }
+                },
+                RowDefinitions =
+                {
+                    new RowDefinition { Height = GridLength.Auto }
+                }
+            };
+
+            AddContent(_layout);
+        }
+
         protected override void OnSizeAllocated(double width, double height)
         {
             base.OnSizeAllocated(width, height);

@@ -15,7 +15,7 @@ namespace Common.Models.Views.Thread
         {
             UpdateLayout(isMe, quoted, system, padding, margin);
         }
-        public void UpdateLayout(bool isMe, bool quoted, bool system = false, double padding = 12, double? margin = null)
+        public void UpdateLayout(bool isMe, bool quoted = false, bool system = false, double padding = 12, double? margin = null)
         {
             // Fields are set before the colour lookup because CellBackgroundColor reads _padding
             // and _system.

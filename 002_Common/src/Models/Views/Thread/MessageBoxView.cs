@@ -170,7 +170,7 @@ namespace Common.Models.Views.Thread {
             return TextBox(item, isMe, quoted, longPressedCallback, doubleClickCallback);
         }
 
-        public static Frame TextBox(string text, bool isMe, bool quoted, Action longPressedCallback, Action doubleClickCallback, bool yellow = false) {
+        public static Frame TextBox(string text, bool isMe, bool quoted = false, Action longPressedCallback = null, Action doubleClickCallback = null, bool yellow = false) {
             return new ThreadListTextBoxView(text, isMe, quoted, longPressedCallback, doubleClickCallback, yellow);
         }
 
@@ -304,13 +304,13 @@ namespace Common.Models.Views.Thread {
             return new ThreadListAttachmentTypeAdView(item, isMe, false, longPressedCallback, doubleClickCallback);
         }
 
-        public static Frame AttachmentTypeSticker(SmileEmotionItem item, bool isMe, Action longPressedCallback,
-            Action doubleClickCallback) {
+        public static Frame AttachmentTypeSticker(SmileEmotionItem item, bool isMe, Action longPressedCallback = null,
+            Action doubleClickCallback = null) {
             // The picker overload always builds an unquoted sticker at full scale.
             return new ThreadListAttachmentTypeStickerView(item.Pack, item.Name, isMe, false, longPressedCallback, doubleClickCallback);
         }
 
-        public static Frame AttachmentTypeGiphy(string url, bool isMe, bool quoted, Action longPressCallback, Action doubleClickCallback) {
+        public static Frame AttachmentTypeGiphy(string url, bool isMe, bool quoted = false, Action longPressCallback = null, Action doubleClickCallback = null) {
             return new ThreadListAttachmentTypeGiphyView(url, isMe, quoted, longPressCallback, doubleClickCallback,
                 quoted ? QuotedRatio : 1);
         }

@@ -13,6 +13,32 @@ namespace Common.Models.Views.Thread
     /// </summary>
     internal class ThreadListAttachmentTypeLinkView : BaseThreadListView
     {
+        /// <summary>
+        /// The attachment is a NewsfeedAttachmentTypeLink; a tap opens the link in a web page.
+        /// </summary>
+        public ThreadListAttachmentTypeLinkView(ThreadListItem item, bool isMe, bool quoted, Action longPressedCallback, Action doubleClickCallback) : base(isMe, quoted)
+        {
+            Reports.Assert(item != null, typeof(ThreadListAttachmentTypeLinkView), nameof(ThreadListAttachmentTypeLinkView), "item == null");
+            if (item == null || string.IsNullOrEmpty(item.Attachment)) return;
+
+            var link = JsonConvert.DeserializeObject<NewsfeedAttachmentTypeLink>(item.Attachment);
+            if (link == null) return;
+
+            if (longPressedCallback != null)
+            {
+                LongPressing += (sender, args) => longPressedCallback.Invoke();
+            }
+
+            if (doubleClickCallback != null)
+            {
+                DoubleTapped += (sender, args) => doubleClickCallback.Invoke();
+            }
+
+            Tapped += async (sender, args) => await Navigation.PushAsync(new WebPage(link.Link, link.Title));
+
+            Content = _TextWithPhoto(link);
+        }
+
         private View _TextWithPhoto(NewsfeedAttachmentTypeLink item)
         {
             var grid = new Grid {RowSpacing = 0};
@@ -29,7 +55,7 @@ namespace Common.Models.Views.Thread
                 WidthRequest = 70,
                 Aspect = Aspect.AspectFit,
                 IsOpaque = true,
-                Source = ImageSource.FromUri(new Uri(Media.Gallery(item.Image, size: "profile")))
+                Source = ImageSource.FromUri(new Uri(Media.Gallery(item.Image, action: "profile")))
             };
             grid.Children.Add(image, 0, 0);
 

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using Common.DataModels;
+using Newtonsoft.Json;
 using Common.Models.Locale;
 using Common.Pages.Gallery;
 using Xamarin.Forms;
@@ -13,6 +16,28 @@ namespace Common.Models.Views.Thread
     {
         private const int PhotoSize = 200;
         private const int PhotoSizeSmall = 50;
+
+        /// <summary>
+        /// The attachment is a PhotoAttachmentItem, shown PhotoSize wide (PhotoSizeSmall when
+        /// quoted) behind the warning overlay; once revealed, a tap opens it in the carousel.
+        /// </summary>
+        public ThreadListAttachmentTypeUnsafePhotoView(ThreadListItem item, bool isMe, bool quoted, Action longPressedCallback, Action doubleClickCallback) : base(isMe, quoted)
+        {
+            Reports.Assert(item != null, typeof(ThreadListAttachmentTypeUnsafePhotoView), nameof(ThreadListAttachmentTypeUnsafePhotoView), "item == null");
+            if (item == null || string.IsNullOrEmpty(item.Attachment)) return;
+
+            var photo = JsonConvert.DeserializeObject<PhotoAttachmentItem>(item.Attachment);
+            if (photo == null || string.IsNullOrEmpty(photo.Name)) return;
+
+            var width = quoted ? PhotoSizeSmall : PhotoSize;
+            var height = photo.Width > 0 && photo.Height > 0 ? (double) width * photo.Height / photo.Width : width;
+
+            var content = new AlbumPhotoView(photo, new Size(width, height), async obj =>
+                await Navigation.PushAsync(new PhotoCarouselPage(obj, new List<PhotoAttachmentItem> { obj })),
+                longPressedCallback, doubleClickCallback);
+
+            Content = _Overlay(content);
+        }
 
         private View _Overlay(View content)
         {
