@@ -50,6 +50,9 @@ namespace Host
             _ = Xamarin.Essentials.MainThread.IsMainThread;
             FormsPlatform.Init(Loop, DataFolder);
             _dialogs = new Dialogs();
+            // Toasts and snackbars are the phone's: it shows them as a line.
+            MessagingCenter.Subscribe<VisualElement, string>(this, Xamarin.CommunityToolkit.Extensions.ViewExtensions.ToastMessage, (_, text) => Console.WriteLine("TOAST " + text));
+            MessagingCenter.Subscribe<VisualElement, string>(this, Xamarin.CommunityToolkit.Extensions.ViewExtensions.SnackBarMessage, (_, text) => Console.WriteLine("SNACKBAR " + text));
         }
 
         public Screen Screen => _screen;

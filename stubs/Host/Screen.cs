@@ -289,29 +289,43 @@ namespace Host
             if (itemsView is StructuredItemsView structured && structured.Header is View header)
                 _Walk(header);
             var selectable = itemsView is SelectableItemsView s && s.SelectionMode != SelectionMode.None;
-            foreach (var item in itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>())
+            var grouped = itemsView is GroupableItemsView g && g.IsGrouped;
+            foreach (var entry in itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>())
             {
-                var selected = itemsView is SelectableItemsView sv &&
-                               (Equals(sv.SelectedItem, item) || (sv.SelectedItems?.Contains(item) ?? false));
-                _Add("item" + (selected ? " (selected)" : ""), selectable ? '*' : ' ', new ItemsRow { View = itemsView, Item = item });
-                _indent++;
-                _Walk(_ItemView(itemsView, item));
-                _indent--;
+                if (!grouped)
+                {
+                    _Item(itemsView, entry, selectable);
+                    continue;
+                }
+                // A group: its header (GroupHeaderTemplate), then its items.
+                _Walk(_ItemView(itemsView, entry, ((GroupableItemsView)itemsView).GroupHeaderTemplate));
+                foreach (var item in ((System.Collections.IEnumerable)entry).Cast<object>())
+                    _Item(itemsView, item, selectable);
             }
             if (itemsView is StructuredItemsView structuredFooter && structuredFooter.Footer is View footer)
                 _Walk(footer);
         }
 
+        private void _Item(ItemsView itemsView, object item, bool selectable)
+        {
+            var selected = itemsView is SelectableItemsView sv &&
+                           (Equals(sv.SelectedItem, item) || (sv.SelectedItems?.Contains(item) ?? false));
+            _Add("item" + (selected ? " (selected)" : ""), selectable ? '*' : ' ', new ItemsRow { View = itemsView, Item = item });
+            _indent++;
+            _Walk(_ItemView(itemsView, item));
+            _indent--;
+        }
+
         /// <summary>
         /// The item's view from the ItemTemplate, made once for each item as a renderer would.
         /// </summary>
-        private View _ItemView(ItemsView itemsView, object item)
+        private View _ItemView(ItemsView itemsView, object item, DataTemplate template = null)
         {
             var views = _itemViews.GetOrCreateValue(itemsView);
             var key = item ?? itemsView;
             if (views.TryGetValue(key, out var view))
                 return view;
-            var template = itemsView.ItemTemplate;
+            template ??= itemsView.ItemTemplate;
             if (template is DataTemplateSelector selector)
                 template = selector.SelectTemplate(item, itemsView);
             view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };

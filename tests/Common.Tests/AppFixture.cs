@@ -1,0 +1,186 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using Common.Helpers;
+using Host;
+using Host.Services;
+using Microsoft.AspNetCore.Builder;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Common.Tests
+{
+    /// <summary>
+    /// Xamarin.Forms' platform and App.Instance are once per process: every test of the app runs
+    /// in this collection, one at a time and apart from the other collections.
+    /// </summary>
+    [CollectionDefinition("App", DisableParallelization = true)]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+
+    /// <summary>
+    /// The app as the host joins it: the server stand-in started in-process on a free port, a
+    /// Phone on a thread of its own (the main loop), the head's services, then App.Instance and
+    /// its start. Tests drive it through the Phone's touches and read the screen's text.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        private readonly Thread _thread;
+        private volatile bool _stopped;
+
+        public WebApplication Server { get; }
+
+        public string ServerUrl { get; }
+
+        public Phone Phone { get; private set; }
+
+        public AppFixture()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            ServerUrl = "http://127.0.0.1:" + port;
+            Server = global::Server.Program.Build(new[] { "--urls", ServerUrl });
+            Server.StartAsync().GetAwaiter().GetResult();
+
+            Environment.SetEnvironmentVariable(StringHelpers.ServerUrlVariable, ServerUrl);
+            Environment.SetEnvironmentVariable(Phone.DataFolderVariable, Path.Combine(Path.GetTempPath(), "common-app-tests-" + Guid.NewGuid().ToString("N")));
+
+            using var ready = new ManualResetEventSlim();
+            _thread = new Thread(() =>
+            {
+                Phone = new Phone();
+                HeadServices.Register();
+                ready.Set();
+                while (!_stopped)
+                    Phone.Loop.RunOnce(20);
+            }) { IsBackground = true, Name = "main" };
+            _thread.Start();
+            ready.Wait();
+
+            // Program.Main's loader: MainActivity's LoadApplication(App.Instance).
+            var load = typeof(Program).GetMethod("_LoadApplication", BindingFlags.NonPublic | BindingFlags.Static);
+            Run(() =>
+            {
+                Phone.Start(() => (Application)load.Invoke(null, null));
+                Phone.Settle();
+            });
+        }
+
+        /// <summary>
+        /// Runs the action on the main thread and waits for it; its exception comes back here.
+        /// </summary>
+        public T Run<T>(Func<T> action)
+        {
+            T result = default;
+            ExceptionDispatchInfo error = null;
+            using var done = new ManualResetEventSlim();
+            Phone.Loop.Post(_ =>
+            {
+                try { result = action(); }
+                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                finally { done.Set(); }
+            }, null);
+            if (!done.Wait(TimeSpan.FromSeconds(60)))
+                throw new TimeoutException("the main loop did not finish the action");
+            error?.Throw();
+            return result;
+        }
+
+        public void Run(Action action) => Run(() => { action(); return 0; });
+
+        /// <summary>
+        /// The screen as the host prints it.
+        /// </summary>
+        public string Show() => Run(() =>
+        {
+            var text = new StringWriter();
+            Phone.Screen.Print(text, Phone.Dialogs);
+            return text.ToString();
+        });
+
+        /// <summary>
+        /// Runs the main loop until the screen shows the text; the screen then.
+        /// </summary>
+        public string WaitFor(string text, int timeoutMs = 10000)
+        {
+            var clock = Stopwatch.StartNew();
+            string screen;
+            while (!(screen = Show()).Contains(text))
+            {
+                if (clock.ElapsedMilliseconds > timeoutMs)
+                    throw new Xunit.Sdk.XunitException($"the screen did not show {text}:\n{screen}");
+                Run(() => Phone.Settle(100));
+            }
+            return screen;
+        }
+
+        /// <summary>
+        /// Taps the first line of the screen that has the text, then lets the app settle.
+        /// </summary>
+        public string Tap(string text) => _Act(text, target => Phone.Tap(target));
+
+        public string Type(string text, string value) => _Act(text, target => Phone.Type(target, value));
+
+        public string Answer(string text) => Run(() =>
+        {
+            Assert.True(Phone.Dialogs.Answer(text), "no dialog to answer " + text);
+            Phone.Settle();
+            return Show();
+        });
+
+        private string _Act(string text, Action<object> act) => Run(() =>
+        {
+            var screen = Show();
+            var line = screen.Split('\n').FirstOrDefault(x => x.Contains(text));
+            Assert.True(line != null, $"no line with {text}:\n{screen}");
+            act(Phone.Screen.Target(int.Parse(line.Substring(0, 3).Trim())));
+            Phone.Settle();
+            return Show();
+        });
+
+        /// <summary>
+        /// Nobody signed in, the WelcomePage on screen: the precondition of the guest jobs.
+        /// </summary>
+        public string SignedOut()
+        {
+            Run(() =>
+            {
+                Models.Auth.Reset();
+                App.Instance.DisplayAuthPage();
+                Phone.Settle();
+            });
+            return WaitFor("== WelcomePage");
+        }
+
+        /// <summary>
+        /// Signs in from the WelcomePage with the login form, as the user does; the MainPage then.
+        /// </summary>
+        public string SignedIn(string email, string password)
+        {
+            SignedOut();
+            Tap("button \"Prisijungti\"");
+            Type("entry \"El. paštas\"", email);
+            Type("entry \"Slaptažodis\"", password);
+            Tap("button \"Prisijungti\"");
+            return WaitFor("== MainPage");
+        }
+
+        public void Dispose()
+        {
+            _stopped = true;
+            _thread.Join(5000);
+            Server.StopAsync().GetAwaiter().GetResult();
+            Environment.SetEnvironmentVariable(StringHelpers.ServerUrlVariable, null);
+        }
+    }
+}
