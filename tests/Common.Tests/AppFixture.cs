@@ -81,6 +81,9 @@ namespace Common.Tests
         /// </summary>
         public T Run<T>(Func<T> action)
         {
+            if (Phone.Loop.IsMainThread)
+                return action();
+
             T result = default;
             ExceptionDispatchInfo error = null;
             using var done = new ManualResetEventSlim();

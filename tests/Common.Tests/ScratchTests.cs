@@ -22,6 +22,7 @@ namespace Common.Tests
             log.WriteLine(_app.Tap("button \"Prisijungti\""));
             _app.Run(() => _app.Phone.Settle(2000));
             log.WriteLine(_app.Show());
+            log.WriteLine(_app.Run(() => { var p = (Xamarin.Forms.ContentPage)Host.Screen.TopPage(); var inner = ((Xamarin.Forms.StackLayout)((Xamarin.Forms.StackLayout)p.Content).Children[0]).Children[0]; return inner.GetType().FullName + " " + System.Environment.StackTrace; }));
             File.WriteAllText("/tmp/apptests/explore.txt", log.ToString());
         }
     }
