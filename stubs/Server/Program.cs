@@ -82,6 +82,7 @@ namespace Server
             app.MapGet("/account/logout", _Logout);
             app.MapGet("/account/setlocale", _SetLocale);
             app.MapGet("/account/isvip", _IsVip);
+            app.MapGet("/account/index", _Account);
             app.MapGet("/account/setinvisiblebrowse", (HttpContext context) => _VipSetting(context, (me, value) => me.InvisibleBrowse = value));
             app.MapGet("/account/setinvisibleonlinestatus", (HttpContext context) => _VipSetting(context, (me, value) => me.InvisibleOnlineStatus = value));
             app.MapGet("/installation/token", _InstallationToken);
@@ -106,6 +107,7 @@ namespace Server
             app.MapGet("/questiongameplus/mainv2", _QuestionGameMain);
 
             app.MapGet("/messages/indexv2", _Threads);
+            app.MapGet("/messages/newestthreadid", _NewestThreadId);
 
             // ---- Image host ----
             app.MapGet("/{**path}", _Image);
@@ -210,6 +212,51 @@ namespace Server
             }
 
             return _Container(context, me, string.Empty);
+        }
+
+        /// <summary>
+        /// The signed-in member's own profile (MemberItem): photos by position from 1, the album
+        /// photos, place and state; ProfileCompletionStatus 2 (details missing) when incomplete.
+        /// </summary>
+        private static IResult _Account(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            object item;
+            lock (_store.Gate)
+            {
+                item = new
+                {
+                    me.Id,
+                    me.Name,
+                    me.Age,
+                    me.Sex,
+                    me.Photo,
+                    Photos = me.Photos.Select((photo, i) => new { Position = i + 1, Photo = photo }).ToDictionary(x => x.Position.ToString(), x => x.Photo),
+                    GalleryPhotos = _Photos(me).ToList(),
+                    GalleryAlbums = new List<object>(),
+                    Gifts = new List<object>(),
+                    Tags = new List<object>(),
+                    LocationCityId = me.CityId,
+                    LocationCity = me.City,
+                    LocationCountryId = 1,
+                    LocationCountry = "Lietuva",
+                    Status = me.ShownOnline ? 1 : 0,
+                    StatusText = me.ShownOnline ? (me.Sex == 1 ? "Prisijungusi" : "Prisijungęs") : string.Empty,
+                    me.Birthday,
+                    Registered = me.Registered.ToString("yyyy-MM-dd"),
+                    TotalPhotos = me.Photos.Count,
+                    TotalFriends = 0,
+                    IsVipDiamond = me.Vip == "diamond",
+                    IsVipGold = me.Vip == "gold",
+                    IsVipSilver = me.Vip == "silver",
+                    ProfileCompletionStatus = me.ProfileComplete ? 0 : 2
+                };
+            }
+
+            return _Container(context, me, item);
         }
 
         private static IResult _IsVip(HttpContext context)
@@ -475,6 +522,7 @@ namespace Server
             var aroundMe = string.Equals(_Query(context, "requestType"), "AroundMe", StringComparison.OrdinalIgnoreCase);
 
             List<Member> cards;
+            List<Member> newVoters;
             lock (_store.Gate)
             {
                 if (ageFrom > 0 && ageTo >= ageFrom)
@@ -489,6 +537,9 @@ namespace Server
                 }
 
                 var voted = _store.Data.GameVotes.Where(x => x.From == me.Id).Select(x => x.To).ToHashSet();
+                // New cards: members who voted for this one, not voted for back and not seen yet.
+                newVoters = _store.Data.GameVotes.Where(x => x.To == me.Id && x.New && !voted.Contains(x.From))
+                    .OrderByDescending(x => x.Date).Select(x => _store.Find(x.From)).Where(x => x != null).ToList();
                 cards = _Others(me)
                     .Where(x => x.Sex != me.Sex && x.Adult && x.Age >= me.GameAgeFrom && x.Age <= me.GameAgeTo && !voted.Contains(x.Id))
                     .Where(x => !aroundMe || x.CityId == me.CityId)
@@ -516,13 +567,13 @@ namespace Server
                 }),
                 GoingToBeMutual = false,
                 GotDailyFreePoint = false,
-                HasNewCards = cards.Count > 0,
+                HasNewCards = newVoters.Count > 0,
                 IsInterestedInDating = true,
                 HasPhotoWithFace = me.Photos.Count > 0,
                 FreePointsDisabled = true,
                 VotesUntilFreePoint = 0,
                 GotFreePoint = false,
-                TopVotes = new List<KeyValuePair<string, string>>()
+                TopVotes = newVoters.Select(x => new KeyValuePair<string, string>(x.Photo, x.Name)).ToList()
             });
         }
 
@@ -614,14 +665,34 @@ namespace Server
             return _Container(context, me, page);
         }
 
+        /// <summary>
+        /// The id of the member's newest thread, empty when there is none: the chats page
+        /// reloads when it changes.
+        /// </summary>
+        private static IResult _NewestThreadId(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            ThreadSummary newest;
+            lock (_store.Gate)
+            {
+                newest = _ThreadsOf(me).FirstOrDefault();
+            }
+
+            return _Container(context, me, newest == null ? string.Empty : newest.Last.ThreadId.ToString());
+        }
+
         #endregion
 
         #region === Images ===
 
         /// <summary>
         /// Media paths: [/{profile|crop|preview}/{w}x{h} | /blur/{r}/{s}/{w}x{h}] then
-        /// /nuotraukos/dideles[2]/{xx}/{name} (a member's photo) or /images/app/... (the app's
-        /// static images); answered with a blank PNG of that size.
+        /// /nuotraukos/dideles[2]/{xx}/{name} (a member's photo), /galerija/{a}/{b}/{c}/{name} (an
+        /// album photo) or /images/app/... (the app's static images); answered with a blank PNG of
+        /// that size.
         /// </summary>
         private static IResult _Image(HttpContext context, string path)
         {
@@ -643,10 +714,12 @@ namespace Server
                 segments = segments.Skip(skip + 1).ToList();
             }
 
-            if (segments.Count == 4 && segments[0].Equals("nuotraukos", StringComparison.OrdinalIgnoreCase))
+            if (segments.Count == 4 && segments[0].Equals("nuotraukos", StringComparison.OrdinalIgnoreCase)
+                || segments.Count == 5 && segments[0].Equals("galerija", StringComparison.OrdinalIgnoreCase))
             {
-                var name = Path.GetFileNameWithoutExtension(segments[3]);
-                if (!_store.Data.Members.Any(x => x.Photos.Contains(name)))
+                // A gallery photo's name may carry a size prefix before the stored name.
+                var name = Path.GetFileNameWithoutExtension(segments[segments.Count - 1]);
+                if (!_store.Data.Members.Any(x => x.Photos.Any(photo => name.EndsWith(photo, StringComparison.Ordinal))))
                     return _NotFound(context);
             }
             else if (!(segments.Count > 2 && segments[0].Equals("images", StringComparison.OrdinalIgnoreCase) && segments[1].Equals("app", StringComparison.OrdinalIgnoreCase)))

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -7,7 +8,10 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using Common.Extensions;
 using Common.Helpers;
+using Common.Helpers.HttpClient;
+using Common.Models.Locale;
 using Host;
 using Host.Services;
 using Microsoft.AspNetCore.Builder;
@@ -39,17 +43,22 @@ namespace Common.Tests
 
         public string ServerUrl { get; }
 
+        /// <summary>
+        /// The path and query of each request the server got, in order.
+        /// </summary>
+        public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
+
         public Phone Phone { get; private set; }
 
         public AppFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-
-            ServerUrl = "http://127.0.0.1:" + port;
+            ServerUrl = "http://127.0.0.1:" + FreePort();
             Server = global::Server.Program.Build(new[] { "--urls", ServerUrl });
+            Server.Use(async (context, next) =>
+            {
+                Requests.Enqueue(context.Request.Path + context.Request.QueryString);
+                await next();
+            });
             Server.StartAsync().GetAwaiter().GetResult();
 
             Environment.SetEnvironmentVariable(StringHelpers.ServerUrlVariable, ServerUrl);
@@ -71,9 +80,25 @@ namespace Common.Tests
             var load = typeof(Program).GetMethod("_LoadApplication", BindingFlags.NonPublic | BindingFlags.Static);
             Run(() =>
             {
+                Assert.True(Xamarin.Essentials.MainThread.IsMainThread, "Essentials' main thread is not the phone's main loop");
                 Phone.Start(() => (Application)load.Invoke(null, null));
                 Phone.Settle();
             });
+            StartScreen = Show();
+        }
+
+        /// <summary>
+        /// The screen once the app had started on an empty data folder.
+        /// </summary>
+        public string StartScreen { get; }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         /// <summary>
@@ -100,6 +125,27 @@ namespace Common.Tests
         }
 
         public void Run(Action action) => Run(() => { action(); return 0; });
+
+        /// <summary>
+        /// On the main thread: runs the main loop until the task ends; its result.
+        /// </summary>
+        public T Await<T>(System.Threading.Tasks.Task<T> task)
+        {
+            Await((System.Threading.Tasks.Task)task);
+            return task.Result;
+        }
+
+        public void Await(System.Threading.Tasks.Task task)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!task.IsCompleted)
+            {
+                if (clock.ElapsedMilliseconds > 30000)
+                    throw new TimeoutException("the app's task did not end");
+                Phone.Loop.RunOnce(20);
+            }
+            task.GetAwaiter().GetResult();
+        }
 
         /// <summary>
         /// The screen as the host prints it.
@@ -132,6 +178,9 @@ namespace Common.Tests
         /// </summary>
         public string Tap(string text) => _Act(text, target => Phone.Tap(target));
 
+        /// <summary>
+        /// Types the value into the first entry line of the screen that has the text.
+        /// </summary>
         public string Type(string text, string value) => _Act(text, target => Phone.Type(target, value));
 
         public string Answer(string text) => Run(() =>
@@ -152,13 +201,19 @@ namespace Common.Tests
         });
 
         /// <summary>
-        /// Nobody signed in, the WelcomePage on screen: the precondition of the guest jobs.
+        /// Nobody signed in, the WelcomePage on screen in the default language: the precondition
+        /// of the guest jobs.
         /// </summary>
         public string SignedOut()
         {
             Run(() =>
             {
-                Models.Auth.Reset();
+                // A member signed in logs out as the app does; a guest keeps no cookies.
+                if (Models.Auth.IsAuthenticated)
+                    Await(App.Disconnect());
+                DependencyService.Get<HttpClientService>().Reset();
+                Translation.SetLocale(Translation.LocaleDefault);
+                Await(App.Instance.MainPage.Navigation.CloseAllPopupAsync());
                 App.Instance.DisplayAuthPage();
                 Phone.Settle();
             });
@@ -184,6 +239,14 @@ namespace Common.Tests
             _thread.Join(5000);
             Server.StopAsync().GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable(StringHelpers.ServerUrlVariable, null);
+            try
+            {
+                Directory.Delete(Phone.DataFolder, true);
+            }
+            catch (IOException)
+            {
+                // A file the app still holds open stays behind in the temp folder.
+            }
         }
     }
 }

@@ -441,7 +441,7 @@ namespace Common.Pages
 					}
 				}
 				await ExtendedTask.Delay(100); 
-				CurrentPage = _parent;
+				CurrentPage = _parent ?? page;
 			}
 		}
 	}

@@ -1,0 +1,54 @@
+using System.Diagnostics;
+using System.Linq;
+using Common.Models;
+using Xunit;
+
+namespace Common.Tests
+{
+    /// <summary>
+    /// B1: the main tabs of a signed-in member and their badges, from the server stand-in.
+    /// </summary>
+    [Collection("App")]
+    public class MainTabsTests
+    {
+        private readonly AppFixture _app;
+
+        public MainTabsTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        [Fact]
+        public void EachTab_LoadsItsFirstContent()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+
+            foreach (var (tab, page, content) in new[]
+            {
+                ("Peržiūros", "== WatchersPage", "nuotraukos/dideles/to/to100002a"),
+                ("Susitikime", "== GamePage", "label \"Mantas, 41 (~ 1 km)\""),
+                ("Nariai", "== AllPage", "label \"Tomas, 34\""),
+                ("Žinutės", "== ChatsPage", "label \"Gal norėtum susitikti kavos?\""),
+                ("Meniu", "== MenuPage", "label \"Rasa\"")
+            })
+            {
+                _app.Tap($"tab \"{tab}\"");
+                Assert.Contains(page, _app.WaitFor(content));
+            }
+        }
+
+        [Fact]
+        public void MessagesTabBadge_CountsTheUnreadThreads()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            var messages = _app.Run(() => ((Pages.MainPage)Host.Screen.Chain().First(x => x is Pages.MainPage)).Children.OfType<Pages.Messages.MainPage>().Single());
+
+            // installation/badges: Rasa has unread messages from Tomas and from Jonas.
+            var clock = Stopwatch.StartNew();
+            while (BadgeStorage.Instance.NumericValue(messages) == 0 && clock.ElapsedMilliseconds < 10000)
+                _app.Run(() => _app.Phone.Settle(100));
+
+            Assert.Equal(2, BadgeStorage.Instance.NumericValue(messages));
+        }
+    }
+}
