@@ -1,6 +1,6 @@
 // Stands in for the Android phone: its main loop and platform, the app's lifecycle (start, sleep,
 // resume), the screen, and the user's touches and typing as commands read line by line:
-// show, tap N, type N TEXT, back, answer ..., go N URL, sleep, resume, wait MS, quit.
+// show, tap N, type N TEXT, back, answer ..., go N URL, scroll, sleep, resume, wait MS, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -175,10 +175,35 @@ namespace Host
                 case "wait":
                     Loop.RunFor(int.Parse(rest));
                     break;
+                case "scroll":
+                    Scroll();
+                    break;
                 default:
-                    output.WriteLine("host: commands: show, tap N, type N TEXT, back, answer ..., go N URL, sleep, resume, wait MS, quit");
+                    output.WriteLine("host: commands: show, tap N, type N TEXT, back, answer ..., go N URL, scroll, sleep, resume, wait MS, quit");
                     break;
             }
+        }
+
+        /// <summary>
+        /// The user scrolls the current page's first scroll view down by one screen.
+        /// </summary>
+        public void Scroll()
+        {
+            var scroll = _FirstScrollView(Screen.Chain().LastOrDefault()) ?? throw new ArgumentException("nothing to scroll");
+            ((IScrollViewController)scroll).SetScrolledPosition(scroll.ScrollX, scroll.ScrollY + FormsPlatform.ScreenSize.Height);
+        }
+
+        private static ScrollView _FirstScrollView(Element element)
+        {
+            if (element == null || element is ScrollView)
+                return element as ScrollView;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                var found = _FirstScrollView(child);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         private object _Target(string[] parts)

@@ -135,8 +135,7 @@ namespace Common.Tests
             // The actions show once the user scrolls the profile down.
             _app.Run(() =>
             {
-                var scroll = _FirstScrollView(Host.Screen.TopPage());
-                ((IScrollViewController)scroll).SetScrolledPosition(0, 150);
+                _app.Phone.Scroll();
                 _app.Phone.Settle();
             });
             _app.Tap("button \"Atsijungti\"");
@@ -155,19 +154,6 @@ namespace Common.Tests
             using var request = new HttpRequestMessage(HttpMethod.Get, _app.ServerUrl + path);
             request.Headers.Add("Cookie", $"CI={id}; IDENT={ident}");
             return http.Send(request).Content.ReadAsStringAsync().GetAwaiter().GetResult();
-        }
-
-        private static ScrollView _FirstScrollView(Element element)
-        {
-            if (element is ScrollView scroll)
-                return scroll;
-            foreach (var child in ((IElementController)element).LogicalChildren)
-            {
-                var found = _FirstScrollView(child);
-                if (found != null)
-                    return found;
-            }
-            return null;
         }
     }
 }
