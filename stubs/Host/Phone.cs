@@ -111,13 +111,21 @@ namespace Host
         }
 
         /// <summary>
-        /// Runs the main loop until the app is idle, letting pages that came on screen appear.
+        /// Runs the main loop until the app is idle, letting pages that came on screen appear and
+        /// their web views load.
         /// </summary>
         public void Settle(int idleMs = 400)
         {
+            _RunUntilIdle(idleMs);
+            for (var i = 0; i < 5 && (_UpdateShown() | Screen.Chain().Aggregate(false, (attached, page) => WebBrowser.Attach(page) | attached)); i++)
+                _RunUntilIdle(idleMs);
+        }
+
+        private void _RunUntilIdle(int idleMs)
+        {
             Loop.RunUntilIdle(idleMs);
-            for (var i = 0; i < 5 && _UpdateShown(); i++)
-                Loop.RunUntilIdle(idleMs);
+            for (var i = 0; i < 500 && WebBrowser.Loading > 0; i++)
+                Loop.RunUntilIdle(20);
         }
 
         /// <summary>
@@ -320,17 +328,12 @@ namespace Host
 
         /// <summary>
         /// The web view navigates to the address as when the user taps a link in it: the app's
-        /// Navigating handlers run first and may cancel; then the source changes and Navigated runs.
+        /// Navigating handlers run first and may cancel; then it loads (WebBrowser).
         /// </summary>
         public void Go(WebView web, string url)
         {
-            var source = new UrlWebViewSource { Url = url };
-            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
-            web.SendNavigating(navigating);
-            if (navigating.Cancel)
-                return;
-            web.Source = source;
-            web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
+            WebBrowser.Attach(web);
+            WebBrowser.Of(web).Go(url);
         }
     }
 }

@@ -204,7 +204,8 @@ namespace Host
                     _Add($"image {_Source(image.Source)}", tap, image);
                     return;
                 case WebView web:
-                    _Add($"webview {(web.Source is UrlWebViewSource url ? url.Url : web.Source is HtmlWebViewSource ? "(html)" : "(none)")}", '@', web);
+                    var title = WebBrowser.Of(web)?.Title;
+                    _Add($"webview {(web.Source is UrlWebViewSource url ? url.Url : web.Source is HtmlWebViewSource ? "(html)" : "(none)")}" + (title == null ? "" : " title " + Quote(title)), '@', web);
                     return;
                 case ActivityIndicator busy:
                     if (busy.IsRunning)

@@ -20,7 +20,7 @@ using Microsoft.Extensions.Logging;
 
 namespace Server
 {
-    public static class Program
+    public static partial class Program
     {
         public const string DefaultUrl = "http://127.0.0.1:5080";
         public const string KeyCookieId = "CI";
@@ -109,6 +109,8 @@ namespace Server
             app.MapGet("/messages/indexv2", _Threads);
             app.MapGet("/messages/newestthreadid", _NewestThreadId);
 
+            _MapWebPages(app, store);
+
             // ---- Image host ----
             app.MapGet("/{**path}", _Image);
 
@@ -151,6 +153,19 @@ namespace Server
             if (member == null)
                 return Results.Redirect(context.Request.Scheme + "://" + context.Request.Host + "/");
 
+            var target = _RedirectTarget(context);
+            if (target == null)
+                return Results.BadRequest();
+
+            _SetIdentityCookies(context, member, ident);
+            return Results.Redirect(target);
+        }
+
+        /// <summary>
+        /// The absolute address in the base64url-encoded "url" parameter, or null.
+        /// </summary>
+        private static string _RedirectTarget(HttpContext context)
+        {
             string target;
             try
             {
@@ -159,14 +174,10 @@ namespace Server
             }
             catch (FormatException)
             {
-                return Results.BadRequest();
+                return null;
             }
 
-            if (!Uri.TryCreate(target, UriKind.Absolute, out _))
-                return Results.BadRequest();
-
-            _SetIdentityCookies(context, member, ident);
-            return Results.Redirect(target);
+            return Uri.TryCreate(target, UriKind.Absolute, out _) ? target : null;
         }
 
         private static IResult _Logout(HttpContext context)

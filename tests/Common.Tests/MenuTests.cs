@@ -1,12 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Text;
 using System.Text.Json;
-using System.Threading.Tasks;
 using System.Web;
+using Common.Extensions;
 using Common.Models;
 using Xunit;
 
@@ -71,27 +68,20 @@ namespace Common.Tests
         }
 
         [Fact]
-        public async Task WebItem_OpensTheAuthorisedAddress()
+        public void WebItem_LoadsThePageTheAuthorisedRedirectNames()
         {
             _Menu();
 
-            // Pagalba: the site's /pagalba, no app page.
+            // Pagalba: the site's /pagalba, no app page; the web view signs in through the redirect.
             var screen = _app.Tap("Grid \"Pagalba\"");
 
             Assert.Contains("== WebPage \"Pagalba\"", screen);
-            var address = new Uri(screen.Split('\n').Single(x => x.Contains("webview")).Split("webview ")[1].Trim());
-            Assert.Equal(_app.ServerUrl + "/account/redirect/encoded", address.GetLeftPart(UriPartial.Path));
-            var query = HttpUtility.ParseQueryString(address.Query);
+            Assert.Contains($"webview {_app.ServerUrl}/pagalba title \"pagalba\"", screen);
+            Assert.DoesNotContain("busy", screen);
+            var redirect = _app.Requests.Last(x => x.StartsWith("/account/redirect/encoded"));
+            var query = HttpUtility.ParseQueryString(new Uri(_app.ServerUrl + redirect).Query);
             Assert.Equal(Auth.Ident, query["ident"]);
-            var target = query["url"].Replace('-', '+').Replace('_', '/');
-            target = Encoding.UTF8.GetString(Convert.FromBase64String(target.PadRight(target.Length + (4 - target.Length % 4) % 4, '=')));
-            Assert.Equal(_app.ServerUrl + "/pagalba", target);
-
-            // The site signs the web view in and sends it on.
-            using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-            var answer = await http.GetAsync(address);
-            Assert.Equal(HttpStatusCode.Redirect, answer.StatusCode);
-            Assert.Equal(target, answer.Headers.Location.ToString());
+            Assert.Equal(_app.ServerUrl + "/pagalba", query["url"].FromBase64UrlString());
         }
 
         [Fact]
