@@ -1,6 +1,7 @@
 // Stands in for the Android phone: its main loop and platform, the app's lifecycle (start, sleep,
 // resume), the screen, and the user's touches and typing as commands read line by line:
-// show, tap N, type N TEXT, back, answer ..., go N URL, scroll, sleep, resume, wait MS, quit.
+// show, tap N, type N TEXT, back, answer ..., go N URL, scroll, link URL, network ACCESS, sleep,
+// resume, wait MS, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -186,8 +187,17 @@ namespace Host
                 case "scroll":
                     Scroll();
                     break;
+                case "link":
+                    // A push notification's tap or a deep link, as the Android head hands it on.
+                    Common.Models.Messaging.SendNavigateTo(rest);
+                    break;
+                case "network":
+                    // The phone's network changes; Essentials' Connectivity raises its event.
+                    Environment.SetEnvironmentVariable(Xamarin.Essentials.Connectivity.NetworkAccessVariable, rest);
+                    Loop.RunFor(1500);
+                    break;
                 default:
-                    output.WriteLine("host: commands: show, tap N, type N TEXT, back, answer ..., go N URL, scroll, sleep, resume, wait MS, quit");
+                    output.WriteLine("host: commands: show, tap N, type N TEXT, back, answer ..., go N URL, scroll, link URL, network None|Internet, sleep, resume, wait MS, quit");
                     break;
             }
         }
@@ -268,6 +278,10 @@ namespace Host
                     }
                     else
                         selectable.SelectedItem = row.Item;
+                    break;
+                case Span span:
+                    foreach (var recognizer in span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                        recognizer.SendTapped(null);
                     break;
                 case View view when Screen.Tappable(view):
                     foreach (var recognizer in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())

@@ -166,6 +166,11 @@ namespace Host
             {
                 case Label label:
                     _Add($"label {Quote(_LabelText(label))}", tap, label);
+                    // A span with a tap recognizer (a link in the text) is a line of its own.
+                    _indent++;
+                    foreach (var span in label.FormattedText?.Spans.Where(x => x.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) ?? Enumerable.Empty<Span>())
+                        _Add($"span {Quote(span.Text)}", '*', span);
+                    _indent--;
                     return;
                 case Button button:
                     _Add($"button {Quote(button.Text)}" + (button.ImageSource != null ? " image " + _Source(button.ImageSource) : "") + disabled, '*', button);

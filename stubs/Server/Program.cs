@@ -110,6 +110,8 @@ namespace Server
             app.MapGet("/messages/newestthreadid", _NewestThreadId);
 
             _MapWebPages(app, store);
+            _MapGuest(app);
+            _MapProfilePhotos(app);
 
             // ---- Image host ----
             app.MapGet("/{**path}", _Image);
@@ -131,15 +133,20 @@ namespace Server
             if (member == null || member.Password != password)
                 return _Json(new { Code = 2, Description = "Neteisingi prisijungimo duomenys!", Successful = false, Ident = (string)null, UserState = 0, Age = 0 });
 
+            // Unconfirmed: no session until the e-mail is confirmed. Basic: a session for the
+            // registration's second step (user/register2?ident), not yet the app's.
+            if (member.State == StateUnconfirmed)
+                return _Json(new { Code = 0, Description = string.Empty, Successful = true, Ident = (string)null, UserState = member.State, Age = member.Age });
             var ident = _store.StartSession(member);
+            if (member.State == StateBasic)
+                return _Json(new { Code = 0, Description = string.Empty, Successful = true, Ident = ident, UserState = member.State, Age = member.Age });
             lock (_store.Gate)
             {
                 member.Locale = _Query(context, "locale") ?? string.Empty;
             }
             _SetIdentityCookies(context, member, ident);
 
-            // UserState 1: Active.
-            return _Json(new { Code = 0, Description = string.Empty, Successful = true, Ident = ident, UserState = 1, Age = member.Age });
+            return _Json(new { Code = 0, Description = string.Empty, Successful = true, Ident = ident, UserState = member.State, Age = member.Age });
         }
 
         /// <summary>
@@ -476,7 +483,7 @@ namespace Server
 
         private static IEnumerable<Member> _Others(Member me)
         {
-            return _store.Data.Members.Where(x => x.Id != me.Id);
+            return _store.Data.Members.Where(x => x.Id != me.Id && x.State == StateActive);
         }
 
         /// <summary>

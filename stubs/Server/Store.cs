@@ -34,6 +34,11 @@ namespace Server
         public string Birthday { get; set; }
         public List<string> Photos { get; set; } = new List<string>();
         /// <summary>
+        /// The app's UserState: 1 Active (the default), 3 Basic (registration's second step to
+        /// do), 6 Unconfirmed (the e-mail not yet confirmed).
+        /// </summary>
+        public int State { get; set; } = 1;
+        /// <summary>
         /// VIP settings from the menu footer: browse profiles unseen, hide the online state.
         /// </summary>
         public bool InvisibleBrowse { get; set; }
@@ -43,6 +48,12 @@ namespace Server
         public string Locale { get; set; } = string.Empty;
         public string PushToken { get; set; }
         public HashSet<int> Seen { get; } = new HashSet<int>();
+        /// <summary>
+        /// A profile photo uploaded and not yet cropped, and the slot it is for (1: the profile
+        /// photo).
+        /// </summary>
+        public byte[] UploadedPhoto { get; set; }
+        public int UploadedPosition { get; set; }
         public int GameAgeFrom { get; set; }
         public int GameAgeTo { get; set; }
 
@@ -127,6 +138,10 @@ namespace Server
         /// An app whose _ver is below this version gets User.IsAppExpired. Empty: none expires.
         /// </summary>
         public string MinAppVersion { get; set; }
+        /// <summary>
+        /// Photos uploaded since the start: each gets a new name.
+        /// </summary>
+        public int PhotoCount { get; set; }
 
         public Store(string seedPath)
         {

@@ -15,7 +15,7 @@ namespace Server
         /// </summary>
         private static readonly string[] WebPagePaths =
         {
-            "registration/continuefromapp", "user/register2", "user/remindpassword", "user/continuewithoutactivation",
+            "user/confirm", "user/continuewithoutactivation",
             "account/choosedetails", "christmas/index", "kaledos/narys", "usersettings/hideprofile",
             "verify/whatisphotoverification", "notifications/index", "fortuna/index", "fortuna/member",
             "membertests", "newsfeed/index", "newsfeed/top", "newsfeed/my", "newsfeed/feed", "newsfeed/item",

@@ -183,6 +183,22 @@ namespace Common.Tests
         /// </summary>
         public string Type(string text, string value) => _Act(text, target => Phone.Type(target, value));
 
+        /// <summary>
+        /// The user follows a link in the web view on screen (`go`); the screen once it settled.
+        /// </summary>
+        public string Go(string url) => _Act("webview", target => Phone.Go((WebView)target, url));
+
+        /// <summary>
+        /// The server's answer to a GET with the member's identity cookies, outside the app.
+        /// </summary>
+        public string GetWithCookies(string path, string id, string ident)
+        {
+            using var http = new System.Net.Http.HttpClient();
+            using var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, ServerUrl + path);
+            request.Headers.Add("Cookie", $"CI={id}; IDENT={ident}");
+            return http.Send(request).Content.ReadAsStringAsync().GetAwaiter().GetResult();
+        }
+
         public string Answer(string text) => Run(() =>
         {
             Assert.True(Phone.Dialogs.Answer(text), "no dialog to answer " + text);
@@ -225,12 +241,20 @@ namespace Common.Tests
         /// </summary>
         public string SignedIn(string email, string password)
         {
+            Login(email, password);
+            return WaitFor("== MainPage");
+        }
+
+        /// <summary>
+        /// From the WelcomePage, the login form filled and sent; the screen then.
+        /// </summary>
+        public string Login(string email, string password)
+        {
             SignedOut();
             Tap("button \"Prisijungti\"");
             Type("entry \"El. paštas\"", email);
             Type("entry \"Slaptažodis\"", password);
-            Tap("button \"Prisijungti\"");
-            return WaitFor("== MainPage");
+            return Tap("button \"Prisijungti\"");
         }
 
         public void Dispose()

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Common.Helpers.HttpClient;
 using Common.Models;
@@ -22,20 +21,11 @@ namespace Common.Tests
             _app = app;
         }
 
-        private string _Submit(string email, string password)
-        {
-            _app.SignedOut();
-            _app.Tap("button \"Prisijungti\"");
-            _app.Type("entry \"El. paštas\"", email);
-            _app.Type("entry \"Slaptažodis\"", password);
-            return _app.Tap("button \"Prisijungti\"");
-        }
-
         [Fact]
         public void EmptyField_ShowsTheRule()
         {
             _app.Requests.Clear();
-            _Submit("rasa@example.com", "");
+            _app.Login("rasa@example.com", "");
 
             var screen = _app.WaitFor("ALERT");
 
@@ -48,7 +38,7 @@ namespace Common.Tests
         [Fact]
         public void WrongPassword_ShowsTheServersMessage_AndClearsThePassword()
         {
-            _Submit("rasa@example.com", "wrong");
+            _app.Login("rasa@example.com", "wrong");
 
             var screen = _app.WaitFor("ALERT");
 
@@ -70,7 +60,7 @@ namespace Common.Tests
             // The login answer carries no member id: Auth takes it, and the ident, from the CI and
             // IDENT cookies, which the server then accepts as Rasa's.
             Assert.Equal("100001", Auth.Id);
-            Assert.Contains("\"Name\":\"Rasa\"", _GetWithCookies("/navigation/index", Auth.Id, Auth.Ident));
+            Assert.Contains("\"Name\":\"Rasa\"", _app.GetWithCookies("/navigation/index", Auth.Id, Auth.Ident));
         }
 
         /// <summary>
@@ -108,7 +98,7 @@ namespace Common.Tests
             try
             {
                 Environment.SetEnvironmentVariable(Helpers.StringHelpers.ServerUrlVariable, "http://127.0.0.1:" + port);
-                _Submit("rasa@example.com", "rasa1234");
+                _app.Login("rasa@example.com", "rasa1234");
 
                 var screen = _app.WaitFor("== ExpiredPage");
 
@@ -144,16 +134,8 @@ namespace Common.Tests
             Assert.False(Auth.IsAuthenticated);
             Assert.DoesNotContain(ident, File.ReadAllText(Path.Combine(_app.Phone.DataFolder, "preferences.json")));
             // The server ended the session: the old cookies no longer name a member.
-            var answer = _GetWithCookies("/navigation/index", id, ident);
+            var answer = _app.GetWithCookies("/navigation/index", id, ident);
             Assert.True(answer.Contains("\"User\":null"), answer);
-        }
-
-        private string _GetWithCookies(string path, string id, string ident)
-        {
-            using var http = new HttpClient();
-            using var request = new HttpRequestMessage(HttpMethod.Get, _app.ServerUrl + path);
-            request.Headers.Add("Cookie", $"CI={id}; IDENT={ident}");
-            return http.Send(request).Content.ReadAsStringAsync().GetAwaiter().GetResult();
         }
     }
 }

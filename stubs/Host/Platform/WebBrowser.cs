@@ -84,9 +84,15 @@ namespace Host.Platform
         }
 
         /// <summary>
-        /// The user follows a link in the page to the address.
+        /// The user follows a link in the page to the address (a relative one is on the page's
+        /// address).
         /// </summary>
-        public void Go(string url) => _ = _Navigate(url, ++_load);
+        public void Go(string url)
+        {
+            if (_web.Source is UrlWebViewSource current && Uri.TryCreate(current.Url, UriKind.Absolute, out var page) && Uri.TryCreate(page, url, out var address))
+                url = address.AbsoluteUri;
+            _ = _Navigate(url, ++_load);
+        }
 
         private void _Load(WebViewSource source)
         {

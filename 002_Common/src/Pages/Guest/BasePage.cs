@@ -160,7 +160,7 @@ namespace Common.Pages.Guest
                 // the main page is shown.
                 if (result.UserState == UserState.Basic)
                 {
-                    await Navigation.PushAsync(new RegisterWebPage(result.Ident));
+                    await Navigation.PushAsync(new RegisterWebPage(result.Ident, false));
 
                     return;
                 }
