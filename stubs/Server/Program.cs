@@ -112,6 +112,7 @@ namespace Server
             _MapWebPages(app, store);
             _MapGuest(app);
             _MapProfilePhotos(app);
+            _MapLive(app);
 
             // ---- Image host ----
             app.MapGet("/{**path}", _Image);
@@ -245,36 +246,44 @@ namespace Server
             object item;
             lock (_store.Gate)
             {
-                item = new
-                {
-                    me.Id,
-                    me.Name,
-                    me.Age,
-                    me.Sex,
-                    me.Photo,
-                    Photos = me.Photos.Select((photo, i) => new { Position = i + 1, Photo = photo }).ToDictionary(x => x.Position.ToString(), x => x.Photo),
-                    GalleryPhotos = _Photos(me).ToList(),
-                    GalleryAlbums = new List<object>(),
-                    Gifts = new List<object>(),
-                    Tags = new List<object>(),
-                    LocationCityId = me.CityId,
-                    LocationCity = me.City,
-                    LocationCountryId = 1,
-                    LocationCountry = "Lietuva",
-                    Status = me.ShownOnline ? 1 : 0,
-                    StatusText = me.ShownOnline ? (me.Sex == 1 ? "Prisijungusi" : "Prisijungęs") : string.Empty,
-                    me.Birthday,
-                    Registered = me.Registered.ToString("yyyy-MM-dd"),
-                    TotalPhotos = me.Photos.Count,
-                    TotalFriends = 0,
-                    IsVipDiamond = me.Vip == "diamond",
-                    IsVipGold = me.Vip == "gold",
-                    IsVipSilver = me.Vip == "silver",
-                    ProfileCompletionStatus = me.ProfileComplete ? 0 : 2
-                };
+                item = _MemberItem(me);
             }
 
             return _Container(context, me, item);
+        }
+
+        /// <summary>
+        /// MemberItem: a member's profile, one's own or another's.
+        /// </summary>
+        private static object _MemberItem(Member member)
+        {
+            return new
+            {
+                member.Id,
+                member.Name,
+                member.Age,
+                member.Sex,
+                member.Photo,
+                Photos = member.Photos.Select((photo, i) => new { Position = i + 1, Photo = photo }).ToDictionary(x => x.Position.ToString(), x => x.Photo),
+                GalleryPhotos = _Photos(member).ToList(),
+                GalleryAlbums = new List<object>(),
+                Gifts = new List<object>(),
+                Tags = new List<object>(),
+                LocationCityId = member.CityId,
+                LocationCity = member.City,
+                LocationCountryId = 1,
+                LocationCountry = "Lietuva",
+                Status = member.ShownOnline ? 1 : 0,
+                StatusText = member.ShownOnline ? (member.Sex == 1 ? "Prisijungusi" : "Prisijungęs") : string.Empty,
+                member.Birthday,
+                Registered = member.Registered.ToString("yyyy-MM-dd"),
+                TotalPhotos = member.Photos.Count,
+                TotalFriends = 0,
+                IsVipDiamond = member.Vip == "diamond",
+                IsVipGold = member.Vip == "gold",
+                IsVipSilver = member.Vip == "silver",
+                ProfileCompletionStatus = member.ProfileComplete ? 0 : 2
+            };
         }
 
         private static IResult _IsVip(HttpContext context)

@@ -54,6 +54,10 @@ namespace Server
         /// </summary>
         public byte[] UploadedPhoto { get; set; }
         public int UploadedPosition { get; set; }
+        /// <summary>
+        /// The kinds of live event the member turned off.
+        /// </summary>
+        public HashSet<string> CometOff { get; } = new HashSet<string>();
         public int GameAgeFrom { get; set; }
         public int GameAgeTo { get; set; }
 
@@ -142,6 +146,10 @@ namespace Server
         /// Photos uploaded since the start: each gets a new name.
         /// </summary>
         public int PhotoCount { get; set; }
+        /// <summary>
+        /// The live channel's subscribers, by channel ("/app{id}").
+        /// </summary>
+        public Dictionary<string, List<System.Threading.Channels.Channel<string>>> Subscribers { get; } = new Dictionary<string, List<System.Threading.Channels.Channel<string>>>();
 
         public Store(string seedPath)
         {

@@ -199,6 +199,16 @@ namespace Common.Tests
             return http.Send(request).Content.ReadAsStringAsync().GetAwaiter().GetResult();
         }
 
+        /// <summary>
+        /// Another member (a second phone) signs in outside the app: the session's ident.
+        /// </summary>
+        public string IdentOf(string email, string password)
+        {
+            using var http = new System.Net.Http.HttpClient();
+            var answer = http.GetStringAsync($"{ServerUrl}/account/login?email={email}&password={password}").GetAwaiter().GetResult();
+            return System.Text.Json.JsonDocument.Parse(answer).RootElement.GetProperty("Ident").GetString();
+        }
+
         public string Answer(string text) => Run(() =>
         {
             Assert.True(Phone.Dialogs.Answer(text), "no dialog to answer " + text);
