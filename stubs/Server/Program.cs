@@ -113,6 +113,8 @@ namespace Server
             _MapGuest(app);
             _MapProfilePhotos(app);
             _MapLive(app);
+            app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
+            app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
             // ---- Image host ----
             app.MapGet("/{**path}", _Image);
@@ -284,6 +286,26 @@ namespace Server
                 IsVipSilver = member.Vip == "silver",
                 ProfileCompletionStatus = member.ProfileComplete ? 0 : 2
             };
+        }
+
+        /// <summary>
+        /// The member answered the rate-app request: not asked again; a negative answer's text
+        /// (empty when the page only opened) is kept.
+        /// </summary>
+        private static IResult _RateApp(HttpContext context, string negative)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            lock (_store.Gate)
+            {
+                me.RateApp = false;
+                if (!string.IsNullOrEmpty(negative))
+                    _store.Feedback.Add((me.Id, negative));
+            }
+
+            return _Container(context, me, null);
         }
 
         private static IResult _IsVip(HttpContext context)
@@ -810,7 +832,7 @@ namespace Server
                 CookieToken = ident,
                 State = 1,
                 IsForeigner = false,
-                ShowRateAppRequest = false,
+                ShowRateAppRequest = me.RateApp,
                 ShowWatchersPopup = false,
                 WatchersCount = _store.Data.Visits.Where(x => x.To == me.Id).Select(x => x.From).Distinct().Count(),
                 ShowVipSilver3Popup = false,

@@ -58,6 +58,10 @@ namespace Server
         /// The kinds of live event the member turned off.
         /// </summary>
         public HashSet<string> CometOff { get; } = new HashSet<string>();
+        /// <summary>
+        /// The app asks the member to rate it until the member answers.
+        /// </summary>
+        public bool RateApp { get; set; }
         public int GameAgeFrom { get; set; }
         public int GameAgeTo { get; set; }
 
@@ -146,6 +150,10 @@ namespace Server
         /// Photos uploaded since the start: each gets a new name.
         /// </summary>
         public int PhotoCount { get; set; }
+        /// <summary>
+        /// The members' negative rate-app feedback, in order.
+        /// </summary>
+        public List<(int Member, string Text)> Feedback { get; } = new List<(int, string)>();
         /// <summary>
         /// The live channel's subscribers, by channel ("/app{id}").
         /// </summary>

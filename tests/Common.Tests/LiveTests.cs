@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using Common.Models;
 using Xunit;
 
 namespace Common.Tests
@@ -40,5 +43,70 @@ namespace Common.Tests
 
         private void _SetWatch(bool on) =>
             _app.Run(() => _app.Await(Models.Service.UserSettingsModel.CometNotifications(new Models.Route.RouteParams().Set("watch", on))));
+
+        [Fact]
+        public void PushOrDeepLink_OpensItsPage_AnAppLinkNatively_ASiteLinkThroughTheWebView()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+
+            _app.Run(() => _app.Phone.Execute("link dr://notifications/index", Console.Out));
+            Assert.Contains("== NotificationsPage", _app.WaitFor("title \"notifications/index\""));
+
+            _app.Run(() => _app.Phone.Execute("link https://www.valdetec.lt/nariai/narys/100002/", Console.Out));
+            _app.WaitFor("== ProfilePage \"Tomas, 34\"");
+        }
+
+        [Fact]
+        public void LostNetwork_ShowsTheNoticeAndItsPage_RetryLoads_AServerGoneGivesNoResults()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                _app.Run(() => _app.Phone.Execute("network None", output));
+                _app.Tap("tab \"Žinutės\"");
+                _app.WaitFor("button \"Bandyk dar kartą\"");
+                _app.Run(() => _app.Phone.Execute("network Internet", output));
+                _app.Tap("button \"Bandyk dar kartą\"");
+                _app.WaitFor("tab \"Susirašinėjimai\"");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("SNACKBAR Nėra interneto ryšio", output.ToString());
+
+            // The server can't be reached: the app's rest services retry, then give nothing.
+            Environment.SetEnvironmentVariable(Helpers.StringHelpers.ServerUrlVariable, "http://127.0.0.1:" + AppFixture.FreePort());
+            try
+            {
+                _app.Run(() => _app.Phone.Execute("link dr://account/index", Console.Out));
+                _app.WaitFor("label \"Jokių rezultatų\"", 30000);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(Helpers.StringHelpers.ServerUrlVariable, _app.ServerUrl);
+            }
+        }
+
+        [Fact]
+        public void RateApp_AskedWhenTheServerSays_ANegativeAnswersTextIsKept_NotAskedAgain()
+        {
+            _app.SignedIn("greta@example.com", "greta1234");
+            // A minute after the first ask was put off, as the stored preference would be.
+            PropertyStorage.RateAppRequestNextOccurrence = DateTime.UtcNow.AddSeconds(-1);
+
+            _app.Tap("tab \"Nariai\"");
+            Assert.Contains("Ar patinka Valdetec.lt pažinčių programėlė?", _app.WaitFor("ACTION SHEET"));
+            _app.Answer("Ne");
+            _app.Type("entry \"Atsiliepimas\"", "Per daug laukimo");
+            _app.Tap("button \"Siųsti\"");
+
+            Assert.Contains(_app.Requests, x => x.StartsWith("/rateapp/lognegativefeedback") && x.Contains("message=Per"));
+            Assert.Contains("\"ShowRateAppRequest\":false", _app.GetWithCookies("/navigation/index", Auth.Id, Auth.Ident));
+            Assert.True(PropertyStorage.RateAppRequestNextOccurrence > DateTime.UtcNow.AddDays(6));
+        }
     }
 }
