@@ -113,6 +113,7 @@ namespace Server
             _MapGuest(app);
             _MapProfilePhotos(app);
             _MapLive(app);
+            _MapGames(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -585,7 +586,7 @@ namespace Server
                     me.GameAgeTo = Math.Min(70, me.Age + 15);
                 }
 
-                var voted = _store.Data.GameVotes.Where(x => x.From == me.Id).Select(x => x.To).ToHashSet();
+                var voted = _store.Data.GameVotes.Where(x => x.From == me.Id).Select(x => x.To).Concat(me.GameSkipped).ToHashSet();
                 // New cards: members who voted for this one, not voted for back and not seen yet.
                 newVoters = _store.Data.GameVotes.Where(x => x.To == me.Id && x.New && !voted.Contains(x.From))
                     .OrderByDescending(x => x.Date).Select(x => _store.Find(x.From)).Where(x => x != null).ToList();
@@ -614,7 +615,8 @@ namespace Server
                     Photos = _Photos(x),
                     PhotoVerified = false
                 }),
-                GoingToBeMutual = false,
+                // The first card's member already voted yes for this one.
+                GoingToBeMutual = cards.Count > 0 && _store.Data.GameVotes.Any(x => x.From == cards[0].Id && x.To == me.Id),
                 GotDailyFreePoint = false,
                 HasNewCards = newVoters.Count > 0,
                 IsInterestedInDating = true,

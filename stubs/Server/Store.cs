@@ -62,6 +62,10 @@ namespace Server
         /// The app asks the member to rate it until the member answers.
         /// </summary>
         public bool RateApp { get; set; }
+        /// <summary>
+        /// Members the member skipped in the game.
+        /// </summary>
+        public HashSet<int> GameSkipped { get; } = new HashSet<int>();
         public int GameAgeFrom { get; set; }
         public int GameAgeTo { get; set; }
 

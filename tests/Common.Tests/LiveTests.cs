@@ -41,6 +41,21 @@ namespace Common.Tests
             Assert.Contains("tab \"Peržiūros\" (current)", _app.WaitFor("== WatchersPage"));
         }
 
+        [Fact]
+        public void AnotherMembersGameVote_ShowsTheCoveredBanner_ItsTapOpensTheCoveredList()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _app.Tap("tab \"Meniu\"");
+            var jonas = _app.IdentOf("jonas@example.com", "jonas1234");
+
+            _app.GetWithCookies("/questiongameplus/votev2?valentineId=100001&vote=1&source=0", "100007", jonas);
+
+            var screen = _app.WaitFor("Sužinok kas nori su tavimi susitikti!");
+            Assert.Contains("blur/20/10/200x300/nuotraukos/dideles/jo/jo100007a", screen);
+            _app.Tap("Grid \"Sužinok kas nori su tavimi susitikti!");
+            _app.WaitFor("tab \"Neatidengtos\" (current)");
+        }
+
         private void _SetWatch(bool on) =>
             _app.Run(() => _app.Await(Models.Service.UserSettingsModel.CometNotifications(new Models.Route.RouteParams().Set("watch", on))));
 
