@@ -1,5 +1,6 @@
 // The site's web pages that the app shows in its WebPage (and the guest redirect before them):
 // each answers a plain HTML page whose title names its path; the site's pages are not rebuilt.
+using System;
 using System.Linq;
 using System.Net;
 using Microsoft.AspNetCore.Builder;
@@ -54,8 +55,10 @@ namespace Server
 
         private static IResult _WebPage(HttpContext context)
         {
+            // An ad banner is empty: ad services are not served here.
             var name = WebUtility.HtmlEncode(context.Request.Path.Value?.Trim('/'));
-            return Results.Content($"<!DOCTYPE html>\n<html><head><title>{name}</title></head><body><h1>{name}</h1></body></html>\n", "text/html; charset=utf-8");
+            var body = name.StartsWith("banners/", StringComparison.Ordinal) ? string.Empty : $"<h1>{name}</h1>";
+            return Results.Content($"<!DOCTYPE html>\n<html><head><title>{name}</title></head><body>{body}</body></html>\n", "text/html; charset=utf-8");
         }
     }
 }

@@ -54,6 +54,37 @@ namespace Common.Tests
             Assert.Contains("blur/20/10/200x300/nuotraukos/dideles/jo/jo100007a", screen);
             _app.Tap("Grid \"Sužinok kas nori su tavimi susitikti!");
             _app.WaitFor("tab \"Neatidengtos\" (current)");
+            // Rasa skips Jonas: no new card waits for the next tests' sign-ins.
+            _app.GetWithCookies("/questiongameplus/votev2?valentineId=100007&vote=0&source=0", Auth.Id, Auth.Ident);
+        }
+
+        [Fact]
+        public void AfterSleepAndAnHour_ResumeStoresTheLocation_SendsItWithTheDeviceToken_AndReconnectsTheChannel()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _app.Tap("tab \"Meniu\"");
+            Environment.SetEnvironmentVariable(Xamarin.Essentials.Geolocation.LocationVariable, "54.6872,25.2797");
+            try
+            {
+                _app.Run(() =>
+                {
+                    _app.Phone.Execute("sleep", Console.Out);
+                    App.Instance.LastLocationUpdated = DateTime.UtcNow.AddMinutes(-1);
+                    _app.Phone.Execute("resume", Console.Out);
+                    _app.Phone.Settle();
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(Xamarin.Essentials.Geolocation.LocationVariable, null);
+            }
+
+            _app.Requests.Clear();
+            _app.GetWithCookies("/members/profile?id=100001", "100002", _app.IdentOf("tomas@example.com", "tomas1234"));
+            _app.WaitFor("Peržiūrėjo tavo anketą");
+            _app.Run(() => _app.Phone.Execute("link dr://account/index", Console.Out));
+            _app.Run(() => _app.Phone.Settle());
+            Assert.Contains(_app.Requests, x => x.Contains("_lat=54.6872") && x.Contains("_lng=25.2797") && x.Contains("_token=host-device-token"));
         }
 
         private void _SetWatch(bool on) =>
