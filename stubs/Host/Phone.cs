@@ -203,21 +203,35 @@ namespace Host
         }
 
         /// <summary>
-        /// The user scrolls the current page's first scroll view down by one screen.
+        /// The user scrolls the current page's first scroll view down by one screen; a list
+        /// (CollectionView) is scrolled to its end, where it asks for more items.
         /// </summary>
         public void Scroll()
         {
-            var scroll = _FirstScrollView(Screen.Chain().LastOrDefault()) ?? throw new ArgumentException("nothing to scroll");
-            ((IScrollViewController)scroll).SetScrolledPosition(scroll.ScrollX, scroll.ScrollY + FormsPlatform.ScreenSize.Height);
+            switch (_FirstScrollable(Screen.Chain().LastOrDefault()))
+            {
+                case ScrollView scroll:
+                    ((IScrollViewController)scroll).SetScrolledPosition(scroll.ScrollX, scroll.ScrollY + FormsPlatform.ScreenSize.Height);
+                    break;
+                case ItemsView items:
+                    var count = items.ItemsSource?.Cast<object>().Count() ?? 0;
+                    items.SendScrolled(new ItemsViewScrolledEventArgs { VerticalDelta = FormsPlatform.ScreenSize.Height, FirstVisibleItemIndex = Math.Max(0, count - 1), LastVisibleItemIndex = Math.Max(0, count - 1) });
+                    items.SendRemainingItemsThresholdReached();
+                    break;
+                default:
+                    throw new ArgumentException("nothing to scroll");
+            }
         }
 
-        private static ScrollView _FirstScrollView(Element element)
+        private static Element _FirstScrollable(Element element)
         {
-            if (element == null || element is ScrollView)
-                return element as ScrollView;
+            if (element == null || element is ScrollView || element is ItemsView)
+                return element;
+            if (element is VisualElement visual && !visual.IsVisible)
+                return null;
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
-                var found = _FirstScrollView(child);
+                var found = _FirstScrollable(child);
                 if (found != null)
                     return found;
             }

@@ -29,6 +29,10 @@ namespace Server
         /// The path of the menu's NavigationItem.
         /// </summary>
         public const string NavigationPath = "/navigation/index";
+        /// <summary>
+        /// Members a page of a member list: few, so the seeded lists have a next page.
+        /// </summary>
+        public const int MemberPageSize = 6;
 
         private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions
         {
@@ -94,9 +98,9 @@ namespace Server
             app.MapGet("/members/onlineonly", (HttpContext context) => _MemberList(context, (me, all) => all.Where(x => x.ShownOnline)));
             app.MapGet("/members/unseen", (HttpContext context) => _MemberList(context, (me, all) => all.Where(x => !me.Seen.Contains(x.Id)).OrderByDescending(x => x.Registered)));
             app.MapGet("/members/new", (HttpContext context) => _MemberList(context, (me, all) => all.OrderByDescending(x => x.Registered)));
-            app.MapGet("/members/popular", (HttpContext context) => _MemberList(context, (me, all) => all.OrderByDescending(x => _store.Data.Visits.Count(v => v.To == x.Id)).ThenBy(x => x.Id)));
+            app.MapGet("/members/popular", (HttpContext context) => _MemberList(context, (me, all) => all.OrderByDescending(x => _store.Data.Visits.Count(v => v.To == x.Id)).ThenBy(x => x.Id), true));
             app.MapGet("/members/birthday", (HttpContext context) => _MemberList(context, (me, all) => all.Where(x => x.Birthday == DateTime.Now.ToString("MM-dd"))));
-            app.MapGet("/around/index", (HttpContext context) => _MemberList(context, (me, all) => all.Where(x => x.CityId == me.CityId)));
+            app.MapGet("/around/index", (HttpContext context) => _MemberList(context, (me, all) => _Around(context, me, all)));
             app.MapGet("/members/markmembersasseen", _MarkMembersAsSeen);
 
             app.MapGet("/watchers/index2", (HttpContext context) => _ActivityList(context, _store.Data.Visits, true));
@@ -440,7 +444,10 @@ namespace Server
 
         #region === Members and stats ===
 
-        private static IResult _MemberList(HttpContext context, Func<Member, IEnumerable<Member>, IEnumerable<Member>> select)
+        /// <summary>
+        /// A page of the members the selection gives; a VIP-only list is hidden from the others.
+        /// </summary>
+        private static IResult _MemberList(HttpContext context, Func<Member, IEnumerable<Member>, IEnumerable<Member>> select, bool vipOnly = false)
         {
             var me = _User(context);
             if (me == null)
@@ -452,12 +459,12 @@ namespace Server
                 members = select(me, _Filter(context, _Others(me))).ToList();
             }
 
-            var page = _Page(context, members.Select(x => _ListItem(x, null)).ToList(), 24);
+            var page = _Page(context, members.Select(x => _ListItem(x, null)).ToList(), MemberPageSize);
             page["IsSubscribed"] = false;
             page["SubscriptionTitle"] = null;
             page["SubscriptionParams"] = null;
             page["TotalOnline"] = members.Count(x => x.ShownOnline);
-            page["IsHidden"] = false;
+            page["IsHidden"] = vipOnly && !me.IsVip;
             page["SearchParams"] = _SearchParams(context);
 
             return _Container(context, me, page);
@@ -511,6 +518,38 @@ namespace Server
             page["IsHidden"] = false;
 
             return _Container(context, me, page, items.Count.ToString());
+        }
+
+        /// <summary>
+        /// The seeded cities' coordinates, by city id.
+        /// </summary>
+        private static readonly Dictionary<int, (double Lat, double Lng)> CityCoordinates = new Dictionary<int, (double, double)>
+        {
+            [1] = (54.6872, 25.2797), [2] = (54.8985, 23.9036), [3] = (55.7033, 21.1443)
+        };
+
+        /// <summary>
+        /// Members nearest first from the phone's location (the _lat and _lng every request
+        /// carries); without one, those in the member's city.
+        /// </summary>
+        private static IEnumerable<Member> _Around(HttpContext context, Member me, IEnumerable<Member> all)
+        {
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
+            if (!double.TryParse(_Query(context, "_lat"), System.Globalization.NumberStyles.Float, culture, out var lat) ||
+                !double.TryParse(_Query(context, "_lng"), System.Globalization.NumberStyles.Float, culture, out var lng))
+                return all.Where(x => x.CityId == me.CityId);
+
+            double Distance(Member member)
+            {
+                if (!CityCoordinates.TryGetValue(member.CityId, out var city))
+                    return double.MaxValue;
+                // Haversine, in km.
+                double Rad(double degrees) => degrees * Math.PI / 180;
+                var a = Math.Pow(Math.Sin(Rad(city.Lat - lat) / 2), 2) + Math.Cos(Rad(lat)) * Math.Cos(Rad(city.Lat)) * Math.Pow(Math.Sin(Rad(city.Lng - lng) / 2), 2);
+                return 2 * 6371 * Math.Asin(Math.Sqrt(a));
+            }
+
+            return all.OrderBy(Distance).ThenBy(x => x.Id);
         }
 
         private static IEnumerable<Member> _Others(Member me)

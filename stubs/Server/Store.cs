@@ -32,6 +32,10 @@ namespace Server
         /// "MM-dd", or empty.
         /// </summary>
         public string Birthday { get; set; }
+        /// <summary>
+        /// In the seed: the birthday this many days from the server's start (sets Birthday).
+        /// </summary>
+        public int? BirthdayInDays { get; set; }
         public List<string> Photos { get; set; } = new List<string>();
         /// <summary>
         /// The app's UserState: 1 Active (the default), 3 Basic (registration's second step to
@@ -173,6 +177,8 @@ namespace Server
             foreach (var member in Data.Members)
             {
                 member.Registered = now.AddDays(-member.RegisteredDaysAgo);
+                if (member.BirthdayInDays != null)
+                    member.Birthday = now.AddDays(member.BirthdayInDays.Value).ToString("MM-dd");
             }
 
             foreach (var activity in Data.Visits.Concat(Data.Votes).Concat(Data.Comments).Concat(Data.GameVotes))

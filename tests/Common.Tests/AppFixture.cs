@@ -252,6 +252,20 @@ namespace Common.Tests
         public string SignedIn(string email, string password)
         {
             Login(email, password);
+            // A popup the first tab opens (new cards, a promotion) is closed, as the user would.
+            var clock = Stopwatch.StartNew();
+            while (!Show().Contains("== MainPage") && clock.ElapsedMilliseconds < 10000)
+                Run(() =>
+                {
+                    Phone.Settle(100);
+                    Await(App.Instance.MainPage.Navigation.CloseAllPopupAsync());
+                });
+            Run(() =>
+            {
+                Phone.Settle();
+                Await(App.Instance.MainPage.Navigation.CloseAllPopupAsync());
+                Phone.Settle();
+            });
             return WaitFor("== MainPage");
         }
 

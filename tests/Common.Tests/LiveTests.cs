@@ -144,7 +144,7 @@ namespace Common.Tests
             // A minute after the first ask was put off, as the stored preference would be.
             PropertyStorage.RateAppRequestNextOccurrence = DateTime.UtcNow.AddSeconds(-1);
 
-            _app.Tap("tab \"Nariai\"");
+            _app.Run(() => _app.Phone.Execute("link dr://account/index", Console.Out));
             Assert.Contains("Ar patinka Valdetec.lt pažinčių programėlė?", _app.WaitFor("ACTION SHEET"));
             _app.Answer("Ne");
             _app.Type("entry \"Atsiliepimas\"", "Per daug laukimo");
