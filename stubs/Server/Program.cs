@@ -114,6 +114,7 @@ namespace Server
             _MapProfilePhotos(app);
             _MapLive(app);
             _MapGames(app);
+            _MapSubscriptions(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -453,9 +454,7 @@ namespace Server
             }
 
             var page = _Page(context, members.Select(x => _ListItem(x, null)).ToList(), 24);
-            page["IsSubscribed"] = false;
-            page["SubscriptionTitle"] = null;
-            page["SubscriptionParams"] = null;
+            _SubscriptionNotice(context, me, page);
             page["TotalOnline"] = members.Count(x => x.ShownOnline);
             page["IsHidden"] = false;
             page["SearchParams"] = _SearchParams(context);

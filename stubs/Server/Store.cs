@@ -1,5 +1,5 @@
 // The stand-in server's state: members with their accounts, sessions, profile visits, votes,
-// comments, "want to meet" game votes and the menu, kept in memory and seeded at start from
+// comments, "want to meet" game votes, search subscriptions and the menu, kept in memory and seeded at start from
 // seed.json beside the server.
 using System;
 using System.Collections.Generic;
@@ -113,6 +113,25 @@ namespace Server
         public DateTime Date { get; set; }
     }
 
+    /// <summary>
+    /// A member's subscription to a member search: new members it matches are sent every Period
+    /// days. Zero (or false) is "any".
+    /// </summary>
+    public sealed class Subscription
+    {
+        public long Id { get; set; }
+        public int MemberId { get; set; }
+        /// <summary>
+        /// 1 women, 2 men.
+        /// </summary>
+        public int Sex { get; set; }
+        public int AgeFrom { get; set; }
+        public int AgeTo { get; set; }
+        public int CityId { get; set; }
+        public bool Photo { get; set; }
+        public int Period { get; set; } = 7;
+    }
+
     public sealed class MenuItem
     {
         public string Title { get; set; }
@@ -136,6 +155,7 @@ namespace Server
         public List<Activity> Comments { get; set; } = new List<Activity>();
         public List<Activity> GameVotes { get; set; } = new List<Activity>();
         public List<Message> Messages { get; set; } = new List<Message>();
+        public List<Subscription> Subscriptions { get; set; } = new List<Subscription>();
         public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
     }
 
