@@ -43,9 +43,7 @@ namespace Server
             lock (_store.Gate)
             {
                 var cities = _Cities();
-                var ages = new Dictionary<int, string> { [0] = "Nesvarbu" };
-                for (var age = SubscriptionAgeMin; age <= SubscriptionAgeMax; age++)
-                    ages[age] = age.ToString();
+                var ages = Enumerable.Range(SubscriptionAgeMin, SubscriptionAgeMax - SubscriptionAgeMin + 1).ToDictionary(x => x, x => x.ToString());
 
                 data = new
                 {
@@ -65,10 +63,12 @@ namespace Server
                     {
                         Sex = me.Sex == 1 ? 2 : 1,
                         Period = _Choices(new Dictionary<int, string> { [7] = "Kas savaitę", [1] = "Kasdien" }, 7),
-                        Photo = _Choices(new Dictionary<int, string> { [0] = "Su nuotrauka ir be", [1] = "Tik su nuotrauka" }, 0),
-                        AgeFrom = _Choices(ages, 0),
-                        AgeTo = _Choices(ages, 0),
-                        Cities = _Choices(new Dictionary<int, string> { [0] = "Visa Lietuva" }.Concat(cities).ToDictionary(x => x.Key, x => x.Value), 0)
+                        Photo = _Choices(_WithAny("Su nuotrauka ir be", new Dictionary<int, string> { [1] = "Tik su nuotrauka" }), 0),
+                        // The page takes a picked 0 for an upper bound below the lower one: the
+                        // upper bound has no "any" choice, none is picked.
+                        AgeFrom = _Choices(_WithAny("Nesvarbu", ages), 0),
+                        AgeTo = _Choices(ages, null),
+                        Cities = _Choices(_WithAny("Visa Lietuva", cities), 0)
                     }
                 };
             }
@@ -269,11 +269,19 @@ namespace Server
         }
 
         /// <summary>
-        /// ListPropertyItem with the choices and the one selected.
+        /// ListPropertyItem with the choices and the one selected, if any.
         /// </summary>
-        private static object _Choices(Dictionary<int, string> values, int selected)
+        private static object _Choices(Dictionary<int, string> values, int? selected)
         {
-            return new { Selected = new[] { selected }, Values = values, Help = (object)null, Descriptions = (object)null };
+            return new { Selected = selected == null ? new int[0] : new[] { selected.Value }, Values = values, Help = (object)null, Descriptions = (object)null };
+        }
+
+        /// <summary>
+        /// The choices after "any" (0).
+        /// </summary>
+        private static Dictionary<int, string> _WithAny(string any, Dictionary<int, string> values)
+        {
+            return new Dictionary<int, string> { [0] = any }.Concat(values).ToDictionary(x => x.Key, x => x.Value);
         }
 
         private static string _SexText(int sex)
