@@ -118,6 +118,7 @@ namespace Server
             _MapProfilePhotos(app);
             _MapLive(app);
             _MapGames(app);
+            _MapSubscriptions(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -460,9 +461,7 @@ namespace Server
             }
 
             var page = _Page(context, members.Select(x => _ListItem(x, null)).ToList(), MemberPageSize);
-            page["IsSubscribed"] = false;
-            page["SubscriptionTitle"] = null;
-            page["SubscriptionParams"] = null;
+            _SubscriptionNotice(context, me, page);
             page["TotalOnline"] = members.Count(x => x.ShownOnline);
             page["IsHidden"] = vipOnly && !me.IsVip;
             page["SearchParams"] = _SearchParams(context);
