@@ -114,6 +114,7 @@ namespace Server
             _MapProfilePhotos(app);
             _MapLive(app);
             _MapGames(app);
+            _MapFriendship(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -375,6 +376,7 @@ namespace Server
                 counts[1] = threads.Count(x => x.Unread > 0);                            // Messages
                 counts[2] = visits + votes + comments;                                    // Stats
                 counts[5] = comments;                                                     // Comments
+                counts[7] = _ContactsOnline(me).Count();                                  // FriendshipOnline
                 counts[9] = covered.Count;                                                // QuestionGame
                 counts[17] = visits;                                                      // Watchers
                 counts[18] = votes;                                                       // ProfileVotes
@@ -447,12 +449,14 @@ namespace Server
                 return _Container(context, null, null);
 
             List<Member> members;
+            List<object> items;
             lock (_store.Gate)
             {
                 members = select(me, _Filter(context, _Others(me))).ToList();
+                items = members.Select(x => _ListItem(x, null, me)).ToList();
             }
 
-            var page = _Page(context, members.Select(x => _ListItem(x, null)).ToList(), 24);
+            var page = _Page(context, items, 24);
             page["IsSubscribed"] = false;
             page["SubscriptionTitle"] = null;
             page["SubscriptionParams"] = null;
@@ -498,7 +502,7 @@ namespace Server
                 if (distinct)
                     activities = activities.GroupBy(x => x.From).Select(x => x.First()).ToList();
 
-                items = activities.Select(x => _ListItem(_store.Find(x.From), x)).ToList();
+                items = activities.Select(x => _ListItem(_store.Find(x.From), x, me)).ToList();
                 foreach (var activity in source.Where(x => x.To == me.Id))
                 {
                     activity.New = false;
@@ -863,9 +867,10 @@ namespace Server
         }
 
         /// <summary>
-        /// MemberListItem; with an activity, its date, kind and text.
+        /// MemberListItem; with an activity, its date, kind and text; with the viewer, whether the
+        /// viewer is the member's friend, marked or blocked the member.
         /// </summary>
-        private static object _ListItem(Member member, Activity activity)
+        private static object _ListItem(Member member, Activity activity, Member viewer = null)
         {
             return new
             {
@@ -890,7 +895,10 @@ namespace Server
                 IsProfileVisible = true,
                 HasPhotoWithFace = member.Photos.Count > 0,
                 Badges = 0,
-                IsPhotoVerified = false
+                IsPhotoVerified = false,
+                IsFriend = viewer != null && _IsFriend(viewer, member),
+                IsFollowed = viewer != null && _Marked(_store.Data.Follows, viewer, member),
+                IsBlocked = viewer != null && _Marked(_store.Data.Blocks, viewer, member)
             };
         }
 

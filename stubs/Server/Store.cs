@@ -1,6 +1,6 @@
 // The stand-in server's state: members with their accounts, sessions, profile visits, votes,
-// comments, "want to meet" game votes and the menu, kept in memory and seeded at start from
-// seed.json beside the server.
+// comments, "want to meet" game votes, friendships, friend invitations, marked and blocked
+// members and the menu, kept in memory and seeded at start from seed.json beside the server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -82,7 +82,8 @@ namespace Server
     }
 
     /// <summary>
-    /// One thing a member did to another: a profile visit, a vote, a comment, a game vote.
+    /// One thing a member did to another: a profile visit, a vote, a comment, a game vote, a
+    /// friend invitation, a mark, a block.
     /// </summary>
     public sealed class Activity
     {
@@ -136,6 +137,23 @@ namespace Server
         public List<Activity> Comments { get; set; } = new List<Activity>();
         public List<Activity> GameVotes { get; set; } = new List<Activity>();
         public List<Message> Messages { get; set; } = new List<Message>();
+        /// <summary>
+        /// Friendships: each a pair of member ids, in either order.
+        /// </summary>
+        public List<List<int>> Friends { get; set; } = new List<List<int>>();
+        /// <summary>
+        /// Friend invitations not yet answered: From invited To.
+        /// </summary>
+        public List<Activity> Invites { get; set; } = new List<Activity>();
+        /// <summary>
+        /// Marked members: From marked To.
+        /// </summary>
+        public List<Activity> Follows { get; set; } = new List<Activity>();
+        /// <summary>
+        /// Blocks: From blocked To; SubType the reason (the app's BLockReason), Text the
+        /// description.
+        /// </summary>
+        public List<Activity> Blocks { get; set; } = new List<Activity>();
         public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
     }
 
@@ -175,7 +193,8 @@ namespace Server
                 member.Registered = now.AddDays(-member.RegisteredDaysAgo);
             }
 
-            foreach (var activity in Data.Visits.Concat(Data.Votes).Concat(Data.Comments).Concat(Data.GameVotes))
+            foreach (var activity in Data.Visits.Concat(Data.Votes).Concat(Data.Comments).Concat(Data.GameVotes)
+                .Concat(Data.Invites).Concat(Data.Follows).Concat(Data.Blocks))
             {
                 activity.Date = now.AddMinutes(-activity.MinutesAgo);
             }
