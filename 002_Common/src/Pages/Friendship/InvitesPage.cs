@@ -143,6 +143,14 @@ namespace Common.Pages.Friendship
         {
             Helpers.Reports.Page(this.GetType(), TitleReports = "Mano pažintys - Kvietimai");
             Title = Translation.T("Kvietimai");
+
+            // The filter page opens from here; the list's own filter buttons show only once a
+            // filter is set.
+            ToolbarItems.Add(new ToolbarItem(Translation.T("Filtras"), PropertyStorage.IsDarkModeEnabled ? "ico_search_toolbar_white.png" : "ico_search_toolbar.png", async () =>
+            {
+                Helpers.Reports.Click(GetType(), "Filtras");
+                await Navigation.PushAsync(new FilterPage());
+            }));
         }
 
         /// <summary>
