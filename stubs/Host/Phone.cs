@@ -203,21 +203,32 @@ namespace Host
         }
 
         /// <summary>
-        /// The user scrolls the current page's first scroll view down by one screen.
+        /// The user scrolls the current page's first scroll view down by one screen; on a page
+        /// without one, its first list. The host lays out no rows, so a list's items are all on
+        /// its screen: a screen down reaches its end, where the list asks for more
+        /// (RemainingItemsThresholdReached) unless its threshold is off (-1).
         /// </summary>
         public void Scroll()
         {
-            var scroll = _FirstScrollView(Screen.Chain().LastOrDefault()) ?? throw new ArgumentException("nothing to scroll");
-            ((IScrollViewController)scroll).SetScrolledPosition(scroll.ScrollX, scroll.ScrollY + FormsPlatform.ScreenSize.Height);
+            var page = Screen.Chain().LastOrDefault();
+            if (_First<ScrollView>(page) is { } scroll)
+                ((IScrollViewController)scroll).SetScrolledPosition(scroll.ScrollX, scroll.ScrollY + FormsPlatform.ScreenSize.Height);
+            else if (_First<ItemsView>(page) is { } items)
+            {
+                if (items.RemainingItemsThreshold >= 0)
+                    items.SendRemainingItemsThresholdReached();
+            }
+            else
+                throw new ArgumentException("nothing to scroll");
         }
 
-        private static ScrollView _FirstScrollView(Element element)
+        private static T _First<T>(Element element) where T : Element
         {
-            if (element == null || element is ScrollView)
-                return element as ScrollView;
+            if (element == null || element is T)
+                return element as T;
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
-                var found = _FirstScrollView(child);
+                var found = _First<T>(child);
                 if (found != null)
                     return found;
             }

@@ -296,7 +296,11 @@ namespace Host
                 _Walk(header);
             var selectable = itemsView is SelectableItemsView s && s.SelectionMode != SelectionMode.None;
             var grouped = itemsView is GroupableItemsView g && g.IsGrouped;
-            foreach (var entry in itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>())
+            var entries = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            // No items: the list shows its EmptyView instead.
+            if (entries.Count == 0 && itemsView.EmptyView is View empty)
+                _Walk(empty);
+            foreach (var entry in entries)
             {
                 if (!grouped)
                 {
