@@ -32,7 +32,7 @@ namespace Common.Pages.Members
         private const string KeyParamHairs = "plaukai";
         private const string KeyParamEducation = "issilavinimas";
         private const string KeyParamSmoking = "rukymas";
-        private const string KeyParamDrinking = "alkoholis";
+        private const string KeyParamDrinking = "alkoholi";
         private const string KeyParamZodiac = "zodiakas";
 
         private const string KeyGroupInterested = "Interested";

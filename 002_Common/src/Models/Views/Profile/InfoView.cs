@@ -375,10 +375,13 @@ namespace Common.Models.Views.Profile {
                 return;
             }
             Children.Add(new InfoPropertiesView(padding));
-            Children.Add(new InfoGroupView(
+            var group = new InfoGroupView(
                 Translation.T("Pomėgiai"),
                 PropertyStorage.IsDarkModeEnabled ? "ico_vote_white.png" : "ico_vote.png",
-                padding));
+                padding);
+            // The group's title opens all of the member's tags.
+            group.GestureRecognizers.Add(new TapGestureRecognizer { Command = SingleRunCommand.Create(() => moreCallback?.Invoke(info)) });
+            Children.Add(group);
 
             var stack = new StackLayout();
             stack.Children.Add(_Tags(info, my, callback));
