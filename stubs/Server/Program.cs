@@ -16,6 +16,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace Server
@@ -63,6 +64,9 @@ namespace Server
             var store = new Store(seed);
             if (builder.Configuration["MinAppVersion"] != null)
                 store.MinAppVersion = builder.Configuration["MinAppVersion"];
+
+            // Tests reach the state through the server's services.
+            builder.Services.AddSingleton(store);
 
             var app = builder.Build();
             app.Use(async (context, next) =>
@@ -114,6 +118,7 @@ namespace Server
             _MapProfilePhotos(app);
             _MapLive(app);
             _MapGames(app);
+            _MapFilters(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -271,17 +276,19 @@ namespace Server
                 GalleryPhotos = _Photos(member).ToList(),
                 GalleryAlbums = new List<object>(),
                 Gifts = new List<object>(),
-                Tags = new List<object>(),
+                Tags = _TagItems(member, null),
                 LocationCityId = member.CityId,
                 LocationCity = member.City,
-                LocationCountryId = 1,
-                LocationCountry = "Lietuva",
+                LocationRegionId = _City(member.CityId)?.RegionId,
+                LocationRegion = _City(member.CityId)?.Region,
+                LocationCountryId = CountryId,
+                LocationCountry = Country,
                 Status = member.ShownOnline ? 1 : 0,
                 StatusText = member.ShownOnline ? (member.Sex == 1 ? "Prisijungusi" : "Prisijungęs") : string.Empty,
                 member.Birthday,
                 Registered = member.Registered.ToString("yyyy-MM-dd"),
                 TotalPhotos = member.Photos.Count,
-                TotalFriends = 0,
+                TotalFriends = _FriendsOf(member).Count(),
                 IsVipDiamond = member.Vip == "diamond",
                 IsVipGold = member.Vip == "gold",
                 IsVipSilver = member.Vip == "silver",
@@ -519,16 +526,19 @@ namespace Server
         }
 
         /// <summary>
-        /// The member search filter: lytis (sex), amzius/amzius2 (age), vietove (city id),
-        /// prisijunge (online), nuotrauka (with a photo), vardas (name).
+        /// The member search filter: lytis (sex), amzius/amzius2 (age, unless ignoreAge), vietove
+        /// (city id), prisijunge (online), nuotrauka (with a photo), vardas (name), pomegis (a tag's
+        /// id), pomegis2 (a tag's name or part of it), and the detailed groups' keys (repeated: the
+        /// member's value is one of them).
         /// </summary>
         private static IEnumerable<Member> _Filter(HttpContext context, IEnumerable<Member> members)
         {
+            var ignoreAge = _IsTrue(_Query(context, "ignoreAge"));
             if (int.TryParse(_Query(context, "lytis"), out var sex) && sex > 0)
                 members = members.Where(x => x.Sex == sex);
-            if (int.TryParse(_Query(context, "amzius"), out var ageFrom) && ageFrom > 0)
+            if (!ignoreAge && int.TryParse(_Query(context, "amzius"), out var ageFrom) && ageFrom > 0)
                 members = members.Where(x => x.Age >= ageFrom);
-            if (int.TryParse(_Query(context, "amzius2"), out var ageTo) && ageTo > 0)
+            if (!ignoreAge && int.TryParse(_Query(context, "amzius2"), out var ageTo) && ageTo > 0)
                 members = members.Where(x => x.Age <= ageTo);
             if (int.TryParse(_Query(context, "vietove"), out var city) && city > 0)
                 members = members.Where(x => x.CityId == city);
@@ -536,18 +546,37 @@ namespace Server
                 members = members.Where(x => x.ShownOnline);
             if (_IsTrue(_Query(context, "nuotrauka")))
                 members = members.Where(x => x.Photos.Count > 0);
+            if (int.TryParse(_Query(context, "pomegis"), out var tag) && tag > 0)
+                members = members.Where(x => x.Tags.Contains(tag));
 
             var name = _Query(context, "vardas");
             if (!string.IsNullOrWhiteSpace(name))
                 members = members.Where(x => x.Name.Contains(name.Trim(), StringComparison.CurrentCultureIgnoreCase));
 
+            var tagName = _Query(context, "pomegis2");
+            if (!string.IsNullOrWhiteSpace(tagName))
+            {
+                var tags = _store.Data.Tags.Where(x => _Matches(x.Name, tagName)).Select(x => x.Id).ToList();
+                members = members.Where(x => x.Tags.Any(tags.Contains));
+            }
+
+            foreach (var property in _store.Data.FilterProperties)
+            {
+                var chosen = _Chosen(context, property).ToList();
+                if (chosen.Count > 0)
+                    members = members.Where(x => x.Properties.TryGetValue(property.Group, out var value) && chosen.Contains(value));
+            }
+
             return members;
         }
 
+        /// <summary>
+        /// The filter's keys sent, as a query string (the list's filter chip).
+        /// </summary>
         private static string _SearchParams(HttpContext context)
         {
-            var keys = new[] { "lytis", "amzius", "amzius2", "vietove", "prisijunge", "nuotrauka", "vardas" };
-            var parts = keys.Where(x => !string.IsNullOrEmpty(_Query(context, x))).Select(x => x + "=" + Uri.EscapeDataString(_Query(context, x)));
+            var keys = new[] { "lytis", "amzius", "amzius2", "vietove", "vietovep", "prisijunge", "nuotrauka", "vardas", "pomegis2" }.Concat(_store.Data.FilterProperties.Select(x => x.Key));
+            var parts = keys.SelectMany(key => context.Request.Query[key].Where(x => !string.IsNullOrEmpty(x)).Select(x => key + "=" + Uri.EscapeDataString(x)));
             return string.Join("&", parts);
         }
 

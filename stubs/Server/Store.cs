@@ -1,6 +1,6 @@
 // The stand-in server's state: members with their accounts, sessions, profile visits, votes,
-// comments, "want to meet" game votes and the menu, kept in memory and seeded at start from
-// seed.json beside the server.
+// comments, "want to meet" game votes, friendships, places, interests, the detailed search's
+// groups and the menu, kept in memory and seeded at start from seed.json beside the server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -68,6 +68,15 @@ namespace Server
         public HashSet<int> GameSkipped { get; } = new HashSet<int>();
         public int GameAgeFrom { get; set; }
         public int GameAgeTo { get; set; }
+        /// <summary>
+        /// The member's interests: Tag ids.
+        /// </summary>
+        public List<int> Tags { get; set; } = new List<int>();
+        /// <summary>
+        /// The member's details for the detailed search: a FilterProperty's Group, and the key of
+        /// one of its Values.
+        /// </summary>
+        public Dictionary<string, int> Properties { get; set; } = new Dictionary<string, int>();
 
         public bool IsVip => !string.IsNullOrEmpty(Vip);
         /// <summary>
@@ -113,6 +122,44 @@ namespace Server
         public DateTime Date { get; set; }
     }
 
+    /// <summary>
+    /// A place members live in, with its region (all are in the one country).
+    /// </summary>
+    public sealed class City
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public int RegionId { get; set; }
+        public string Region { get; set; }
+
+        /// <summary>
+        /// The name a search shows and the app keeps as the chosen place.
+        /// </summary>
+        public string Display => Name + ", " + Region;
+    }
+
+    /// <summary>
+    /// An interest a member may list.
+    /// </summary>
+    public sealed class Tag
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string CategorySlug { get; set; }
+        public string CategoryName { get; set; }
+    }
+
+    /// <summary>
+    /// One group of the detailed search (Group: the app's MemberFilterItem.Properties key), the
+    /// query key its choices are sent under, and its choices by key.
+    /// </summary>
+    public sealed class FilterProperty
+    {
+        public string Group { get; set; }
+        public string Key { get; set; }
+        public Dictionary<int, string> Values { get; set; } = new Dictionary<int, string>();
+    }
+
     public sealed class MenuItem
     {
         public string Title { get; set; }
@@ -136,6 +183,13 @@ namespace Server
         public List<Activity> Comments { get; set; } = new List<Activity>();
         public List<Activity> GameVotes { get; set; } = new List<Activity>();
         public List<Message> Messages { get; set; } = new List<Message>();
+        public List<City> Cities { get; set; } = new List<City>();
+        public List<Tag> Tags { get; set; } = new List<Tag>();
+        public List<FilterProperty> FilterProperties { get; set; } = new List<FilterProperty>();
+        /// <summary>
+        /// Friendships, a pair of member ids each.
+        /// </summary>
+        public List<int[]> Friends { get; set; } = new List<int[]>();
         public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
     }
 
