@@ -161,7 +161,7 @@ namespace Server
             object item;
             lock (_store.Gate)
             {
-                item = _MemberItem(member);
+                item = _MemberItem(member, me);
                 if (member.Id == me.Id || me.InvisibleBrowse)
                     return _Container(context, me, item);
                 _store.Data.Visits.Add(new Activity { From = me.Id, To = member.Id, New = true, Date = DateTime.Now });

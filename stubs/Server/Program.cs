@@ -120,6 +120,7 @@ namespace Server
             _MapGames(app);
             _MapSubscriptions(app);
             _MapFriendship(app);
+            _MapProfile(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -262,10 +263,12 @@ namespace Server
         }
 
         /// <summary>
-        /// MemberItem: a member's profile, one's own or another's.
+        /// MemberItem: a member's profile, one's own or another's; with the viewer, what is
+        /// between the two (see _Between).
         /// </summary>
-        private static object _MemberItem(Member member)
+        private static object _MemberItem(Member member, Member viewer = null)
         {
+            var between = _Between(viewer ?? member, member);
             return new
             {
                 member.Id,
@@ -287,7 +290,17 @@ namespace Server
                 member.Birthday,
                 Registered = member.Registered.ToString("yyyy-MM-dd"),
                 TotalPhotos = member.Photos.Count,
-                TotalFriends = 0,
+                TotalFriends = _store.Data.Friends.Count(x => x.Count == 2 && x.Contains(member.Id)),
+                TotalNewsfeed = member.NewsfeedPosts,
+                between.IsFriend,
+                between.IsFollowed,
+                between.IsBlocked,
+                between.IsInvited,
+                between.HasEverAnswered,
+                between.HasCommunicatedBefore,
+                between.IsQuestionGameVoted,
+                between.IsQuestionGameVotedForMe,
+                between.RateConversationButton,
                 IsVipDiamond = member.Vip == "diamond",
                 IsVipGold = member.Vip == "gold",
                 IsVipSilver = member.Vip == "silver",

@@ -74,6 +74,11 @@ namespace Server
         public int GameAgeFrom { get; set; }
         public int GameAgeTo { get; set; }
 
+        /// <summary>
+        /// The member's posts in the newsfeed (the site's pages).
+        /// </summary>
+        public int NewsfeedPosts { get; set; }
+
         public bool IsVip => !string.IsNullOrEmpty(Vip);
         /// <summary>
         /// Online as other members see it.
@@ -179,6 +184,14 @@ namespace Server
         /// description.
         /// </summary>
         public List<Activity> Blocks { get; set; } = new List<Activity>();
+        /// <summary>
+        /// Reports: From reported To; SubType the reason, Text the explanation.
+        /// </summary>
+        public List<Activity> Reports { get; set; } = new List<Activity>();
+        /// <summary>
+        /// Conversations rated: From rated the thread (SubId) with To; SubType the rating.
+        /// </summary>
+        public List<Activity> Ratings { get; set; } = new List<Activity>();
         public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
     }
 

@@ -209,6 +209,26 @@ namespace Common.Tests
             return System.Text.Json.JsonDocument.Parse(answer).RootElement.GetProperty("Ident").GetString();
         }
 
+        /// <summary>
+        /// What the app prints (toasts, the Share stand-in) while the action runs and settles.
+        /// </summary>
+        public string Printed(Action action)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                action();
+                Run(() => Phone.Settle(500));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
         public string Answer(string text) => Run(() =>
         {
             Assert.True(Phone.Dialogs.Answer(text), "no dialog to answer " + text);

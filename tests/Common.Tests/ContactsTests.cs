@@ -55,22 +55,7 @@ namespace Common.Tests
         /// <summary>
         /// What the phone printed (toasts) while the action ran.
         /// </summary>
-        private string _Printed(Action action)
-        {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                action();
-                _app.Run(() => _app.Phone.Settle(500));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
-        }
+        private string _Printed(Action action) => _app.Printed(action);
 
         /// <summary>
         /// A deep link, as the user follows it.
