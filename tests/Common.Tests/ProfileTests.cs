@@ -70,5 +70,23 @@ namespace Common.Tests
             Assert.Contains(_app.Requests, x => x.StartsWith("/account/cancelinvite?") && x.Contains("id=100007"));
             _app.WaitFor("StackLayout \"Draugauti\"");
         }
+    
+
+        [Fact]
+        public void ADeletedMembersProfile_FromALinkInAWebPage_ShowsTheNotice()
+        {
+            _Open("Ieva, 25");
+            _app.Tap("StackLayout \"Astrologija\"");
+            _app.WaitFor("title \"fortuna/member\"");
+            _app.Go("https://www.valdetec.lt/nariai/narys/100011");
+            _app.WaitFor("label \"Narys panaikino anketą.\"");
+        }
+
+        [Fact]
+        public void Share_ThePhonesShareSheetGetsTheProfileLink()
+        {
+            _Open("Ieva, 25");
+            Assert.Contains("uri=https://m.datingsite.example/nariai/narys/100003", _app.Printed(() => _app.Tap("StackLayout \"Dalintis\"")));
+        }
     }
 }
