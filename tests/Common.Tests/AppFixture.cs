@@ -229,6 +229,19 @@ namespace Common.Tests
             return output.ToString();
         }
 
+        /// <summary>
+        /// In BlockMemberPopup's report reasons: picks the reason, goes on (the button takes one
+        /// tap a second) and explains; the requests from here on are what "Pranešti" sends.
+        /// </summary>
+        public void Explain(string reason, string explanation)
+        {
+            Tap($"button \"{reason}\"");
+            Run(() => Phone.Loop.RunFor(1100));
+            Tap("button \"Toliau\"");
+            Type("entry", explanation);
+            Requests.Clear();
+        }
+
         public string Answer(string text) => Run(() =>
         {
             Assert.True(Phone.Dialogs.Answer(text), "no dialog to answer " + text);

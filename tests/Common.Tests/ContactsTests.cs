@@ -260,12 +260,7 @@ namespace Common.Tests
             _app.Answer("Blokuoti ir pranešti");
             _app.WaitFor("label \"Pranešimo priežastis\"");
             Assert.Contains("label \"Pasirink priežastį\"", _app.Tap("button \"Blokuoti\""));
-            _app.Tap("button \"Netikra anketa, apgavikas, spam\"");
-            // The button takes one tap a second.
-            _app.Run(() => _app.Phone.Loop.RunFor(1100));
-            _app.Tap("button \"Toliau\"");
-            _app.Type("entry", "Prašo pinigų");
-            _app.Requests.Clear();
+            _app.Explain("Netikra anketa, apgavikas, spam", "Prašo pinigų");
             _app.Tap("button \"Pranešti\"");
 
             Assert.Contains(_app.Requests, x => x.StartsWith("/account/block?") && x.Contains("id=100007") && x.Contains("reason=601") && x.Contains("description=Pra"));

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Common.Extensions;
 using Xunit;
 
 namespace Common.Tests
@@ -87,6 +88,115 @@ namespace Common.Tests
         {
             _Open("Ieva, 25");
             Assert.Contains("uri=https://m.datingsite.example/nariai/narys/100003", _app.Printed(() => _app.Tap("StackLayout \"Dalintis\"")));
+        }
+    
+
+        [Fact]
+        public void WantToMeet_AMutualVoteOpensTheMatch_ThenTheThread()
+        {
+            // Greta voted yes for Tomas; he opens her profile from his votes.
+            _app.SignedIn("tomas@example.com", "tomas1234");
+            _app.Tap("tab \"Peržiūros\"");
+            _app.Tap("tab \"Balsavimai\"");
+            _app.WaitFor("StackLayout \"Greta, 31\"");
+            _app.Tap("StackLayout \"Greta, 31\"");
+            _app.WaitFor("toolbar \"Rašyti žinutę\"");
+
+            var printed = _app.Printed(() => _app.Tap("image ico_cafe_circle_white.png"));
+            Assert.Contains("TOAST Narys pakviestas žaidime", printed);
+            _app.WaitFor("label \"Abipusė simpatija\"");
+            _app.Requests.Clear();
+            _app.Tap("button \"Rašyti žinutę\"");
+            _app.WaitFor("editor \"Rašyti žinutę\"");
+            Assert.Contains(_app.Requests, x => x.StartsWith("/messages/profile?") && x.Contains("id=100005"));
+        }
+
+        [Fact]
+        public void Write_TheGatePassesThenTheThreadOpens()
+        {
+            _Open("Jonas, 52");
+            _app.Requests.Clear();
+            _app.Tap("toolbar \"Rašyti žinutę\"");
+            _app.WaitFor("editor \"Rašyti žinutę\"");
+            Assert.Contains(_app.Requests, x => x.StartsWith("/messages/prewritecheckup?") && x.Contains("id=100007"));
+            Assert.Contains(_app.Requests, x => x.StartsWith("/messages/profile?") && x.Contains("id=100007"));
+        }
+
+        [Fact]
+        public void Mark_ThenUnmark_ToastsEach()
+        {
+            _Open("Ieva, 25");
+            Assert.Contains("TOAST Narys įtrauktas į pažymėtų narių sąrašą.", _app.Printed(() => _app.Tap("StackLayout \"Pažymėti\"")));
+            _Pause();
+            Assert.Contains("TOAST Narys ištrintas iš pažymėtų narių sąrašo.", _app.Printed(() => _app.Tap("StackLayout \"Atžymėti\"")));
+        }
+
+        [Fact]
+        public void BlockWithoutReport_ThenReport_ThenUnblock()
+        {
+            // Jonas: no invitation or friendship for a block to end.
+            _Open("Jonas, 52");
+            _app.Tap("StackLayout \"Pranešti\"");
+            _app.WaitFor("label \"Pranešimo priežastis\"");
+            _app.Tap("button \"Blokuoti nepranešant\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(1100));
+            _app.Tap("button \"Blokuoti\"");
+            // The profile reloads: the member is blocked (F4).
+            _app.WaitFor("toolbar \"Atblokuoti\"");
+            Assert.Contains("\"Name\":\"Jonas\"", _app.GetWithCookies("/friendship/blocked", "100001", Common.Models.Auth.Ident));
+
+            _app.Tap("toolbar \"Pranešti\"");
+            _app.WaitFor("label \"Pranešimo priežastis\"");
+            _app.Explain("Netinkamas anketos turinys", "Svetima nuotrauka");
+            _app.Tap("button \"Pranešti\"");
+            Assert.Contains(_app.Requests, x => x.StartsWith("/account/report?") && x.Contains("id=100007") && x.Contains("reason=602"));
+
+            _app.WaitFor("toolbar \"Atblokuoti\"");
+            _app.Tap("toolbar \"Atblokuoti\"");
+            _app.WaitFor("toolbar \"Blokuoti ir pranešti\"");
+            Assert.DoesNotContain("\"Name\":\"Jonas\"", _app.GetWithCookies("/friendship/blocked", "100001", Common.Models.Auth.Ident));
+        }
+
+        [Fact]
+        public void RateTheConversation_UnfriendlyAsksToBlock_TheCardGoes()
+        {
+            // Rasa and Tomas wrote to each other.
+            _Open("Tomas, 34");
+            _app.WaitFor("Anonimiškai įvertink bendravimą");
+            _app.Tap("StackLayout \"Nedraugiškas\"");
+            _app.WaitFor("label \"Ar norėtum užblokuoti šį narį?\"");
+            Assert.Contains(_app.Requests, x => x.StartsWith("/messages/rateconversation?") && x.Contains("id=100002") && x.Contains("rating=2"));
+            _app.Run(() => _app.Await(App.Instance.MainPage.Navigation.CloseAllPopupAsync()));
+
+            // Rated once: the card is gone.
+            _Open("Tomas, 34");
+            Assert.DoesNotContain("Anonimiškai įvertink bendravimą", _app.Show());
+        }
+    
+
+        [Fact]
+        public void ActionButtons_WebPages_TheGallery_TheFriends()
+        {
+            _Open("Ieva, 25");
+            _app.Tap("StackLayout \"3 Srautas\"");
+            _app.WaitFor("title \"newsfeed/feed/100003\"");
+            _app.Run(() => _app.Phone.Execute("back", Console.Out));
+
+            // Tomas opens Rasa's profile from his viewers: her friends are him and Eglė.
+            _app.SignedIn("tomas@example.com", "tomas1234");
+            _app.Tap("tab \"Peržiūros\"");
+            _app.WaitFor("StackLayout \"Rasa, 29\"");
+            _app.Tap("StackLayout \"Rasa, 29\"");
+            _app.WaitFor("toolbar \"Rašyti žinutę\"");
+            _app.Run(() => _app.Phone.Execute("scroll", Console.Out));
+            _app.Tap("Fotogalerijos\"");
+            _app.WaitFor("== ProfilePage \"Fotogalerijos\"");
+            Assert.Contains(_app.Requests, x => x.StartsWith("/gallery/profile?") && x.Contains("id=100001"));
+            _app.WaitFor("galerija/r/a");
+            _app.Run(() => _app.Phone.Execute("back", Console.Out));
+            _app.Run(() => _app.Phone.Execute("scroll", Console.Out));
+            _app.Tap("Draugai\"");
+            _app.WaitFor("StackLayout \"Eglė, 38\"");
         }
     }
 }
