@@ -125,6 +125,7 @@ namespace Server
             _MapSubscriptions(app);
             _MapFriendship(app);
             _MapFilters(app);
+            _MapProfile(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -267,10 +268,12 @@ namespace Server
         }
 
         /// <summary>
-        /// MemberItem: a member's profile, one's own or another's.
+        /// MemberItem: a member's profile, one's own or another's; with the viewer, what is
+        /// between the two (see _Between).
         /// </summary>
-        private static object _MemberItem(Member member)
+        private static object _MemberItem(Member member, Member viewer = null)
         {
+            var between = _Between(viewer ?? member, member);
             return new
             {
                 member.Id,
@@ -295,6 +298,16 @@ namespace Server
                 Registered = member.Registered.ToString("yyyy-MM-dd"),
                 TotalPhotos = member.Photos.Count,
                 TotalFriends = _FriendsOf(member).Count(),
+                TotalNewsfeed = member.NewsfeedPosts,
+                between.IsFriend,
+                between.IsFollowed,
+                between.IsBlocked,
+                between.IsInvited,
+                between.HasEverAnswered,
+                between.HasCommunicatedBefore,
+                between.IsQuestionGameVoted,
+                between.IsQuestionGameVotedForMe,
+                between.RateConversationButton,
                 IsVipDiamond = member.Vip == "diamond",
                 IsVipGold = member.Vip == "gold",
                 IsVipSilver = member.Vip == "silver",

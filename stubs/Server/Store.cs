@@ -83,6 +83,11 @@ namespace Server
         /// </summary>
         public Dictionary<string, int> Properties { get; set; } = new Dictionary<string, int>();
 
+        /// <summary>
+        /// The member's posts in the newsfeed (the site's pages).
+        /// </summary>
+        public int NewsfeedPosts { get; set; }
+
         public bool IsVip => !string.IsNullOrEmpty(Vip);
         /// <summary>
         /// Online as other members see it.
@@ -229,6 +234,14 @@ namespace Server
         public List<City> Cities { get; set; } = new List<City>();
         public List<Tag> Tags { get; set; } = new List<Tag>();
         public List<FilterProperty> FilterProperties { get; set; } = new List<FilterProperty>();
+        /// <summary>
+        /// Reports: From reported To; SubType the reason, Text the explanation.
+        /// </summary>
+        public List<Activity> Reports { get; set; } = new List<Activity>();
+        /// <summary>
+        /// Conversations rated: From rated the thread (SubId) with To; SubType the rating.
+        /// </summary>
+        public List<Activity> Ratings { get; set; } = new List<Activity>();
         public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
     }
 

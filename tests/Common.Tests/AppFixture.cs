@@ -209,6 +209,39 @@ namespace Common.Tests
             return System.Text.Json.JsonDocument.Parse(answer).RootElement.GetProperty("Ident").GetString();
         }
 
+        /// <summary>
+        /// What the app prints (toasts, the Share stand-in) while the action runs and settles.
+        /// </summary>
+        public string Printed(Action action)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                action();
+                Run(() => Phone.Settle(500));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        /// <summary>
+        /// In BlockMemberPopup's report reasons: picks the reason, goes on (the button takes one
+        /// tap a second) and explains; the requests from here on are what "Pranešti" sends.
+        /// </summary>
+        public void Explain(string reason, string explanation)
+        {
+            Tap($"button \"{reason}\"");
+            Run(() => Phone.Loop.RunFor(1100));
+            Tap("button \"Toliau\"");
+            Type("entry", explanation);
+            Requests.Clear();
+        }
+
         public string Answer(string text) => Run(() =>
         {
             Assert.True(Phone.Dialogs.Answer(text), "no dialog to answer " + text);
