@@ -293,6 +293,13 @@ namespace Host
                     else
                         selectable.SelectedItem = row.Item;
                     break;
+                case Common.Models.Views.CustomEditor editor when editor.Send != null:
+                    // The thread's editor: its send key, which the platform's renderer draws;
+                    // it hands the text on and empties the editor.
+                    var text = editor.Text;
+                    editor.Text = string.Empty;
+                    editor.Send(text);
+                    break;
                 case Span span:
                     foreach (var recognizer in span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                         recognizer.SendTapped(null);

@@ -110,9 +110,6 @@ namespace Server
             app.MapGet("/statelessinstallation/questiongameversion", () => _Json("2"));
             app.MapGet("/questiongameplus/mainv2", _QuestionGameMain);
 
-            app.MapGet("/messages/indexv2", _Threads);
-            app.MapGet("/messages/newestthreadid", _NewestThreadId);
-
             _MapWebPages(app, store);
             _MapGuest(app);
             _MapProfilePhotos(app);
@@ -120,6 +117,7 @@ namespace Server
             _MapGames(app);
             _MapSubscriptions(app);
             _MapFriendship(app);
+            _MapMessages(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -668,113 +666,6 @@ namespace Server
                 GotFreePoint = false,
                 TopVotes = newVoters.Select(x => new KeyValuePair<string, string>(x.Photo, x.Name)).ToList()
             });
-        }
-
-        #endregion
-
-        #region === Messages ===
-
-        private sealed class ThreadSummary
-        {
-            public Member Other;
-            public Message Last;
-            public int Unread;
-            /// <summary>
-            /// Only the other member wrote: a request until it is answered.
-            /// </summary>
-            public bool IsRequest;
-            public bool OtherAnswered;
-        }
-
-        private static List<ThreadSummary> _ThreadsOf(Member me)
-        {
-            return _store.Data.Messages
-                .Where(x => x.From == me.Id || x.To == me.Id)
-                .GroupBy(x => x.ThreadId)
-                .Select(thread => new ThreadSummary
-                {
-                    Other = _store.Find(thread.First().From == me.Id ? thread.First().To : thread.First().From),
-                    Last = thread.OrderByDescending(x => x.Date).First(),
-                    Unread = thread.Count(x => x.To == me.Id && !x.Read),
-                    IsRequest = thread.All(x => x.To == me.Id),
-                    OtherAnswered = thread.Any(x => x.From != me.Id)
-                })
-                .Where(x => x.Other != null)
-                .OrderByDescending(x => x.Last.Date)
-                .ToList();
-        }
-
-        /// <summary>
-        /// The member's threads, newest first: type Chats (the member has written) or Requests
-        /// (only the other member has), any other type both.
-        /// </summary>
-        private static IResult _Threads(HttpContext context)
-        {
-            var me = _User(context);
-            if (me == null)
-                return _Container(context, null, null);
-
-            var type = _Query(context, "type");
-            List<ThreadSummary> all;
-            lock (_store.Gate)
-            {
-                all = _ThreadsOf(me);
-            }
-
-            var threads = string.Equals(type, "Chats", StringComparison.OrdinalIgnoreCase) ? all.Where(x => !x.IsRequest).ToList()
-                : string.Equals(type, "Requests", StringComparison.OrdinalIgnoreCase) ? all.Where(x => x.IsRequest).ToList()
-                : all;
-
-            var items = threads.Select(x =>
-            {
-                var other = _ListItem(x.Other, null);
-                return (object)new
-                {
-                    User = other,
-                    OtherUser = other,
-                    x.Last.Id,
-                    Status = 0,
-                    x.Last.ThreadId,
-                    Message = x.Last.Text,
-                    Date = _DateText(x.Last.Date),
-                    DateTime = x.Last.Date,
-                    AttachmentType = 0,
-                    IsNew = x.Unread > 0,
-                    IsNewReceiver = x.Last.From == me.Id && !x.Last.Read,
-                    IsAnswered = x.Last.From == me.Id,
-                    IsAnsweredAtLeastOnce = x.OtherAnswered && !x.IsRequest,
-                    IsLastMessageOfTheThread = true
-                };
-            }).ToList();
-
-            var page = _Page(context, items, 20);
-            page["UnreadCount"] = all.Count(x => x.Unread > 0);
-            page["NotAnsweredCount"] = all.Count(x => x.Last.To == me.Id);
-            page["GameCount"] = 0;
-            page["ImportantCount"] = 0;
-            page["ChatsCount"] = all.Count(x => !x.IsRequest);
-            page["RequestsCount"] = all.Count(x => x.IsRequest);
-
-            return _Container(context, me, page);
-        }
-
-        /// <summary>
-        /// The id of the member's newest thread, empty when there is none: the chats page
-        /// reloads when it changes.
-        /// </summary>
-        private static IResult _NewestThreadId(HttpContext context)
-        {
-            var me = _User(context);
-            if (me == null)
-                return _Container(context, null, null);
-
-            ThreadSummary newest;
-            lock (_store.Gate)
-            {
-                newest = _ThreadsOf(me).FirstOrDefault();
-            }
-
-            return _Container(context, me, newest == null ? string.Empty : newest.Last.ThreadId.ToString());
         }
 
         #endregion

@@ -115,6 +115,20 @@ namespace Server
         public string Text { get; set; }
         public int MinutesAgo { get; set; }
         public bool Read { get; set; }
+        /// <summary>
+        /// The app's MessageStatus: 0 Delivered, 1 Edited, 2 Deleted.
+        /// </summary>
+        public int Status { get; set; }
+        /// <summary>
+        /// The receiver likes it.
+        /// </summary>
+        public bool Liked { get; set; }
+        public long? QuotedId { get; set; }
+        /// <summary>
+        /// Members who hid (archived) or deleted the thread while this message was in it.
+        /// </summary>
+        public HashSet<int> HiddenFor { get; } = new HashSet<int>();
+        public HashSet<int> DeletedFor { get; } = new HashSet<int>();
 
         public DateTime Date { get; set; }
     }

@@ -1,0 +1,83 @@
+using System.Text.Json;
+using Common.Models;
+using Xunit;
+
+namespace Common.Tests
+{
+    /// <summary>
+    /// Messages (issue 15: G1-G17): the other member's calls are made outside the app, as a second
+    /// phone would make them.
+    /// </summary>
+    [Collection("App")]
+    public class MessagesTests
+    {
+        private readonly AppFixture _app;
+
+        public MessagesTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        [Fact]
+        public void Thread_SendsText_TheOtherSeesItLive_AndTypes_LeavingMarksSeen()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            var egle = _app.IdentOf("egle@example.com", "egle1234");
+            _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100008", System.Console.Out));
+            _app.WaitFor("Siųsk žinutę ir pradėk pokalbį!");
+
+            _app.Type("editor \"Rašyti žinutę\"", "Labas, Egle");
+            _app.Tap("editor \"Rašyti žinutę\"");
+            _app.WaitFor("ListItemView \"Labas, Egle Nusiųsta\"");
+            Assert.Contains("Labas, Egle", _app.GetWithCookies("/messages/profile?id=100001", "100008", egle));
+
+            // Opened again, the thread has its list, where the typing indicator waits.
+            _Back();
+            _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100008", System.Console.Out));
+            _app.WaitFor("ListItemView \"Labas, Egle");
+            _app.GetWithCookies("/messages/typing?id=100001", "100008", egle);
+            _app.WaitFor("ThreadListTypingView");
+            var answer = JsonDocument.Parse(_app.GetWithCookies("/messages/send?id=100001&message=Sveika%2C%20Rasa", "100008", egle));
+            var id = answer.RootElement.GetProperty("Data").GetProperty("Id").GetInt64();
+            _app.WaitFor("ListItemView \"Sveika, Rasa");
+
+            _Back();
+            var seen = JsonDocument.Parse(_app.GetWithCookies("/messages/profile?id=100001", "100008", egle));
+            foreach (var item in seen.RootElement.GetProperty("Data").GetProperty("List").EnumerateArray())
+            {
+                if (item.GetProperty("Id").GetInt64() == id)
+                    Assert.False(item.GetProperty("IsNewReceiver").GetBoolean());
+            }
+
+            _Forget(egle, "100008");
+        }
+
+        [Fact]
+        public void Send_RefusesEmptyAndTooLongTexts()
+        {
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            Assert.Contains("\"Data\":null", _app.GetWithCookies("/messages/send?id=100004&message=%20", "100003", ieva));
+            Assert.Contains("\"Data\":null", _app.GetWithCookies("/messages/send?id=100004&message=" + new string('a', 1501), "100003", ieva));
+        }
+
+        private void _Back()
+        {
+            _app.Run(() =>
+            {
+                _app.Phone.Execute("back", System.Console.Out);
+                _app.Phone.Settle();
+            });
+        }
+
+        /// <summary>
+        /// The member deletes the threads the test made with Rasa, so the next tests find Rasa's
+        /// seeded ones only.
+        /// </summary>
+        private void _Forget(string ident, string id)
+        {
+            var thread = JsonDocument.Parse(_app.GetWithCookies("/messages/threadid?id=100001", id, ident)).RootElement.GetProperty("Data").GetString();
+            _app.GetWithCookies("/messages/remove?threadId=" + thread, id, ident);
+            _app.GetWithCookies("/messages/remove?threadId=" + thread, "100001", Auth.Ident);
+        }
+    }
+}
