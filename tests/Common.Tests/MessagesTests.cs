@@ -53,6 +53,30 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Chats_NewestFirst_ReloadWhenTheNewestThreadChanges()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _app.Tap("tab \"Žinutės\"");
+            _app.WaitFor("label \"Gal norėtum susitikti kavos?\"");
+            // Jonas only wrote to Rasa: a request, not a chat.
+            Assert.DoesNotContain("Sveika, patiko tavo anketa.", _app.Show());
+
+            // Rasa wrote to Mantas from another device; Mantas answers: the live message makes
+            // the list reload as it appears again, Mantas first.
+            var mantas = _app.IdentOf("mantas@example.com", "mantas1234");
+            _app.GetWithCookies("/messages/send?id=100004&message=Labas%2C%20Mantai", "100001", Auth.Ident);
+            _app.GetWithCookies("/messages/send?id=100001&message=Sveika%2C%20Rasa", "100004", mantas);
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            _app.Tap("tab \"Užklausos\"");
+            _app.WaitFor("Sveika, patiko tavo anketa.");
+            _app.Tap("tab \"Susirašinėjimai\"");
+            var screen = _app.WaitFor("label \"Sveika, Rasa\"");
+            Assert.True(screen.IndexOf("Mantas, 41") < screen.IndexOf("Tomas, 34"));
+
+            _Forget(mantas, "100004");
+        }
+
+        [Fact]
         public void Send_RefusesEmptyAndTooLongTexts()
         {
             var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
