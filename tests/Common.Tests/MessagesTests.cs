@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.Json;
 using Common.Models;
 using Xunit;
@@ -77,11 +78,55 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Requests_TheExplanationAndFilter_AnAnswerMovesTheThreadToChats()
+        {
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            _app.GetWithCookies("/messages/send?id=100005&message=Labas%2C%20Greta", "100003", ieva);
+            _app.SignedIn("greta@example.com", "greta1234");
+            _app.Tap("tab \"Žinutės\"");
+            _app.Tap("tab \"Užklausos\"");
+            _app.WaitFor("label \"Labas, Greta\"");
+            _app.Run(() => _app.Phone.Execute("scroll", System.Console.Out));
+            _app.WaitFor("Jei nariui atrašysi, žinutės persikels į \"Susirašinėjimai\"");
+
+            // Greta is VIP: the filter opens her VIP settings.
+            _app.Tap("button \"Filtras\"");
+            _app.WaitFor("== VipSettingsPage");
+            _Back();
+
+            _TapItemWith("label \"Labas, Greta\"");
+            _app.WaitFor("ThreadListTextBoxView \"Labas, Greta\"");
+            _app.Type("editor \"Rašyti žinutę\"", "Labas, Ieva");
+            _app.Tap("editor \"Rašyti žinutę\"");
+            _app.WaitFor("Nusiųsta");
+            _Back();
+            _app.Tap("tab \"Susirašinėjimai\"");
+            _app.WaitFor("label \"Labas, Ieva\"");
+            Assert.Contains("\"RequestsCount\":0", _app.GetWithCookies("/messages/indexv2?type=Requests", "100005", Auth.Ident));
+
+            _Forget(ieva, "100003", "100005");
+        }
+
+        [Fact]
         public void Send_RefusesEmptyAndTooLongTexts()
         {
             var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
             Assert.Contains("\"Data\":null", _app.GetWithCookies("/messages/send?id=100004&message=%20", "100003", ieva));
             Assert.Contains("\"Data\":null", _app.GetWithCookies("/messages/send?id=100004&message=" + new string('a', 1501), "100003", ieva));
+        }
+
+        /// <summary>
+        /// Taps the list item whose lines have the text.
+        /// </summary>
+        private void _TapItemWith(string text)
+        {
+            var lines = _app.Show().Split('\n').ToList();
+            var item = lines.Take(lines.FindIndex(x => x.Contains(text))).Last(x => x.Contains("* item"));
+            _app.Run(() =>
+            {
+                _app.Phone.Tap(_app.Phone.Screen.Target(int.Parse(item.Substring(0, 3).Trim())));
+                _app.Phone.Settle();
+            });
         }
 
         private void _Back()
@@ -94,14 +139,14 @@ namespace Common.Tests
         }
 
         /// <summary>
-        /// The member deletes the threads the test made with Rasa, so the next tests find Rasa's
-        /// seeded ones only.
+        /// The member deletes the threads the test made with the signed-in member (Rasa by
+        /// default), so the next tests find the seeded ones only.
         /// </summary>
-        private void _Forget(string ident, string id)
+        private void _Forget(string ident, string id, string signedIn = "100001")
         {
-            var thread = JsonDocument.Parse(_app.GetWithCookies("/messages/threadid?id=100001", id, ident)).RootElement.GetProperty("Data").GetString();
+            var thread = JsonDocument.Parse(_app.GetWithCookies("/messages/threadid?id=" + signedIn, id, ident)).RootElement.GetProperty("Data").GetString();
             _app.GetWithCookies("/messages/remove?threadId=" + thread, id, ident);
-            _app.GetWithCookies("/messages/remove?threadId=" + thread, "100001", Auth.Ident);
+            _app.GetWithCookies("/messages/remove?threadId=" + thread, signedIn, Auth.Ident);
         }
     }
 }
