@@ -162,6 +162,12 @@ namespace Host
                 case "tap":
                     Tap(_Target(parts));
                     break;
+                case "hold":
+                    _Gesture(_Target(parts)).RaiseLongPressing();
+                    break;
+                case "double":
+                    _Gesture(_Target(parts)).RaiseDoubleTapped();
+                    break;
                 case "type":
                     Type(_Target(parts), parts.Length > 2 ? parts[2] : "");
                     break;
@@ -197,7 +203,7 @@ namespace Host
                     Loop.RunFor(1500);
                     break;
                 default:
-                    output.WriteLine("host: commands: show, tap N, type N TEXT, back, answer ..., go N URL, scroll, link URL, network None|Internet, sleep, resume, wait MS, quit");
+                    output.WriteLine("host: commands: show, tap N, hold N, double N, type N TEXT, back, answer ..., go N URL, scroll, link URL, network None|Internet, sleep, resume, wait MS, quit");
                     break;
             }
         }
@@ -236,6 +242,14 @@ namespace Host
                     return found;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The view on the line that takes a long press or a double tap.
+        /// </summary>
+        private static MR.Gestures.IGestureAwareElement _Gesture(object target)
+        {
+            return target as MR.Gestures.IGestureAwareElement ?? throw new ArgumentException("nothing to hold or double-tap there");
         }
 
         private object _Target(string[] parts)

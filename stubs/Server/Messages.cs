@@ -66,7 +66,8 @@ namespace Server
             public Message Last;
             public int Unread;
             /// <summary>
-            /// Only the other member wrote: a request until it is answered.
+            /// Only the other member wrote (since the member deleted the thread): a request until
+            /// it is answered.
             /// </summary>
             public bool IsRequest;
             public bool OtherAnswered;
@@ -96,7 +97,7 @@ namespace Server
                     Other = _store.Find(thread.First().From == me.Id ? thread.First().To : thread.First().From),
                     Last = thread.OrderByDescending(x => x.Date).First(),
                     Unread = thread.Count(x => x.To == me.Id && !x.Read),
-                    IsRequest = _store.Data.Messages.Where(x => x.ThreadId == thread.Key).All(x => x.To == me.Id),
+                    IsRequest = thread.All(x => x.To == me.Id),
                     OtherAnswered = thread.Any(x => x.From != me.Id),
                     Hidden = thread.OrderByDescending(x => x.Date).First().HiddenFor.Contains(me.Id)
                 })

@@ -108,6 +108,32 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void MessageSheet_LikesTheirs_DeletesOwnForVip()
+        {
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            _app.GetWithCookies("/messages/send?id=100005&message=Kaip%20sekasi%3F", "100003", ieva);
+            _app.SignedIn("greta@example.com", "greta1234");
+            _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100003", System.Console.Out));
+            _app.WaitFor("ThreadListTextBoxView \"Kaip sekasi?\"");
+
+            _Hold("ThreadListTextBoxView \"Kaip sekasi?\"");
+            _app.Answer("Patinka");
+            _app.Run(() => _app.Phone.Loop.RunFor(500));
+            Assert.Contains("\"IsLiked\":true", _app.GetWithCookies("/messages/profile?id=100005", "100003", ieva));
+
+            _app.Type("editor \"Rašyti žinutę\"", "Klaidinga");
+            _app.Tap("editor \"Rašyti žinutę\"");
+            _app.WaitFor("Nusiųsta");
+            _Hold("ThreadListTextBoxView \"Klaidinga\"");
+            Assert.Contains("ThreadListTextBoxView \"Žinutė ištrinta\"", _app.Answer("Trinti"));
+            _app.Run(() => _app.Phone.Loop.RunFor(500));
+            Assert.DoesNotContain("Klaidinga", _app.GetWithCookies("/messages/profile?id=100005", "100003", ieva));
+
+            _Back();
+            _Forget(ieva, "100003", "100005");
+        }
+
+        [Fact]
         public void Send_RefusesEmptyAndTooLongTexts()
         {
             var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
@@ -125,6 +151,15 @@ namespace Common.Tests
             _app.Run(() =>
             {
                 _app.Phone.Tap(_app.Phone.Screen.Target(int.Parse(item.Substring(0, 3).Trim())));
+                _app.Phone.Settle();
+            });
+        }
+
+        private void _Hold(string text)
+        {
+            _app.Run(() =>
+            {
+                _app.Phone.Execute("hold " + int.Parse(_app.Show().Split('\n').First(x => x.Contains(text)).Substring(0, 3).Trim()), System.Console.Out);
                 _app.Phone.Settle();
             });
         }
