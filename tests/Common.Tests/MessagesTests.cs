@@ -1,0 +1,187 @@
+using System.Linq;
+using System.Text.Json;
+using Common.Models;
+using Xunit;
+
+namespace Common.Tests
+{
+    /// <summary>
+    /// Messages (issue 15: G1-G17): the other member's calls are made outside the app, as a second
+    /// phone would make them.
+    /// </summary>
+    [Collection("App")]
+    public class MessagesTests
+    {
+        private readonly AppFixture _app;
+
+        public MessagesTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        [Fact]
+        public void Thread_SendsText_TheOtherSeesItLive_AndTypes_LeavingMarksSeen()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            var egle = _app.IdentOf("egle@example.com", "egle1234");
+            _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100008", System.Console.Out));
+            _app.WaitFor("Siųsk žinutę ir pradėk pokalbį!");
+
+            _app.Type("editor \"Rašyti žinutę\"", "Labas, Egle");
+            _app.Tap("editor \"Rašyti žinutę\"");
+            _app.WaitFor("ListItemView \"Labas, Egle Nusiųsta\"");
+            Assert.Contains("Labas, Egle", _app.GetWithCookies("/messages/profile?id=100001", "100008", egle));
+
+            // Opened again, the thread has its list, where the typing indicator waits.
+            _Back();
+            _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100008", System.Console.Out));
+            _app.WaitFor("ListItemView \"Labas, Egle");
+            _app.GetWithCookies("/messages/typing?id=100001", "100008", egle);
+            _app.WaitFor("ThreadListTypingView");
+            var answer = JsonDocument.Parse(_app.GetWithCookies("/messages/send?id=100001&message=Sveika%2C%20Rasa", "100008", egle));
+            var id = answer.RootElement.GetProperty("Data").GetProperty("Id").GetInt64();
+            _app.WaitFor("ListItemView \"Sveika, Rasa");
+
+            _Back();
+            var seen = JsonDocument.Parse(_app.GetWithCookies("/messages/profile?id=100001", "100008", egle));
+            foreach (var item in seen.RootElement.GetProperty("Data").GetProperty("List").EnumerateArray())
+            {
+                if (item.GetProperty("Id").GetInt64() == id)
+                    Assert.False(item.GetProperty("IsNewReceiver").GetBoolean());
+            }
+
+            _Forget(egle, "100008");
+        }
+
+        [Fact]
+        public void Chats_NewestFirst_ReloadWhenTheNewestThreadChanges()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _app.Tap("tab \"Žinutės\"");
+            _app.WaitFor("label \"Gal norėtum susitikti kavos?\"");
+            // Jonas only wrote to Rasa: a request, not a chat.
+            Assert.DoesNotContain("Sveika, patiko tavo anketa.", _app.Show());
+
+            // Rasa wrote to Mantas from another device; Mantas answers: the live message makes
+            // the list reload as it appears again, Mantas first.
+            var mantas = _app.IdentOf("mantas@example.com", "mantas1234");
+            _app.GetWithCookies("/messages/send?id=100004&message=Labas%2C%20Mantai", "100001", Auth.Ident);
+            _app.GetWithCookies("/messages/send?id=100001&message=Sveika%2C%20Rasa", "100004", mantas);
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            _app.Tap("tab \"Užklausos\"");
+            _app.WaitFor("Sveika, patiko tavo anketa.");
+            _app.Tap("tab \"Susirašinėjimai\"");
+            var screen = _app.WaitFor("label \"Sveika, Rasa\"");
+            Assert.True(screen.IndexOf("Mantas, 41") < screen.IndexOf("Tomas, 34"));
+
+            _Forget(mantas, "100004");
+        }
+
+        [Fact]
+        public void Requests_TheExplanationAndFilter_AnAnswerMovesTheThreadToChats()
+        {
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            _app.GetWithCookies("/messages/send?id=100005&message=Labas%2C%20Greta", "100003", ieva);
+            _app.SignedIn("greta@example.com", "greta1234");
+            _app.Tap("tab \"Žinutės\"");
+            _app.Tap("tab \"Užklausos\"");
+            _app.WaitFor("label \"Labas, Greta\"");
+            _app.Run(() => _app.Phone.Execute("scroll", System.Console.Out));
+            _app.WaitFor("Jei nariui atrašysi, žinutės persikels į \"Susirašinėjimai\"");
+
+            // Greta is VIP: the filter opens her VIP settings.
+            _app.Tap("button \"Filtras\"");
+            _app.WaitFor("== VipSettingsPage");
+            _Back();
+
+            _TapItemWith("label \"Labas, Greta\"");
+            _app.WaitFor("ThreadListTextBoxView \"Labas, Greta\"");
+            _app.Type("editor \"Rašyti žinutę\"", "Labas, Ieva");
+            _app.Tap("editor \"Rašyti žinutę\"");
+            _app.WaitFor("Nusiųsta");
+            _Back();
+            _app.Tap("tab \"Susirašinėjimai\"");
+            _app.WaitFor("label \"Labas, Ieva\"");
+            Assert.Contains("\"RequestsCount\":0", _app.GetWithCookies("/messages/indexv2?type=Requests", "100005", Auth.Ident));
+
+            _Forget(ieva, "100003", "100005");
+        }
+
+        [Fact]
+        public void MessageSheet_LikesTheirs_DeletesOwnForVip()
+        {
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            _app.GetWithCookies("/messages/send?id=100005&message=Kaip%20sekasi%3F", "100003", ieva);
+            _app.SignedIn("greta@example.com", "greta1234");
+            _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100003", System.Console.Out));
+            _app.WaitFor("ThreadListTextBoxView \"Kaip sekasi?\"");
+
+            _Hold("ThreadListTextBoxView \"Kaip sekasi?\"");
+            _app.Answer("Patinka");
+            _app.Run(() => _app.Phone.Loop.RunFor(500));
+            Assert.Contains("\"IsLiked\":true", _app.GetWithCookies("/messages/profile?id=100005", "100003", ieva));
+
+            _app.Type("editor \"Rašyti žinutę\"", "Klaidinga");
+            _app.Tap("editor \"Rašyti žinutę\"");
+            _app.WaitFor("Nusiųsta");
+            _Hold("ThreadListTextBoxView \"Klaidinga\"");
+            Assert.Contains("ThreadListTextBoxView \"Žinutė ištrinta\"", _app.Answer("Trinti"));
+            _app.Run(() => _app.Phone.Loop.RunFor(500));
+            Assert.DoesNotContain("Klaidinga", _app.GetWithCookies("/messages/profile?id=100005", "100003", ieva));
+
+            _Back();
+            _Forget(ieva, "100003", "100005");
+        }
+
+        [Fact]
+        public void Send_RefusesEmptyAndTooLongTexts()
+        {
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            Assert.Contains("\"Data\":null", _app.GetWithCookies("/messages/send?id=100004&message=%20", "100003", ieva));
+            Assert.Contains("\"Data\":null", _app.GetWithCookies("/messages/send?id=100004&message=" + new string('a', 1501), "100003", ieva));
+        }
+
+        /// <summary>
+        /// Taps the list item whose lines have the text.
+        /// </summary>
+        private void _TapItemWith(string text)
+        {
+            var lines = _app.Show().Split('\n').ToList();
+            var item = lines.Take(lines.FindIndex(x => x.Contains(text))).Last(x => x.Contains("* item"));
+            _app.Run(() =>
+            {
+                _app.Phone.Tap(_app.Phone.Screen.Target(int.Parse(item.Substring(0, 3).Trim())));
+                _app.Phone.Settle();
+            });
+        }
+
+        private void _Hold(string text)
+        {
+            _app.Run(() =>
+            {
+                _app.Phone.Execute("hold " + int.Parse(_app.Show().Split('\n').First(x => x.Contains(text)).Substring(0, 3).Trim()), System.Console.Out);
+                _app.Phone.Settle();
+            });
+        }
+
+        private void _Back()
+        {
+            _app.Run(() =>
+            {
+                _app.Phone.Execute("back", System.Console.Out);
+                _app.Phone.Settle();
+            });
+        }
+
+        /// <summary>
+        /// The member deletes the threads the test made with the signed-in member (Rasa by
+        /// default), so the next tests find the seeded ones only.
+        /// </summary>
+        private void _Forget(string ident, string id, string signedIn = "100001")
+        {
+            var thread = JsonDocument.Parse(_app.GetWithCookies("/messages/threadid?id=" + signedIn, id, ident)).RootElement.GetProperty("Data").GetString();
+            _app.GetWithCookies("/messages/remove?threadId=" + thread, id, ident);
+            _app.GetWithCookies("/messages/remove?threadId=" + thread, signedIn, Auth.Ident);
+        }
+    }
+}
