@@ -83,7 +83,8 @@ namespace Common.Tests
         [Fact]
         public void Unseen_EachLoadedPageIsMarkedSeen_AndLeavesTheList()
         {
-            _app.SignedIn("tomas@example.com", "tomas1234");
+            // Mantas signs in nowhere else: his unseen list is loaded here first.
+            _app.SignedIn("mantas@example.com", "mantas1234");
             _List("Neperžiūrėti");
             _app.WaitFor("== UnseenPage");
             _app.Run(() => _app.Phone.Settle());
