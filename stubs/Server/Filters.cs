@@ -88,14 +88,19 @@ namespace Server
         /// <summary>
         /// t=2: the places whose name has q (letters without their marks, any case), as
         /// LocationSearchItem (lower-case names; display64 is display base64url-encoded); all of
-        /// them for an empty q. Other kinds of search are not served: an empty list.
+        /// them for an empty q. t=1: as LocationChooseItem, none for an empty q. Other kinds of
+        /// search are not served: an empty list.
         /// </summary>
         private static IResult _Places(HttpContext context)
         {
+            var q = _Query(context, "q") ?? string.Empty;
+            // t=1: LocationChooseItem, a home place to choose.
+            if (_Query(context, "t") == "1")
+                return _Json(_store.Data.Cities.Where(x => q.Trim().Length > 0 && _Matches(x.Name, q)).OrderBy(x => x.Name)
+                    .Select(x => new { id = x.Id, country = Country, region = x.Region, city = x.Name }).ToList());
             if (_Query(context, "t") != "2")
                 return _Json(Array.Empty<object>());
 
-            var q = _Query(context, "q") ?? string.Empty;
             return _Json(_store.Data.Cities.Where(x => _Matches(x.Name, q)).OrderBy(x => x.Name).Select(x => new
             {
                 id = x.Id.ToString(),

@@ -124,6 +124,7 @@ namespace Server
             _MapFilters(app);
             _MapProfile(app);
             _MapMessages(app);
+            _MapAccount(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -272,7 +273,7 @@ namespace Server
         private static object _MemberItem(Member member, Member viewer = null)
         {
             var between = _Between(viewer ?? member, member);
-            return new
+            return _WithAccount(member, new
             {
                 member.Id,
                 member.Name,
@@ -310,7 +311,7 @@ namespace Server
                 IsVipGold = member.Vip == "gold",
                 IsVipSilver = member.Vip == "silver",
                 ProfileCompletionStatus = member.ProfileComplete ? 0 : 2
-            };
+            });
         }
 
         /// <summary>
