@@ -20,6 +20,7 @@ namespace Host
         private readonly Dialogs _dialogs;
         private readonly Screen _screen = new Screen();
         private List<Page> _shown = new List<Page>();
+        private readonly HashSet<NavigationPage> _popHooked = new HashSet<NavigationPage>();
 
         public MainLoop Loop { get; }
 
@@ -136,6 +137,10 @@ namespace Host
         private bool _UpdateShown()
         {
             var chain = Screen.Chain();
+            // As Android's renderer does, a page popped from a NavigationPage disappears while it
+            // is still on the stack.
+            foreach (var navigation in chain.OfType<NavigationPage>().Where(_popHooked.Add))
+                ((INavigationPageController)navigation).PopRequested += (_, e) => e.Page.SendDisappearing();
             if (chain.SequenceEqual(_shown))
                 return false;
             foreach (var page in _shown.AsEnumerable().Reverse().Where(p => !chain.Contains(p)))
