@@ -89,7 +89,7 @@ namespace Server
             }));
             app.MapPost("/account/maininfo", (HttpContext context) => _Save(context, me => _SaveBasic(context, me, "vietove") ?? _SaveDetails(context, me)));
             app.MapGet("/account/otherinfo", (HttpContext context) => _Form(context, me => OtherInfoKeys.ToDictionary(x => x, x => (object)me.OtherInfo.GetValueOrDefault(x, string.Empty))));
-            app.MapPost("/account/otherinfo", _SaveOtherInfo);
+            app.MapPost("/account/otherinfo", (Func<HttpContext, Task<IResult>>)_SaveOtherInfo);
             app.MapGet("/account/interested", (HttpContext context) => _Form(context, me => new Dictionary<string, object>
             {
                 ["About"] = me.About,

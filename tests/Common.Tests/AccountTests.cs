@@ -53,6 +53,143 @@ namespace Common.Tests
             }
         }
 
+        /// <summary>
+        /// The 1000 ms guard of the profile's buttons passes.
+        /// </summary>
+        private void _Pause() => _app.Run(() => _app.Phone.Loop.RunFor(1000));
+
+        private string _Execute(string command) => _app.Run(() =>
+        {
+            _app.Phone.Execute(command, Console.Out);
+            _app.Phone.Settle();
+            return _app.Show();
+        });
+
+        [Fact]
+        public void MyProfile_BadgesWhereDataIsMissing_AccountPageReloadRefreshesThem()
+        {
+            _OnJonas(() =>
+            {
+                var screen = _MyProfile();
+                // Jonas has no "about me" and no other info; he has an interest.
+                Assert.Contains("Grid \"Su kuo noriu susipažinti Užpildyk\"", screen);
+                Assert.Contains("Grid \"Papildoma informacija Užpildyk\"", screen);
+                Assert.Contains("Grid \"Pomėgiai\"", screen);
+                Assert.Contains(_app.Requests, x => x.StartsWith("/account/index?"));
+
+                _Jonas.OtherInfo["Music"] = "Džiazas";
+                _app.Run(() => Models.Messaging.SetAccountPageReload());
+                _app.WaitFor("Grid \"Papildoma informacija\"");
+            });
+        }
+
+        [Fact]
+        public void Edit_ANicknameShownWithoutOne_IsRefused_ThenTheMenuAndOthersSeeTheChange()
+        {
+            _OnJonas(() =>
+            {
+                _MyProfile();
+                _app.Tap("Grid \"Pagrindiniai duomenys\"");
+                _app.WaitFor("entry \"Vietovė\" = \"Vilnius\"");
+                _app.Type("entry \"Vietovė\"", "Kaun");
+                _app.WaitFor("Grid \"Kaunas, Kauno apskr., Lietuva\"");
+                _app.Tap("Grid \"Kaunas, Kauno apskr., Lietuva\"");
+                _app.Type("picker \"\" = \"Vardą\"", "Pseudonimą");
+                Assert.Contains("Klaida! Nurodykite pseudonimą", _app.Tap("button \"Išsaugoti\""));
+                _app.Answer("Gerai");
+
+                _app.Type("entry \"\" = \"\"", "Jonukas");
+                _app.Type("picker \"\" = \"1\" of [\"1\", \"2\", \"3\", \"4\", \"5\", \"6\", \"7\", \"8\", \"9\", \"10\", \"11\", \"12\"]", "5");
+                _app.Requests.Clear();
+                Assert.Contains("Pakeitimai išsaugoti", _app.Tap("button \"Išsaugoti\""));
+                Assert.Contains(_app.Requests, x => x.StartsWith("/account/edit?") && x.Contains("CityId=2") && x.Contains("Show=2") && x.Contains("Month=5"));
+                _app.Answer("Gerai");
+
+                _Execute("back");
+                Assert.Contains("label \"Jonukas\"", _app.WaitFor("label \"Jonukas\""));
+                var seen = _app.GetWithCookies("/members/profile?id=100007", "100001", _app.IdentOf("rasa@example.com", "rasa1234"));
+                Assert.Contains("\"Name\":\"Jonukas\"", seen);
+                Assert.Contains("\"LocationCity\":\"Kaunas\"", seen);
+            });
+        }
+
+        [Fact]
+        public void EditDetails_SomeLeftUnset_StaysThere_AllSet_CompletesTheProfile()
+        {
+            _OnJonas(() =>
+            {
+                _MyProfile();
+                _app.Tap("Grid \"Daugiau apie mane\"");
+                _app.WaitFor("== EditDetailsPage");
+                _app.Type("picker \"\" = \"\" of [\"Vienišas(-a)\"", "Vienišas(-a)");
+                Assert.Contains("Pakeitimai išsaugoti", _app.Tap("button \"Išsaugoti\""));
+                _app.Answer("Gerai");
+                // Details are left unset: the profile is not complete and the page stays.
+                Assert.False(_Jonas.ProfileComplete);
+                foreach (var choice in new[] { "Neturi", "Sportiškas(-a)", "Aukštasis", "Dirba", "500–1000 €" })
+                    _app.Type($"\"{choice}\"", choice);
+                Assert.Contains("Pakeitimai išsaugoti", _app.Tap("button \"Išsaugoti\""));
+                _app.Answer("Gerai");
+                _app.WaitFor("Grid \"Pagrindiniai duomenys\"");
+                Assert.True(_Jonas.ProfileComplete);
+                Assert.Equal(1, _Jonas.Properties["Relationship"]);
+            });
+        }
+
+        [Fact]
+        public void MainInfo_AFourthDominaIsRefused_ThreeAreSaved()
+        {
+            _OnJonas(() =>
+            {
+                _app.SignedIn("jonas@example.com", "jonas1234");
+                _Execute("link https://www.valdetec.lt/account/maininfo");
+                _app.WaitFor("== MainInfoPage");
+                foreach (var domina in new[] { "Draugystė", "Susitikimai", "Kiti dalykai" })
+                    _app.Tap($"label \"{domina}\"");
+                Assert.Contains("Pažymėk ne daugiau nei 3 reikšmes.", _app.Show());
+                _app.Answer("Gerai");
+                Assert.Contains("Pakeitimai išsaugoti", _app.Tap("button \"Išsaugoti\""));
+                _app.Answer("Gerai");
+                Assert.Equal(new List<int> { 15, 13, 22 }, _Jonas.Domina);
+            });
+        }
+
+        [Fact]
+        public void OtherInfo_TheAnswersAreSaved_AndTheProfileShowsThem()
+        {
+            _OnJonas(() =>
+            {
+                _MyProfile();
+                _app.Tap("Grid \"Papildoma informacija");
+                _app.WaitFor("== OtherInfoPage");
+                _app.Type("editor", "Džiazas");
+                Assert.Contains("Pakeitimai išsaugoti", _app.Tap("button \"Išsaugoti\""));
+                _app.Answer("Gerai");
+                _app.WaitFor("Grid \"Papildoma informacija\"");
+                Assert.Contains("\"Music\":\"Džiazas\"", _app.GetWithCookies("/members/profile?id=100007", "100001", _app.IdentOf("rasa@example.com", "rasa1234")));
+            });
+        }
+
+        [Fact]
+        public void Tags_AddedFromTheSuggestions_DeletedAfterTheConfirmation()
+        {
+            _OnJonas(() =>
+            {
+                _MyProfile();
+                _app.Tap("Grid \"Pomėgiai\"");
+                _app.WaitFor("Grid \"Kulinarija X\"");
+                _app.Type("entry \"Įvesk pomėgį\"", "kel");
+                _app.WaitFor("Grid \"Kelionės\"");
+                _app.Tap("Grid \"Kelionės\"");
+                _app.WaitFor("Grid \"Kelionės X\"");
+                _Pause();
+                Assert.Contains("\"Kulinarija\": \"Ar tikrai norite ištrinti?\"", _app.Tap("Grid \"Kulinarija X\""));
+                _app.Answer("Taip");
+                _app.WaitFor("== TagsPage");
+                Assert.Equal(new List<int> { 1 }, _Jonas.Tags);
+            });
+        }
+
         [Fact]
         public void Interested_NoneChosenIsRefused_ThenTheAnswerIsSavedAndItsBadgeGoes()
         {
