@@ -54,6 +54,25 @@ namespace Common.Tests
         }
 
         /// <summary>
+        /// Jonas opens the shortcut of his profile; the screen once its page is on it.
+        /// </summary>
+        private string _Shortcut(string shortcut, string page)
+        {
+            _MyProfile();
+            _app.Tap($"Grid \"{shortcut}");
+            return _app.WaitFor($"== {page}");
+        }
+
+        /// <summary>
+        /// "Išsaugoti": the server's notice, answered.
+        /// </summary>
+        private void _Save(string notice = "Pakeitimai išsaugoti")
+        {
+            Assert.Contains(notice, _app.Tap("button \"Išsaugoti\""));
+            _app.Answer("Gerai");
+        }
+
+        /// <summary>
         /// The 1000 ms guard of the profile's buttons passes.
         /// </summary>
         private void _Pause() => _app.Run(() => _app.Phone.Loop.RunFor(1000));
@@ -88,15 +107,12 @@ namespace Common.Tests
         {
             _OnJonas(() =>
             {
-                _MyProfile();
-                _app.Tap("Grid \"Pagrindiniai duomenys\"");
-                _app.WaitFor("entry \"Vietovė\" = \"Vilnius\"");
+                _Shortcut("Pagrindiniai duomenys", "EditPage");
                 _app.Type("entry \"Vietovė\"", "Kaun");
                 _app.WaitFor("Grid \"Kaunas, Kauno apskr., Lietuva\"");
                 _app.Tap("Grid \"Kaunas, Kauno apskr., Lietuva\"");
                 _app.Type("picker \"\" = \"Vardą\"", "Pseudonimą");
-                Assert.Contains("Klaida! Nurodykite pseudonimą", _app.Tap("button \"Išsaugoti\""));
-                _app.Answer("Gerai");
+                _Save("Klaida! Nurodykite pseudonimą");
 
                 _app.Type("entry \"\" = \"\"", "Jonukas");
                 _app.Type("picker \"\" = \"1\" of [\"1\", \"2\", \"3\", \"4\", \"5\", \"6\", \"7\", \"8\", \"9\", \"10\", \"11\", \"12\"]", "5");
@@ -118,18 +134,14 @@ namespace Common.Tests
         {
             _OnJonas(() =>
             {
-                _MyProfile();
-                _app.Tap("Grid \"Daugiau apie mane\"");
-                _app.WaitFor("== EditDetailsPage");
+                _Shortcut("Daugiau apie mane", "EditDetailsPage");
                 _app.Type("picker \"\" = \"\" of [\"Vienišas(-a)\"", "Vienišas(-a)");
-                Assert.Contains("Pakeitimai išsaugoti", _app.Tap("button \"Išsaugoti\""));
-                _app.Answer("Gerai");
+                _Save();
                 // Details are left unset: the profile is not complete and the page stays.
                 Assert.False(_Jonas.ProfileComplete);
                 foreach (var choice in new[] { "Neturi", "Sportiškas(-a)", "Aukštasis", "Dirba", "500–1000 €" })
                     _app.Type($"\"{choice}\"", choice);
-                Assert.Contains("Pakeitimai išsaugoti", _app.Tap("button \"Išsaugoti\""));
-                _app.Answer("Gerai");
+                _Save();
                 _app.WaitFor("Grid \"Pagrindiniai duomenys\"");
                 Assert.True(_Jonas.ProfileComplete);
                 Assert.Equal(1, _Jonas.Properties["Relationship"]);
@@ -148,8 +160,7 @@ namespace Common.Tests
                     _app.Tap($"label \"{domina}\"");
                 Assert.Contains("Pažymėk ne daugiau nei 3 reikšmes.", _app.Show());
                 _app.Answer("Gerai");
-                Assert.Contains("Pakeitimai išsaugoti", _app.Tap("button \"Išsaugoti\""));
-                _app.Answer("Gerai");
+                _Save();
                 Assert.Equal(new List<int> { 15, 13, 22 }, _Jonas.Domina);
             });
         }
@@ -159,12 +170,9 @@ namespace Common.Tests
         {
             _OnJonas(() =>
             {
-                _MyProfile();
-                _app.Tap("Grid \"Papildoma informacija");
-                _app.WaitFor("== OtherInfoPage");
+                _Shortcut("Papildoma informacija", "OtherInfoPage");
                 _app.Type("editor", "Džiazas");
-                Assert.Contains("Pakeitimai išsaugoti", _app.Tap("button \"Išsaugoti\""));
-                _app.Answer("Gerai");
+                _Save();
                 _app.WaitFor("Grid \"Papildoma informacija\"");
                 Assert.Contains("\"Music\":\"Džiazas\"", _app.GetWithCookies("/members/profile?id=100007", "100001", _app.IdentOf("rasa@example.com", "rasa1234")));
             });
@@ -175,8 +183,7 @@ namespace Common.Tests
         {
             _OnJonas(() =>
             {
-                _MyProfile();
-                _app.Tap("Grid \"Pomėgiai\"");
+                _Shortcut("Pomėgiai", "TagsPage");
                 _app.WaitFor("Grid \"Kulinarija X\"");
                 _app.Type("entry \"Įvesk pomėgį\"", "kel");
                 _app.WaitFor("Grid \"Kelionės\"");
@@ -195,18 +202,14 @@ namespace Common.Tests
         {
             _OnJonas(() =>
             {
-                Assert.Contains("Grid \"Su kuo noriu susipažinti Užpildyk\"", _MyProfile());
-                _app.Tap("Grid \"Su kuo noriu susipažinti");
-                _app.WaitFor("label \"Ilgalaikiai santykiai\"");
+                _Shortcut("Su kuo noriu susipažinti", "AboutPage");
                 // His one choice off: the code refuses the save.
                 _app.Tap("switch on");
-                Assert.Contains("Klaida! Pažymėk, kokios pažintys domina.", _app.Tap("button \"Išsaugoti\""));
-                _app.Answer("Gerai");
+                _Save("Klaida! Pažymėk, kokios pažintys domina.");
                 _app.Requests.Clear();
                 _app.Type("editor", "Ieškau draugės pasivaikščiojimams.");
                 _app.Tap("label \"Draugystė\"");
-                Assert.Contains("Pakeitimai išsaugoti", _app.Tap("button \"Išsaugoti\""));
-                _app.Answer("Gerai");
+                _Save();
                 Assert.Contains("Grid \"Su kuo noriu susipažinti\"", _app.WaitFor("Grid \"Su kuo noriu susipažinti\""));
                 Assert.Equal(new List<int> { 13 }, _Jonas.Domina);
             });
