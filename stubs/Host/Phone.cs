@@ -1,6 +1,6 @@
 // Stands in for the Android phone: its main loop and platform, the app's lifecycle (start, sleep,
 // resume), the screen, and the user's touches and typing as commands read line by line:
-// show, tap N, type N TEXT, back, answer ..., go N URL, scroll, link URL, network ACCESS, sleep,
+// show, tap N, type N TEXT, back, answer ..., go N URL, scroll, link URL, push URL, network ACCESS, sleep,
 // resume, wait MS, quit.
 using System;
 using System.Collections.Concurrent;
@@ -202,13 +202,16 @@ namespace Host
                     // A push notification's tap or a deep link, as the Android head hands it on.
                     Common.Models.Messaging.SendNavigateTo(rest);
                     break;
+                case "push":
+                    output.WriteLine(Services.Notification.Post(rest));
+                    break;
                 case "network":
                     // The phone's network changes; Essentials' Connectivity raises its event.
                     Environment.SetEnvironmentVariable(Xamarin.Essentials.Connectivity.NetworkAccessVariable, rest);
                     Loop.RunFor(1500);
                     break;
                 default:
-                    output.WriteLine("host: commands: show, tap N, hold N, double N, type N TEXT, back, answer ..., go N URL, scroll, link URL, network None|Internet, sleep, resume, wait MS, quit");
+                    output.WriteLine("host: commands: show, tap N, hold N, double N, type N TEXT, back, answer ..., go N URL, scroll, link URL, push URL, network None|Internet, sleep, resume, wait MS, quit");
                     break;
             }
         }

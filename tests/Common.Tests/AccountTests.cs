@@ -214,5 +214,24 @@ namespace Common.Tests
                 Assert.Equal(new List<int> { 13 }, _Jonas.Domina);
             });
         }
+
+        [Fact]
+        public void NotificationSound_TheSwitchTurnsItOff_ThePhonesNotificationIsSilent()
+        {
+            _MyProfile();
+            _Execute("scroll");
+            _app.WaitFor("label \"Pranešimų garsas\"");
+            try
+            {
+                Assert.Contains("(with sound)", _app.Printed(() => _Execute("push dr://friendship/online")));
+                _app.Tap("switch on");
+                Assert.True(Models.PropertyStorage.IsNotificationsSoundDisabled);
+                Assert.Contains("NOTIFICATION dr://friendship/online (silent)", _app.Printed(() => _Execute("push dr://friendship/online")));
+            }
+            finally
+            {
+                Models.PropertyStorage.IsNotificationsSoundDisabled = false;
+            }
+        }
     }
 }

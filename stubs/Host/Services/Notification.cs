@@ -1,5 +1,6 @@
 // Stands in for the Android head's INotification: notifications are enabled, and there is no
-// system settings screen to open.
+// system settings screen to open; and for its push service, which posts a notification with the
+// sound unless the app turned it off (PropertyStorage.IsNotificationsSoundDisabled).
 using System;
 using Common.Services;
 
@@ -15,6 +16,14 @@ namespace Host.Services
         public bool IsSettingsAvailable()
         {
             return false;
+        }
+
+        /// <summary>
+        /// A push notification that opens the address: the line the phone shows for it.
+        /// </summary>
+        public static string Post(string url)
+        {
+            return $"NOTIFICATION {url} ({(Common.Models.PropertyStorage.IsNotificationsSoundDisabled ? "silent" : "with sound")})";
         }
 
         public void OpenSettings()
