@@ -1,5 +1,5 @@
 // What a member does from another's profile beyond Friendship.cs: cancels a friend invitation,
-// reports the member, rates their conversation, opens their friends and gallery. The
+// reports the member, rates their conversation, opens their friends (the gallery: Galleries.cs). The
 // profile (members/profile, Live.cs) shows what is between the viewer and the member from the
 // same state (_Between).
 using System;
@@ -44,25 +44,6 @@ namespace Server
                 return "Pranešimas išsiųstas.";
             }));
             app.MapPost("/messages/rateconversation", (HttpContext context) => _WithMember(context, (me, other) => _RateConversation(context, me, other)));
-            app.MapGet("/gallery/profile", _GalleryProfile);
-        }
-
-        /// <summary>
-        /// A member's gallery (PhotoListPaginator): the photos the profile shows as its gallery;
-        /// no albums of their own.
-        /// </summary>
-        private static IResult _GalleryProfile(HttpContext context)
-        {
-            var me = _User(context);
-            if (me == null)
-                return _Container(context, null, null);
-            if (!int.TryParse(_Query(context, "id"), out var id) || _store.Find(id) is not { State: StateActive } member)
-                return _Container(context, me, null);
-
-            var page = _Page(context, _Photos(member).ToList(), 20);
-            page["PublicAlbumCount"] = 0;
-            page["PermissionStatus"] = 0;
-            return _Container(context, me, page);
         }
 
         private static Relation _Between(Member viewer, Member member)

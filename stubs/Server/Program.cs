@@ -124,6 +124,7 @@ namespace Server
             _MapFilters(app);
             _MapProfile(app);
             _MapMessages(app);
+            _MapGalleries(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -280,8 +281,8 @@ namespace Server
                 member.Sex,
                 member.Photo,
                 Photos = member.Photos.Select((photo, i) => new { Position = i + 1, Photo = photo }).ToDictionary(x => x.Position.ToString(), x => x.Photo),
-                GalleryPhotos = _Photos(member).ToList(),
-                GalleryAlbums = new List<object>(),
+                GalleryPhotos = _store.Data.Albums.Where(x => x.Owner == member.Id && _Type(viewer ?? member, x) == TypeAllowed).SelectMany(x => _PhotosOf(x).Select(p => _PhotoItem(p, x, viewer ?? member))).ToList(),
+                GalleryAlbums = _store.Data.Albums.Where(x => x.Owner == member.Id).Select(x => _AlbumItem(x, viewer ?? member)).ToList(),
                 Gifts = new List<object>(),
                 Tags = _TagItems(member, null),
                 LocationCityId = member.CityId,
@@ -745,7 +746,7 @@ namespace Server
             {
                 // A gallery photo's name may carry a size prefix before the stored name.
                 var name = Path.GetFileNameWithoutExtension(segments[segments.Count - 1]);
-                if (!_store.Data.Members.Any(x => x.Photos.Any(photo => name.EndsWith(photo, StringComparison.Ordinal))))
+                if (!_store.Data.Members.Any(x => x.Photos.Any(photo => name.EndsWith(photo, StringComparison.Ordinal))) && !_IsAlbumPhoto(name))
                     return _NotFound(context);
             }
             else if (!(segments.Count > 2 && segments[0].Equals("images", StringComparison.OrdinalIgnoreCase) && segments[1].Equals("app", StringComparison.OrdinalIgnoreCase)))
@@ -803,7 +804,7 @@ namespace Server
                 IsAdnetAdsEnabled = false,
                 IsInterstitialAdsEnabled = false,
                 Restrictions = 0,
-                Credits = 0,
+                Credits = me.Credits,
                 CreditsShare = 0,
                 Ident = ident,
                 CookieToken = ident,

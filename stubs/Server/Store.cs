@@ -87,6 +87,10 @@ namespace Server
         /// The member's posts in the newsfeed (the site's pages).
         /// </summary>
         public int NewsfeedPosts { get; set; }
+        /// <summary>
+        /// The member's credits (only the seed gives them).
+        /// </summary>
+        public int Credits { get; set; }
 
         public bool IsVip => !string.IsNullOrEmpty(Vip);
         /// <summary>
@@ -257,6 +261,14 @@ namespace Server
         /// </summary>
         public List<Activity> Ratings { get; set; } = new List<Activity>();
         public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
+        public List<Album> Albums { get; set; } = new List<Album>();
+        public List<AlbumPhoto> AlbumPhotos { get; set; } = new List<AlbumPhoto>();
+        public List<PhotoComment> PhotoComments { get; set; } = new List<PhotoComment>();
+        /// <summary>
+        /// Asking to see or paying for an album: From the member, To the owner, SubId the album,
+        /// SubType 0 pending, 1 granted, 2 denied, 3 paid.
+        /// </summary>
+        public List<Activity> AlbumAccess { get; set; } = new List<Activity>();
     }
 
     public sealed class Store
