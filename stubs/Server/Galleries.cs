@@ -300,18 +300,20 @@ namespace Server
         }
 
         /// <summary>
-        /// AlbumPhotoItem: a photo the viewer may see, with its comments (oldest first) and
-        /// whether the viewer may read and write them.
+        /// AlbumPhotoItem: a photo the viewer may see, with its comments (oldest first; Member the
+        /// owner) and whether the viewer may read and write them.
         /// </summary>
         private static IResult _Photo(HttpContext context)
         {
             return _OnPhoto(context, "id", (me, photo, album) =>
             {
                 var comments = _store.Data.PhotoComments.Where(x => x.Photo == photo.Id).OrderBy(x => x.Date).Select(x => _CommentItem(x, me)).ToList();
+                var page = _Page(context, comments, Math.Max(comments.Count, 1));
+                page["Member"] = _ListItem(_store.Find(album.Owner), null, me);
                 return new
                 {
                     Item = _PhotoItem(photo, album, me),
-                    Comments = _Page(context, comments, Math.Max(comments.Count, 1)),
+                    Comments = page,
                     CanWriteComments = _CommentsAllowed(me, album, album.CommentsWrite),
                     CanReadComments = _CommentsAllowed(me, album, album.CommentsRead)
                 };

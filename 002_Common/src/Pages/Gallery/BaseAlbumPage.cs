@@ -39,6 +39,8 @@ namespace Common.Pages.Gallery
             _isMe = isMe;
             _hideTitle = hideTitle;
             _hideIcons = hideIcons;
+            // A tapped album or photo reaches ItemTappedCallback through the list's selection.
+            CollectionViewSelectionMode = SelectionMode.Single;
         }
 
         protected override string FilterPrefix()

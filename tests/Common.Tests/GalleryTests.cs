@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using System.Linq;
+using Common.Models;
+using SkiaSharp;
+using Xunit;
+
+namespace Common.Tests
+{
+    /// <summary>
+    /// Photo galleries (issue 17: I1-I8; issue 14: E2, E14) against the server stand-in's seeded
+    /// albums. Only Greta's (100005) albums and Lukas's (100006) likes, comments, requests and
+    /// credits change.
+    /// </summary>
+    [Collection("App")]
+    public class GalleryTests
+    {
+        private readonly AppFixture _app;
+
+        public GalleryTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        private void _Link(string url) => _app.Run(() => _app.Phone.Execute("link " + url, Console.Out));
+
+        private void _Back() => _app.Run(() => _app.Phone.Execute("back", Console.Out));
+
+        /// <summary>
+        /// The 1000 ms guard of the buttons passes.
+        /// </summary>
+        private void _Pause() => _app.Run(() => _app.Phone.Loop.RunFor(1000));
+
+        /// <summary>
+        /// Taps the line before the nth (from 0) line with the text: the button around an icon.
+        /// </summary>
+        private void _TapAt(string text, int nth = 0, int before = 1)
+        {
+            var lines = _app.Show().Split('\n').Where(x => x.Contains(text)).ToList();
+            Assert.True(lines.Count > nth, "no line with " + text);
+            var n = int.Parse(lines[nth].Substring(0, 3).Trim()) - before;
+            _app.Run(() => _app.Phone.Execute("tap " + n, Console.Out));
+        }
+
+        /// <summary>
+        /// Taps the list item that shows the title.
+        /// </summary>
+        private void _TapItem(string title)
+        {
+            var lines = _app.WaitFor($"label \"{title}\"").Split('\n').ToList();
+            var at = lines.FindLastIndex(lines.FindIndex(x => x.Contains($"label \"{title}\"")), x => x.Contains(" item"));
+            _app.Run(() => _app.Phone.Execute("tap " + lines[at].Substring(0, 3).Trim(), Console.Out));
+        }
+
+        private string _As(string name, string path) => _app.GetWithCookies(path, name == "greta" ? "100005" : "100006", _app.IdentOf(name + "@example.com", name + "1234"));
+
+        /// <summary>
+        /// The member opens the newest galleries and the album of that title.
+        /// </summary>
+        private string _Album(string email, string title)
+        {
+            _app.SignedIn(email, email.Split('@')[0] + "1234");
+            _Link("dr://gallery/new");
+            _TapItem(title);
+            _app.WaitFor($"== AlbumPage \"{title}\"");
+            return _app.WaitFor("* item");
+        }
+
+        [Fact]
+        public void NewestAndTop_TheFilterKeepsTheMatchingOwners_TurnedOffShowsAll()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _Link("dr://gallery/top");
+            _app.Tap("tab \"Populiariausios\"");
+            var top = _app.WaitFor("label \"Automobiliai\"");
+            Assert.True(top.IndexOf("Automobiliai", StringComparison.Ordinal) < top.IndexOf("Kelionės", StringComparison.Ordinal));
+
+            _app.Tap("tab \"Naujausios\"");
+            _app.Tap("toolbar \"Filtras\"");
+            _app.WaitFor("== FilterPage");
+            // Men only: Greta's and Rasa's albums go.
+            _app.Tap("label \"Moterys\"");
+            _app.Tap("button \"Ieškoti\"");
+            var men = _app.WaitFor("button \"Išjungti filtrą\"");
+            Assert.Contains("label \"Žvejyba\"", men);
+            Assert.DoesNotContain("label \"Kelionės\"", men);
+            Assert.Contains(_app.Requests, x => x.StartsWith("/gallery/new?") && x.Contains("lytis=2"));
+
+            _app.Tap("button \"Išjungti filtrą\"");
+            _app.WaitFor("label \"Kelionės\"");
+            Assert.Contains(_app.Requests, x => x.StartsWith("/account/defaultsearchvalues"));
+        }
+
+        [Fact]
+        public void AnAlbum_TheCarouselsHeartLikesOnce_TheOwnerSeesIt_TheMembersProfile()
+        {
+            _Album("lukas@example.com", "Kelionės");
+            // The second photo: nobody likes it yet.
+            _TapAt("item", 1, 0);
+            _app.WaitFor("== PhotoCarouselItemPage");
+            Assert.Contains("fhd_gr5a02", _app.WaitFor("image ico_vote_white.png"));
+            _app.Requests.Clear();
+            _TapAt("image ico_vote_white.png");
+            _app.WaitFor("label \"1\"");
+            Assert.Contains(_app.Requests, x => x.StartsWith("/gallery/like?") && x.Contains("id=5004"));
+            // The heart takes no second like.
+            _app.Requests.Clear();
+            _TapAt("image ico_vote");
+            Assert.DoesNotContain(_app.Requests, x => x.StartsWith("/gallery/like?"));
+            Assert.Contains("\"SubType\":1", _As("greta", "/voting/index2"));
+            Assert.Contains("\"TotalLikes\":1", _As("lukas", "/gallery/photo?id=5004"));
+
+            _Back();
+            _app.Tap("toolbar \"Nario profilis\"");
+            _app.WaitFor("== ProfilePage \"Greta, 31\"");
+        }
+
+        [Fact]
+        public void MyAlbumsPhoto_Download_SavesTheLargeImage()
+        {
+            _app.SignedIn("greta@example.com", "greta1234");
+            _Link("dr://gallery/profilealbums");
+            _TapItem("Kelionės");
+            _app.WaitFor("== AlbumPage \"Kelionės\"");
+            _app.WaitFor("* item");
+            _TapAt("item", 0, 0);
+            _app.WaitFor("image ico_download_white.png");
+            _app.Requests.Clear();
+            _TapAt("image ico_download_white.png");
+            Assert.Contains("Nuotrauka sėkmingai išsaugota.", _app.WaitFor("ALERT"));
+            _app.Answer("Gerai");
+            Assert.Contains(_app.Requests, x => x.Contains("/galerija/g/r/5/fhd_gr5a01"));
+        }
+
+        [Fact]
+        public void Comments_ALinkIsRefused_ACommentReachesTheOwnersList()
+        {
+            _Album("lukas@example.com", "Kelionės");
+            // The first photo's comment button: Jonas's comment.
+            _TapAt("image ico_message_white.png");
+            _app.WaitFor("ListItemView \"Jonas");
+            _app.Type("editor \"Parašyk komentarą...\"", "žiūrėk www.example.com");
+            _app.Tap("editor \"Parašyk komentarą...\"");
+            Assert.Contains("juodąjį sąrašą", _app.WaitFor("ALERT"));
+            _app.Answer("Gerai");
+            _app.Type("editor \"Parašyk komentarą...\"", "Labai gražu");
+            _app.Tap("editor \"Parašyk komentarą...\"");
+            _app.WaitFor("Labai gražu");
+            Assert.Contains("Labai gražu", _As("greta", "/comments/index"));
+            Assert.Contains("Labai gražu", _As("lukas", "/gallery/photo?id=5003"));
+        }
+    }
+}
