@@ -43,12 +43,12 @@ namespace Common.Tests
         }
 
         /// <summary>
-        /// Taps the list item that shows the title.
+        /// Taps the list item that shows the text (a title, an image).
         /// </summary>
-        private void _TapItem(string title)
+        private void _TapItem(string text)
         {
-            var lines = _app.WaitFor($"label \"{title}\"").Split('\n').ToList();
-            var at = lines.FindLastIndex(lines.FindIndex(x => x.Contains($"label \"{title}\"")), x => x.Contains(" item"));
+            var lines = _app.WaitFor(text).Split('\n').ToList();
+            var at = lines.FindLastIndex(lines.FindIndex(x => x.Contains(text)), x => x.Contains(" item"));
             _app.Run(() => _app.Phone.Execute("tap " + lines[at].Substring(0, 3).Trim(), Console.Out));
         }
 
@@ -61,7 +61,7 @@ namespace Common.Tests
         {
             _app.SignedIn(email, email.Split('@')[0] + "1234");
             _Link("dr://gallery/new");
-            _TapItem(title);
+            _TapItem($"label \"{title}\"");
             _app.WaitFor($"== AlbumPage \"{title}\"");
             return _app.WaitFor("* item");
         }
@@ -120,7 +120,7 @@ namespace Common.Tests
         {
             _app.SignedIn("greta@example.com", "greta1234");
             _Link("dr://gallery/profilealbums");
-            _TapItem("Kelionės");
+            _TapItem("label \"Kelionės\"");
             _app.WaitFor("== AlbumPage \"Kelionės\"");
             _app.WaitFor("* item");
             _TapAt("item", 0, 0);
@@ -148,6 +148,55 @@ namespace Common.Tests
             _app.WaitFor("Labai gražu");
             Assert.Contains("Labai gražu", _As("greta", "/comments/index"));
             Assert.Contains("Labai gražu", _As("lukas", "/gallery/photo?id=5003"));
+        }
+
+        /// <summary>
+        /// Lukas opens the owner's galleries from the profile reached from the album of that title.
+        /// </summary>
+        private string _Galleries(string album, string owner)
+        {
+            _Album("lukas@example.com", album);
+            _app.Tap("toolbar \"Nario profilis\"");
+            _app.WaitFor($"== ProfilePage \"{owner}\"");
+            _app.WaitFor("toolbar \"Rašyti žinutę\"");
+            _app.Run(() => _app.Phone.Execute("scroll", Console.Out));
+            _app.Tap("Fotogalerijos\"");
+            return _app.WaitFor("== ProfilePage \"Fotogalerijos\"");
+        }
+
+        [Fact]
+        public void ALockedAlbum_RequestedOnce_APaidOneOpensForCredits()
+        {
+            _Galleries("Kelionės", "Greta, 31");
+            _TapItem("1.album.locked.png");
+            _app.WaitFor("== SendRequestPage");
+            _app.Tap("button \"Siųsti\"");
+            Assert.Contains("Prašymas peržiūrėti albumą išsiųstas. Lauk atsakymo!", _app.WaitFor("ALERT"));
+            _app.Answer("Gerai");
+            _Pause();
+            _TapItem("1.album.locked.png");
+            _app.Tap("button \"Siųsti\"");
+            Assert.Contains("jau išsiųstas", _app.WaitFor("ALERT"));
+            _app.Answer("Gerai");
+
+            _Pause();
+            _TapItem("1.album.locked.pay.png");
+            Assert.Contains("answer \"Žiūrėti už 20 kreditų\"", _app.WaitFor("ACTION SHEET"));
+            _app.Answer("Žiūrėti už 20 kreditų");
+            _app.WaitFor("== AlbumPage \"Mokamos\"");
+            _app.WaitFor("galerija/g/r/5/gr5c01");
+            Assert.Contains("\"Credits\":10", _As("lukas", "/account/index"));
+        }
+
+        [Fact]
+        public void APaidAlbum_ShortOfCredits_OffersToBuyThem()
+        {
+            _Galleries("Žvejyba", "Jonas, 52");
+            _app.Requests.Clear();
+            _TapItem("2.album.locked.pay.png");
+            Assert.Contains("nepakankamai kreditų", _app.WaitFor("ALERT"));
+            _app.Answer("Pirkti kreditų");
+            Assert.DoesNotContain(_app.Requests, x => x.StartsWith("/gallery/payforalbumpermission"));
         }
     }
 }
