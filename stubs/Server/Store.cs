@@ -257,6 +257,12 @@ namespace Server
         /// </summary>
         public List<Activity> Ratings { get; set; } = new List<Activity>();
         public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
+        public List<NewsfeedEntry> NewsfeedEntries { get; set; } = new List<NewsfeedEntry>();
+        public List<PhotoCompetition> PhotoCompetitions { get; set; } = new List<PhotoCompetition>();
+        /// <summary>
+        /// Competition photos uploaded, not yet entered.
+        /// </summary>
+        public List<CompetitionPhoto> PhotoCompetitionUploads { get; set; } = new List<CompetitionPhoto>();
     }
 
     public sealed class Store

@@ -1,0 +1,131 @@
+using System;
+using System.Linq;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Common.Tests
+{
+    /// <summary>
+    /// The newsfeed's native parts (issue 18: J1-J3): Ieva (100003) and Jonas (100007) act on the
+    /// seeded entries 301-305; Ieva's three entries stay.
+    /// </summary>
+    [Collection("App")]
+    public class NewsfeedTests
+    {
+        private readonly AppFixture _app;
+
+        public NewsfeedTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        private global::Server.Store Store => _app.Server.Services.GetRequiredService<global::Server.Store>();
+
+        [Fact]
+        public void TheFilter_ReloadsNaujausiAndTop_MyProfilesSrautasOpensMano()
+        {
+            _app.SignedIn("ieva@example.com", "ieva1234");
+            _Link("dr://newsfeed/index");
+            _app.Tap("tab \"Top\"");
+            _app.Tap("toolbar \"Filtras\"");
+            _app.WaitFor("== FilterPage");
+            // Women only (the second switch, men, off), from 30.
+            _app.Run(() => _app.Phone.Execute("tap 3", Console.Out));
+            _app.Run(() => _app.Phone.Execute("type 6 30", Console.Out));
+            _app.Tap("button \"Ieškoti\"");
+            _app.WaitFor("webview " + _app.ServerUrl + "/newsfeed/top?");
+            Assert.Contains("amzius=30&amzius2=70&fromfilter=true&lytis=1 title \"newsfeed/top\"", _app.Show());
+            _app.Tap("tab \"Naujausi\"");
+            Assert.Contains("amzius=30&amzius2=70&fromfilter=true&lytis=1 title \"newsfeed/index\"", _app.WaitFor("title \"newsfeed/index\""));
+
+            _app.Run(() => _app.Phone.Execute("back", Console.Out));
+            _app.Tap("tab \"Meniu\"");
+            _app.Tap("label \"Ieva\"");
+            _app.Tap("Grid \"Srautas\"");
+            Assert.Contains("tab \"Mano\" (current)", _app.WaitFor("title \"newsfeed/feed/100003\""));
+        }
+
+        [Fact]
+        public void AnEntrysComments_ALinkRefused_WrittenThenDeleted_AnothersReported()
+        {
+            _app.SignedIn("ieva@example.com", "ieva1234");
+            _Link("dr://newsfeed/index");
+            _app.WaitFor("webview");
+            _app.Go("https://www.valdetec.lt/srautas/irasas/304");
+            _app.WaitFor("ThreadListTextBoxView \"Kur tai?\"");
+
+            // A link is on the blacklist: nothing is sent.
+            _app.Type("editor", "Žiūrėk www.example.com");
+            _app.Tap("editor");
+            Assert.Contains("\"juodąjį sąrašą\"", _app.Show());
+            _app.Answer("Gerai");
+
+            _app.Type("editor", "Prie Platelių ežero?");
+            _app.Tap("editor");
+            _app.WaitFor("ThreadListTextBoxView \"Prie Platelių ežero?\"");
+            Assert.Contains(Store.Data.NewsfeedEntries.Single(x => x.Id == 304).Comments, x => x.From == 100003 && x.Text == "Prie Platelių ežero?");
+            _Hold("ThreadListTextBoxView \"Prie Platelių ežero?\"");
+            _app.Answer("Trinti");
+            _app.Answer("Taip");
+            Assert.DoesNotContain("Prie Platelių ežero?", _app.WaitFor("ThreadListTextBoxView \"Kur tai?\""));
+            Assert.DoesNotContain(Store.Data.NewsfeedEntries.Single(x => x.Id == 304).Comments, x => x.From == 100003);
+
+            _Hold("ThreadListTextBoxView \"Kur tai?\"");
+            _app.Answer("Pranešti");
+            Assert.Contains("Apie netinkamą komentarą buvo pranešta.", _app.Show());
+            Assert.Contains(Store.Data.Reports, x => x.From == 100003 && x.To == 100005 && x.Text == "comment");
+            _app.Answer("Uždaryti");
+        }
+
+        [Fact]
+        public void AnEntryPage_LikedOnce_OwnDeletedAfterTheConfirmation()
+        {
+            _app.SignedIn("jonas@example.com", "jonas1234");
+            _OpenEntry(301);
+            _app.Tap("button \"Patiko (1)\"");
+            _app.WaitFor("button \"Patiko (2)\"");
+            Assert.Contains(Store.Data.Votes, x => x.From == 100007 && x.To == 100003 && x.SubType == 2 && x.SubId == 301);
+            // A second like (another phone of his) is not counted.
+            _app.GetWithCookies("/newsfeed/like?id=301", Models.Auth.Id, Models.Auth.Ident);
+            _app.Run(() => _app.Phone.Execute("back", Console.Out));
+            _OpenEntry(301);
+            _app.WaitFor("button \"Patiko (2)\"");
+            _app.Run(() => _app.Phone.Execute("back", Console.Out));
+
+            _OpenEntry(305);
+            _app.Tap("button \"Ištrinti\"");
+            _app.Answer("Taip");
+            _app.Run(() => _app.Phone.Settle(500));
+            Assert.DoesNotContain(Store.Data.NewsfeedEntries, x => x.Id == 305);
+            Assert.Equal(1, Store.Find(100007).NewsfeedPosts);
+        }
+
+        [Fact]
+        public void AnotherMembersEntryOrComment_IsNotDeleted()
+        {
+            var jonas = _app.IdentOf("jonas@example.com", "jonas1234");
+            _app.GetWithCookies("/newsfeed/delete?id=302", "100007", jonas);
+            _app.GetWithCookies("/newsfeed/deletecomment?id=1&entryId=302", "100007", jonas);
+            var entry = Store.Data.NewsfeedEntries.Single(x => x.Id == 302);
+            Assert.Single(entry.Comments);
+        }
+
+        private void _Link(string url) => _app.Run(() => _app.Phone.Execute("link " + url, Console.Out));
+
+        private void _Hold(string text)
+        {
+            var line = _app.Show().Split('\n').First(x => x.Contains(text));
+            _app.Run(() => _app.Phone.Execute("hold " + line.Substring(0, 3).Trim(), Console.Out));
+        }
+
+        /// <summary>
+        /// The native entry page, as the voting stats would open it (nothing in the app reaches it).
+        /// </summary>
+        private void _OpenEntry(long id)
+        {
+            var type = typeof(App).Assembly.GetType("Common.Pages.Newsfeed.ItemPage");
+            _app.Run(() => App.Instance.MainPage.Navigation.PushAsync((Xamarin.Forms.Page)Activator.CreateInstance(type, id, "Balsavimai", null)));
+            _app.WaitFor("button \"Patiko");
+        }
+    }
+}
