@@ -185,11 +185,11 @@ namespace Server
         /// </summary>
         private static object _Participate(Member me, PhotoCompetition competition, string file)
         {
+            if (competition.Photos.Any(x => x.From == me.Id))
+                return "Jūs jau dalyvaujate šiame konkurse.";
             var upload = _store.Data.PhotoCompetitionUploads.FirstOrDefault(x => x.From == me.Id && x.Photo == file);
             if (upload == null)
                 return "Nuotraukos įkelti nepavyko, pabandykite pasirinkti kitą nuotrauką.";
-            if (competition.Photos.Any(x => x.From == me.Id))
-                return "Jūs jau dalyvaujate šiame konkurse.";
 
             _store.Data.PhotoCompetitionUploads.Remove(upload);
             upload.Id = _store.Data.PhotoCompetitions.SelectMany(x => x.Photos).Select(x => x.Id).DefaultIfEmpty(0).Max() + 1;

@@ -1,13 +1,16 @@
 using System;
+using System.IO;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
+using SkiaSharp;
 using Xunit;
 
 namespace Common.Tests
 {
     /// <summary>
-    /// The newsfeed's native parts (issue 18: J1-J3): Ieva (100003) and Jonas (100007) act on the
-    /// seeded entries 301-305; Ieva's three entries stay.
+    /// The newsfeed's native parts and the photo competitions (issue 18: J1-J3, K1-K3): Ieva
+    /// (100003) and Jonas (100007) act on the seeded entries 301-305 and competitions 10-12; Ieva's
+    /// three entries stay.
     /// </summary>
     [Collection("App")]
     public class NewsfeedTests
@@ -101,13 +104,105 @@ namespace Common.Tests
         }
 
         [Fact]
-        public void AnotherMembersEntryOrComment_IsNotDeleted()
+        public void AnotherMembersEntryOrComment_IsNotDeleted_NorOnesOwnPhotoVotedFor()
         {
             var jonas = _app.IdentOf("jonas@example.com", "jonas1234");
             _app.GetWithCookies("/newsfeed/delete?id=302", "100007", jonas);
             _app.GetWithCookies("/newsfeed/deletecomment?id=1&entryId=302", "100007", jonas);
-            var entry = Store.Data.NewsfeedEntries.Single(x => x.Id == 302);
-            Assert.Single(entry.Comments);
+            Assert.Single(Store.Data.NewsfeedEntries.Single(x => x.Id == 302).Comments);
+
+            _app.GetWithCookies("/photocompetition/vote?id=12&img=1201&grade=5", "100007", jonas);
+            Assert.Empty(Store.Data.PhotoCompetitions.Single(x => x.Id == 12).Photos.Single(x => x.Id == 1201).Votes);
+        }
+
+        [Fact]
+        public void Competitions_TheTabsAndTheWebLinks()
+        {
+            _app.SignedIn("ieva@example.com", "ieva1234");
+            _Link("dr://photocompetition/index");
+            _app.WaitFor("label \"Rudens spalvos\"");
+            _app.Tap("tab \"Nauji\"");
+            _app.WaitFor("label \"Žiemos pasaka\"");
+            _app.Tap("tab \"Pasibaigę\"");
+            _app.WaitFor("label \"Vasaros akimirkos\"");
+
+            _Link("dr://newsfeed/index");
+            _app.WaitFor("webview");
+            _app.Go("https://www.valdetec.lt/fotokonkursai/pasibaige/10");
+            Assert.Contains("label \"Vasaros akimirkos\"", _app.WaitFor("== OldPage"));
+        }
+
+        [Fact]
+        public void Balsuok_StarsGradeEachPhotoOnce_TillAllAreVoted()
+        {
+            _app.SignedIn("jonas@example.com", "jonas1234");
+            _Link("dr://photocompetition/index");
+            _app.WaitFor("button \"Balsuok\"");
+            _app.Tap("button \"Balsuok\"");
+            _app.WaitFor("== GoingPhotosPage");
+            _app.Tap("button \"Balsuok\"");
+            _app.WaitFor("label \"Ieva, 25\"");
+            _Star(4);
+            // The next photo: Lukas's, 4 from Tomas.
+            _app.WaitFor("label \"Įvertinimas: 4, balsavo: 1\"");
+            _Star(2);
+            _app.WaitFor("label \"Mantas, 41\"");
+            _Star(5);
+            _app.WaitFor("Jūs prabalsavote už visas šio konkurso nuotraukas.");
+            _app.Answer("Gerai");
+            var photos = Store.Data.PhotoCompetitions.Single(x => x.Id == 11).Photos;
+            Assert.Equal(new[] { 4, 2, 5 }, photos.Select(x => x.Votes[100007]));
+            Assert.Contains(Store.Data.Votes, x => x.From == 100007 && x.To == 100003 && x.SubType == 8 && x.SubId == 1101);
+
+            // Again: the first photo, voted.
+            _app.WaitFor("button \"Balsuok\"");
+            _app.Tap("button \"Balsuok\"");
+            _app.WaitFor("== GoingPhotosPage");
+            _app.Tap("button \"Balsuok\"");
+            _app.WaitFor("label \"Įvertinimas: 4, balsavo: 1\"");
+            _app.Tap("image ico_star_white.png");
+            Assert.Contains("Jūs jau balsavote", _app.Show());
+            _app.Answer("Gerai");
+        }
+
+        [Fact]
+        public void Dalyvauk_ThePickedPhotoEntersTheNewCompetition()
+        {
+            var photo = Path.Combine(Path.GetTempPath(), "k3-" + Guid.NewGuid().ToString("N") + ".png");
+            using (var bitmap = new SKBitmap(400, 300))
+            using (var data = bitmap.Encode(SKEncodedImageFormat.Png, 100))
+                File.WriteAllBytes(photo, data.ToArray());
+            Environment.SetEnvironmentVariable(Plugin.Media.CrossMedia.PhotoVariable, photo);
+            try
+            {
+                _app.SignedIn("ieva@example.com", "ieva1234");
+                _Link("dr://photocompetition/new");
+                _app.Tap("tab \"Nauji\"");
+                _app.WaitFor("button \"Dalyvauk\"");
+                _app.Tap("button \"Dalyvauk\"");
+                _app.Answer("Pasirinkti nuotrauką");
+                _app.Tap("button \"Siųsti\"");
+                _app.WaitFor("Jūsų nuotrauka dalyvauja konkurse.");
+                _app.Answer("Gerai");
+                _app.WaitFor("button \"Dalyvauji\"");
+                Assert.Contains(Store.Data.PhotoCompetitions.Single(x => x.Id == 12).Photos, x => x.From == 100003);
+                // Once a member.
+                Assert.Contains("Jūs jau dalyvaujate", _app.GetWithCookies("/photocompetition/participate?id=12&file=x", Models.Auth.Id, Models.Auth.Ident));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(Plugin.Media.CrossMedia.PhotoVariable, null);
+                File.Delete(photo);
+            }
+        }
+
+        /// <summary>
+        /// Taps the n-th star of the photo page.
+        /// </summary>
+        private void _Star(int n)
+        {
+            var line = _app.Show().Split('\n').Where(x => x.Contains("image ico_star_empty_white.png")).ElementAt(n - 1);
+            _app.Run(() => _app.Phone.Execute("tap " + line.Substring(0, 3).Trim(), Console.Out));
         }
 
         private void _Link(string url) => _app.Run(() => _app.Phone.Execute("link " + url, Console.Out));
