@@ -416,7 +416,8 @@ namespace Server
         }
 
         /// <summary>
-        /// Another member's comment reported (a Report with SubId the comment).
+        /// Another member's comment on a photo or a newsfeed entry reported (a Report with SubId the
+        /// comment).
         /// </summary>
         private static IResult _ReportComment(HttpContext context)
         {
@@ -427,6 +428,9 @@ namespace Server
             lock (_store.Gate)
             {
                 var comment = _store.Data.PhotoComments.FirstOrDefault(x => x.Id.ToString() == _Query(context, "id"));
+                var entryComment = _store.Data.NewsfeedEntries.SelectMany(x => x.Comments).FirstOrDefault(x => x.SubId.ToString() == _Query(context, "id"));
+                if (comment == null && entryComment != null)
+                    comment = new PhotoComment { Id = entryComment.SubId, From = entryComment.From, Text = entryComment.Text };
                 if (comment == null || comment.From == me.Id)
                     return _Container(context, me, "Komentaras nerastas.");
                 _store.Data.Reports.Add(new Activity { From = me.Id, To = comment.From, SubId = comment.Id, Text = comment.Text, Date = DateTime.Now });

@@ -126,6 +126,7 @@ namespace Server
             _MapMessages(app);
             _MapAccount(app);
             _MapGalleries(app);
+            _MapNewsfeed(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 

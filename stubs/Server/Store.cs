@@ -269,6 +269,12 @@ namespace Server
         /// SubType 0 pending, 1 granted, 2 denied, 3 paid.
         /// </summary>
         public List<Activity> AlbumAccess { get; set; } = new List<Activity>();
+        public List<NewsfeedEntry> NewsfeedEntries { get; set; } = new List<NewsfeedEntry>();
+        public List<PhotoCompetition> PhotoCompetitions { get; set; } = new List<PhotoCompetition>();
+        /// <summary>
+        /// Competition photos uploaded, not yet entered.
+        /// </summary>
+        public List<CompetitionPhoto> PhotoCompetitionUploads { get; set; } = new List<CompetitionPhoto>();
     }
 
     public sealed class Store
