@@ -124,7 +124,7 @@ namespace Server
 
         private static string _Base64Url(string text)
         {
-            return Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            return Store.Base64Url(Encoding.UTF8.GetBytes(text));
         }
 
         /// <summary>

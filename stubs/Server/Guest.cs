@@ -123,7 +123,7 @@ namespace Server
         private static IResult _RegisterDone(HttpContext context, Member member, string ident)
         {
             _SetIdentityCookies(context, member, ident);
-            var email = Convert.ToBase64String(Encoding.UTF8.GetBytes(member.Email)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            var email = _Base64Url(member.Email);
             return Results.Redirect($"{SiteUrl}/user/registerdone?userId={member.Id}&ident={WebUtility.UrlEncode(ident)}&email={email}&age={member.Age}");
         }
 

@@ -352,7 +352,7 @@ namespace Server
         /// </summary>
         public string StartSession(Member member)
         {
-            var nonce = _Base64Url(RandomNumberGenerator.GetBytes(12));
+            var nonce = Base64Url(RandomNumberGenerator.GetBytes(12));
             return nonce + "." + _Sign(member.Id, nonce);
         }
 
@@ -398,10 +398,10 @@ namespace Server
         private string _Sign(int id, string nonce)
         {
             using var hmac = new HMACSHA256(_sessionKey);
-            return _Base64Url(hmac.ComputeHash(Encoding.UTF8.GetBytes(id + ":" + nonce)));
+            return Base64Url(hmac.ComputeHash(Encoding.UTF8.GetBytes(id + ":" + nonce)));
         }
 
-        private static string _Base64Url(byte[] data)
+        public static string Base64Url(byte[] data)
         {
             return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');
         }
