@@ -124,6 +124,7 @@ namespace Server
             _MapFilters(app);
             _MapProfile(app);
             _MapMessages(app);
+            _MapUserSettings(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 

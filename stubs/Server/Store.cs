@@ -12,7 +12,7 @@ using System.Text.Json;
 
 namespace Server
 {
-    public sealed class Member
+    public sealed partial class Member
     {
         public int Id { get; set; }
         public string Email { get; set; }

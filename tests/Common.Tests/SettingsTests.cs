@@ -1,0 +1,175 @@
+using System;
+using System.Linq;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Common.Tests
+{
+    /// <summary>
+    /// The settings (N1–N10): the list, the e-mail and password changes, the choice pages and the
+    /// profile's deletion. Saulė (100012) changes her e-mail, password and profile, and each test
+    /// gives them back; Eglė (100008) keeps the choices, which no other test reads.
+    /// </summary>
+    [Collection("App")]
+    public class SettingsTests
+    {
+        private readonly AppFixture _app;
+
+        public SettingsTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        private global::Server.Member Saule => _app.Server.Services.GetRequiredService<global::Server.Store>().Find(100012);
+
+        [Fact]
+        public void TheListHasTheServersGroupsAndKita_AChoiceIsSavedAndLoadedAgain()
+        {
+            _app.SignedIn("egle@example.com", "egle1234");
+            var screen = _Open("Pranešimai el. paštu");
+            Assert.Contains("label \"Informavimo apie įvykius nustatymai\"", screen);
+            Assert.Contains("label \"Paslėpti, panaikinti anketą\"", screen);
+            _app.WaitFor("picker \"\" = \"Iš karto\"");
+
+            _app.Type("picker", "Kartą per dieną");
+            _app.Tap("button \"Išsaugoti\"");
+            _Alert("Nustatymai išsaugoti.");
+            _app.Run(() => _app.Phone.Execute("back", Console.Out));
+            _Open("Pranešimai el. paštu");
+            _app.WaitFor("picker \"\" = \"Kartą per dieną\"");
+        }
+
+        [Theory]
+        [InlineData("Gautų dovanų rodymas", "Nerodyti")]
+        [InlineData("Paieškos sistemos", "Neįtraukti")]
+        [InlineData("Anketos rodymas", "Tik prisijungusiems nariams")]
+        public void EachChoicePageSavesItsChoice(string row, string choice)
+        {
+            _app.SignedIn("egle@example.com", "egle1234");
+            _Open(row);
+            _app.Type("picker", choice);
+            _app.Tap("button \"Išsaugoti\"");
+            _Alert("Nustatymai išsaugoti.");
+            _app.WaitFor($"picker \"\" = \"{choice}\"");
+        }
+
+        [Fact]
+        public void StatsSwitchesAreSaved_TheLastVotingKindCannotBeTurnedOff()
+        {
+            _app.SignedIn("egle@example.com", "egle1234");
+            _Open("Veiksmai anketoje");
+            _app.WaitFor("switch on");
+            _app.Tap("switch on");
+            _app.Tap("button \"Išsaugoti\"");
+            _Alert("Nustatymai išsaugoti.");
+            // Reloaded: "Nario anketa" off, the others on.
+            Assert.Contains("switch off", _app.WaitFor("switch off").Split('\n').First(x => x.Contains("switch")));
+
+            var refused = _app.Run(() => _app.Await(Models.Service.UserSettingsModel.StatsNotifications(false, false, false, false, true, true)));
+            Assert.Contains("Bent vienas", refused.Data);
+            _app.Run(() => _app.Await(Models.Service.UserSettingsModel.StatsNotifications(true, false, true, true, true, true)));
+        }
+
+        [Fact]
+        public void TheCometPageListsTheLiveChannelsKinds()
+        {
+            _app.SignedIn("egle@example.com", "egle1234");
+            _Open("Įvykiai debesėlyje");
+            _app.WaitFor("switch on");
+            Assert.Contains("Dovanos", _app.Show());
+        }
+
+        [Fact]
+        public void ANewEmailSignsInNextTime_AMismatchIsRefused() => _AsSaule(() =>
+        {
+            _Open("El. pašto adresas");
+            _Save("El. pašto adresai nesutampa!", ("El. paštas", "saule2@example.com"), ("Pakartoti el. paštą", "saule3@example.com"));
+            Assert.Equal("saule@example.com", Saule.Email);
+            _Save("El. pašto adresas pakeistas.", ("El. paštas", "saule2@example.com"), ("Pakartoti el. paštą", "saule2@example.com"));
+            _app.SignedIn("saule2@example.com", "saule1234");
+        });
+
+        [Fact]
+        public void ANewPasswordSignsInNextTime_TheOldOneIsChecked() => _AsSaule(() =>
+        {
+            _Open("Slaptažodis");
+            _Save("Neteisingas senas slaptažodis.", ("Senas slaptažodis", "saule0000"), ("Naujas slaptažodis", "saule5678"), ("Pakartoti slaptažodį", "saule5678"));
+            _Save("Slaptažodis pakeistas.", ("Senas slaptažodis", "saule1234"), ("Naujas slaptažodis", "saule5678"), ("Pakartoti slaptažodį", "saule5678"));
+            // The session goes on with the ident the change gave.
+            _app.Run(() => _app.Phone.Execute("link dr://usersettings/index", Console.Out));
+            _app.WaitFor("label \"Kita\"");
+            _Refused();
+            _app.SignedIn("saule@example.com", "saule5678");
+        });
+
+        [Fact]
+        public void ADeletedProfileSignsOutAndCannotSignInAgain() => _AsSaule(() =>
+        {
+            _Open("Paslėpti, panaikinti anketą");
+            _app.WaitFor("usersettings/hideprofile");
+            _app.Go("/usersettings/hideprofile/delete?password=saule");
+            _app.WaitFor("Neteisingas slaptažodis");
+            _app.Go("/usersettings/hideprofile/delete?password=saule1234");
+            _app.WaitFor("== WelcomePage");
+            _Refused();
+        });
+
+        /// <summary>
+        /// Saulė signed in does the job; her e-mail, password and profile are given back.
+        /// </summary>
+        private void _AsSaule(Action job)
+        {
+            try
+            {
+                _app.SignedIn("saule@example.com", "saule1234");
+                job();
+            }
+            finally
+            {
+                Saule.Email = "saule@example.com";
+                Saule.Password = "saule1234";
+                Saule.State = 1;
+            }
+        }
+
+        /// <summary>
+        /// The form's entries typed (by placeholder), then "Išsaugoti"; its alert answered.
+        /// </summary>
+        private void _Save(string alert, params (string Entry, string Value)[] fields)
+        {
+            foreach (var (entry, value) in fields)
+                _app.Type($"entry \"{entry}\"", value);
+            _app.Tap("button \"Išsaugoti\"");
+            _Alert(alert);
+        }
+
+        /// <summary>
+        /// Saulė's old e-mail and password no longer sign in.
+        /// </summary>
+        private void _Refused()
+        {
+            _app.Login("saule@example.com", "saule1234");
+            _Alert("Neteisingi prisijungimo duomenys!");
+        }
+
+        private void _Alert(string text)
+        {
+            var screen = _app.WaitFor("ALERT");
+            Assert.True(screen.Contains(text), screen);
+            _app.Answer("Gerai");
+        }
+
+        /// <summary>
+        /// The settings list, then the row's "Keisti"; the screen then.
+        /// </summary>
+        private string _Open(string row)
+        {
+            _app.Run(() => _app.Phone.Execute("link dr://usersettings/index", Console.Out));
+            var screen = _app.WaitFor($"label \"{row}\"");
+            var line = screen.Split('\n').First(x => x.Contains($"label \"{row}\""));
+            _app.Run(() => _app.Phone.Execute("tap " + (int.Parse(line.Substring(0, 3).Trim()) + 1), Console.Out));
+            _app.Run(() => _app.Phone.Settle());
+            return screen;
+        }
+    }
+}
