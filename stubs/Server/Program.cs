@@ -125,6 +125,7 @@ namespace Server
             _MapProfile(app);
             _MapMessages(app);
             _MapUserSettings(app);
+            _MapPayments(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -794,7 +795,7 @@ namespace Server
                 HasPhotoWithFace = me.Photos.Count > 0,
                 IsEroClubMember = false,
                 IsVipShare = false,
-                IsBillingEnabled = false,
+                IsBillingEnabled = true,
                 IsProfileComplete = me.ProfileComplete,
                 IsVipDiamond = me.Vip == "diamond",
                 IsVipGold = me.Vip == "gold",
@@ -804,8 +805,8 @@ namespace Server
                 IsAdnetAdsEnabled = false,
                 IsInterstitialAdsEnabled = false,
                 Restrictions = 0,
-                Credits = 0,
-                CreditsShare = 0,
+                me.Credits,
+                CreditsShare = _CreditsShare(me),
                 Ident = ident,
                 CookieToken = ident,
                 State = 1,
