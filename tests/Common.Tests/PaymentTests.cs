@@ -3,7 +3,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
-using Microsoft.Extensions.DependencyInjection;
 using Plugin.InAppBilling;
 using Xunit;
 
@@ -24,7 +23,7 @@ namespace Common.Tests
             _app = app;
         }
 
-        private global::Server.Member Saule => _app.Server.Services.GetRequiredService<global::Server.Store>().Find(100012);
+        private global::Server.Member Saule => SettingsTests.SauleOf(_app);
 
         [Fact]
         public void Unpaid_TheServersPlansAndRecentVips_PirktiLeavesHerAsSheWas_KitiMokejimoBudaiOpensTheSite()

@@ -20,7 +20,12 @@ namespace Common.Tests
             _app = app;
         }
 
-        private global::Server.Member Saule => _app.Server.Services.GetRequiredService<global::Server.Store>().Find(100012);
+        private global::Server.Member Saule => SauleOf(_app);
+
+        /// <summary>
+        /// Saulė (100012) in the server's state: the member the settings and payment tests change.
+        /// </summary>
+        internal static global::Server.Member SauleOf(AppFixture app) => app.Server.Services.GetRequiredService<global::Server.Store>().Find(100012);
 
         [Fact]
         public void TheListHasTheServersGroupsAndKita_AChoiceIsSavedAndLoadedAgain()
