@@ -16,7 +16,7 @@ namespace Server
         /// <summary>
         /// The app's PreWriteCheckupResult.
         /// </summary>
-        private const int WriteAllowed = 0, WriteRefused = 1, WritePhotoRequired = 2, WriteIncompleteProfile = 7;
+        private const int WriteAllowed = 0, WriteRefused = 1, WritePhotoRequired = 2, WriteBlockedByVipFilter = 5, WriteIncompleteProfile = 7;
 
         /// <summary>
         /// The app's DontWantToCommunicateType shown with a refusal: the plain "not interested".
@@ -213,6 +213,7 @@ namespace Server
                 result = _Marked(_store.Data.Blocks, me, other) || _Marked(_store.Data.Blocks, other, me) ? WriteRefused
                     : !me.ProfileComplete ? WriteIncompleteProfile
                     : me.Photos.Count == 0 ? WritePhotoRequired
+                    : !_PassesVipFilter(other, me) ? WriteBlockedByVipFilter
                     : WriteAllowed;
             }
 

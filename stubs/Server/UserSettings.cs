@@ -20,6 +20,17 @@ namespace Server
         public int SearchEngineSetting { get; set; } = 1;
         public int PrivacySetting { get; set; } = 1;
         public HashSet<string> StatsOff { get; } = new HashSet<string>();
+        /// <summary>
+        /// The VIP filter of who may write to the member (account/setfilter): on or off, the
+        /// sex (0 both), the ages, a photo required.
+        /// </summary>
+        public bool VipFilter { get; set; }
+        public int FilterSex { get; set; }
+        public int FilterAgeFrom { get; set; } = 18;
+        public int FilterAgeTo { get; set; } = 99;
+        public bool FilterPhoto { get; set; }
+        public bool FilterNoShortTerm { get; set; }
+        public bool FilterNoMarriage { get; set; }
     }
 
     public static partial class Program
@@ -60,6 +71,56 @@ namespace Server
             }));
             app.MapPost("/usersettings/statsnotifications", _SaveStatsNotifications);
             app.MapGet("/usersettings/hideprofile/delete", _DeleteProfile);
+
+            app.MapGet("/account/vipsettings", (HttpContext context) => _Signed(context, me => new object[]
+            {
+                new { Text = "Prisijungimo būklės slėpimas", Type = 8, Group = 0, Action = "SetInvisibleOnlineStatus", Enabled = me.InvisibleOnlineStatus },
+                new { Text = "Nematomas naršymas", Type = 6, Group = 1, Action = "SetInvisibleBrowse", Enabled = me.InvisibleBrowse },
+                new { Text = "Gaunamų žinučių filtras", Type = 7, Group = 2, Action = "SetFilter", Enabled = me.VipFilter }
+            }));
+            app.MapGet("/account/vipfilterform", (HttpContext context) => _Signed(context, me => new
+            {
+                Sex = me.FilterSex,
+                AgeFrom = new { Selected = new[] { me.FilterAgeFrom }, Values = Ages },
+                AgeTo = new { Selected = new[] { me.FilterAgeTo }, Values = Ages },
+                PhotoWithFace = me.FilterPhoto,
+                NoShortTermRelationship = me.FilterNoShortTerm,
+                NoMarriage = me.FilterNoMarriage
+            }));
+            app.MapGet("/account/setfilter", (HttpContext context) => _Signed(context, me => _SetFilter(context, me)));
+        }
+
+        private static readonly Dictionary<int, string> Ages = Enumerable.Range(18, 82).ToDictionary(x => x, x => x.ToString());
+
+        /// <summary>
+        /// VIP members only; value=False turns the filter off, True saves the form's values.
+        /// </summary>
+        private static string _SetFilter(HttpContext context, Member me)
+        {
+            if (!me.IsVip)
+                return "Ši funkcija skirta tik VIP nariams.";
+            if (!_IsTrue(_Query(context, "value")))
+            {
+                me.VipFilter = false;
+                return "Filtras išjungtas.";
+            }
+            int.TryParse(_Query(context, "Sex"), out var sex);
+            var from = int.TryParse(_Query(context, "AgeFrom"), out var f) && Ages.ContainsKey(f) ? f : 18;
+            var to = int.TryParse(_Query(context, "AgeTo"), out var t) && Ages.ContainsKey(t) ? t : 99;
+            if (from > to)
+                return "Amžius nuo negali būti didesnis nei amžius iki.";
+            (me.VipFilter, me.FilterSex, me.FilterAgeFrom, me.FilterAgeTo) = (true, sex is 1 or 2 ? sex : 0, from, to);
+            (me.FilterPhoto, me.FilterNoShortTerm, me.FilterNoMarriage) = (_IsTrue(_Query(context, "PhotoWithFace")), _IsTrue(_Query(context, "NoShortTermRelationship")), _IsTrue(_Query(context, "NoMarriage")));
+            return "Filtras išsaugotas.";
+        }
+
+        /// <summary>
+        /// Whether the receiver's VIP filter (when on) lets the writer write: sex, age, photo.
+        /// </summary>
+        private static bool _PassesVipFilter(Member receiver, Member writer)
+        {
+            return !receiver.VipFilter || !receiver.IsVip
+                || (receiver.FilterSex == 0 || receiver.FilterSex == writer.Sex) && writer.Age >= receiver.FilterAgeFrom && writer.Age <= receiver.FilterAgeTo && (!receiver.FilterPhoto || writer.Photos.Count > 0);
         }
 
         /// <summary>

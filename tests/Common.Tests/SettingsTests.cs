@@ -119,6 +119,45 @@ namespace Common.Tests
             _Refused();
         });
 
+        [Fact]
+        public void TheVipFilterSaved_KeepsOutTheWritersItDoesNotLet()
+        {
+            var egle = _app.Server.Services.GetRequiredService<global::Server.Store>().Find(100008);
+            try
+            {
+                _app.SignedIn("egle@example.com", "egle1234");
+                _app.Run(() => _app.Phone.Execute("link dr://account/vipsettings", Console.Out));
+                _app.WaitFor("label \"Gaunamų žinučių filtras\"");
+                _Tap("Gaunamų žinučių filtras", -1);
+                _app.WaitFor("label \"Moterys\"");
+                // Men only, from 30: Rasa (a woman, 29) may not write, Tomas (34) may.
+                _Tap("Moterys", -1);
+                _app.Type("picker \"\" = \"18\"", "30");
+                _app.Tap("button \"Išsaugoti\"");
+                _Alert("Filtras išsaugotas.");
+
+                var rasa = _app.GetWithCookies("/messages/prewritecheckup?id=100008", "100001", _app.IdentOf("rasa@example.com", "rasa1234"));
+                var tomas = _app.GetWithCookies("/messages/prewritecheckup?id=100008", "100002", _app.IdentOf("tomas@example.com", "tomas1234"));
+                Assert.Contains("\"Result\":5", rasa);
+                Assert.Contains("\"Result\":0", tomas);
+            }
+            finally
+            {
+                egle.VipFilter = false;
+                (egle.FilterSex, egle.FilterAgeFrom) = (0, 18);
+            }
+        }
+
+        /// <summary>
+        /// Taps the line so many lines from the label's (a switch's is the line before it).
+        /// </summary>
+        private void _Tap(string label, int offset)
+        {
+            var line = _app.Show().Split('\n').First(x => x.Contains($"label \"{label}\""));
+            _app.Run(() => _app.Phone.Execute("tap " + (int.Parse(line.Substring(0, 3).Trim()) + offset), Console.Out));
+            _app.Run(() => _app.Phone.Settle());
+        }
+
         /// <summary>
         /// Saulė signed in does the job; her e-mail, password and profile are given back.
         /// </summary>
@@ -171,9 +210,7 @@ namespace Common.Tests
         {
             _app.Run(() => _app.Phone.Execute("link dr://usersettings/index", Console.Out));
             var screen = _app.WaitFor($"label \"{row}\"");
-            var line = screen.Split('\n').First(x => x.Contains($"label \"{row}\""));
-            _app.Run(() => _app.Phone.Execute("tap " + (int.Parse(line.Substring(0, 3).Trim()) + 1), Console.Out));
-            _app.Run(() => _app.Phone.Settle());
+            _Tap(row, 1);
             return screen;
         }
     }
