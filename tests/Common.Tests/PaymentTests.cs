@@ -3,6 +3,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
+using Microsoft.Extensions.DependencyInjection;
 using Plugin.InAppBilling;
 using Xunit;
 
@@ -95,6 +96,46 @@ namespace Common.Tests
             {
                 _Restore();
             }
+        }
+
+        [Fact]
+        public void TheMenusInvisibleBrowsing_SavedForAVip_KeepsHerViewsOutOfTheirVisitors()
+        {
+            var store = _app.Server.Services.GetRequiredService<global::Server.Store>();
+            var egle = store.Find(100008);
+            try
+            {
+                _FooterSwitch("egle@example.com", "egle1234", "Nematomas naršymas");
+                _app.WaitFor("label \"Nematomas naršymas\"");
+                Assert.True(egle.InvisibleBrowse);
+
+                _app.Run(() => _app.Phone.Execute("link https://www.valdetec.lt/nariai/narys/100004/", Console.Out));
+                _app.WaitFor("Mantas, 41");
+                Assert.DoesNotContain(store.Data.Visits, x => x.From == 100008 && x.To == 100004);
+            }
+            finally
+            {
+                egle.InvisibleBrowse = false;
+            }
+        }
+
+        [Fact]
+        public void TheMenusVipSwitch_OfAMemberNotVip_OpensTheVipPage()
+        {
+            _FooterSwitch("saule@example.com", "saule1234", "Prisijungimo slėpimas");
+            _app.WaitFor("VIP SILVER 1 mėnuo");
+            Assert.False(Saule.InvisibleOnlineStatus);
+        }
+
+        /// <summary>
+        /// Signed in, the menu's footer switch (the line before its label) tapped.
+        /// </summary>
+        private void _FooterSwitch(string email, string password, string label)
+        {
+            _app.SignedIn(email, password);
+            _app.Tap("tab \"Meniu\"");
+            _app.WaitFor($"label \"{label}\"");
+            SettingsTests.TapBeside(_app, label, -1);
         }
 
         private string _Callback(string ident, string data, string signature)

@@ -151,11 +151,13 @@ namespace Common.Tests
         /// <summary>
         /// Taps the line so many lines from the label's (a switch's is the line before it).
         /// </summary>
-        private void _Tap(string label, int offset)
+        private void _Tap(string label, int offset) => TapBeside(_app, label, offset);
+
+        internal static void TapBeside(AppFixture app, string label, int offset)
         {
-            var line = _app.Show().Split('\n').First(x => x.Contains($"label \"{label}\""));
-            _app.Run(() => _app.Phone.Execute("tap " + (int.Parse(line.Substring(0, 3).Trim()) + offset), Console.Out));
-            _app.Run(() => _app.Phone.Settle());
+            var line = app.Show().Split('\n').First(x => x.Contains($"label \"{label}\""));
+            app.Run(() => app.Phone.Execute("tap " + (int.Parse(line.Substring(0, 3).Trim()) + offset), Console.Out));
+            app.Run(() => app.Phone.Settle());
         }
 
         /// <summary>
