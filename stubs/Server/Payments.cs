@@ -27,6 +27,13 @@ namespace Server
         /// </summary>
         public HashSet<string> Orders { get; } = new HashSet<string>();
         public DateTime VipSince { get; set; }
+        /// <summary>
+        /// The member is offered the VIP promotions (seeded): the 3-day VIP SILVER gift until
+        /// closed, then the watchers popup at most once a day while she has watchers.
+        /// </summary>
+        public bool Promotions { get; set; }
+        public bool VipSilverClosed { get; set; }
+        public DateTime WatchersPopupAt { get; set; }
     }
 
     public static partial class Program
@@ -61,7 +68,22 @@ namespace Server
             app.MapGet("/members/latestvip", (HttpContext context) => _MemberList(context, (me, all) => all.Where(x => x.IsVip).OrderByDescending(x => x.VipSince).ThenBy(x => x.Id)));
             app.MapGet("/account/creditsshare", (HttpContext context) => _Signed(context, me => new { me.Credits, Share = _CreditsShare(me) }));
             app.MapGet("/account/credits", (HttpContext context) => _Signed(context, me => me.Credits.ToString()));
+            app.MapGet("/account/closevipsilverpopup", (HttpContext context) => _Signed(context, me =>
+            {
+                me.VipSilverClosed = true;
+                return string.Empty;
+            }));
+            app.MapGet("/watchers/updatepopupimpressiontime", (HttpContext context) => _Signed(context, me =>
+            {
+                me.WatchersPopupAt = DateTime.Now;
+                return string.Empty;
+            }));
         }
+
+        private static bool _ShowVipSilver3(Member me) => me.Promotions && !me.IsVip && !me.VipSilverClosed;
+
+        private static bool _ShowWatchersPopup(Member me) => me.Promotions && !me.IsVip && me.WatchersPopupAt < DateTime.Now.AddDays(-1)
+            && _store.Data.Visits.Any(x => x.To == me.Id);
 
         private static int _CreditsShare(Member me) => me.CreditsBought ? 0 : CreditsBonus;
 

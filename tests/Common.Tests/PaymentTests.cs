@@ -122,9 +122,49 @@ namespace Common.Tests
         [Fact]
         public void TheMenusVipSwitch_OfAMemberNotVip_OpensTheVipPage()
         {
-            _FooterSwitch("saule@example.com", "saule1234", "Prisijungimo slėpimas");
+            _FooterSwitch("jonas@example.com", "jonas1234", "Prisijungimo slėpimas");
             _app.WaitFor("VIP SILVER 1 mėnuo");
-            Assert.False(Saule.InvisibleOnlineStatus);
+            Assert.False(_app.Server.Services.GetRequiredService<global::Server.Store>().Find(100007).InvisibleOnlineStatus);
+        }
+
+        [Fact]
+        public void ThePromotions_TheVipSilverGiftUntilClosed_ThenTheWatchersPopupOnceADay()
+        {
+            var visits = _app.Server.Services.GetRequiredService<global::Server.Store>().Data.Visits;
+            try
+            {
+                _Menu("Dovanojame 3 dienas VIP SILVER narystės!");
+                // The store answers unpaid: the gift is not hers, the offer is closed.
+                _app.Tap("button \"Gauti nemokamą VIP\"");
+                _app.WaitFor("Grid \"Taisyklės\"");
+                Assert.True(Saule.VipSilverClosed);
+                Assert.False(Saule.IsVip);
+
+                // Tomas views her profile: she has a watcher.
+                _app.GetWithCookies("/members/profile?id=100012", "100002", _app.IdentOf("tomas@example.com", "tomas1234"));
+                _Menu("peržiūrėjo 1 paslaptingi vaikinai iš tavo miesto");
+                _app.Tap("button \"Sužinok, kas tave peržiūrėjo!\"");
+                _app.WaitFor("== WatchersPage");
+                Assert.True(Saule.WatchersPopupAt > DateTime.Now.AddMinutes(-1));
+            }
+            finally
+            {
+                Saule.VipSilverClosed = false;
+                Saule.WatchersPopupAt = default;
+                visits.RemoveAll(x => x.To == 100012);
+            }
+        }
+
+        /// <summary>
+        /// Saulė signed in on a phone that showed no watchers popup today; the menu tab and the
+        /// popup it opens.
+        /// </summary>
+        private void _Menu(string popup)
+        {
+            _app.SignedIn("saule@example.com", "saule1234");
+            _app.Run(() => Models.PropertyStorage.ShowWatchersPopupUpdatedAt = DateTime.MinValue);
+            _app.Tap("tab \"Meniu\"");
+            _app.WaitFor(popup);
         }
 
         /// <summary>

@@ -71,6 +71,7 @@ namespace Common.Pages
                 return;
             }
 
+            PopupManager.UpdateState(data.User);
             _Content(data, type);
         }
 
