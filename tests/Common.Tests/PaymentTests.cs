@@ -27,7 +27,7 @@ namespace Common.Tests
         private global::Server.Member Saule => SettingsTests.SauleOf(_app);
 
         [Fact]
-        public void Unpaid_TheServersPlansAndRecentVips_PirktiLeavesHerAsSheWas_KitiMokejimoBudaiOpensTheSite()
+        public void Unpaid_TheServersPlansAndRecentVips_PirktiLeavesHerAsSheWas_TermsAndOtherPaymentsOpenTheSite()
         {
             _Signed(() =>
             {
@@ -38,8 +38,12 @@ namespace Common.Tests
                 _app.WaitFor("VIP SILVER 1 mėnuo");
                 Assert.False(Saule.IsVip);
 
+                Assert.Contains("texts/termsofuse", _app.Printed(() => _app.Tap("button \"Naudojimosi taisyklės\"")));
+
                 _app.Tap("label \"Kiti mokėjimo būdai\"");
                 _app.WaitFor("bramelin/vip_app");
+                // A payment host the site's page links to opens in the system browser.
+                Assert.Contains("[device] browser (SystemPreferred): https://paypal.valdetec.lt/pay?order=1", _app.Printed(() => _app.Go("https://paypal.valdetec.lt/pay?order=1")));
             });
         }
 

@@ -148,6 +148,28 @@ namespace Common.Tests
             }
         }
 
+        [Fact]
+        public void DarkMode_ThePageAndTheMenusSwitchChangeTheTheme_OnTheMenuTab()
+        {
+            try
+            {
+                _app.SignedIn("egle@example.com", "egle1234");
+                _app.Run(() => _app.Phone.Execute("link dr://darkmode", Console.Out));
+                _app.Tap("button \"Įjungti\"");
+                _app.WaitFor("tab \"Meniu\" (current)");
+                Assert.True(_app.Run(() => Models.PropertyStorage.IsDarkModeEnabled));
+
+                _app.WaitFor("label \"Įjungti tamsų režimą\"");
+                _Tap("Įjungti tamsų režimą", -1);
+                _app.WaitFor("tab \"Meniu\" (current)");
+                Assert.False(_app.Run(() => Models.PropertyStorage.IsDarkModeEnabled));
+            }
+            finally
+            {
+                _app.Run(() => Models.DarkModeModel.Set(false));
+            }
+        }
+
         /// <summary>
         /// Taps the line so many lines from the label's (a switch's is the line before it).
         /// </summary>
