@@ -127,6 +127,8 @@ namespace Server
             _MapAccount(app);
             _MapGalleries(app);
             _MapNewsfeed(app);
+            _MapUserSettings(app);
+            _MapPayments(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -796,7 +798,7 @@ namespace Server
                 HasPhotoWithFace = me.Photos.Count > 0,
                 IsEroClubMember = false,
                 IsVipShare = false,
-                IsBillingEnabled = false,
+                IsBillingEnabled = true,
                 IsProfileComplete = me.ProfileComplete,
                 IsVipDiamond = me.Vip == "diamond",
                 IsVipGold = me.Vip == "gold",
@@ -806,16 +808,16 @@ namespace Server
                 IsAdnetAdsEnabled = false,
                 IsInterstitialAdsEnabled = false,
                 Restrictions = 0,
-                Credits = me.Credits,
-                CreditsShare = 0,
+                me.Credits,
+                CreditsShare = _CreditsShare(me),
                 Ident = ident,
                 CookieToken = ident,
                 State = 1,
                 IsForeigner = false,
                 ShowRateAppRequest = me.RateApp,
-                ShowWatchersPopup = false,
+                ShowWatchersPopup = _ShowWatchersPopup(me),
                 WatchersCount = _store.Data.Visits.Where(x => x.To == me.Id).Select(x => x.From).Distinct().Count(),
-                ShowVipSilver3Popup = false,
+                ShowVipSilver3Popup = _ShowVipSilver3(me),
                 BannersUpdated = 0,
                 AppTheme = 0,
                 me.Registered,

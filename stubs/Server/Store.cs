@@ -88,7 +88,7 @@ namespace Server
         /// </summary>
         public int NewsfeedPosts { get; set; }
         /// <summary>
-        /// The member's credits (only the seed gives them).
+        /// The member's credits (the seed's, and what a paid purchase adds).
         /// </summary>
         public int Credits { get; set; }
 
