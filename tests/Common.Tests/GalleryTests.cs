@@ -102,6 +102,8 @@ namespace Common.Tests
             _app.Requests.Clear();
             _TapAt("image ico_vote_white.png");
             _app.WaitFor("label \"1\"");
+            // The heart counts before its request goes.
+            _app.Run(() => _app.Phone.Loop.RunUntilIdle());
             Assert.Contains(_app.Requests, x => x.StartsWith("/gallery/like?") && x.Contains("id=5004"));
             // The heart takes no second like.
             _app.Requests.Clear();
