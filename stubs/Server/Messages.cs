@@ -116,7 +116,7 @@ namespace Server
         {
             var threads = _ThreadsOf(me, _IsTrue(_Query(context, "archyvas")));
             var others = _Filter(context, threads.Select(x => x.Other)).ToHashSet();
-            threads = threads.Where(x => others.Contains(x.Other)).ToList();
+            threads = _MessageFilter(context, threads.Where(x => others.Contains(x.Other)).ToList());
             if (_IsTrue(_Query(context, "neatsakytos")))
                 threads = threads.Where(x => x.Last.To == me.Id).ToList();
             if (_IsTrue(_Query(context, "draugai")))

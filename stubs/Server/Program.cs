@@ -124,6 +124,7 @@ namespace Server
             _MapFilters(app);
             _MapProfile(app);
             _MapMessages(app);
+            _MapChats(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -394,7 +395,7 @@ namespace Server
                 var comments = data.Comments.Count(x => x.To == me.Id && x.New);
                 var myGameVotes = data.GameVotes.Where(x => x.From == me.Id).Select(x => x.To).ToHashSet();
                 var covered = data.GameVotes.Where(x => x.To == me.Id && !myGameVotes.Contains(x.From)).ToList();
-                var threads = _ThreadsOf(me);
+                var threads = _FilteredThreads(context, me, null);
 
                 counts[1] = threads.Count(x => x.Unread > 0);                            // Messages
                 counts[2] = visits + votes + comments;                                    // Stats
@@ -412,7 +413,7 @@ namespace Server
                 counts[25] = threads.Count(x => x.IsRequest);                             // MessageRequests
             }
 
-            var list = Enumerable.Range(1, 25).Select(type =>
+            var list = Enumerable.Range(1, 25).Where(type => _InScope(context, type)).Select(type =>
             {
                 counts.TryGetValue(type, out var count);
                 // NotificationType 1: Red, 0: None.

@@ -242,6 +242,22 @@ namespace Common.Tests
             Requests.Clear();
         }
 
+        /// <summary>
+        /// A long press on the first line of the screen that has the text.
+        /// </summary>
+        public string Hold(string text) => _Act(text, target => ((MR.Gestures.IGestureAwareElement)target).RaiseLongPressing());
+
+        /// <summary>
+        /// Both members delete their thread (member id with member other; the other's ident, else
+        /// the signed-in member's), so the next tests find the seeded threads only.
+        /// </summary>
+        public void Forget(string ident, string id, string other, string otherIdent = null)
+        {
+            var thread = System.Text.Json.JsonDocument.Parse(GetWithCookies("/messages/threadid?id=" + other, id, ident)).RootElement.GetProperty("Data").GetString();
+            GetWithCookies("/messages/remove?threadId=" + thread, id, ident);
+            GetWithCookies("/messages/remove?threadId=" + thread, other, otherIdent ?? Models.Auth.Ident);
+        }
+
         public string Answer(string text) => Run(() =>
         {
             Assert.True(Phone.Dialogs.Answer(text), "no dialog to answer " + text);

@@ -157,11 +157,7 @@ namespace Common.Tests
 
         private void _Hold(string text)
         {
-            _app.Run(() =>
-            {
-                _app.Phone.Execute("hold " + int.Parse(_app.Show().Split('\n').First(x => x.Contains(text)).Substring(0, 3).Trim()), System.Console.Out);
-                _app.Phone.Settle();
-            });
+            _app.Hold(text);
         }
 
         private void _Back()
@@ -179,9 +175,7 @@ namespace Common.Tests
         /// </summary>
         private void _Forget(string ident, string id, string signedIn = "100001")
         {
-            var thread = JsonDocument.Parse(_app.GetWithCookies("/messages/threadid?id=" + signedIn, id, ident)).RootElement.GetProperty("Data").GetString();
-            _app.GetWithCookies("/messages/remove?threadId=" + thread, id, ident);
-            _app.GetWithCookies("/messages/remove?threadId=" + thread, signedIn, Auth.Ident);
+            _app.Forget(ident, id, signedIn);
         }
     }
 }

@@ -293,7 +293,7 @@ public class ThreadListItemDataTemplateViewModel : BaseDataTemplateViewModel
         // The row height is scaled before the grid copies it, so the inner grid matches the row.
         HeightRequest = HeightValue.Scaled();
 
-        Grid layout = new ()
+        MR.Gestures.Grid layout = new ()
         {
             Padding = 0,
             HeightRequest = HeightRequest,
@@ -390,6 +390,7 @@ public class ThreadListItemDataTemplateViewModel : BaseDataTemplateViewModel
         // override must not rely on derived fields.
         layout.Children.Add(new StackLayout {Margin = new Thickness(5, 5), Children = {Append()}}, 2, 0);
 
+        layout.LongPressing += (sender, args) => _OnItemLongPressed();
         return layout;
     }
 

@@ -1,0 +1,85 @@
+using System.Linq;
+using System.Text.Json;
+using Common.Models;
+using Xunit;
+
+namespace Common.Tests
+{
+    /// <summary>
+    /// Messages (issue 15: G3 filters, G4 multi-select, G10 emotions): the other member's calls are
+    /// made outside the app, as a second phone would make them.
+    /// </summary>
+    [Collection("App")]
+    public class ChatsTests
+    {
+        private readonly AppFixture _app;
+
+        public ChatsTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        [Fact]
+        public void Filter_MyLocation_HidesOthers_TheChipTurnsItOff()
+        {
+            var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
+            _app.GetWithCookies("/messages/send?id=100005&message=Labas%2C%20Greta", "100006", lukas);
+            _app.SignedIn("greta@example.com", "greta1234");
+            _app.Tap("tab \"Žinutės\"");
+            _app.Tap("tab \"Užklausos\"");
+            _app.WaitFor("label \"Labas, Greta\"");
+
+            // Lukas lives in Vilnius, Greta in Kaunas.
+            _app.Tap("toolbar \"Kaunas\"");
+            Assert.DoesNotContain("Labas, Greta", _app.WaitFor("MessagesFilterView \"Filtras: Visi Kaunas Išjungti\""));
+            _app.Tap("Frame \"Išjungti\"");
+            _app.WaitFor("label \"Labas, Greta\"");
+
+            _app.Forget(lukas, "100006", "100005");
+        }
+
+        [Fact]
+        public void MultiSelect_HidesAThread_TheArchiveKeepsIt()
+        {
+            var egle = _app.IdentOf("egle@example.com", "egle1234");
+            _app.GetWithCookies("/messages/send?id=100007&message=Labas%2C%20Jonai", "100008", egle);
+            _app.SignedIn("jonas@example.com", "jonas1234");
+            _app.GetWithCookies("/messages/send?id=100008&message=Sveika%2C%20Egle", "100007", Auth.Ident);
+            _app.Tap("tab \"Žinutės\"");
+            _app.Tap("tab \"Susirašinėjimai\"");
+            _app.WaitFor("label \"Sveika, Egle\"");
+
+            _app.Hold("Grid \"Eglė, 38");
+            _app.Tap("button \"Slėpti (1)\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(500));
+            Assert.DoesNotContain("Sveika, Egle", _app.Show());
+            _app.Tap("toolbar \"Archyvas\"");
+            _app.WaitFor("label \"Sveika, Egle\"");
+            Assert.DoesNotContain("Sveika, patiko tavo anketa.", _app.Show());
+
+            // The filter chip is not drawn again after a hide (left as the app has it): the
+            // filter is reset as the chip's "Išjungti" would.
+            _app.Run(() => Common.Models.Route.Router.ResetFilter("Message"));
+            _app.Forget(egle, "100008", "100007");
+        }
+
+        [Fact]
+        public void Filters_LongRelationship_BadgesByScopeUnderTheFilter()
+        {
+            var egle = _app.IdentOf("egle@example.com", "egle1234");
+            var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
+            _app.GetWithCookies("/messages/send?id=100008&message=Labas", "100006", lukas);
+            // Lukas does not look for a long relationship.
+            Assert.Contains("\"List\":[]", _app.GetWithCookies("/messages/indexv2?type=Requests&rimti=true", "100008", egle));
+            Assert.DoesNotContain("\"List\":[]", _app.GetWithCookies("/messages/indexv2?type=Requests", "100008", egle));
+
+            var badges = JsonDocument.Parse(_app.GetWithCookies("/installation/badges?scope=Messages&neatsakytos=true", "100008", egle)).RootElement;
+            Assert.Equal(new[] { 1, 22, 23, 25 }, badges.EnumerateArray().Select(x => x.GetProperty("Type").GetInt32()));
+            Assert.Contains(badges.EnumerateArray(), x => x.GetProperty("Type").GetInt32() == 25 && x.GetProperty("IntValue").GetInt32() == 1);
+            badges = JsonDocument.Parse(_app.GetWithCookies("/installation/badges?rimti=true", "100008", egle)).RootElement;
+            Assert.Contains(badges.EnumerateArray(), x => x.GetProperty("Type").GetInt32() == 25 && x.GetProperty("IntValue").GetInt32() == 0);
+
+            _app.Forget(lukas, "100006", "100008", egle);
+        }
+    }
+}
