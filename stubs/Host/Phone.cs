@@ -307,6 +307,10 @@ namespace Host
                     else
                         selectable.SelectedItem = row.Item;
                     break;
+                case SearchBar search:
+                    // The keyboard's search key.
+                    ((ISearchBarController)search).OnSearchButtonPressed();
+                    break;
                 case Common.Models.Views.CustomEditor editor when editor.Send != null:
                     // The thread's editor: its send key, which the platform's renderer draws;
                     // it hands the text on and empties the editor.

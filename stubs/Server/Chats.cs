@@ -1,4 +1,6 @@
-// The message lists' filter beyond the member search's keys (Messages._FilteredThreads): rimti
+// The thread's emotions: smileys (sent in the text), sticker categories and stickers
+// (messages/smiles, messages/emotion), GIFs from the seeded Gifs (giphy/trending, giphy/search by
+// title, messages/giphy). The message lists' filter beyond the member search's keys (Messages._FilteredThreads): rimti
 // (the other member looks for a long relationship), vietove as the toolbar's "Mano vietovė" sends
 // it ("1.{CityId}.50" a city, "3.{CountryId}" the country); the "Miestas, amžius" form
 // (messages/filter).
@@ -20,6 +22,52 @@ namespace Server
         private static void _MapChats(WebApplication app)
         {
             app.MapGet("/messages/filter", _InvitesFilter);
+            app.MapGet("/messages/smiles", _Smiles);
+            app.MapGet("/giphy/trending", () => _Json(_store.Data.Gifs.Select(_GifItem)));
+            app.MapGet("/giphy/search", (HttpContext context) => _Json(_store.Data.Gifs.Where(x => _Matches(x.Title, _Query(context, "q") ?? string.Empty)).Select(_GifItem)));
+            app.MapMethods("/messages/emotion", GetOrPost, (HttpContext context) => _SendMessage(context, () =>
+            {
+                long.TryParse(_Query(context, "pack"), out var pack);
+                long.TryParse(_Query(context, "name"), out var name);
+                var known = _store.Data.Smiles.Any(x => x.IsSticker && x.Emotions.Any(e => e.Pack == pack && e.Name == name));
+                return known ? new Message { Text = $"[{pack}-{name}]", AttachmentType = AttachmentSticker, Attachment = "{\"Width\":150,\"Height\":150}" } : null;
+            }));
+            app.MapMethods("/messages/giphy", GetOrPost, (HttpContext context) => _SendMessage(context, () =>
+            {
+                var gif = _store.Data.Gifs.FirstOrDefault(x => x.Id == _Query(context, "giphyId"));
+                return gif == null ? null : new Message { Text = gif.Id, AttachmentType = AttachmentGiphy, Attachment = $"{{\"Width\":{gif.Width},\"Height\":{gif.Height}}}" };
+            }));
+        }
+
+        /// <summary>
+        /// The app's MessageAttachmentType of a sticker and of a GIF.
+        /// </summary>
+        private const int AttachmentSticker = 7, AttachmentGiphy = 20;
+
+        /// <summary>
+        /// SmileItem: without "id" the smileys (the first category that is not stickers) and the
+        /// sticker categories; with a category's id, that category and its emotions.
+        /// </summary>
+        private static IResult _Smiles(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            var smiles = _store.Data.Smiles;
+            var category = long.TryParse(_Query(context, "id"), out var id) ? smiles.FirstOrDefault(x => x.Id == id) : smiles.FirstOrDefault(x => !x.IsSticker);
+            if (category == null)
+                return _Container(context, me, null);
+
+            return _Container(context, me, new { Category = category, Categories = smiles.Where(x => x.IsSticker), category.Emotions });
+        }
+
+        /// <summary>
+        /// GiphyItem: the GIF at Giphy's address for its id.
+        /// </summary>
+        private static object _GifItem(Gif gif)
+        {
+            return new { gif.Id, Url = $"https://i.giphy.com/media/{gif.Id}/200.gif", gif.Width, gif.Height };
         }
 
         /// <summary>
@@ -50,5 +98,37 @@ namespace Server
             var scope = _Query(context, "scope");
             return !(scope == "Messages" || scope == "2") || MessageBadges.Contains(type);
         }
+    }
+
+    /// <summary>
+    /// A category of smileys or stickers (the app's SmileCategoryItem) with its emotions.
+    /// </summary>
+    public sealed class SmileCategory
+    {
+        public long Id { get; set; }
+        public string Title { get; set; }
+        public bool IsSticker { get; set; }
+        public long? DefaultPack { get; set; }
+        public long? DefaultIcon { get; set; }
+        public List<Smile> Emotions { get; set; } = new List<Smile>();
+    }
+
+    public sealed class Smile
+    {
+        public long Pack { get; set; }
+        public long Name { get; set; }
+        public string Emotion { get; set; }
+        public string Unicode { get; set; }
+    }
+
+    /// <summary>
+    /// A GIF as Giphy has it: its id, size and the title it is searched by.
+    /// </summary>
+    public sealed class Gif
+    {
+        public string Id { get; set; }
+        public string Title { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
     }
 }

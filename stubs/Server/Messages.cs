@@ -157,7 +157,8 @@ namespace Server
                         Message = _ShownText(x.Last),
                         Date = _DateText(x.Last.Date),
                         DateTime = x.Last.Date,
-                        AttachmentType = 0,
+                        x.Last.AttachmentType,
+                        x.Last.Attachment,
                         IsNew = x.Unread > 0,
                         IsNewReceiver = x.Last.From == me.Id && !x.Last.Read,
                         IsAnswered = x.Last.From == me.Id,
@@ -254,7 +255,8 @@ namespace Server
                 Message = _ShownText(message),
                 Date = _DateText(message.Date),
                 DateTime = message.Date,
-                AttachmentType = 0,
+                message.AttachmentType,
+                message.Attachment,
                 IsLiked = message.Liked,
                 IsNew = message.To == viewer.Id && !message.Read,
                 IsNewReceiver = message.From == viewer.Id && !message.Read,
@@ -270,22 +272,30 @@ namespace Server
         }
 
         /// <summary>
-        /// Sends "message" (up to MessageMaxLength characters, not empty) to member "id", quoting
-        /// quotedMessageId of their thread when given; refused (no message) when either blocked
-        /// the other. The receiver gets the live "message".
+        /// Sends "message" (up to MessageMaxLength characters, not empty) to member "id".
         /// </summary>
         private static IResult _Send(HttpContext context)
+        {
+            var text = (_Query(context, "message") ?? string.Empty).Trim();
+            return _SendMessage(context, () => text.Length == 0 || text.Length > MessageMaxLength ? null : new Message { Text = text });
+        }
+
+        /// <summary>
+        /// Sends the message made (null: refused) to member "id", quoting quotedMessageId of their
+        /// thread when given; refused (no message) when either blocked the other. The receiver
+        /// gets the live "message".
+        /// </summary>
+        private static IResult _SendMessage(HttpContext context, Func<Message> make)
         {
             var me = _User(context);
             if (me == null)
                 return _Container(context, null, null);
 
             var other = _OtherMember(context, me);
-            var text = (_Query(context, "message") ?? string.Empty).Trim();
-            if (other == null || text.Length == 0 || text.Length > MessageMaxLength)
+            var message = other == null ? null : make();
+            if (message == null)
                 return _Container(context, me, null);
 
-            Message message;
             object item;
             lock (_store.Gate)
             {
@@ -295,21 +305,17 @@ namespace Server
                 var thread = _store.Data.Messages.FirstOrDefault(x => x.From == me.Id && x.To == other.Id || x.From == other.Id && x.To == me.Id)?.ThreadId
                     ?? _store.Data.Messages.Select(x => x.ThreadId).DefaultIfEmpty(1000).Max() + 1;
                 long.TryParse(_Query(context, "quotedMessageId"), out var quotedId);
-                message = new Message
-                {
-                    Id = _store.Data.Messages.Select(x => x.Id).DefaultIfEmpty(0).Max() + 1,
-                    ThreadId = thread,
-                    From = me.Id,
-                    To = other.Id,
-                    Text = text,
-                    Date = DateTime.Now,
-                    QuotedId = _store.Data.Messages.Any(x => x.Id == quotedId && x.ThreadId == thread) ? quotedId : null
-                };
+                message.Id = _store.Data.Messages.Select(x => x.Id).DefaultIfEmpty(0).Max() + 1;
+                message.ThreadId = thread;
+                message.From = me.Id;
+                message.To = other.Id;
+                message.Date = DateTime.Now;
+                message.QuotedId = _store.Data.Messages.Any(x => x.Id == quotedId && x.ThreadId == thread) ? quotedId : null;
                 _store.Data.Messages.Add(message);
                 item = _MessageItem(message, me);
             }
 
-            _Publish(other, me, "message", true, _MessageProperties(message, me, text));
+            _Publish(other, me, "message", true, _MessageProperties(message, me, message.Text));
             return _Container(context, me, item);
         }
 

@@ -139,6 +139,11 @@ namespace Server
         public bool Liked { get; set; }
         public long? QuotedId { get; set; }
         /// <summary>
+        /// The app's MessageAttachmentType (0 text) and its Attachment JSON.
+        /// </summary>
+        public int AttachmentType { get; set; }
+        public string Attachment { get; set; }
+        /// <summary>
         /// Members who hid (archived) or deleted the thread while this message was in it.
         /// </summary>
         public HashSet<int> HiddenFor { get; } = new HashSet<int>();
@@ -257,6 +262,8 @@ namespace Server
         /// </summary>
         public List<Activity> Ratings { get; set; } = new List<Activity>();
         public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
+        public List<SmileCategory> Smiles { get; set; } = new List<SmileCategory>();
+        public List<Gif> Gifs { get; set; } = new List<Gif>();
     }
 
     public sealed class Store

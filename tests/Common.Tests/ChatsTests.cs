@@ -64,6 +64,63 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Emotions_SmileyStickerAndGif_AreSentAndShown()
+        {
+            _app.SignedIn("greta@example.com", "greta1234");
+            _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100006", System.Console.Out));
+            _app.WaitFor("Siųsk žinutę ir pradėk pokalbį!");
+
+            _OpenEmotions("label \"🙂\"");
+            _app.Tap("label \"🙂\"");
+            _app.Tap("editor \"Rašyti žinutę\"");
+            _app.WaitFor("ListItemView \"🙂 Nusiųsta\"");
+
+            // Stickers: the categories (Katinai, Širdelės), then Katinai's two.
+            _OpenEmotions("label \"Lipniukai\"");
+            _app.Tap("label \"Lipniukai\"");
+            _app.WaitFor("* item");
+            _app.Tap("* item");
+            _app.Run(() => _app.Phone.Loop.RunFor(500));
+            _app.Tap("* item");
+            _app.WaitFor("ThreadListAttachmentTypeStickerView");
+
+            _OpenEmotions("label \"GIF\"");
+            _app.Tap("label \"GIF\"");
+            _app.Type("search \"Ieškoti\"", "katinas");
+            _app.Tap("search \"Ieškoti\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(500));
+            _app.Tap("* item");
+            _app.WaitFor("ThreadListAttachmentTypeGiphyView");
+
+            var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
+            var thread = _app.GetWithCookies("/messages/profile?id=100005", "100006", lukas);
+            var items = JsonDocument.Parse(thread).RootElement.GetProperty("Data").GetProperty("List").EnumerateArray()
+                .Select(x => x.GetProperty("AttachmentType").GetInt32() + " " + x.GetProperty("Message").GetString()).ToList();
+            Assert.Equal(new[] { "20 l0MYt5jPR6QX5pnqM", "7 [10-1]", "0 🙂" }, items);
+            _app.Forget(lukas, "100006", "100005");
+        }
+        [Fact]
+        public void Emotions_OnlySeededStickersAndGifs()
+        {
+            var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
+            Assert.Contains("\"Data\":null", _app.GetWithCookies("/messages/emotion?id=100008&pack=1&name=1", "100006", lukas));
+            Assert.Contains("\"Data\":null", _app.GetWithCookies("/messages/giphy?id=100008&giphyId=nera&width=1&height=1", "100006", lukas));
+            Assert.Equal("[]", _app.GetWithCookies("/giphy/search?q=nera", "100006", lukas));
+        }
+
+        /// <summary>
+        /// The smile icon opens the emotions panel.
+        /// </summary>
+        private void _OpenEmotions(string shown)
+        {
+            var line = int.Parse(_app.Show().Split('\n').First(x => x.Contains("image ico_smile.png")).Substring(0, 3).Trim());
+            _app.Run(() => _app.Phone.Execute("tap " + (line - 1), System.Console.Out));
+            _app.WaitFor(shown);
+            // The panel's tabs take one tap a second.
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+        }
+
+        [Fact]
         public void Filters_LongRelationship_BadgesByScopeUnderTheFilter()
         {
             var egle = _app.IdentOf("egle@example.com", "egle1234");
