@@ -1,12 +1,14 @@
 // The thread's emotions: smileys (sent in the text), sticker categories and stickers
 // (messages/smiles, messages/emotion), GIFs from the seeded Gifs (giphy/trending, giphy/search by
-// title, messages/giphy). The message lists' filter beyond the member search's keys (Messages._FilteredThreads): rimti
+// title, messages/giphy). Photos (messages/sendimage, an "image" file) only once the other member
+// has written in the thread. The message lists' filter beyond the member search's keys (Messages._FilteredThreads): rimti
 // (the other member looks for a long relationship), vietove as the toolbar's "Mano vietovė" sends
 // it ("1.{CityId}.50" a city, "3.{CountryId}" the country); the "Miestas, amžius" form
 // (messages/filter).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -25,14 +27,25 @@ namespace Server
             app.MapGet("/messages/smiles", _Smiles);
             app.MapGet("/giphy/trending", () => _Json(_store.Data.Gifs.Select(_GifItem)));
             app.MapGet("/giphy/search", (HttpContext context) => _Json(_store.Data.Gifs.Where(x => _Matches(x.Title, _Query(context, "q") ?? string.Empty)).Select(_GifItem)));
-            app.MapMethods("/messages/emotion", GetOrPost, (HttpContext context) => _SendMessage(context, () =>
+            app.MapMethods("/messages/emotion", GetOrPost, (HttpContext context) => _SendMessage(context, (me, other) =>
             {
                 long.TryParse(_Query(context, "pack"), out var pack);
                 long.TryParse(_Query(context, "name"), out var name);
                 var known = _store.Data.Smiles.Any(x => x.IsSticker && x.Emotions.Any(e => e.Pack == pack && e.Name == name));
                 return known ? new Message { Text = $"[{pack}-{name}]", AttachmentType = AttachmentSticker, Attachment = "{\"Width\":150,\"Height\":150}" } : null;
             }));
-            app.MapMethods("/messages/giphy", GetOrPost, (HttpContext context) => _SendMessage(context, () =>
+            app.MapPost("/messages/sendimage", async (HttpContext context) =>
+            {
+                var file = context.Request.HasFormContentType ? (await context.Request.ReadFormAsync()).Files.GetFile("image") : null;
+                var size = file == null ? null : _ImageSize(file.OpenReadStream());
+                return _SendMessage(context, (me, other) => size == null || !_HasAnswered(other, me) ? null : new Message
+                {
+                    Text = string.Empty,
+                    AttachmentType = AttachmentPhoto,
+                    Attachment = JsonSerializer.Serialize(new { Name = $"zinute/{Guid.NewGuid():N}", size.Value.Width, size.Value.Height })
+                });
+            });
+            app.MapMethods("/messages/giphy", GetOrPost, (HttpContext context) => _SendMessage(context, (me, other) =>
             {
                 var gif = _store.Data.Gifs.FirstOrDefault(x => x.Id == _Query(context, "giphyId"));
                 return gif == null ? null : new Message { Text = gif.Id, AttachmentType = AttachmentGiphy, Attachment = $"{{\"Width\":{gif.Width},\"Height\":{gif.Height}}}" };
@@ -42,7 +55,29 @@ namespace Server
         /// <summary>
         /// The app's MessageAttachmentType of a sticker and of a GIF.
         /// </summary>
-        private const int AttachmentSticker = 7, AttachmentGiphy = 20;
+        private const int AttachmentSticker = 7, AttachmentGiphy = 20, AttachmentPhoto = 2;
+
+        /// <summary>
+        /// The other member has written to the member (in what the member has not deleted).
+        /// </summary>
+        private static bool _HasAnswered(Member other, Member me)
+        {
+            lock (_store.Gate)
+            {
+                return _MessagesOf(me).Any(x => x.From == other.Id && x.To == me.Id);
+            }
+        }
+
+        /// <summary>
+        /// The thread's member (MemberListItem) with IsAnsweredAtLeastOnce: the member has written
+        /// among the messages.
+        /// </summary>
+        private static Dictionary<string, object> _ThreadMember(Member other, Member me, List<Message> messages)
+        {
+            var item = JsonSerializer.Deserialize<Dictionary<string, object>>(JsonSerializer.Serialize(_ListItem(other, null, me)));
+            item["IsAnsweredAtLeastOnce"] = messages.Any(x => x.From == other.Id);
+            return item;
+        }
 
         /// <summary>
         /// SmileItem: without "id" the smileys (the first category that is not stickers) and the

@@ -217,7 +217,7 @@ namespace Server
             {
                 var messages = _MessagesOf(me).Where(x => x.From == other.Id || x.To == other.Id).OrderByDescending(x => x.Date).ToList();
                 page = _Page(context, messages.Select(x => _MessageItem(x, me)).ToList(), MessagePageSize);
-                page["Member"] = _ListItem(other, null, me);
+                page["Member"] = _ThreadMember(other, me, messages);
             }
 
             page["ThreadLock"] = null;
@@ -277,7 +277,7 @@ namespace Server
         private static IResult _Send(HttpContext context)
         {
             var text = (_Query(context, "message") ?? string.Empty).Trim();
-            return _SendMessage(context, () => text.Length == 0 || text.Length > MessageMaxLength ? null : new Message { Text = text });
+            return _SendMessage(context, (me, other) => text.Length == 0 || text.Length > MessageMaxLength ? null : new Message { Text = text });
         }
 
         /// <summary>
@@ -285,14 +285,14 @@ namespace Server
         /// thread when given; refused (no message) when either blocked the other. The receiver
         /// gets the live "message".
         /// </summary>
-        private static IResult _SendMessage(HttpContext context, Func<Message> make)
+        private static IResult _SendMessage(HttpContext context, Func<Member, Member, Message> make)
         {
             var me = _User(context);
             if (me == null)
                 return _Container(context, null, null);
 
             var other = _OtherMember(context, me);
-            var message = other == null ? null : make();
+            var message = other == null ? null : make(me, other);
             if (message == null)
                 return _Container(context, me, null);
 

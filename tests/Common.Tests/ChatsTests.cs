@@ -1,6 +1,9 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Common.Models;
+using SkiaSharp;
 using Xunit;
 
 namespace Common.Tests
@@ -23,19 +26,19 @@ namespace Common.Tests
         public void Filter_MyLocation_HidesOthers_TheChipTurnsItOff()
         {
             var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
-            _app.GetWithCookies("/messages/send?id=100005&message=Labas%2C%20Greta", "100006", lukas);
-            _app.SignedIn("greta@example.com", "greta1234");
+            _app.GetWithCookies("/messages/send?id=100008&message=Labas%2C%20Egle", "100006", lukas);
+            _SignedIn("egle@example.com", "egle1234");
             _app.Tap("tab \"Žinutės\"");
             _app.Tap("tab \"Užklausos\"");
-            _app.WaitFor("label \"Labas, Greta\"");
+            _app.WaitFor("label \"Labas, Egle\"");
 
-            // Lukas lives in Vilnius, Greta in Kaunas.
-            _app.Tap("toolbar \"Kaunas\"");
-            Assert.DoesNotContain("Labas, Greta", _app.WaitFor("MessagesFilterView \"Filtras: Visi Kaunas Išjungti\""));
+            // Lukas lives in Vilnius, Eglė in Panevėžys.
+            _app.Tap("toolbar \"Panevėžys\"");
+            Assert.DoesNotContain("Labas, Egle", _app.WaitFor("MessagesFilterView \"Filtras: Visi Panevėžys Išjungti\""));
             _app.Tap("Frame \"Išjungti\"");
-            _app.WaitFor("label \"Labas, Greta\"");
+            _app.WaitFor("label \"Labas, Egle\"");
 
-            _app.Forget(lukas, "100006", "100005");
+            _app.Forget(lukas, "100006", "100008");
         }
 
         [Fact]
@@ -43,7 +46,7 @@ namespace Common.Tests
         {
             var egle = _app.IdentOf("egle@example.com", "egle1234");
             _app.GetWithCookies("/messages/send?id=100007&message=Labas%2C%20Jonai", "100008", egle);
-            _app.SignedIn("jonas@example.com", "jonas1234");
+            _SignedIn("jonas@example.com", "jonas1234");
             _app.GetWithCookies("/messages/send?id=100008&message=Sveika%2C%20Egle", "100007", Auth.Ident);
             _app.Tap("tab \"Žinutės\"");
             _app.Tap("tab \"Susirašinėjimai\"");
@@ -66,7 +69,7 @@ namespace Common.Tests
         [Fact]
         public void Emotions_SmileyStickerAndGif_AreSentAndShown()
         {
-            _app.SignedIn("greta@example.com", "greta1234");
+            _SignedIn("egle@example.com", "egle1234");
             _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100006", System.Console.Out));
             _app.WaitFor("Siųsk žinutę ir pradėk pokalbį!");
 
@@ -93,12 +96,55 @@ namespace Common.Tests
             _app.WaitFor("ThreadListAttachmentTypeGiphyView");
 
             var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
-            var thread = _app.GetWithCookies("/messages/profile?id=100005", "100006", lukas);
+            var thread = _app.GetWithCookies("/messages/profile?id=100008", "100006", lukas);
             var items = JsonDocument.Parse(thread).RootElement.GetProperty("Data").GetProperty("List").EnumerateArray()
                 .Select(x => x.GetProperty("AttachmentType").GetInt32() + " " + x.GetProperty("Message").GetString()).ToList();
             Assert.Equal(new[] { "20 l0MYt5jPR6QX5pnqM", "7 [10-1]", "0 🙂" }, items);
-            _app.Forget(lukas, "100006", "100005");
+            _app.Forget(lukas, "100006", "100008");
         }
+        [Fact]
+        public void Photos_WaitForAnAnswer_ThenTwoAreConfirmedAndSent()
+        {
+            var photo = Path.Combine(Path.GetTempPath(), "g8-" + Guid.NewGuid().ToString("N") + ".png");
+            using (var bitmap = new SKBitmap(1600, 1200))
+            using (var data = bitmap.Encode(SKEncodedImageFormat.Png, 100))
+                File.WriteAllBytes(photo, data.ToArray());
+            Environment.SetEnvironmentVariable(NativeMedia.MediaGallery.PhotoVariable, photo + Path.PathSeparator + photo);
+            try
+            {
+                _SignedIn("jonas@example.com", "jonas1234");
+                _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100008", System.Console.Out));
+                _app.WaitFor("Siųsk žinutę ir pradėk pokalbį!");
+                _TapAction("image ico_photo.png");
+                _app.WaitFor("Nuotrauką išsiųsti galėsi, kai narys tau atsakys.");
+                _Back();
+
+                var egle = _app.IdentOf("egle@example.com", "egle1234");
+                _app.GetWithCookies("/messages/send?id=100007&message=Labas%2C%20Jonai", "100008", egle);
+                _Back();
+                _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100008", System.Console.Out));
+                _app.WaitFor("ThreadListTextBoxView \"Labas, Jonai\"");
+                _TapAction("image ico_photo.png");
+                _app.WaitFor("Ar tikrai nori siųsti 2 nuotraukas?");
+                _app.Answer("Taip");
+                _app.Run(() => _app.Phone.Loop.RunFor(1500));
+
+                var thread = JsonDocument.Parse(_app.GetWithCookies("/messages/profile?id=100007", "100008", egle)).RootElement.GetProperty("Data").GetProperty("List");
+                var photos = thread.EnumerateArray().Where(x => x.GetProperty("AttachmentType").GetInt32() == 2).ToList();
+                Assert.Equal(2, photos.Count);
+                // Resized by ImageUtils before it was sent.
+                Assert.Contains("\"Width\":", photos[0].GetProperty("Attachment").GetString());
+                Assert.DoesNotContain("1600", photos[0].GetProperty("Attachment").GetString());
+                _Back();
+                _app.Forget(egle, "100008", "100007");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(NativeMedia.MediaGallery.PhotoVariable, null);
+                File.Delete(photo);
+            }
+        }
+
         [Fact]
         public void Emotions_OnlySeededStickersAndGifs()
         {
@@ -109,12 +155,43 @@ namespace Common.Tests
         }
 
         /// <summary>
+        /// Signs in; the rate-app sheet a Greta session may have left open is put off ("Priminti
+        /// vėliau" asks nothing of the server).
+        /// </summary>
+        private void _SignedIn(string email, string password)
+        {
+            if (_app.SignedIn(email, password).Contains("Ar patinka Valdetec.lt"))
+                _app.Answer("Priminti vėliau");
+        }
+
+        /// <summary>
+        /// Taps the thread's action (ActionView) whose image is on the line.
+        /// </summary>
+        private void _TapAction(string image)
+        {
+            var line = int.Parse(_app.Show().Split('\n').First(x => x.Contains(image)).Substring(0, 3).Trim());
+            _app.Run(() =>
+            {
+                _app.Phone.Execute("tap " + (line - 1), System.Console.Out);
+                _app.Phone.Settle();
+            });
+        }
+
+        private void _Back()
+        {
+            _app.Run(() =>
+            {
+                _app.Phone.Execute("back", System.Console.Out);
+                _app.Phone.Settle();
+            });
+        }
+
+        /// <summary>
         /// The smile icon opens the emotions panel.
         /// </summary>
         private void _OpenEmotions(string shown)
         {
-            var line = int.Parse(_app.Show().Split('\n').First(x => x.Contains("image ico_smile.png")).Substring(0, 3).Trim());
-            _app.Run(() => _app.Phone.Execute("tap " + (line - 1), System.Console.Out));
+            _TapAction("image ico_smile.png");
             _app.WaitFor(shown);
             // The panel's tabs take one tap a second.
             _app.Run(() => _app.Phone.Loop.RunFor(1000));

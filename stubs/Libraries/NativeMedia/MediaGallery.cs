@@ -1,6 +1,6 @@
 // Stand-in for the NativeMedia package (Xamarin.MediaGallery): the phone's multi-select gallery
-// picker. There is no gallery here: a pick returns the image file named by the HOST_MEDIA_PHOTO
-// environment variable (read on each call), and no files when it is unset.
+// picker. There is no gallery here: a pick returns the image files named by the HOST_MEDIA_PHOTO
+// environment variable (read on each call; several joined by ':'), and no files when it is unset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,12 +22,15 @@ namespace NativeMedia
 
             var files = new List<IMediaFile>();
             var path = Environment.GetEnvironmentVariable(PhotoVariable);
-            if (!string.IsNullOrEmpty(path) && request.SelectionLimit > 0)
+            // Several photos picked: their paths joined by the path separator (':').
+            foreach (var file in (path ?? string.Empty).Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries))
             {
-                if (!File.Exists(path))
-                    throw new FileNotFoundException("Gallery file not found.", path);
+                if (files.Count >= request.SelectionLimit)
+                    break;
+                if (!File.Exists(file))
+                    throw new FileNotFoundException("Gallery file not found.", file);
 
-                files.Add(new MediaFile(path));
+                files.Add(new MediaFile(file));
             }
 
             return Task.FromResult<IMediaPickResult>(new MediaPickResult(files));
