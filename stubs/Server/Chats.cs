@@ -1,7 +1,10 @@
 // The thread's emotions: smileys (sent in the text), sticker categories and stickers
 // (messages/smiles, messages/emotion), GIFs from the seeded Gifs (giphy/trending, giphy/search by
 // title, messages/giphy). Photos (messages/sendimage, an "image" file) only once the other member
-// has written in the thread. The message lists' filter beyond the member search's keys (Messages._FilteredThreads): rimti
+// has written in the thread. "Greitukas": the requests under the filter are its cards
+// (messages/gamev2); an answer (messages/gamenext) deletes the thread for the member (not
+// interested) or says "Labas!" (say hi); its popup shows until the member has answered a card.
+// The message lists' filter beyond the member search's keys (Messages._FilteredThreads): rimti
 // (the other member looks for a long relationship), vietove as the toolbar's "Mano vietovė" sends
 // it ("1.{CityId}.50" a city, "3.{CountryId}" the country); the "Miestas, amžius" form
 // (messages/filter).
@@ -34,6 +37,22 @@ namespace Server
                 var known = _store.Data.Smiles.Any(x => x.IsSticker && x.Emotions.Any(e => e.Pack == pack && e.Name == name));
                 return known ? new Message { Text = $"[{pack}-{name}]", AttachmentType = AttachmentSticker, Attachment = "{\"Width\":150,\"Height\":150}" } : null;
             }));
+            app.MapGet("/messages/gamev2", (HttpContext context) => _WithCards(context, me => { }));
+            app.MapMethods("/messages/gamenext", GetOrPost, (HttpContext context) => _WithCards(context, me =>
+            {
+                long.TryParse(_Query(context, "threadId"), out var thread);
+                if (_Query(context, "response") == SayHi)
+                    _SendMessage(context, (_, other) => new Message { Text = "Labas!" });
+                lock (_store.Gate)
+                {
+                    _QuickiePlayed.Add(me.Id);
+                    if (_Query(context, "response") != SayHi)
+                        _ForThread(me, thread);
+                }
+            }));
+            app.MapGet("/messages/gamehelpinfo", (HttpContext context) => _User(context) is { } me
+                ? _Json(new { IsVisible = true, IsPopupVisible = !_Played(me) })
+                : Results.Unauthorized());
             app.MapPost("/messages/sendimage", async (HttpContext context) =>
             {
                 var file = context.Request.HasFormContentType ? (await context.Request.ReadFormAsync()).Files.GetFile("image") : null;
@@ -56,6 +75,67 @@ namespace Server
         /// The app's MessageAttachmentType of a sticker and of a GIF.
         /// </summary>
         private const int AttachmentSticker = 7, AttachmentGiphy = 20, AttachmentPhoto = 2;
+
+        /// <summary>
+        /// The app's MessagesGameResponseType SayHi.
+        /// </summary>
+        private const string SayHi = "2";
+
+        /// <summary>
+        /// Members who have answered a quickie card.
+        /// </summary>
+        private static readonly HashSet<int> _QuickiePlayed = new HashSet<int>();
+
+        /// <summary>
+        /// The quickie's cards after the act: the requests under the filter, newest first, the
+        /// member "id" of messages/gamev2 first; Id is the thread's.
+        /// </summary>
+        private static IResult _WithCards(HttpContext context, Action<Member> act)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            act(me);
+            lock (_store.Gate)
+            {
+                int.TryParse(_Query(context, "id"), out var first);
+                var cards = _QuickieCards(context, me).OrderByDescending(x => x.Other.Id == first && context.Request.Path == "/messages/gamev2");
+                return _Container(context, me, cards.Select(x => new
+                {
+                    Id = x.Last.ThreadId,
+                    User = _ListItem(x.Other, null, me),
+                    OtherUser = _ListItem(x.Other, null, me),
+                    x.Last.ThreadId,
+                    Message = _ShownText(x.Last),
+                    Date = _DateText(x.Last.Date),
+                    DateTime = x.Last.Date,
+                    IsNew = x.Unread > 0
+                }).ToList());
+            }
+        }
+
+        private static bool _Played(Member me)
+        {
+            lock (_store.Gate)
+            {
+                return _QuickiePlayed.Contains(me.Id);
+            }
+        }
+
+        private static List<ThreadSummary> _QuickieCards(HttpContext context, Member me)
+        {
+            return _FilteredThreads(context, me, "Requests");
+        }
+
+        /// <summary>
+        /// The member deletes the thread (not interested).
+        /// </summary>
+        private static void _ForThread(Member me, long thread)
+        {
+            foreach (var message in _MessagesOf(me).Where(x => x.ThreadId == thread).ToList())
+                message.DeletedFor.Add(me.Id);
+        }
 
         /// <summary>
         /// The other member has written to the member (in what the member has not deleted).

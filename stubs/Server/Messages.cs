@@ -171,7 +171,8 @@ namespace Server
             var page = _Page(context, items, 20);
             page["UnreadCount"] = all.Count(x => x.Unread > 0);
             page["NotAnsweredCount"] = all.Count(x => x.Last.To == me.Id);
-            page["GameCount"] = 0;
+            lock (_store.Gate)
+                page["GameCount"] = _QuickieCards(context, me).Count;
             page["ImportantCount"] = 0;
             page["ChatsCount"] = all.Count(x => !x.IsRequest);
             page["RequestsCount"] = all.Count(x => x.IsRequest);

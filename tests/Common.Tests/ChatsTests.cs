@@ -146,6 +146,35 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Quickie_NotInterestedDeletes_SayHiAnswers_ThenTheEndScreen()
+        {
+            var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
+            var jonas = _app.IdentOf("jonas@example.com", "jonas1234");
+            _app.GetWithCookies("/messages/send?id=100008&message=Labas%2C%20Egle", "100006", lukas);
+            _app.GetWithCookies("/messages/send?id=100008&message=Kaip%20sekasi%3F", "100007", jonas);
+            _SignedIn("egle@example.com", "egle1234");
+            _app.Tap("tab \"Žinutės\"");
+            _app.Tap("tab \"Greitukas\"");
+            // The first time, the game explains itself.
+            _app.WaitFor("Kas yra \"Greitukas\"?");
+            _app.Tap("image ico_cancel.png");
+
+            // The card opens the thread.
+            _app.Tap("TinderDataTemplateViewModel \"Jonas, 52");
+            _app.WaitFor("ThreadListTextBoxView \"Kaip sekasi?\"");
+            _Back();
+            _app.Tap("image ico_times_circle_pink.png");
+            _app.WaitFor("label \"Labas, Egle\"");
+            _app.Tap("image ico_wave_circle_blue.png");
+            _app.WaitFor("Žinučių nėra.");
+
+            Assert.Contains("\"Message\":\"Labas!\"", _app.GetWithCookies("/messages/profile?id=100008", "100006", lukas));
+            Assert.DoesNotContain("Kaip sekasi?", _app.GetWithCookies("/messages/indexv2", "100008", Auth.Ident));
+            _app.Forget(lukas, "100006", "100008");
+            _app.Forget(jonas, "100007", "100008");
+        }
+
+        [Fact]
         public void Emotions_OnlySeededStickersAndGifs()
         {
             var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
