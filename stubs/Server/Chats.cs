@@ -4,6 +4,9 @@
 // has written in the thread. "Greitukas": the requests under the filter are its cards
 // (messages/gamev2); an answer (messages/gamenext) deletes the thread for the member (not
 // interested) or says "Labas!" (say hi); its popup shows until the member has answered a card.
+// "Pokalbio santrauka" (messages/summary) is a plain stand-in: who wrote how many of the thread's
+// messages and its most frequent longer words, a question on the first of them; it asks to be
+// rated (messages/ratesummary) until the member has rated a summary of that thread.
 // The message lists' filter beyond the member search's keys (Messages._FilteredThreads): rimti
 // (the other member looks for a long relationship), vietove as the toolbar's "Mano vietovė" sends
 // it ("1.{CityId}.50" a city, "3.{CountryId}" the country); the "Miestas, amžius" form
@@ -36,6 +39,12 @@ namespace Server
                 long.TryParse(_Query(context, "name"), out var name);
                 var known = _store.Data.Smiles.Any(x => x.IsSticker && x.Emotions.Any(e => e.Pack == pack && e.Name == name));
                 return known ? new Message { Text = $"[{pack}-{name}]", AttachmentType = AttachmentSticker, Attachment = "{\"Width\":150,\"Height\":150}" } : null;
+            }));
+            app.MapGet("/messages/summary", _Summary);
+            app.MapMethods("/messages/ratesummary", GetOrPost, (HttpContext context) => _WithMember(context, (me, other) =>
+            {
+                _SummaryRatings.Add((me.Id, other.Id, _Query(context, "text")));
+                return string.Empty;
             }));
             app.MapGet("/messages/gamev2", (HttpContext context) => _WithCards(context, me => { }));
             app.MapMethods("/messages/gamenext", GetOrPost, (HttpContext context) => _WithCards(context, me =>
@@ -74,7 +83,53 @@ namespace Server
         /// <summary>
         /// The app's MessageAttachmentType of a sticker and of a GIF.
         /// </summary>
-        private const int AttachmentSticker = 7, AttachmentGiphy = 20, AttachmentPhoto = 2;
+        private const int AttachmentSticker = 7, AttachmentGiphy = 20, AttachmentPhoto = 2, AttachmentSummary = -1;
+
+        /// <summary>
+        /// Summaries rated: the member, the thread's other member, the answer.
+        /// </summary>
+        private static readonly List<(int From, int To, string Text)> _SummaryRatings = new List<(int, int, string)>();
+
+        /// <summary>
+        /// The summary (AttachmentType -1) of the thread with member "id", computed from its
+        /// messages; none for a thread without messages.
+        /// </summary>
+        private static IResult _Summary(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            var other = _OtherMember(context, me);
+            lock (_store.Gate)
+            {
+                var messages = other == null ? new List<Message>() : _MessagesOf(me).Where(x => x.From == other.Id || x.To == other.Id).Where(x => x.Status != StatusDeleted).ToList();
+                if (messages.Count == 0)
+                    return _Container(context, me, null);
+
+                var words = messages.SelectMany(x => (x.Text ?? string.Empty).Split(' ', ',', '.', '!', '?'))
+                    .Where(x => x.Length >= 4).GroupBy(x => x.ToLowerInvariant()).OrderByDescending(x => x.Count()).ThenBy(x => x.Key)
+                    .Take(3).Select(x => x.Key).ToList();
+                var summary = $"{me.Name} parašė {messages.Count(x => x.From == me.Id)}, {other.Name} – {messages.Count(x => x.From == other.Id)} žinučių." +
+                    (words.Count == 0 ? string.Empty : $" Dažniausiai minėta: {string.Join(", ", words)}.");
+                return _Container(context, me, new
+                {
+                    Id = 0,
+                    User = _ListItem(other, null, me),
+                    OtherUser = _ListItem(other, null, me),
+                    messages[0].ThreadId,
+                    Message = string.Empty,
+                    DateTime = DateTime.Now,
+                    AttachmentType = AttachmentSummary,
+                    Attachment = JsonSerializer.Serialize(new
+                    {
+                        Summary = summary,
+                        Questions = words.Take(1).Select(x => $"Papasakok daugiau apie „{x}“?").ToList(),
+                        Rate = !_SummaryRatings.Any(x => x.From == me.Id && x.To == other.Id)
+                    })
+                });
+            }
+        }
 
         /// <summary>
         /// The app's MessagesGameResponseType SayHi.

@@ -822,7 +822,7 @@ namespace Server
                 IsAppExpired = _IsAppExpired(context),
                 AdsVisibility = 0,
                 MembershipPricing = 0,
-                IsMessageSummaryEnabled = false,
+                IsMessageSummaryEnabled = true,
                 IsGalleryEmpty = true
             };
         }

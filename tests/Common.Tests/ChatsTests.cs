@@ -175,6 +175,32 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Summary_AfterTheIntro_ItsQuestionIsSent_ItIsRated()
+        {
+            var egle = _app.IdentOf("egle@example.com", "egle1234");
+            _SignedIn("jonas@example.com", "jonas1234");
+            // The summary is offered from 31 messages on.
+            for (var i = 0; i < 31; i++)
+                _app.GetWithCookies(i % 2 == 0 ? "/messages/send?id=100007&message=Ar%20eisi%20kavos%3F" : "/messages/send?id=100008&message=Kava%20puiki%20mintis", i % 2 == 0 ? "100008" : "100007", i % 2 == 0 ? egle : Auth.Ident);
+            _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100008", System.Console.Out));
+            _app.WaitFor("toolbar \"Pokalbio santrauka\"");
+            _app.Tap("toolbar \"Pokalbio santrauka\"");
+            _app.WaitFor("Išbandyk pokalbio santrauką su dirbtinio intelekto pagalba!");
+            _app.Answer("Sutinku");
+            _app.WaitFor("Jonas parašė 15, Eglė – 16 žinučių. Dažniausiai minėta: eisi, kavos, kava.");
+
+            _app.Tap("label \"Papasakok daugiau apie „eisi“?\"");
+            _app.WaitFor("ThreadListTextBoxView \"Papasakok daugiau apie „eisi“?\"");
+            _app.Tap("button \"Taip\"");
+            _app.WaitFor("Ačiū už įvertinimą!");
+            _app.Run(() => _app.Phone.Loop.RunFor(500));
+            var summary = JsonDocument.Parse(_app.GetWithCookies("/messages/summary?id=100008", "100007", Auth.Ident));
+            Assert.Contains("\"Rate\":false", summary.RootElement.GetProperty("Data").GetProperty("Attachment").GetString());
+            _Back();
+            _app.Forget(egle, "100008", "100007");
+        }
+
+        [Fact]
         public void Emotions_OnlySeededStickersAndGifs()
         {
             var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
