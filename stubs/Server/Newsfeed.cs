@@ -32,11 +32,6 @@ namespace Server
 
     public static partial class Program
     {
-        /// <summary>
-        /// AttachmentType of a sticker comment; its text is "[pack-name]".
-        /// </summary>
-        private const int AttachmentSticker = 7;
-
         private static void _MapNewsfeed(WebApplication app)
         {
             app.MapGet("/newsfeed/item", (HttpContext context) => _IsJsonAsked(context) ? _NewsfeedItem(context) : _WebPage(context));

@@ -143,6 +143,11 @@ namespace Server
         public bool Liked { get; set; }
         public long? QuotedId { get; set; }
         /// <summary>
+        /// The app's MessageAttachmentType (0 text) and its Attachment JSON.
+        /// </summary>
+        public int AttachmentType { get; set; }
+        public string Attachment { get; set; }
+        /// <summary>
         /// Members who hid (archived) or deleted the thread while this message was in it.
         /// </summary>
         public HashSet<int> HiddenFor { get; } = new HashSet<int>();
@@ -275,6 +280,8 @@ namespace Server
         /// Competition photos uploaded, not yet entered.
         /// </summary>
         public List<CompetitionPhoto> PhotoCompetitionUploads { get; set; } = new List<CompetitionPhoto>();
+        public List<SmileCategory> Smiles { get; set; } = new List<SmileCategory>();
+        public List<Gif> Gifs { get; set; } = new List<Gif>();
     }
 
     public sealed class Store
