@@ -1,7 +1,7 @@
 // "Want to meet" votes: the game's swipes (questiongameplus/votev2) and a profile's heart
 // (questiongameplus/vote). A yes is stored as a game vote and published to the member voted for
 // as "questiongame": mutual when that member had voted yes first; a skip only takes the card out
-// of the voter's deck.
+// of the voter's deck. questiongameplus/updatefilter keeps the age range both tabs share.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +16,25 @@ namespace Server
         {
             app.MapGet("/questiongameplus/votev2", _GameVoteAndNext);
             app.MapGet("/questiongameplus/vote", _GameVote);
+            app.MapGet("/questiongameplus/updatefilter", _GameFilter);
+        }
+
+        /// <summary>
+        /// The age range of both game tabs (one range a member), when a valid one is sent.
+        /// </summary>
+        private static IResult _GameFilter(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return Results.Unauthorized();
+            if (int.TryParse(_Query(context, "ageFrom"), out var from) && int.TryParse(_Query(context, "ageTo"), out var to) && from >= 18 && to >= from && to <= 70)
+                lock (_store.Gate)
+                {
+                    me.GameAgeFrom = from;
+                    me.GameAgeTo = to;
+                }
+
+            return _Json(string.Empty);
         }
 
         private static IResult _GameVoteAndNext(HttpContext context)

@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Common.Tests
+{
+    /// <summary>
+    /// The native games (issue 18: L1, L9): Jonas (100007) plays; Ieva (100003) votes for him.
+    /// </summary>
+    [Collection("App")]
+    public class GamesPlayTests
+    {
+        private readonly AppFixture _app;
+
+        public GamesPlayTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        private global::Server.Store Store => _app.Server.Services.GetRequiredService<global::Server.Store>();
+
+        [Fact]
+        public void WantToMeet_AMutualYesOpensTheMatch_TheFilterKeepsBothTabsAges()
+        {
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            _app.GetWithCookies("/questiongameplus/votev2?valentineId=100007&vote=1&source=0", "100003", ieva);
+            _app.SignedIn("jonas@example.com", "jonas1234");
+            // Ieva's card first (the front card is the last one listed).
+            _app.Run(() => _app.Phone.Execute("link dr://questiongameplus/index?id=100003", Console.Out));
+            _app.WaitFor("Frame \"Ieva, 25\"");
+            _app.Tap("image ico_cafe_circle_white.png");
+            _app.WaitFor("label \"Abipusė simpatija\"");
+            Assert.Contains(Store.Data.GameVotes, x => x.From == 100007 && x.To == 100003);
+            _app.Tap("button \"Žaisti toliau\"");
+
+            // From 20: Rasa (29, Vilnius like him) is around him too.
+            _app.Tap("toolbar \"Filtras\"");
+            _app.Type("picker \"\" = \"37\"", "20");
+            _app.Requests.Clear();
+            _app.Tap("button \"Ieškoti\"");
+            _app.WaitFor("== GamePage");
+            _app.Run(() => _app.Phone.Settle(1000));
+            Assert.Contains(_app.Requests, x => x.StartsWith("/questiongameplus/updatefilter") && x.Contains("ageFrom=20&ageTo=67&requestType=AroundMe"));
+            Assert.Equal(20, Store.Find(100007).GameAgeFrom);
+            _app.Tap("tab \"Aplink mane\"");
+            _app.WaitFor("Frame \"Rasa, 29\"");
+        }
+    }
+}
