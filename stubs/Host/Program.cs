@@ -23,6 +23,8 @@ namespace Host
             App.DisplayScreenWidth = Platform.FormsPlatform.ScreenSize.Width;
             App.DisplayScreenHeight = Platform.FormsPlatform.ScreenSize.Height;
             App.DeviceOrientation = DeviceOrientations.Portrait;
+            // MainActivity's handler: the screen's rotation locked (portrait) or let free.
+            App.Instance.LockOrientationChangeRequested += (sender, locked) => Console.WriteLine(locked ? "[device] orientation locked" : "[device] orientation unlocked");
             return App.Instance;
         }
     }

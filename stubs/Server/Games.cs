@@ -2,6 +2,9 @@
 // (questiongameplus/vote). A yes is stored as a game vote and published to the member voted for
 // as "questiongame": mutual when that member had voted yes first; a skip only takes the card out
 // of the voter's deck. questiongameplus/updatefilter keeps the age range both tabs share.
+// The casual games' catalogue: categories (games/index; one of Id 0 or below is a keyword whose
+// games games/keyword lists by the title's slug), a category's games (games/list) and a game's
+// address (games/load: a page of the site, or an outside address as it is).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +13,20 @@ using Microsoft.AspNetCore.Http;
 
 namespace Server
 {
+    /// <summary>
+    /// A casual game (Category its category's Id, Path its address) or, with Category 0, a
+    /// category.
+    /// </summary>
+    public sealed class GameItem
+    {
+        public long Id { get; set; }
+        public string Title { get; set; }
+        public string Photo { get; set; }
+        public long Category { get; set; }
+        public List<string> Keywords { get; set; } = new List<string>();
+        public string Path { get; set; }
+    }
+
     public static partial class Program
     {
         private static void _MapGames(WebApplication app)
@@ -17,6 +34,37 @@ namespace Server
             app.MapGet("/questiongameplus/votev2", _GameVoteAndNext);
             app.MapGet("/questiongameplus/vote", _GameVote);
             app.MapGet("/questiongameplus/updatefilter", _GameFilter);
+            app.MapGet("/games/index", (HttpContext context) => _GameList(context, x => x.Category == 0));
+            app.MapGet("/games/list", (HttpContext context) => _GameList(context, x => x.Category != 0 && x.Category.ToString() == _Query(context, "id")));
+            app.MapGet("/games/keyword", (HttpContext context) => _GameList(context, x => x.Category != 0 && x.Keywords.Contains(_Query(context, "name"))));
+            app.MapGet("/games/load", _GameAddress);
+        }
+
+        /// <summary>
+        /// PhotoListPaginator of the games (or categories) chosen, as AlbumListItems.
+        /// </summary>
+        private static IResult _GameList(HttpContext context, Func<GameItem, bool> select)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            var games = _store.Data.Games;
+            var list = games.Where(select).Select(x => (object)new { x.Id, x.Title, x.Photo, Total = games.Count(game => game.Category == x.Id), Type = 1, IsAllowed = true }).ToList();
+            var page = _Page(context, list, 30);
+            page["PublicAlbumCount"] = list.Count;
+            return _Container(context, me, page);
+        }
+
+        private static IResult _GameAddress(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            var game = _store.Data.Games.FirstOrDefault(x => x.Category != 0 && x.Id.ToString() == _Query(context, "id"));
+            var address = game == null || game.Path.StartsWith("https://") ? game?.Path : $"{context.Request.Scheme}://{context.Request.Host}{game.Path}";
+            return _Container(context, me, address);
         }
 
         /// <summary>

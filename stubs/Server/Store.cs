@@ -263,6 +263,7 @@ namespace Server
         /// Competition photos uploaded, not yet entered.
         /// </summary>
         public List<CompetitionPhoto> PhotoCompetitionUploads { get; set; } = new List<CompetitionPhoto>();
+        public List<GameItem> Games { get; set; } = new List<GameItem>();
     }
 
     public sealed class Store

@@ -179,6 +179,19 @@ namespace Common.Tests
         public string Tap(string text) => _Act(text, target => Phone.Tap(target));
 
         /// <summary>
+        /// Taps the list cell (an "item" line) that holds the label with the text, then lets the
+        /// app settle.
+        /// </summary>
+        public string TapItem(string label) => Run(() =>
+        {
+            var lines = Show().Split('\n').ToList();
+            var item = lines.Take(lines.FindIndex(x => x.Contains($"label \"{label}\""))).Last(x => x.Contains("* item"));
+            Phone.Tap(Phone.Screen.Target(int.Parse(item.Substring(0, 3).Trim())));
+            Phone.Settle();
+            return Show();
+        });
+
+        /// <summary>
         /// Types the value into the first entry line of the screen that has the text.
         /// </summary>
         public string Type(string text, string value) => _Act(text, target => Phone.Type(target, value));

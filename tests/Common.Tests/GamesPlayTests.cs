@@ -34,7 +34,7 @@ namespace Common.Tests
             Assert.Contains(Store.Data.GameVotes, x => x.From == 100007 && x.To == 100003);
             _app.Tap("button \"Žaisti toliau\"");
 
-            // From 20: Rasa (29, Vilnius like him) is around him too.
+            // From 20, on both tabs.
             _app.Tap("toolbar \"Filtras\"");
             _app.Type("picker \"\" = \"37\"", "20");
             _app.Requests.Clear();
@@ -44,7 +44,31 @@ namespace Common.Tests
             Assert.Contains(_app.Requests, x => x.StartsWith("/questiongameplus/updatefilter") && x.Contains("ageFrom=20&ageTo=67&requestType=AroundMe"));
             Assert.Equal(20, Store.Find(100007).GameAgeFrom);
             _app.Tap("tab \"Aplink mane\"");
-            _app.WaitFor("Frame \"Rasa, 29\"");
+            _app.WaitFor("== GamePage \"Aplink mane\"");
+            _app.Tap("toolbar \"Filtras\"");
+            _app.WaitFor("picker \"\" = \"20\"");
+        }
+
+        [Fact]
+        public void GamesCatalogue_AGamePlaysWithoutTheBarAndRotation_AnOutsideOneInTheBrowser()
+        {
+            _app.SignedIn("jonas@example.com", "jonas1234");
+            _app.Run(() => _app.Phone.Execute("link dr://games/index", Console.Out));
+            _app.WaitFor("label \"Populiariausi\"");
+            // A keyword category: its games by the title's slug.
+            _app.TapItem("Populiariausi");
+            Assert.Contains("label \"Greitis\"", _app.WaitFor("label \"Sudoku\""));
+            _app.Run(() => _app.Phone.Execute("back", Console.Out));
+
+            _app.TapItem("Loginiai");
+            _app.WaitFor("label \"Šachmatai\"");
+            var printed = _app.Printed(() => _app.TapItem("Sudoku"));
+            Assert.Contains("[device] orientation unlocked", printed);
+            _app.WaitFor("title \"zaidimai/sudoku\"");
+            _app.Run(() => Assert.False(Xamarin.Forms.NavigationPage.GetHasNavigationBar(App.Instance.MainPage.Navigation.NavigationStack.Last())));
+            Assert.Contains("[device] orientation locked", _app.Printed(() => _app.Phone.Execute("back", Console.Out)));
+
+            Assert.Contains("[device] browser (External): https://members.example/zaidimai/sachmatai", _app.Printed(() => _app.TapItem("Šachmatai")));
         }
     }
 }

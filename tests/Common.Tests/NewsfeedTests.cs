@@ -125,6 +125,9 @@ namespace Common.Tests
             _app.WaitFor("label \"Žiemos pasaka\"");
             _app.Tap("tab \"Pasibaigę\"");
             _app.WaitFor("label \"Vasaros akimirkos\"");
+            _app.TapItem("Vasaros akimirkos");
+            Assert.Contains("galerija/i/e/1/ie100003a", _app.WaitFor("== OldPhotosPage"));
+            _app.Run(() => _app.Phone.Execute("back", Console.Out));
 
             _Link("dr://newsfeed/index");
             _app.WaitFor("webview");

@@ -24,6 +24,8 @@ namespace Common.Pages
         protected GenericBaseGridListPage(RouteRequest req) : base(req)
         {
             _req = req;
+            // A tapped cell is selected, which raises ItemTappedCallback.
+            CollectionViewSelectionMode = SelectionMode.Single;
         }
 
         protected override void OnAppearing()
