@@ -169,6 +169,7 @@ namespace Server
             if (text.Length == 0)
                 return null;
 
+            var now = DateTime.Now;
             var comment = new Activity
             {
                 SubId = _store.Data.NewsfeedEntries.SelectMany(x => x.Comments).Select(x => x.SubId).DefaultIfEmpty(0).Max() + 1,
@@ -176,13 +177,13 @@ namespace Server
                 To = entry.From,
                 SubType = attachment,
                 Text = text,
-                Date = DateTime.Now
+                Date = now
             };
             entry.Comments.Add(comment);
             var author = _store.Find(entry.From);
             if (author != null && author.Id != me.Id)
             {
-                _store.Data.Comments.Add(new Activity { From = me.Id, To = author.Id, SubType = 2, SubId = entry.Id, Text = attachment == 0 ? text : string.Empty, New = true, Date = DateTime.Now });
+                _store.Data.Comments.Add(new Activity { From = me.Id, To = author.Id, SubType = 2, SubId = entry.Id, Text = attachment == 0 ? text : string.Empty, New = true, Date = now });
                 _Publish(author, me, "comment", true, new Dictionary<string, object> { ["Title"] = me.Name, ["Text"] = "Pakomentavo tavo įrašą", ["Photo"] = _PhotoAddress(me) });
             }
 
@@ -190,7 +191,7 @@ namespace Server
         }
 
         /// <summary>
-        /// One's own comment, or any on one's own entry.
+        /// One's own comment, or any on one's own entry; it leaves the author's comment stats too.
         /// </summary>
         private static object _DeleteComment(Member me, NewsfeedEntry entry, string id)
         {
@@ -199,6 +200,7 @@ namespace Server
                 return null;
 
             entry.Comments.Remove(comment);
+            _store.Data.Comments.RemoveAll(x => x.From == comment.From && x.SubType == 2 && x.SubId == entry.Id && x.Date == comment.Date);
             return string.Empty;
         }
 

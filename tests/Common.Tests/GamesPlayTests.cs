@@ -6,7 +6,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// The native games (issue 18: L1, L9): Jonas (100007) plays; Ieva (100003) votes for him.
+    /// The games (issue 18: L1-L10): Jonas (100007) plays; Ieva (100003) votes for him.
     /// </summary>
     [Collection("App")]
     public class GamesPlayTests
@@ -69,6 +69,30 @@ namespace Common.Tests
             Assert.Contains("[device] orientation locked", _app.Printed(() => _app.Phone.Execute("back", Console.Out)));
 
             Assert.Contains("[device] browser (External): https://members.example/zaidimai/sachmatai", _app.Printed(() => _app.TapItem("Šachmatai")));
+        }
+
+        [Fact]
+        public void WebGames_OpenTheSitesPages()
+        {
+            _app.SignedIn("jonas@example.com", "jonas1234");
+            _app.Tap("tab \"Susitikime\"");
+            foreach (var (tab, title) in new[] { ("Neatidengtos", "closed"), ("Atidengtos", "opened"), ("Abipusis", "bothwants"), ("Tu nori susitikti", "youwant"), ("Kaip žaisti?", "help") })
+            {
+                _app.Tap($"tab \"{tab}\"");
+                _app.WaitFor($"title \"questiongameplus/{title}\"");
+            }
+
+            foreach (var (link, title) in new[]
+            {
+                ("dr://questiongame/index", "questiongame/index"), ("dr://wouldlikegame/index", "wouldlikegame/index"),
+                ("dr://beminegame/index", "beminegame/index"), ("dr://perfectcouplegame/index", "perfectcouplegame/index"),
+                ("dr://quizgame/index", "quizgame/index"), ("dr://game/christmas", "game/christmas"),
+                ("dr://around/index", "around/game"), ("dr://members/unseen", "members/unseengame")
+            })
+            {
+                _app.Run(() => _app.Phone.Execute("link " + link, Console.Out));
+                _app.WaitFor($"title \"{title}\"");
+            }
         }
     }
 }

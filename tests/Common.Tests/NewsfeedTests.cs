@@ -67,11 +67,14 @@ namespace Common.Tests
             _app.Tap("editor");
             _app.WaitFor("ThreadListTextBoxView \"Prie Platelių ežero?\"");
             Assert.Contains(Store.Data.NewsfeedEntries.Single(x => x.Id == 304).Comments, x => x.From == 100003 && x.Text == "Prie Platelių ežero?");
+            // Jonas has it in his comment stats till it is deleted.
+            Assert.Contains(Store.Data.Comments, x => x.From == 100003 && x.To == 100007 && x.SubId == 304 && x.Text == "Prie Platelių ežero?");
             _Hold("ThreadListTextBoxView \"Prie Platelių ežero?\"");
             _app.Answer("Trinti");
             _app.Answer("Taip");
             Assert.DoesNotContain("Prie Platelių ežero?", _app.WaitFor("ThreadListTextBoxView \"Kur tai?\""));
-            Assert.DoesNotContain(Store.Data.NewsfeedEntries.Single(x => x.Id == 304).Comments, x => x.From == 100003);
+            Assert.DoesNotContain(Store.Data.NewsfeedEntries.Single(x => x.Id == 304).Comments, x => x.Text == "Prie Platelių ežero?");
+            Assert.DoesNotContain(Store.Data.Comments, x => x.From == 100003 && x.Text == "Prie Platelių ežero?");
 
             _Hold("ThreadListTextBoxView \"Kur tai?\"");
             _app.Answer("Pranešti");
@@ -101,6 +104,19 @@ namespace Common.Tests
             _app.Run(() => _app.Phone.Settle(500));
             Assert.DoesNotContain(Store.Data.NewsfeedEntries, x => x.Id == 305);
             Assert.Equal(1, Store.Find(100007).NewsfeedPosts);
+        }
+
+        [Fact]
+        public void AStickerOnAnEntry_ItsAuthorsCommentStatsOpenTheEntrysWebPage()
+        {
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            Assert.Contains("\"Message\":\"[3-12]\",\"Date\"", _app.GetWithCookies("/newsfeed/emotion?id=304&pack=3&name=12", "100003", ieva));
+            _app.SignedIn("jonas@example.com", "jonas1234");
+            _app.Tap("tab \"Peržiūros\"");
+            _app.Tap("tab \"Komentarai\"");
+            _app.Tap("StackLayout \"Ieva, 25");
+            _app.WaitFor("title \"newsfeed/item\"");
+            Assert.Contains("== ItemWebPage", _app.Show());
         }
 
         [Fact]
