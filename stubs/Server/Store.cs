@@ -282,6 +282,7 @@ namespace Server
         public List<CompetitionPhoto> PhotoCompetitionUploads { get; set; } = new List<CompetitionPhoto>();
         public List<SmileCategory> Smiles { get; set; } = new List<SmileCategory>();
         public List<Gif> Gifs { get; set; } = new List<Gif>();
+        public List<GameItem> Games { get; set; } = new List<GameItem>();
     }
 
     public sealed class Store
