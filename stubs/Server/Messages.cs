@@ -254,7 +254,8 @@ namespace Server
                 Message = _ShownText(message),
                 Date = _DateText(message.Date),
                 DateTime = message.Date,
-                AttachmentType = 0,
+                message.AttachmentType,
+                message.Attachment,
                 IsLiked = message.Liked,
                 IsNew = message.To == viewer.Id && !message.Read,
                 IsNewReceiver = message.From == viewer.Id && !message.Read,
@@ -292,25 +293,36 @@ namespace Server
                 if (_Marked(_store.Data.Blocks, me, other) || _Marked(_store.Data.Blocks, other, me))
                     return _Container(context, me, null);
 
-                var thread = _store.Data.Messages.FirstOrDefault(x => x.From == me.Id && x.To == other.Id || x.From == other.Id && x.To == me.Id)?.ThreadId
-                    ?? _store.Data.Messages.Select(x => x.ThreadId).DefaultIfEmpty(1000).Max() + 1;
                 long.TryParse(_Query(context, "quotedMessageId"), out var quotedId);
-                message = new Message
-                {
-                    Id = _store.Data.Messages.Select(x => x.Id).DefaultIfEmpty(0).Max() + 1,
-                    ThreadId = thread,
-                    From = me.Id,
-                    To = other.Id,
-                    Text = text,
-                    Date = DateTime.Now,
-                    QuotedId = _store.Data.Messages.Any(x => x.Id == quotedId && x.ThreadId == thread) ? quotedId : null
-                };
-                _store.Data.Messages.Add(message);
+                message = _AddMessage(me, other, text);
+                message.QuotedId = _store.Data.Messages.Any(x => x.Id == quotedId && x.ThreadId == message.ThreadId) ? quotedId : null;
                 item = _MessageItem(message, me);
             }
 
             _Publish(other, me, "message", true, _MessageProperties(message, me, text));
             return _Container(context, me, item);
+        }
+
+        /// <summary>
+        /// A new message from me to the other member in their thread (a new thread when none);
+        /// under the state's lock.
+        /// </summary>
+        private static Message _AddMessage(Member me, Member other, string text, int attachmentType = 0, string attachment = null)
+        {
+            var message = new Message
+            {
+                Id = _store.Data.Messages.Select(x => x.Id).DefaultIfEmpty(0).Max() + 1,
+                ThreadId = _store.Data.Messages.FirstOrDefault(x => x.From == me.Id && x.To == other.Id || x.From == other.Id && x.To == me.Id)?.ThreadId
+                    ?? _store.Data.Messages.Select(x => x.ThreadId).DefaultIfEmpty(1000).Max() + 1,
+                From = me.Id,
+                To = other.Id,
+                Text = text,
+                Date = DateTime.Now,
+                AttachmentType = attachmentType,
+                Attachment = attachment
+            };
+            _store.Data.Messages.Add(message);
+            return message;
         }
 
         private static Dictionary<string, object> _MessageProperties(Message message, Member sender, string text = null)

@@ -124,6 +124,7 @@ namespace Server
             _MapFilters(app);
             _MapProfile(app);
             _MapMessages(app);
+            _MapGifts(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -282,7 +283,7 @@ namespace Server
                 Photos = member.Photos.Select((photo, i) => new { Position = i + 1, Photo = photo }).ToDictionary(x => x.Position.ToString(), x => x.Photo),
                 GalleryPhotos = _Photos(member).ToList(),
                 GalleryAlbums = new List<object>(),
-                Gifts = new List<object>(),
+                Gifts = _GiftsOf(member),
                 Tags = _TagItems(member, null),
                 LocationCityId = member.CityId,
                 LocationCity = member.City,
@@ -803,7 +804,7 @@ namespace Server
                 IsAdnetAdsEnabled = false,
                 IsInterstitialAdsEnabled = false,
                 Restrictions = 0,
-                Credits = 0,
+                me.Credits,
                 CreditsShare = 0,
                 Ident = ident,
                 CookieToken = ident,

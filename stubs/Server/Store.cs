@@ -87,6 +87,11 @@ namespace Server
         /// The member's posts in the newsfeed (the site's pages).
         /// </summary>
         public int NewsfeedPosts { get; set; }
+        /// <summary>
+        /// Credits (seeded only: billing stays refusing) and free gifts to send.
+        /// </summary>
+        public int Credits { get; set; }
+        public int FreeGifts { get; set; }
 
         public bool IsVip => !string.IsNullOrEmpty(Vip);
         /// <summary>
@@ -138,6 +143,11 @@ namespace Server
         /// </summary>
         public bool Liked { get; set; }
         public long? QuotedId { get; set; }
+        /// <summary>
+        /// The app's MessageAttachmentType, and the attachment's JSON.
+        /// </summary>
+        public int AttachmentType { get; set; }
+        public string Attachment { get; set; }
         /// <summary>
         /// Members who hid (archived) or deleted the thread while this message was in it.
         /// </summary>
@@ -257,6 +267,11 @@ namespace Server
         /// </summary>
         public List<Activity> Ratings { get; set; } = new List<Activity>();
         public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
+        public List<GiftGroup> GiftGroups { get; set; } = new List<GiftGroup>();
+        /// <summary>
+        /// Gifts sent: From gave To the gift SubId with the note Text.
+        /// </summary>
+        public List<Activity> Gifts { get; set; } = new List<Activity>();
     }
 
     public sealed class Store

@@ -17,6 +17,8 @@ namespace Common.Pages.Gift
             Helpers.Reports.Page(GetType(), TitleReports = "Dovanos");
             // A null title falls back to the app default title.
             Title = title ?? Settings.DefaultTitle;
+            // A tap on a group or a gift selects it, which opens it (ItemTappedCallback).
+            CollectionViewSelectionMode = SelectionMode.Single;
         }
 
         protected override DataTemplate DataTemplate(CollectionView view)

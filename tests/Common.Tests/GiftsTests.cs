@@ -1,0 +1,94 @@
+using System.Linq;
+using Xunit;
+
+namespace Common.Tests
+{
+    /// <summary>
+    /// Gifts (issue 14 E11, issue 15 G11) and the thread's cards and toolbar (issue 15 G13-G17).
+    /// Jonas (credits and a free gift) gives to Mantas; Eglė's credits buy gifts for herself.
+    /// </summary>
+    [Collection("App")]
+    public class GiftsTests
+    {
+        private readonly AppFixture _app;
+
+        public GiftsTests(AppFixture app)
+        {
+            _app = app;
+        }
+
+        /// <summary>
+        /// Taps the list item (a gift group or a gift) titled so.
+        /// </summary>
+        private void _TapItem(string title) => _app.Run(() =>
+        {
+            var lines = _app.WaitFor($"label \"{title}\"").Split('\n').ToList();
+            var item = lines.Take(lines.FindIndex(x => x.Contains($"label \"{title}\""))).Last(x => x.Contains(" item"));
+            _app.Phone.Tap(_app.Phone.Screen.Target(int.Parse(item.Substring(0, 3).Trim())));
+            _app.Phone.Settle();
+        });
+
+        private string _Link(string link) => _app.Printed(() => _app.Run(() => _app.Phone.Execute("link " + link, System.Console.Out)));
+
+        #region Gifts
+
+        [Fact]
+        public void Gift_FromAProfile_TheFreeGiftGoes_TheReceiverSeesItInProfileAndThread()
+        {
+            _app.SignedIn("jonas@example.com", "jonas1234");
+            _app.Tap("tab \"Nariai\"");
+            _app.Tap("tab \"Visi\"");
+            _app.Tap("StackLayout \"Mantas, 41\"");
+            _app.WaitFor("toolbar \"Rašyti žinutę\"");
+            _app.Run(() => _app.Phone.Execute("scroll", System.Console.Out));
+            _app.Tap("StackLayout \"Dovanoti\"");
+            _TapItem("Gėlės");
+            _TapItem("Rožė");
+            _app.WaitFor("label \"Turi nemokamų dovanų: 1\"");
+            _app.Type("entry \"Parašyk žinutę...\"", "Sveikas, Mantai");
+            _app.Tap("button \"Dovanoti\"");
+            _app.WaitFor("Dovana išsiųsta!");
+            _app.Answer("Gerai");
+
+            var mantas = _app.IdentOf("mantas@example.com", "mantas1234");
+            Assert.Contains("\"Title\":\"Rožė\"", _app.GetWithCookies("/account/index", "100004", mantas));
+            Assert.Contains("\"AttachmentType\":4", _app.GetWithCookies("/messages/profile?id=100007", "100004", mantas));
+        }
+
+        [Fact]
+        public void GiftFromAThread_WithoutCredits_OffersToBuyThem()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _Link("dr://messages/profile?id=100007");
+            _app.WaitFor("image ico_gift.png");
+            var screen = _app.Show().Split('\n').ToList();
+            _app.Run(() => _app.Phone.Tap(_app.Phone.Screen.Target(int.Parse(screen[screen.FindIndex(x => x.Contains("ico_gift.png")) - 1].Substring(0, 3).Trim()))));
+            _TapItem("Gėlės");
+            _TapItem("Rožė");
+            _app.WaitFor("label \"Dovanos kaina - 20 kreditų\"");
+            _app.Tap("button \"Dovanoti\"");
+            _app.WaitFor("Tavo sąskaitoje yra nepakankamai kreditų.");
+            _app.Answer("Pirkti kreditų");
+            _app.WaitFor("== CreditsOtherPage \"Pirkti kreditų\"");
+        }
+
+        [Fact]
+        public void SendGift_FreeGiftsFirst_ThenCredits_ASpecialOneOnlyForCredits()
+        {
+            var egle = _app.IdentOf("egle@example.com", "egle1234");
+            string Send(long gift) => _app.GetWithCookies($"/gifts/sendgift?memberId=100008&giftId={gift}&text=", "100008", egle);
+
+            Assert.Contains("Klaida!", Send(99));
+            Assert.Contains("nepakanka kreditų", Send(21));
+            Assert.Contains("Dovana išsiųsta!", Send(12));
+            Assert.Contains("\"Data\":\"0\"", _app.GetWithCookies("/gifts/freegiftscount", "100008", egle));
+            Assert.Contains("Dovana išsiųsta!", Send(11));
+            Assert.Contains("nepakanka kreditų", Send(12));
+            var account = _app.GetWithCookies("/account/index", "100008", egle);
+            Assert.Contains("\"Credits\":0", account);
+            Assert.Contains("\"Title\":\"Rožė\"", account);
+        }
+
+        #endregion
+    }
+}
