@@ -210,7 +210,7 @@ namespace Server
             int result;
             lock (_store.Gate)
             {
-                result = _Marked(_store.Data.Blocks, me, other) || _Marked(_store.Data.Blocks, other, me) ? WriteRefused
+                result = _Marked(_store.Data.Blocks, me, other) || _Marked(_store.Data.Blocks, other, me) || _Refused(other, me) ? WriteRefused
                     : !me.ProfileComplete ? WriteIncompleteProfile
                     : me.Photos.Count == 0 ? WritePhotoRequired
                     : WriteAllowed;

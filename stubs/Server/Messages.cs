@@ -216,7 +216,8 @@ namespace Server
             {
                 var messages = _MessagesOf(me).Where(x => x.From == other.Id || x.To == other.Id).OrderByDescending(x => x.Date).ToList();
                 page = _Page(context, messages.Select(x => _MessageItem(x, me)).ToList(), MessagePageSize);
-                page["Member"] = _ListItem(other, null, me);
+                page["Member"] = _ThreadMember(other, me);
+                page["VipBanner"] = _VipBanner(me, messages);
             }
 
             page["ThreadLock"] = null;
@@ -224,7 +225,6 @@ namespace Server
             page["IsVipMailActive"] = false;
             page["IsMessageEditingForVipMembersOnly"] = true;
             page["IsVipMailBannerVisible"] = false;
-            page["VipBanner"] = 0;
             page["MemberLockTimeLeft"] = null;
             page["IsFirstMessageSuggestionActive"] = false;
             page["Heading"] = null;
@@ -290,7 +290,7 @@ namespace Server
             object item;
             lock (_store.Gate)
             {
-                if (_Marked(_store.Data.Blocks, me, other) || _Marked(_store.Data.Blocks, other, me))
+                if (_Marked(_store.Data.Blocks, me, other) || _Marked(_store.Data.Blocks, other, me) || _Refused(other, me))
                     return _Container(context, me, null);
 
                 long.TryParse(_Query(context, "quotedMessageId"), out var quotedId);

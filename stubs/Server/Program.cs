@@ -125,6 +125,7 @@ namespace Server
             _MapProfile(app);
             _MapMessages(app);
             _MapGifts(app);
+            _MapThreadCards(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 

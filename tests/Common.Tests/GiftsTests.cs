@@ -90,5 +90,61 @@ namespace Common.Tests
         }
 
         #endregion
+
+        #region The thread's cards and toolbar
+
+        private void _Thread(string id, string waitFor)
+        {
+            _Link("dr://messages/profile?id=" + id);
+            _app.WaitFor(waitFor);
+        }
+
+        [Fact]
+        public void Toolbar_TheVipBannerCloses_TheReadReceiptAsksForVip_HideArchivesTheThread()
+        {
+            _app.SignedIn("jonas@example.com", "jonas1234");
+            _Thread("100008", "Deja, bet tavo išsiųsta žinutė liks neperskaityta");
+            _app.Tap("image ico_cancel.png");
+            _app.Run(() => _app.Phone.Execute("back", System.Console.Out));
+            _Thread("100008", "Nori sužinoti ar tavo žinutę jau perskaitė?");
+            Assert.DoesNotContain("Deja, bet tavo", _app.Show());
+            _app.Tap("button \"Sužinoti\"");
+            _app.WaitFor("Tapk VIP ir sužinok ar tavo žinutę perskaitė!");
+            _app.Tap("button \"Tapk VIP nariu!\"");
+            _app.WaitFor("== VipOtherPage");
+            _app.Run(() => _app.Phone.Execute("back", System.Console.Out));
+
+            _app.WaitFor("toolbar \"Trinti susirašinėjimą\"");
+            _app.Tap("toolbar \"Slėpti susirašinėjimą\"");
+            _app.WaitFor("== MainPage");
+            var jonas = _app.IdentOf("jonas@example.com", "jonas1234");
+            Assert.DoesNotContain("Eglė", _app.GetWithCookies("/messages/indexv2", "100007", jonas));
+            Assert.Contains("Eglė", _app.GetWithCookies("/messages/indexv2?archyvas=1", "100007", jonas));
+        }
+
+        [Fact]
+        public void FirstMessageButtons_LabasAnswers_NesudominoRefusesAndCloses()
+        {
+            _app.SignedIn("egle@example.com", "egle1234");
+            _Thread("100004", "Frame \"Labas!\"");
+            _app.Tap("Frame \"Labas!\"");
+            _app.WaitFor("Paspaudus šį mygtuką nariui bus išsiųsta žinutė");
+            _app.Tap("button \"Labas!\"");
+            _app.WaitFor("ListItemView \"Labas! Nusiųsta\"");
+            Assert.DoesNotContain("Frame \"Nesudomino\"", _app.Show());
+
+            _app.Run(() => _app.Phone.Execute("back", System.Console.Out));
+            _Thread("100003", "Frame \"Nesudomino\"");
+            _app.Tap("Frame \"Nesudomino\"");
+            _app.WaitFor("Pokalbis bus ištrintas");
+            _app.Tap("button \"Nesudomino\"");
+            _app.WaitFor("== MainPage");
+
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            Assert.Contains("\"DontWantToCommunicateId\":4", _app.GetWithCookies("/messages/profile?id=100008", "100003", ieva));
+            Assert.Contains("\"Data\":null", _app.GetWithCookies("/messages/send?id=100008&message=Labas", "100003", ieva));
+        }
+
+        #endregion
     }
 }

@@ -366,7 +366,13 @@ namespace Common.Pages
                 return;
             }
 
-            layout.IsVisible = true;
+            // The empty thread's notice (with the toolbar NoResult builds from the member alone)
+            // is not for a thread that has messages.
+            layout.IsVisible = !any;
+            if (any)
+            {
+                return;
+            }
 
             if (layout.Children.Any())
             {

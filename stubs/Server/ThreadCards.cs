@@ -1,0 +1,113 @@
+// What a thread shows around its messages: the other member as the thread sees them (answered
+// at least once, refused), the VIP banner a non-VIP member gets while the last message is theirs
+// and unread for 10 minutes (until closed), "Nesudomino" (the member refuses the other: the
+// thread is hidden for the refusing member, the refused one may not write), the first-message
+// idea (built from the other member's profile) and the report of a wrong profanity flag.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace Server
+{
+    /// <summary>
+    /// The state of the thread's cards, one per Store.
+    /// </summary>
+    public sealed class ThreadCards
+    {
+        /// <summary>
+        /// Members who closed the VIP banner.
+        /// </summary>
+        public HashSet<int> VipBannerClosed { get; } = new HashSet<int>();
+        /// <summary>
+        /// From does not want to communicate with To.
+        /// </summary>
+        public List<Activity> Refusals { get; } = new List<Activity>();
+        /// <summary>
+        /// Messages reported as wrongly flagged, by id.
+        /// </summary>
+        public HashSet<long> ProfanityReports { get; } = new HashSet<long>();
+    }
+
+    public static partial class Program
+    {
+        private static readonly ConditionalWeakTable<Store, ThreadCards> AllThreadCards = new ConditionalWeakTable<Store, ThreadCards>();
+
+        private static ThreadCards _cards => AllThreadCards.GetValue(_store, _ => new ThreadCards());
+
+        private static void _MapThreadCards(WebApplication app)
+        {
+            app.MapMethods("/messages/hidevipbanner", GetOrPost, (HttpContext context) => _WithMe(context, me => _cards.VipBannerClosed.Add(me.Id)));
+            app.MapMethods("/messages/dontwanttocommunicateprofile", GetOrPost, (HttpContext context) => _WithMember(context, (me, other) =>
+            {
+                if (!_Refused(me, other))
+                    _cards.Refusals.Add(new Activity { From = me.Id, To = other.Id, SubType = RefusalPlain, Date = DateTime.Now });
+                foreach (var message in _MessagesOf(me).Where(x => x.From == other.Id || x.To == other.Id))
+                    message.DeletedFor.Add(me.Id);
+                return string.Empty;
+            }));
+            app.MapMethods("/messages/reportprofanity", GetOrPost, (HttpContext context) => _WithMessage(context, (me, message) =>
+                message.To == me.Id && _cards.ProfanityReports.Add(message.Id) ? string.Empty : null));
+            app.MapGet("/messages/firstmessagesuggestion", (HttpContext context) => _WithMember(context, _FirstMessageIdea));
+        }
+
+        /// <summary>
+        /// The signed-in member's act on their own state, under the state's lock.
+        /// </summary>
+        private static IResult _WithMe(HttpContext context, Action<Member> act)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            lock (_store.Gate)
+            {
+                act(me);
+            }
+
+            return _Container(context, me, string.Empty);
+        }
+
+        private static bool _Refused(Member me, Member other)
+        {
+            return _cards.Refusals.Any(x => x.From == me.Id && x.To == other.Id);
+        }
+
+        /// <summary>
+        /// MemberListItem of the other member as the thread shows them to me: whether I ever
+        /// answered, whether they refused me (the app then hides the form).
+        /// </summary>
+        private static Dictionary<string, object> _ThreadMember(Member other, Member me)
+        {
+            var item = _ListItem(other, null, me);
+            var fields = item.GetType().GetProperties().ToDictionary(x => x.Name, x => x.GetValue(item));
+            fields["IsAnsweredAtLeastOnce"] = _MessagesOf(me).Any(x => x.From == me.Id && x.To == other.Id);
+            fields["DontWantToCommunicateId"] = _Refused(other, me) ? RefusalPlain : 0;
+            return fields;
+        }
+
+        /// <summary>
+        /// The app's MessagesVipBanner: First for a member who is not VIP, whose last message of
+        /// the thread is 10 minutes old and unread, until the member closes it; else Hidden.
+        /// </summary>
+        private static int _VipBanner(Member me, List<Message> newestFirst)
+        {
+            var last = newestFirst.FirstOrDefault();
+            return !me.IsVip && !_cards.VipBannerClosed.Contains(me.Id) && last != null && last.From == me.Id && !last.Read
+                && last.Date <= DateTime.Now.AddMinutes(-10) ? 1 : 0;
+        }
+
+        /// <summary>
+        /// A first message made from the other member's profile: their interests and city.
+        /// </summary>
+        private static string _FirstMessageIdea(Member me, Member other)
+        {
+            var tag = _store.Data.Tags.FirstOrDefault(x => other.Tags.Contains(x.Id));
+            return tag == null
+                ? $"Labas, {other.Name}! Kaip gyvenasi {other.City}? Ką mėgsti veikti laisvalaikiu?"
+                : $"Labas, {other.Name}! Matau, kad tau patinka {tag.Name.ToLowerInvariant()}. Kas tave tuo sudomino?";
+        }
+    }
+}
