@@ -218,6 +218,7 @@ namespace Server
                 page = _Page(context, messages.Select(x => _MessageItem(x, me)).ToList(), MessagePageSize);
                 page["Member"] = _ThreadMember(other, me);
                 page["VipBanner"] = _VipBanner(me, messages);
+                page["IsFirstMessageSuggestionActive"] = messages.All(x => x.From != me.Id);
             }
 
             page["ThreadLock"] = null;
@@ -226,7 +227,6 @@ namespace Server
             page["IsMessageEditingForVipMembersOnly"] = true;
             page["IsVipMailBannerVisible"] = false;
             page["MemberLockTimeLeft"] = null;
-            page["IsFirstMessageSuggestionActive"] = false;
             page["Heading"] = null;
             page["IsTranslateEnabled"] = false;
 
@@ -254,8 +254,9 @@ namespace Server
                 Message = _ShownText(message),
                 Date = _DateText(message.Date),
                 DateTime = message.Date,
-                message.AttachmentType,
-                message.Attachment,
+                AttachmentType = _CardType(message),
+                Attachment = _CardAttachment(message, viewer),
+                IsNegative = _IsNegative(message),
                 IsLiked = message.Liked,
                 IsNew = message.To == viewer.Id && !message.Read,
                 IsNewReceiver = message.From == viewer.Id && !message.Read,

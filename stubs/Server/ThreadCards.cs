@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -97,6 +98,40 @@ namespace Server
             var last = newestFirst.FirstOrDefault();
             return !me.IsVip && !_cards.VipBannerClosed.Contains(me.Id) && last != null && last.From == me.Id && !last.Read
                 && last.Date <= DateTime.Now.AddMinutes(-10) ? 1 : 0;
+        }
+
+        /// <summary>
+        /// Words that flag a message as negative (the app then hides it behind a warning).
+        /// </summary>
+        private static readonly string[] NegativeWords = { "kvailys", "kvailė", "idiotas" };
+
+        /// <summary>
+        /// A message with a negative word, unless its receiver reported the flag as wrong.
+        /// </summary>
+        private static bool _IsNegative(Message message)
+        {
+            return !_cards.ProfanityReports.Contains(message.Id)
+                && NegativeWords.Any(x => (message.Text ?? string.Empty).Contains(x, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// A friend invitation's card (22) turns into the answer (25) once the invitation is gone.
+        /// </summary>
+        private static int _CardType(Message message)
+        {
+            return message.AttachmentType == 22 && _store.Data.Invites.All(x => x.From != message.From || x.To != message.To) ? 25 : message.AttachmentType;
+        }
+
+        /// <summary>
+        /// The card's JSON as it is now: an answered invitation says whether the two became
+        /// friends; the game buttons whether the viewer voted for the other member.
+        /// </summary>
+        private static string _CardAttachment(Message message, Member viewer)
+        {
+            var other = message.From == viewer.Id ? message.To : message.From;
+            return _CardType(message) == 25 ? JsonSerializer.Serialize(new { Accepted = _store.Data.Friends.Any(x => x.Contains(message.From) && x.Contains(message.To)) })
+                : message.AttachmentType == 26 ? JsonSerializer.Serialize(new { QuestionGameVoted = _store.Data.GameVotes.Any(x => x.From == viewer.Id && x.To == other) })
+                : message.Attachment;
         }
 
         /// <summary>

@@ -18,15 +18,18 @@ namespace Common.Tests
         }
 
         /// <summary>
-        /// Taps the list item (a gift group or a gift) titled so.
+        /// Taps the nearest line with "kind" above the line with the text: a list item (a gift
+        /// group or a gift) by its title, an action of the thread's form by its icon.
         /// </summary>
-        private void _TapItem(string title) => _app.Run(() =>
+        private void _TapAbove(string text, string kind = " item") => _app.Run(() =>
         {
-            var lines = _app.WaitFor($"label \"{title}\"").Split('\n').ToList();
-            var item = lines.Take(lines.FindIndex(x => x.Contains($"label \"{title}\""))).Last(x => x.Contains(" item"));
-            _app.Phone.Tap(_app.Phone.Screen.Target(int.Parse(item.Substring(0, 3).Trim())));
+            var lines = _app.WaitFor(text).Split('\n').ToList();
+            var line = lines.Take(lines.FindIndex(x => x.Contains(text))).Last(x => x.Contains(kind));
+            _app.Phone.Tap(_app.Phone.Screen.Target(int.Parse(line.Substring(0, 3).Trim())));
             _app.Phone.Settle();
         });
+
+        private void _TapItem(string title) => _TapAbove($"label \"{title}\"");
 
         private string _Link(string link) => _app.Printed(() => _app.Run(() => _app.Phone.Execute("link " + link, System.Console.Out)));
 
@@ -60,9 +63,7 @@ namespace Common.Tests
         {
             _app.SignedIn("rasa@example.com", "rasa1234");
             _Link("dr://messages/profile?id=100007");
-            _app.WaitFor("image ico_gift.png");
-            var screen = _app.Show().Split('\n').ToList();
-            _app.Run(() => _app.Phone.Tap(_app.Phone.Screen.Target(int.Parse(screen[screen.FindIndex(x => x.Contains("ico_gift.png")) - 1].Substring(0, 3).Trim()))));
+            _TapAbove("image ico_gift.png", "ActionView");
             _TapItem("Gėlės");
             _TapItem("Rožė");
             _app.WaitFor("label \"Dovanos kaina - 20 kreditų\"");
@@ -143,6 +144,41 @@ namespace Common.Tests
             var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
             Assert.Contains("\"DontWantToCommunicateId\":4", _app.GetWithCookies("/messages/profile?id=100008", "100003", ieva));
             Assert.Contains("\"Data\":null", _app.GetWithCookies("/messages/send?id=100008&message=Labas", "100003", ieva));
+        }
+
+        [Fact]
+        public void FirstMessageIdea_FromTheMembersProfile_IntoTheEditorOnlyForVip()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _Thread("100004", "image ico_chat_star.png");
+            _TapAbove("image ico_chat_star.png", "ActionView");
+            _app.Tap("button \"Gauti žinutės idėją\"");
+            _app.WaitFor("Labas, Mantas! Matau, kad tau patinka krepšinis.");
+            _app.Tap("button \"Tapk VIP nariu!\"");
+            _app.WaitFor("== VipOtherPage");
+
+            _app.SignedIn("greta@example.com", "greta1234");
+            _Thread("100007", "image ico_chat_star.png");
+            _TapAbove("image ico_chat_star.png", "ActionView");
+            _app.Tap("button \"Gauti žinutės idėją\"");
+            _app.WaitFor("editor \"Rašyti žinutę\" = \"Labas, Jonas! Matau, kad tau patinka kulinarija.");
+        }
+
+        [Fact]
+        public void Cards_AWrongProfanityFlagReported_TheFriendInvitationConfirmed()
+        {
+            _app.SignedIn("egle@example.com", "egle1234");
+            _Thread("100002", "Ši žinutė gali turėti neigiamo turinio.");
+            _app.Tap("button \"Parodyti žinutę\"");
+            _app.WaitFor("Tu visai ne kvailė, tu labai protinga!");
+            _app.Tap("button \"Pranešti apie klaidingą įvertinimą\"");
+            Assert.Contains(_app.Requests, x => x.StartsWith("/messages/reportprofanity"));
+
+            _app.Tap("button \"Patvirtinti\"");
+            _app.WaitFor("Kvietimas draugauti priimtas!");
+            var tomas = _app.IdentOf("tomas@example.com", "tomas1234");
+            Assert.Contains("\"IsFriend\":true", _app.GetWithCookies("/members/profile?id=100008", "100002", tomas));
+            Assert.DoesNotContain("neigiamo", _app.Show());
         }
 
         #endregion
