@@ -171,6 +171,7 @@ namespace Server
             page["UnreadCount"] = all.Count(x => x.Unread > 0);
             page["NotAnsweredCount"] = all.Count(x => x.Last.To == me.Id);
             page["GameCount"] = 0;
+            _ListCards(me, page);
             page["ImportantCount"] = 0;
             page["ChatsCount"] = all.Count(x => !x.IsRequest);
             page["RequestsCount"] = all.Count(x => x.IsRequest);

@@ -272,6 +272,7 @@ namespace Server
         /// Gifts sent: From gave To the gift SubId with the note Text.
         /// </summary>
         public List<Activity> Gifts { get; set; } = new List<Activity>();
+        public ListCards ListCards { get; set; }
     }
 
     public sealed class Store

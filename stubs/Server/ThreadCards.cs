@@ -30,6 +30,23 @@ namespace Server
         /// Messages reported as wrongly flagged, by id.
         /// </summary>
         public HashSet<long> ProfanityReports { get; } = new HashSet<long>();
+        /// <summary>
+        /// Members who hid the ero-club invitation or the suggestion.
+        /// </summary>
+        public HashSet<int> EroClubHidden { get; } = new HashSet<int>();
+        public HashSet<int> SuggestionHidden { get; } = new HashSet<int>();
+    }
+
+    /// <summary>
+    /// The cards on the top of a member's message lists (seeded): the ero-club invitation, a
+    /// suggestion with its dr:// link, and the members who get each.
+    /// </summary>
+    public sealed class ListCards
+    {
+        public List<int> EroClubMembers { get; set; } = new List<int>();
+        public Dictionary<string, object> EroClub { get; set; }
+        public List<int> SuggestionMembers { get; set; } = new List<int>();
+        public Dictionary<string, object> Suggestion { get; set; }
     }
 
     public static partial class Program
@@ -52,6 +69,8 @@ namespace Server
             app.MapMethods("/messages/reportprofanity", GetOrPost, (HttpContext context) => _WithMessage(context, (me, message) =>
                 message.To == me.Id && _cards.ProfanityReports.Add(message.Id) ? string.Empty : null));
             app.MapGet("/messages/firstmessagesuggestion", (HttpContext context) => _WithMember(context, _FirstMessageIdea));
+            app.MapMethods("/messages/hideeroclub", GetOrPost, (HttpContext context) => _WithMe(context, me => _cards.EroClubHidden.Add(me.Id)));
+            app.MapMethods("/messages/hidecustomsuggestion", GetOrPost, (HttpContext context) => _WithMe(context, me => _cards.SuggestionHidden.Add(me.Id)));
         }
 
         /// <summary>
@@ -69,6 +88,16 @@ namespace Server
             }
 
             return _Container(context, me, string.Empty);
+        }
+
+        /// <summary>
+        /// The list cards the member gets and has not hidden, on a list's page.
+        /// </summary>
+        private static void _ListCards(Member me, Dictionary<string, object> page)
+        {
+            var cards = _store.Data.ListCards ?? new ListCards();
+            page["EroClubMessage"] = cards.EroClubMembers.Contains(me.Id) && !_cards.EroClubHidden.Contains(me.Id) ? cards.EroClub : null;
+            page["CustomSuggestion"] = cards.SuggestionMembers.Contains(me.Id) && !_cards.SuggestionHidden.Contains(me.Id) ? cards.Suggestion : null;
         }
 
         private static bool _Refused(Member me, Member other)

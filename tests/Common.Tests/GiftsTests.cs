@@ -181,6 +181,27 @@ namespace Common.Tests
             Assert.DoesNotContain("neigiamo", _app.Show());
         }
 
+        [Fact]
+        public void ListCards_EroClubOpensAuthorisedInTheBrowser_TheSuggestionsLinkOpens_ThenHidden()
+        {
+            _app.SignedIn("jonas@example.com", "jonas1234");
+            _app.Tap("tab \"Žinutės\"");
+            _app.Tap("tab \"Susirašinėjimai\"");
+            _app.WaitFor("EroClubCellView \"ERO Erotikos klubas");
+            Assert.Contains("[device] browser (External): " + _app.ServerUrl + "/account/redirect/encoded", _app.Printed(() => _app.Tap("EroClubCellView")));
+            Assert.DoesNotContain("EroClubCellView", _app.Show());
+
+            _app.Tap("CustomSuggestionCellView \"Draugai prisijungę");
+            _app.WaitFor("== OnlinePage \"Prisijungę\"");
+            _app.Run(() => _app.Phone.Execute("back", System.Console.Out));
+            // The ero-club card is gone: the first close is the suggestion's.
+            _app.WaitFor("CustomSuggestionCellView");
+            _app.Tap("image ico_cancel_white");
+            _app.Run(() => _app.Phone.Settle());
+            var jonas = _app.IdentOf("jonas@example.com", "jonas1234");
+            Assert.Contains("\"CustomSuggestion\":null", _app.GetWithCookies("/messages/indexv2", "100007", jonas));
+        }
+
         #endregion
     }
 }
