@@ -311,7 +311,9 @@ namespace Server
                 IsVipDiamond = member.Vip == "diamond",
                 IsVipGold = member.Vip == "gold",
                 IsVipSilver = member.Vip == "silver",
-                ProfileCompletionStatus = member.ProfileComplete ? 0 : 2
+                ProfileCompletionStatus = member.ProfileComplete ? 0 : 2,
+                member.HasQuiz,
+                IsChristmasTreeButtonVisible = _store.Data.ChristmasSeason
             };
         }
 

@@ -92,6 +92,10 @@ namespace Server
         /// </summary>
         public int Credits { get; set; }
         public int FreeGifts { get; set; }
+        /// <summary>
+        /// The member made a quiz (a page of the site) for others to solve.
+        /// </summary>
+        public bool HasQuiz { get; set; }
 
         public bool IsVip => !string.IsNullOrEmpty(Vip);
         /// <summary>
@@ -273,6 +277,10 @@ namespace Server
         /// </summary>
         public List<Activity> Gifts { get; set; } = new List<Activity>();
         public ListCards ListCards { get; set; }
+        /// <summary>
+        /// The Christmas season is on: profiles show the tree cards.
+        /// </summary>
+        public bool ChristmasSeason { get; set; }
     }
 
     public sealed class Store

@@ -90,6 +90,21 @@ namespace Common.Tests
             Assert.Contains("\"Title\":\"Rožė\"", account);
         }
 
+        [Fact]
+        public void AMembersQuiz_AndInTheSeasonTheirChristmasTree_OpenTheirWebPages()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _app.Tap("tab \"Nariai\"");
+            _app.Tap("tab \"Visi\"");
+            _app.Tap("StackLayout \"Eglė, 38\"");
+            _app.Tap("image ico_question_circle_white.png");
+            _app.WaitFor("title \"membertests/solve/100008\"");
+            _app.Run(() => _app.Phone.Execute("back", System.Console.Out));
+            _app.Run(() => _app.Phone.Execute("scroll", System.Console.Out));
+            _app.Tap("StackLayout \"Papuošk šio nario Kalėdų eglutę!");
+            _app.WaitFor("title \"kaledos/narys/100008\"");
+        }
+
         #endregion
 
         #region The thread's cards and toolbar

@@ -300,6 +300,9 @@ namespace Common.Pages
                 return;
             }
 
+            // Each profile tells whether the Christmas season (its tree cards) is on.
+            PropertyStorage.IsChristmasSeasonOn = data.Data.IsChristmasTreeButtonVisible;
+
             // Drops a response for any member other than the last one selected in the member
             // strip. `_id` is set only when the strip switches members, so on the first load it is
             // null and every response is accepted.
