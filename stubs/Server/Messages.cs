@@ -255,7 +255,7 @@ namespace Server
                 Message = _ShownText(message),
                 Date = _DateText(message.Date),
                 DateTime = message.Date,
-                AttachmentType = _CardType(message),
+                AttachmentType = _CardType(message, viewer),
                 Attachment = _CardAttachment(message, viewer),
                 IsNegative = _IsNegative(message),
                 IsLiked = message.Liked,

@@ -144,11 +144,14 @@ namespace Server
         }
 
         /// <summary>
-        /// A friend invitation's card (22) turns into the answer (25) once the invitation is gone.
+        /// A friend invitation's card (22) turns into the answer (25) once the invitation is gone;
+        /// the rate-conversation buttons (34) into the answered card (35) once the viewer rated.
         /// </summary>
-        private static int _CardType(Message message)
+        private static int _CardType(Message message, Member viewer)
         {
-            return message.AttachmentType == 22 && _store.Data.Invites.All(x => x.From != message.From || x.To != message.To) ? 25 : message.AttachmentType;
+            return message.AttachmentType == 22 && _store.Data.Invites.All(x => x.From != message.From || x.To != message.To) ? 25
+                : message.AttachmentType == 34 && _store.Data.Ratings.Any(x => x.From == viewer.Id && x.SubId == message.ThreadId) ? 35
+                : message.AttachmentType;
         }
 
         /// <summary>
@@ -158,7 +161,7 @@ namespace Server
         private static string _CardAttachment(Message message, Member viewer)
         {
             var other = message.From == viewer.Id ? message.To : message.From;
-            return _CardType(message) == 25 ? JsonSerializer.Serialize(new { Accepted = _store.Data.Friends.Any(x => x.Contains(message.From) && x.Contains(message.To)) })
+            return _CardType(message, viewer) == 25 ? JsonSerializer.Serialize(new { Accepted = _store.Data.Friends.Any(x => x.Contains(message.From) && x.Contains(message.To)) })
                 : message.AttachmentType == 26 ? JsonSerializer.Serialize(new { QuestionGameVoted = _store.Data.GameVotes.Any(x => x.From == viewer.Id && x.To == other) })
                 : message.Attachment;
         }

@@ -139,6 +139,22 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Toolbar_BlockWithoutReport_ClosesTheThread_ItsNoticeUnblocks()
+        {
+            _app.SignedIn("mantas@example.com", "mantas1234");
+            _Thread("100008", "toolbar \"Blokuoti ir pranešti\"");
+            _app.Tap("toolbar \"Blokuoti ir pranešti\"");
+            _app.Tap("button \"Blokuoti nepranešant\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(1100));
+            _app.Tap("button \"Blokuoti\"");
+            _app.WaitFor("== MainPage");
+            _Thread("100008", "Narys įtrauktas į blokuojamų asmenų sąrašą.");
+            _app.Tap("button \"Atblokuoti\"");
+            _app.WaitFor("ListItemView \"Labas, gražuole!");
+            Assert.DoesNotContain("Atblokuoti", _app.Show());
+        }
+
+        [Fact]
         public void FirstMessageButtons_LabasAnswers_NesudominoRefusesAndCloses()
         {
             _app.SignedIn("egle@example.com", "egle1234");
@@ -180,10 +196,15 @@ namespace Common.Tests
         }
 
         [Fact]
-        public void Cards_AWrongProfanityFlagReported_TheFriendInvitationConfirmed()
+        public void Cards_TheConversationRated_AWrongProfanityFlagReported_TheFriendInvitationConfirmed()
         {
             _app.SignedIn("egle@example.com", "egle1234");
             _Thread("100002", "Ši žinutė gali turėti neigiamo turinio.");
+            _app.Tap("Grid \"Draugiškas\"");
+            var egle = _app.IdentOf("egle@example.com", "egle1234");
+            _app.WaitFor("Ši žinutė");
+            Assert.Contains("\"RateConversationButton\":null", _app.GetWithCookies("/members/profile?id=100002", "100008", egle));
+
             _app.Tap("button \"Parodyti žinutę\"");
             _app.WaitFor("Tu visai ne kvailė, tu labai protinga!");
             _app.Tap("button \"Pranešti apie klaidingą įvertinimą\"");
