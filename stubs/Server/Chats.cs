@@ -204,17 +204,6 @@ namespace Server
         }
 
         /// <summary>
-        /// The thread's member (MemberListItem) with IsAnsweredAtLeastOnce: the member has written
-        /// among the messages.
-        /// </summary>
-        private static Dictionary<string, object> _ThreadMember(Member other, Member me, List<Message> messages)
-        {
-            var item = JsonSerializer.Deserialize<Dictionary<string, object>>(JsonSerializer.Serialize(_ListItem(other, null, me)));
-            item["IsAnsweredAtLeastOnce"] = messages.Any(x => x.From == other.Id);
-            return item;
-        }
-
-        /// <summary>
         /// SmileItem: without "id" the smileys (the first category that is not stickers) and the
         /// sticker categories; with a category's id, that category and its emotions.
         /// </summary>

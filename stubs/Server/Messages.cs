@@ -173,6 +173,7 @@ namespace Server
             page["NotAnsweredCount"] = all.Count(x => x.Last.To == me.Id);
             lock (_store.Gate)
                 page["GameCount"] = _QuickieCards(context, me).Count;
+            _ListCards(me, page);
             page["ImportantCount"] = 0;
             page["ChatsCount"] = all.Count(x => !x.IsRequest);
             page["RequestsCount"] = all.Count(x => x.IsRequest);
@@ -219,6 +220,8 @@ namespace Server
                 var messages = _MessagesOf(me).Where(x => x.From == other.Id || x.To == other.Id).OrderByDescending(x => x.Date).ToList();
                 page = _Page(context, messages.Select(x => _MessageItem(x, me)).ToList(), MessagePageSize);
                 page["Member"] = _ThreadMember(other, me, messages);
+                page["VipBanner"] = _VipBanner(me, messages);
+                page["IsFirstMessageSuggestionActive"] = messages.All(x => x.From != me.Id);
             }
 
             page["ThreadLock"] = null;
@@ -226,9 +229,7 @@ namespace Server
             page["IsVipMailActive"] = false;
             page["IsMessageEditingForVipMembersOnly"] = true;
             page["IsVipMailBannerVisible"] = false;
-            page["VipBanner"] = 0;
             page["MemberLockTimeLeft"] = null;
-            page["IsFirstMessageSuggestionActive"] = false;
             page["Heading"] = null;
             page["IsTranslateEnabled"] = false;
 
@@ -256,8 +257,9 @@ namespace Server
                 Message = _ShownText(message),
                 Date = _DateText(message.Date),
                 DateTime = message.Date,
-                message.AttachmentType,
-                message.Attachment,
+                AttachmentType = _CardType(message, viewer),
+                Attachment = _CardAttachment(message, viewer),
+                IsNegative = _IsNegative(message),
                 IsLiked = message.Liked,
                 IsNew = message.To == viewer.Id && !message.Read,
                 IsNewReceiver = message.From == viewer.Id && !message.Read,
@@ -300,24 +302,39 @@ namespace Server
             object item;
             lock (_store.Gate)
             {
-                if (_Marked(_store.Data.Blocks, me, other) || _Marked(_store.Data.Blocks, other, me))
+                if (_Marked(_store.Data.Blocks, me, other) || _Marked(_store.Data.Blocks, other, me) || _Refused(other, me))
                     return _Container(context, me, null);
 
-                var thread = _store.Data.Messages.FirstOrDefault(x => x.From == me.Id && x.To == other.Id || x.From == other.Id && x.To == me.Id)?.ThreadId
-                    ?? _store.Data.Messages.Select(x => x.ThreadId).DefaultIfEmpty(1000).Max() + 1;
                 long.TryParse(_Query(context, "quotedMessageId"), out var quotedId);
-                message.Id = _store.Data.Messages.Select(x => x.Id).DefaultIfEmpty(0).Max() + 1;
-                message.ThreadId = thread;
-                message.From = me.Id;
-                message.To = other.Id;
-                message.Date = DateTime.Now;
-                message.QuotedId = _store.Data.Messages.Any(x => x.Id == quotedId && x.ThreadId == thread) ? quotedId : null;
-                _store.Data.Messages.Add(message);
+                message = _AddMessage(me, other, message.Text, message.AttachmentType, message.Attachment);
+                message.QuotedId = _store.Data.Messages.Any(x => x.Id == quotedId && x.ThreadId == message.ThreadId) ? quotedId : null;
                 item = _MessageItem(message, me);
             }
 
             _Publish(other, me, "message", true, _MessageProperties(message, me, message.Text));
             return _Container(context, me, item);
+        }
+
+        /// <summary>
+        /// A new message from me to the other member in their thread (a new thread when none);
+        /// under the state's lock.
+        /// </summary>
+        private static Message _AddMessage(Member me, Member other, string text, int attachmentType = 0, string attachment = null)
+        {
+            var message = new Message
+            {
+                Id = _store.Data.Messages.Select(x => x.Id).DefaultIfEmpty(0).Max() + 1,
+                ThreadId = _store.Data.Messages.FirstOrDefault(x => x.From == me.Id && x.To == other.Id || x.From == other.Id && x.To == me.Id)?.ThreadId
+                    ?? _store.Data.Messages.Select(x => x.ThreadId).DefaultIfEmpty(1000).Max() + 1,
+                From = me.Id,
+                To = other.Id,
+                Text = text,
+                Date = DateTime.Now,
+                AttachmentType = attachmentType,
+                Attachment = attachment
+            };
+            _store.Data.Messages.Add(message);
+            return message;
         }
 
         private static Dictionary<string, object> _MessageProperties(Message message, Member sender, string text = null)

@@ -130,6 +130,8 @@ namespace Server
             _MapUserSettings(app);
             _MapPayments(app);
             _MapChats(app);
+            _MapGifts(app);
+            _MapThreadCards(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
@@ -288,7 +290,7 @@ namespace Server
                 Photos = member.Photos.Select((photo, i) => new { Position = i + 1, Photo = photo }).ToDictionary(x => x.Position.ToString(), x => x.Photo),
                 GalleryPhotos = _store.Data.Albums.Where(x => x.Owner == member.Id && _Type(viewer ?? member, x) == TypeAllowed).SelectMany(x => _PhotosOf(x).Select(p => _PhotoItem(p, x, viewer ?? member))).ToList(),
                 GalleryAlbums = _store.Data.Albums.Where(x => x.Owner == member.Id).Select(x => _AlbumItem(x, viewer ?? member)).ToList(),
-                Gifts = new List<object>(),
+                Gifts = _GiftsOf(member),
                 Tags = _TagItems(member, null),
                 LocationCityId = member.CityId,
                 LocationCity = member.City,
@@ -315,7 +317,9 @@ namespace Server
                 IsVipDiamond = member.Vip == "diamond",
                 IsVipGold = member.Vip == "gold",
                 IsVipSilver = member.Vip == "silver",
-                ProfileCompletionStatus = member.ProfileComplete ? 0 : 2
+                ProfileCompletionStatus = member.ProfileComplete ? 0 : 2,
+                member.HasQuiz,
+                IsChristmasTreeButtonVisible = _store.Data.ChristmasSeason
             });
         }
 

@@ -88,9 +88,14 @@ namespace Server
         /// </summary>
         public int NewsfeedPosts { get; set; }
         /// <summary>
-        /// The member's credits (the seed's, and what a paid purchase adds).
+        /// The member's credits (the seed's, and what a paid purchase adds) and free gifts to send.
         /// </summary>
         public int Credits { get; set; }
+        public int FreeGifts { get; set; }
+        /// <summary>
+        /// The member made a quiz (a page of the site) for others to solve.
+        /// </summary>
+        public bool HasQuiz { get; set; }
 
         public bool IsVip => !string.IsNullOrEmpty(Vip);
         /// <summary>
@@ -283,6 +288,16 @@ namespace Server
         public List<SmileCategory> Smiles { get; set; } = new List<SmileCategory>();
         public List<Gif> Gifs { get; set; } = new List<Gif>();
         public List<GameItem> Games { get; set; } = new List<GameItem>();
+        public List<GiftGroup> GiftGroups { get; set; } = new List<GiftGroup>();
+        /// <summary>
+        /// Gifts sent: From gave To the gift SubId with the note Text.
+        /// </summary>
+        public List<Activity> Gifts { get; set; } = new List<Activity>();
+        public ListCards ListCards { get; set; }
+        /// <summary>
+        /// The Christmas season is on: profiles show the tree cards.
+        /// </summary>
+        public bool ChristmasSeason { get; set; }
     }
 
     public sealed class Store
