@@ -2,7 +2,7 @@
 // suggested crop or their own crop, and then takes the photo slot; restore and discard drop it.
 // Faces are not recognised here: by this stand-in's rule a portrait photo (taller than wide, as
 // its JPEG or PNG header says) has a face and its whole frame is the one suggested crop; any
-// other photo has none.
+// other photo has none. The full version's darbai/mobile/trinti2.cfm deletes a slot's photo.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,13 +18,34 @@ namespace Server
 
         private static void _MapProfilePhotos(WebApplication app)
         {
-            app.MapPost("/upload/profileupload", (HttpContext context) => _ProfileUpload(context, false));
-            app.MapPost("/upload/profileuploadcropped", (HttpContext context) => _ProfileUpload(context, true));
+            // Typed as Func: a lambda returning Task<IResult> would bind as a RequestDelegate, whose
+            // result is dropped.
+            app.MapPost("/upload/profileupload", (Func<HttpContext, Task<IResult>>)(context => _ProfileUpload(context, false)));
+            app.MapPost("/upload/profileuploadcropped", (Func<HttpContext, Task<IResult>>)(context => _ProfileUpload(context, true)));
             app.MapGet("/account/cropphotosuggestions", _CropSuggestions);
             app.MapPost("/account/cropphotosuggestions", _CropSuggestionPicked);
             app.MapGet("/account/SetDefaultPhoto", (HttpContext context) => _Container(context, _User(context), null));
             app.MapGet("/account/restoreprofilephoto", _DiscardUploadedPhoto);
             app.MapGet("/account/discarduncroppedphoto", _DiscardUploadedPhoto);
+            app.MapGet("/darbai/mobile/trinti2.cfm", _DeleteProfilePhoto);
+        }
+
+        /// <summary>
+        /// The full version's delete: the member the ident names loses the photo at the position
+        /// (indeksas, from 1); the later ones move up.
+        /// </summary>
+        private static IResult _DeleteProfilePhoto(HttpContext context)
+        {
+            var me = _store.Identify(null, _Query(context, "ident"));
+            if (me == null)
+                return _Json("Neprisijungta.");
+            lock (_store.Gate)
+            {
+                if (!int.TryParse(_Query(context, "indeksas"), out var position) || position < 1 || position > me.Photos.Count)
+                    return _Json("Nuotrauka nerasta.");
+                me.Photos.RemoveAt(position - 1);
+            }
+            return _Json("Nuotrauka ištrinta.");
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -40,7 +41,7 @@ namespace Common.Tests
         {
             var jonas = _Jonas;
             var (name, age, city, cityId, complete) = (jonas.Name, jonas.Age, jonas.City, jonas.CityId, jonas.ProfileComplete);
-            var (tags, properties, birthday) = (jonas.Tags.ToList(), new Dictionary<string, int>(jonas.Properties), jonas.Birthday);
+            var (tags, properties, birthday, photos) = (jonas.Tags.ToList(), new Dictionary<string, int>(jonas.Properties), jonas.Birthday, jonas.Photos.ToList());
             try
             {
                 steps();
@@ -49,7 +50,8 @@ namespace Common.Tests
             {
                 (jonas.Name, jonas.Age, jonas.City, jonas.CityId, jonas.ProfileComplete, jonas.Birthday) = (name, age, city, cityId, complete, birthday);
                 (jonas.Tags, jonas.Properties, jonas.RealName, jonas.Nickname, jonas.Show, jonas.BirthDate) = (tags, properties, null, string.Empty, 1, null);
-                (jonas.About, jonas.Domina, jonas.OtherInfo) = (string.Empty, null, new Dictionary<string, string>());
+                (jonas.About, jonas.Domina, jonas.OtherInfo, jonas.Photos) = (string.Empty, null, new Dictionary<string, string>(), photos);
+                Environment.SetEnvironmentVariable(Plugin.Media.CrossMedia.PhotoVariable, null);
             }
         }
 
@@ -232,6 +234,71 @@ namespace Common.Tests
             {
                 Models.PropertyStorage.IsNotificationsSoundDisabled = false;
             }
+        }
+
+        /// <summary>
+        /// The phone's camera and gallery give a blank PNG of the size from now on.
+        /// </summary>
+        private static void _PhotoOfSize(int width, int height)
+        {
+            var photo = Path.Combine(Path.GetTempPath(), $"account-{width}x{height}.png");
+            using (var bitmap = new SkiaSharp.SKBitmap(width, height))
+            using (var data = bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
+                File.WriteAllBytes(photo, data.ToArray());
+            Environment.SetEnvironmentVariable(Plugin.Media.CrossMedia.PhotoVariable, photo);
+        }
+
+        /// <summary>
+        /// My profile's photo button, then the sheet's choice.
+        /// </summary>
+        private string _PhotoSheet(string choice)
+        {
+            _Pause();
+            _app.Tap("image ico_crop_circle_white.png");
+            return _app.Answer(choice);
+        }
+
+        [Fact]
+        public void ProfilePhoto_TooSmallIsRefused_CroppedByHandAndTurned_ThenDeleted()
+        {
+            _OnJonas(() =>
+            {
+                _MyProfile();
+                _PhotoOfSize(300, 400);
+                Assert.Contains("Nuotrauka turi būti ne mažesnio kaip 500x750 taškų formato.", _PhotoSheet("Fotografuoti"));
+                _app.Answer("Gerai");
+
+                _PhotoOfSize(800, 1000);
+                _PhotoSheet("Fotografuoti");
+                _app.Tap("button \"Noriu iškirpti pats\"");
+                _app.Tap("button \"Pasukti\"");
+                _app.Tap("button \"Kirpti\"");
+                Assert.Contains("\"Profilio nuotrauka išsaugota.\"", _app.WaitFor("ALERT"));
+                _app.Answer("Gerai");
+                _app.WaitFor("Grid \"Pagrindiniai duomenys\"", 15000);
+                Assert.Matches("^jo100007u\\d+$", _Jonas.Photos[0]);
+
+                _PhotoSheet("Trinti");
+                _app.Answer("Taip");
+                _app.WaitFor("button \"Pridėti nuotrauką\"");
+                Assert.Empty(_Jonas.Photos);
+            });
+        }
+
+        [Fact]
+        public void ProfilePhoto_ALandscapePhotoHasNoFace_TheTipsShowAndItIsDiscarded()
+        {
+            _OnJonas(() =>
+            {
+                _MyProfile();
+                _PhotoOfSize(1000, 800);
+                _app.Requests.Clear();
+                _PhotoSheet("Įkelti nuotrauką");
+                _app.WaitFor("label \"Įkelk nuotrauką su veidu\"");
+                Assert.Contains(_app.Requests, x => x.StartsWith("/account/discarduncroppedphoto?"));
+                Assert.Null(_Jonas.UploadedPhoto);
+                _app.Tap("button \"Atgal\"");
+            });
         }
     }
 }
