@@ -38,6 +38,11 @@ namespace Server
         /// "Papildoma informacija": Music, BookFilm, Sport, Hobby, Character.
         /// </summary>
         public Dictionary<string, string> OtherInfo { get; set; } = new Dictionary<string, string>();
+        /// <summary>
+        /// The pose verify/photo last asked for (from 1), and whether a selfie verified the photo.
+        /// </summary>
+        public int VerifyPose { get; set; }
+        public bool PhotoVerified { get; set; }
     }
 
     public static partial class Program
@@ -134,6 +139,7 @@ namespace Server
             foreach (var key in OtherInfoKeys)
                 result[key == "BookFilm" ? "BookMovie" : key] = member.OtherInfo.GetValueOrDefault(key);
             result["ProfileCompletionStatus"] = _Completion(member);
+            result["IsPhotoVerified"] = member.PhotoVerified;
             return result;
         }
 

@@ -3,6 +3,7 @@
 // Faces are not recognised here: by this stand-in's rule a portrait photo (taller than wide, as
 // its JPEG or PNG header says) has a face and its whole frame is the one suggested crop; any
 // other photo has none. The full version's darbai/mobile/trinti2.cfm deletes a slot's photo.
+// Verification (verify/photo, verify/confirm) checks a selfie by plain rules too (_VerifyConfirm).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +16,10 @@ namespace Server
     public static partial class Program
     {
         private const string SuggestionWhole = "whole";
+        /// <summary>
+        /// The poses the app has pictures of (verify_pose_{sex}_{n}); verify/photo asks them in turn.
+        /// </summary>
+        private const int VerifyPoses = 3;
 
         private static void _MapProfilePhotos(WebApplication app)
         {
@@ -28,6 +33,30 @@ namespace Server
             app.MapGet("/account/restoreprofilephoto", _DiscardUploadedPhoto);
             app.MapGet("/account/discarduncroppedphoto", _DiscardUploadedPhoto);
             app.MapGet("/darbai/mobile/trinti2.cfm", _DeleteProfilePhoto);
+            app.MapGet("/verify/photo", (HttpContext context) => _Form(context, me => me.VerifyPose = 1 + (me.VerifyPose % VerifyPoses)));
+            app.MapPost("/verify/confirm", (Func<HttpContext, Task<IResult>>)_VerifyConfirm);
+        }
+
+        /// <summary>
+        /// The verification selfie ("image") against the pose asked: by this stand-in's rule the
+        /// face matches when the member has a profile photo and the selfie is a portrait (the
+        /// upload's face rule), and the pose when the selfie is at least 500 × 750; both make the
+        /// profile photo verified.
+        /// </summary>
+        private static async Task<IResult> _VerifyConfirm(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null || !context.Request.HasFormContentType)
+                return _Container(context, me, null);
+            var file = (await context.Request.ReadFormAsync()).Files.GetFile("image");
+            var size = file == null ? null : _ImageSize(file.OpenReadStream());
+            lock (_store.Gate)
+            {
+                var face = size != null && size.Value.Height > size.Value.Width && me.Photos.Count > 0;
+                var pose = me.VerifyPose > 0 && size != null && size.Value.Width >= 500 && size.Value.Height >= 750;
+                me.PhotoVerified |= face && pose;
+                return _Container(context, me, new { FaceMatch = new { Match = face }, PoseMatch = new { Match = pose } });
+            }
         }
 
         /// <summary>

@@ -867,7 +867,7 @@ namespace Server
                 IsProfileVisible = true,
                 HasPhotoWithFace = member.Photos.Count > 0,
                 Badges = 0,
-                IsPhotoVerified = false,
+                IsPhotoVerified = member.PhotoVerified,
                 IsFriend = viewer != null && _IsFriend(viewer, member),
                 IsFollowed = viewer != null && _Marked(_store.Data.Follows, viewer, member),
                 IsBlocked = viewer != null && _Marked(_store.Data.Blocks, viewer, member)

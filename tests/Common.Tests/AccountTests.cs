@@ -51,6 +51,7 @@ namespace Common.Tests
                 (jonas.Name, jonas.Age, jonas.City, jonas.CityId, jonas.ProfileComplete, jonas.Birthday) = (name, age, city, cityId, complete, birthday);
                 (jonas.Tags, jonas.Properties, jonas.RealName, jonas.Nickname, jonas.Show, jonas.BirthDate) = (tags, properties, null, string.Empty, 1, null);
                 (jonas.About, jonas.Domina, jonas.OtherInfo, jonas.Photos) = (string.Empty, null, new Dictionary<string, string>(), photos);
+                (jonas.PhotoVerified, jonas.VerifyPose) = (false, 0);
                 Environment.SetEnvironmentVariable(Plugin.Media.CrossMedia.PhotoVariable, null);
             }
         }
@@ -298,6 +299,34 @@ namespace Common.Tests
                 Assert.Contains(_app.Requests, x => x.StartsWith("/account/discarduncroppedphoto?"));
                 Assert.Null(_Jonas.UploadedPhoto);
                 _app.Tap("button \"Atgal\"");
+            });
+        }
+
+        [Fact]
+        public void Verify_ALandscapeSelfieFails_APortraitOneInThePoseVerifiesThePhoto()
+        {
+            _OnJonas(() =>
+            {
+                _MyProfile();
+                _Pause();
+                _app.Tap("image ico_verify_circle_white.png");
+                _app.WaitFor("image verify_pose_male_1.jpg");
+                _app.Tap("Kas yra nuotraukos patvirtinimas?");
+                _app.WaitFor("title \"verify/whatisphotoverification\"");
+                _Execute("back");
+
+                _PhotoOfSize(1000, 800);
+                _app.Tap("button \"Fotografuoti\"");
+                _app.Tap("button \"Taip, patvirtinti\"");
+                _app.WaitFor("label \"Veidas nesutampa su pagrindine nuotrauka\"");
+                Assert.False(_Jonas.PhotoVerified);
+
+                _PhotoOfSize(600, 900);
+                _app.Tap("button \"Bandyti iš naujo\"");
+                _app.Tap("button \"Taip, patvirtinti\"");
+                _app.WaitFor("label \"Sveikiname tavo nuotrauka patvirtinta!\"");
+                Assert.True(_Jonas.PhotoVerified);
+                Assert.Contains("\"IsPhotoVerified\":true", _app.GetWithCookies("/members/profile?id=100007", "100001", _app.IdentOf("rasa@example.com", "rasa1234")));
             });
         }
     }
