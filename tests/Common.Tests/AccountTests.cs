@@ -329,5 +329,20 @@ namespace Common.Tests
                 Assert.Contains("\"IsPhotoVerified\":true", _app.GetWithCookies("/members/profile?id=100007", "100001", _app.IdentOf("rasa@example.com", "rasa1234")));
             });
         }
+
+        [Fact]
+        public void AnIncompleteProfile_MenusPildytiOpensTheSitesForm_ItsEndShowsMyProfile()
+        {
+            _OnJonas(() =>
+            {
+                _Jonas.ProfileComplete = false;
+                _app.SignedIn("jonas@example.com", "jonas1234");
+                _app.Tap("tab \"Meniu\"");
+                _app.Tap("Pildyti\"");
+                _app.WaitFor("title \"account/choosedetails\"");
+                _app.Go("https://www.valdetec.lt/account/choosedetailscompleted");
+                _app.WaitFor("Grid \"Daugiau apie mane Užpildyk\"");
+            });
+        }
     }
 }
