@@ -344,5 +344,14 @@ namespace Common.Tests
                 _app.WaitFor("Grid \"Daugiau apie mane Užpildyk\"");
             });
         }
+
+        [Theory]
+        [InlineData("10 svarbių klausimų", "membertests/mytest")]
+        [InlineData("Asmenybė pagal žvaigždes", "fortuna/member")]
+        public void ASitesPageFromMyProfile_OpensSignedIn(string shortcut, string path)
+        {
+            _Shortcut(shortcut, "");
+            _app.WaitFor($"title \"{path}\"");
+        }
     }
 }

@@ -6,6 +6,7 @@
 // page's objects, so EvaluateJavaScriptAsync answers null. With COMMON_SERVER_URL set, every
 // http(s) address is fetched from that server, as the app's own addresses are.
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
@@ -78,7 +79,8 @@ namespace Host.Platform
                 browser._Load(web.Source);
                 attached = true;
             }
-            foreach (var child in ((IElementController)element).LogicalChildren)
+            // A copy: a page loading here may navigate the app at once (a caught link), changing them.
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 attached |= Attach(child);
             return attached;
         }
