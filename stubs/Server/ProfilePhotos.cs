@@ -2,7 +2,8 @@
 // suggested crop or their own crop, and then takes the photo slot; restore and discard drop it.
 // Faces are not recognised here: by this stand-in's rule a portrait photo (taller than wide, as
 // its JPEG or PNG header says) has a face and its whole frame is the one suggested crop; any
-// other photo has none.
+// other photo has none. The full version's darbai/mobile/trinti2.cfm deletes a slot's photo.
+// Verification (verify/photo, verify/confirm) checks a selfie by plain rules too (_VerifyConfirm).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,16 +16,65 @@ namespace Server
     public static partial class Program
     {
         private const string SuggestionWhole = "whole";
+        /// <summary>
+        /// The poses the app has pictures of (verify_pose_{sex}_{n}); verify/photo asks them in turn.
+        /// </summary>
+        private const int VerifyPoses = 3;
 
         private static void _MapProfilePhotos(WebApplication app)
         {
-            app.MapPost("/upload/profileupload", (HttpContext context) => _ProfileUpload(context, false));
-            app.MapPost("/upload/profileuploadcropped", (HttpContext context) => _ProfileUpload(context, true));
+            // Typed as Func: a lambda returning Task<IResult> would bind as a RequestDelegate, whose
+            // result is dropped.
+            app.MapPost("/upload/profileupload", (Func<HttpContext, Task<IResult>>)(context => _ProfileUpload(context, false)));
+            app.MapPost("/upload/profileuploadcropped", (Func<HttpContext, Task<IResult>>)(context => _ProfileUpload(context, true)));
             app.MapGet("/account/cropphotosuggestions", _CropSuggestions);
             app.MapPost("/account/cropphotosuggestions", _CropSuggestionPicked);
             app.MapGet("/account/SetDefaultPhoto", (HttpContext context) => _Container(context, _User(context), null));
             app.MapGet("/account/restoreprofilephoto", _DiscardUploadedPhoto);
             app.MapGet("/account/discarduncroppedphoto", _DiscardUploadedPhoto);
+            app.MapGet("/darbai/mobile/trinti2.cfm", _DeleteProfilePhoto);
+            app.MapGet("/verify/photo", (HttpContext context) => _Form(context, me => me.VerifyPose = 1 + (me.VerifyPose % VerifyPoses)));
+            app.MapPost("/verify/confirm", (Func<HttpContext, Task<IResult>>)_VerifyConfirm);
+        }
+
+        /// <summary>
+        /// The verification selfie ("image") against the pose asked: by this stand-in's rule the
+        /// face matches when the member has a profile photo and the selfie is a portrait (the
+        /// upload's face rule), and the pose when the selfie is at least 500 × 750; both make the
+        /// profile photo verified.
+        /// </summary>
+        private static async Task<IResult> _VerifyConfirm(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null || !context.Request.HasFormContentType)
+                return _Container(context, me, null);
+            var file = (await context.Request.ReadFormAsync()).Files.GetFile("image");
+            var size = file == null ? null : _ImageSize(file.OpenReadStream());
+            lock (_store.Gate)
+            {
+                var face = size != null && size.Value.Height > size.Value.Width && me.Photos.Count > 0;
+                var pose = me.VerifyPose > 0 && size != null && size.Value.Width >= 500 && size.Value.Height >= 750;
+                me.PhotoVerified |= face && pose;
+                return _Container(context, me, new { FaceMatch = new { Match = face }, PoseMatch = new { Match = pose } });
+            }
+        }
+
+        /// <summary>
+        /// The full version's delete: the member the ident names loses the photo at the position
+        /// (indeksas, from 1); the later ones move up.
+        /// </summary>
+        private static IResult _DeleteProfilePhoto(HttpContext context)
+        {
+            var me = _store.Identify(null, _Query(context, "ident"));
+            if (me == null)
+                return _Json("Neprisijungta.");
+            lock (_store.Gate)
+            {
+                if (!int.TryParse(_Query(context, "indeksas"), out var position) || position < 1 || position > me.Photos.Count)
+                    return _Json("Nuotrauka nerasta.");
+                me.Photos.RemoveAt(position - 1);
+            }
+            return _Json("Nuotrauka ištrinta.");
         }
 
         /// <summary>
