@@ -121,7 +121,8 @@ namespace Server
                 album.Cover = photo.Id;
                 return "Nuotrauka rodoma albumo viršelyje.";
             }));
-            app.MapPost("/upload/albumupload", _AlbumUpload);
+            // As a Func, not a RequestDelegate (which would drop the answer).
+            app.MapPost("/upload/albumupload", (Func<HttpContext, Task<IResult>>)_AlbumUpload);
             app.MapPost("/gallery/posttowall", (HttpContext context) => _OnAlbum(context, "albumId", true, (me, album) => "OK", x => new { Success = x == "OK" }));
             app.MapMethods("/gallery/sendrequest", GetOrPost, (HttpContext context) => _OnAlbum(context, "Id", false, _SendRequest));
             app.MapGet("/gallery/payforalbumpermission", (HttpContext context) => _OnAlbum(context, "id", false, _PayForAlbum));
