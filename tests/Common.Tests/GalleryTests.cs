@@ -198,5 +198,57 @@ namespace Common.Tests
             _app.Answer("Pirkti kreditų");
             Assert.DoesNotContain(_app.Requests, x => x.StartsWith("/gallery/payforalbumpermission"));
         }
+
+        /// <summary>
+        /// "Pridėti nuotrauką" with a picked photo of that size.
+        /// </summary>
+        private void _AddPhoto(int width, int height)
+        {
+            var photo = Path.Combine(Path.GetTempPath(), "gallery-" + Guid.NewGuid().ToString("N") + ".png");
+            using (var bitmap = new SKBitmap(width, height))
+            using (var data = bitmap.Encode(SKEncodedImageFormat.Png, 100))
+                File.WriteAllBytes(photo, data.ToArray());
+            Environment.SetEnvironmentVariable(Plugin.Media.CrossMedia.PhotoVariable, photo);
+            try
+            {
+                _Pause();
+                _app.Tap("button \"Pridėti nuotrauką\"");
+                _app.Answer("Pasirinkti nuotrauką");
+                _app.Run(() => _app.Phone.Loop.RunFor(2000));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(Plugin.Media.CrossMedia.PhotoVariable, null);
+                File.Delete(photo);
+            }
+        }
+
+        [Fact]
+        public void CreateAnAlbum_AddPhotos_AnUnsafeOneGoesToTheSecretAlbum()
+        {
+            _app.SignedIn("greta@example.com", "greta1234");
+            _Link("dr://gallery/profilealbums");
+            _app.WaitFor("button \"Kurti albumą\"");
+            _app.Tap("button \"Kurti albumą\"");
+            _app.WaitFor("== CreateAlbumPage");
+            _app.Tap("button \"Sukurti\"");
+            Assert.Contains("Nurodykite albumo pavadinimą", _app.WaitFor("ALERT"));
+            _app.Answer("Gerai");
+            _app.Type("entry", "Jūra");
+            _app.Type("picker \"\" = \"Visiems\"", "Tik draugams");
+            _Pause();
+            _app.Tap("button \"Sukurti\"");
+            _app.WaitFor("== AlbumPage \"Jūra\"");
+            Assert.Contains("\"Title\":\"Jūra\",\"Photo\":null", _As("greta", "/gallery/profilealbums?id=100005"));
+
+            _AddPhoto(600, 600);
+            _app.WaitFor("galerija/g/r/1");
+            _AddPhoto(1200, 500);
+            Assert.Contains("Paslaptingos nuotraukos", _app.WaitFor("ALERT"));
+            _app.Answer("Uždaryti");
+            var albums = _As("greta", "/gallery/profilealbums?id=100005");
+            Assert.Contains("\"Title\":\"Paslaptingos nuotraukos\",\"Photo\":\"gr100005g", albums);
+            Assert.Contains("\"Title\":\"Jūra\",\"Photo\":\"gr100005g", albums);
+        }
     }
 }
