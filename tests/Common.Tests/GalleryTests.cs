@@ -250,5 +250,25 @@ namespace Common.Tests
             Assert.Contains("\"Title\":\"Paslaptingos nuotraukos\",\"Photo\":\"gr100005g", albums);
             Assert.Contains("\"Title\":\"Jūra\",\"Photo\":\"gr100005g", albums);
         }
+
+        [Fact]
+        public void Requests_AllowAPendingOne_ForbidAnApprovedOne_TheRequestersSeeIt()
+        {
+            _app.SignedIn("greta@example.com", "greta1234");
+            _Link("dr://gallery/requests");
+            _app.Tap("tab \"Nepatvirtinti\"");
+            _app.WaitFor("StackLayout \"Jonas, 52 Asmeninės\"");
+            _app.Tap("image btn_accept");
+            _app.WaitFor("Prašymų peržiūrėti albumus kol kas nėra.");
+            Assert.Contains("\"Photo\":\"gr5b01\"", _app.GetWithCookies("/gallery/album?id=502", "100007", _app.IdentOf("jonas@example.com", "jonas1234")));
+
+            _app.Tap("tab \"Patvirtinti\"");
+            _app.WaitFor("StackLayout \"Eglė, 38 Asmeninės\"");
+            _TapAt("StackLayout \"Eglė, 38 Asmeninės\"", 0, -3);
+            Assert.Contains("Uždrausti", _app.WaitFor("ACTION SHEET"));
+            _app.Answer("Uždrausti");
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            Assert.Contains("\"PermissionStatus\":3", _app.GetWithCookies("/gallery/album?id=502", "100008", _app.IdentOf("egle@example.com", "egle1234")));
+        }
     }
 }
