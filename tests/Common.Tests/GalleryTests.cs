@@ -270,5 +270,49 @@ namespace Common.Tests
             _app.Run(() => _app.Phone.Loop.RunFor(1000));
             Assert.Contains("\"PermissionStatus\":3", _app.GetWithCookies("/gallery/album?id=502", "100008", _app.IdentOf("egle@example.com", "egle1234")));
         }
+
+        /// <summary>
+        /// The album's (or photo's) edit sheet, from the settings button before its title.
+        /// </summary>
+        private void _Edit(string title, int nth, string action)
+        {
+            _Pause();
+            _app.WaitFor($"label \"{title}\"");
+            _TapAt($"label \"{title}\"", nth, 2);
+            _app.WaitFor("ACTION SHEET");
+            _app.Answer(action);
+        }
+
+        [Fact]
+        public void MyAlbum_RenameItMakeItFriendsOnly_CoverDeleteAPhoto_DeleteIt()
+        {
+            _app.SignedIn("greta@example.com", "greta1234");
+            _Link("dr://gallery/profilealbums");
+            _Edit("Senos", 0, "Keisti pavadinimą");
+            _app.WaitFor("entry \"\" = \"Senos\"");
+            _app.Type("entry", "Senos nuotraukos");
+            _app.Tap("button \"Išsaugoti\"");
+            _Edit("Senos nuotraukos", 0, "Privatumas");
+            _app.Type("picker \"\" = \"Visiems\"", "Tik draugams");
+            _app.Tap("button \"Išsaugoti\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            Assert.Contains("\"Title\":\"Senos nuotraukos\",\"Photo\":null,\"Total\":2,\"TotalLikes\":0,\"TotalComments\":0,\"Type\":4", _As("lukas", "/gallery/profilealbums?id=100005"));
+
+            _TapItem("label \"Senos nuotraukos\"");
+            _app.WaitFor("galerija/g/r/5/gr5e02");
+            _Edit("Senos nuotraukos", 1, "Rodyti albumo viršelyje");
+            _app.Answer(_app.WaitFor("ALERT").Contains("viršelyje") ? "Gerai" : "?");
+            _Edit("Senos nuotraukos", 0, "Ištrinti");
+            _app.WaitFor("galerija/g/r/5/gr5e02");
+            Assert.DoesNotContain("gr5e01", _As("greta", "/gallery/album?id=510"));
+            Assert.Contains("\"Photo\":\"gr5e02\",\"Total\":1", _As("greta", "/gallery/profilealbums?id=100005"));
+
+            _Back();
+            _Edit("Senos nuotraukos", 0, "Ištrinti");
+            _app.WaitFor("ALERT");
+            _app.Answer("Taip");
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            Assert.DoesNotContain("Senos", _As("greta", "/gallery/profilealbums?id=100005"));
+        }
     }
 }
