@@ -258,8 +258,10 @@ namespace Common.Tests
             _Link("dr://gallery/requests");
             _app.Tap("tab \"Nepatvirtinti\"");
             _app.WaitFor("StackLayout \"Jonas, 52 Asmeninės\"");
-            _app.Tap("image btn_accept");
-            _app.WaitFor("Prašymų peržiūrėti albumus kol kas nėra.");
+            _Pause();
+            _TapAt("StackLayout \"Jonas, 52 Asmeninės\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(1500));
+            Assert.DoesNotContain("Jonas, 52", _app.Show());
             Assert.Contains("\"Photo\":\"gr5b01\"", _app.GetWithCookies("/gallery/album?id=502", "100007", _app.IdentOf("jonas@example.com", "jonas1234")));
 
             _app.Tap("tab \"Patvirtinti\"");
