@@ -43,12 +43,12 @@ namespace Common.Tests
         }
 
         /// <summary>
-        /// Taps the list item that shows the text (a title, an image).
+        /// Taps the (last) list item that shows the text (a title, an image).
         /// </summary>
         private void _TapItem(string text)
         {
             var lines = _app.WaitFor(text).Split('\n').ToList();
-            var at = lines.FindLastIndex(lines.FindIndex(x => x.Contains(text)), x => x.Contains(" item"));
+            var at = lines.FindLastIndex(lines.FindLastIndex(x => x.Contains(text)), x => x.Contains(" item"));
             _app.Run(() => _app.Phone.Execute("tap " + lines[at].Substring(0, 3).Trim(), Console.Out));
         }
 
@@ -315,6 +315,27 @@ namespace Common.Tests
             _app.Answer("Taip");
             _app.Run(() => _app.Phone.Loop.RunFor(1000));
             Assert.DoesNotContain("Senos", _As("greta", "/gallery/profilealbums?id=100005"));
+        }
+
+        [Fact]
+        public void AProfilesPhotos_TheGalleryOpensTheCarousel_AlbumPhotosFollow_Zoom_Comments()
+        {
+            _Album("lukas@example.com", "Kelionės");
+            _app.Tap("toolbar \"Nario profilis\"");
+            _app.WaitFor("toolbar \"Rašyti žinutę\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(1500));
+            _app.Run(() => _app.Phone.Execute("scroll", Console.Out));
+            _TapItem("galerija/g/r/5/gr5a02");
+            _app.WaitFor("== PhotoCarouselItemPage");
+            _app.WaitFor("galerija/g/r/5/fhd_gr5a02");
+            _Back();
+
+            _app.WaitFor("galerija/g/r/5/fhd_gr5a01");
+            _TapAt("image ico_zoom_in_white.png");
+            _app.WaitFor("== PhotoZoomPage");
+            _Back();
+            _TapAt("image ico_message_white.png");
+            _app.WaitFor("ListItemView \"Jonas");
         }
     }
 }
