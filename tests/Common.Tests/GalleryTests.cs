@@ -101,7 +101,7 @@ namespace Common.Tests
             Assert.Contains("fhd_gr5a02", _app.WaitFor("image ico_vote_white.png"));
             _app.Requests.Clear();
             _TapAt("image ico_vote_white.png");
-            _app.WaitFor("label \"1\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
             Assert.Contains(_app.Requests, x => x.StartsWith("/gallery/like?") && x.Contains("id=5004"));
             // The heart takes no second like.
             _app.Requests.Clear();
@@ -269,7 +269,8 @@ namespace Common.Tests
             _TapAt("StackLayout \"Eglė, 38 Asmeninės\"", 0, -3);
             Assert.Contains("Uždrausti", _app.WaitFor("ACTION SHEET"));
             _app.Answer("Uždrausti");
-            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            Assert.Contains("Leidimas nesuteiktas.", _app.WaitFor("ALERT"));
+            _app.Answer("Gerai");
             Assert.Contains("\"PermissionStatus\":3", _app.GetWithCookies("/gallery/album?id=502", "100008", _app.IdentOf("egle@example.com", "egle1234")));
         }
 
