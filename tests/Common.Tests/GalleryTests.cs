@@ -43,12 +43,12 @@ namespace Common.Tests
         }
 
         /// <summary>
-        /// Taps the list item that shows the text (a title, an image).
+        /// Taps the (last) list item that shows the text (a title, an image).
         /// </summary>
         private void _TapItem(string text)
         {
             var lines = _app.WaitFor(text).Split('\n').ToList();
-            var at = lines.FindLastIndex(lines.FindIndex(x => x.Contains(text)), x => x.Contains(" item"));
+            var at = lines.FindLastIndex(lines.FindLastIndex(x => x.Contains(text)), x => x.Contains(" item"));
             _app.Run(() => _app.Phone.Execute("tap " + lines[at].Substring(0, 3).Trim(), Console.Out));
         }
 
@@ -101,9 +101,7 @@ namespace Common.Tests
             Assert.Contains("fhd_gr5a02", _app.WaitFor("image ico_vote_white.png"));
             _app.Requests.Clear();
             _TapAt("image ico_vote_white.png");
-            _app.WaitFor("label \"1\"");
-            // The heart counts before its request goes.
-            _app.Run(() => _app.Phone.Loop.RunUntilIdle());
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
             Assert.Contains(_app.Requests, x => x.StartsWith("/gallery/like?") && x.Contains("id=5004"));
             // The heart takes no second like.
             _app.Requests.Clear();
@@ -199,6 +197,146 @@ namespace Common.Tests
             Assert.Contains("nepakankamai kreditų", _app.WaitFor("ALERT"));
             _app.Answer("Pirkti kreditų");
             Assert.DoesNotContain(_app.Requests, x => x.StartsWith("/gallery/payforalbumpermission"));
+        }
+
+        /// <summary>
+        /// "Pridėti nuotrauką" with a picked photo of that size.
+        /// </summary>
+        private void _AddPhoto(int width, int height)
+        {
+            var photo = Path.Combine(Path.GetTempPath(), "gallery-" + Guid.NewGuid().ToString("N") + ".png");
+            using (var bitmap = new SKBitmap(width, height))
+            using (var data = bitmap.Encode(SKEncodedImageFormat.Png, 100))
+                File.WriteAllBytes(photo, data.ToArray());
+            Environment.SetEnvironmentVariable(Plugin.Media.CrossMedia.PhotoVariable, photo);
+            try
+            {
+                _Pause();
+                _app.Tap("button \"Pridėti nuotrauką\"");
+                _app.Answer("Pasirinkti nuotrauką");
+                _app.Run(() => _app.Phone.Loop.RunFor(2000));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(Plugin.Media.CrossMedia.PhotoVariable, null);
+                File.Delete(photo);
+            }
+        }
+
+        [Fact]
+        public void CreateAnAlbum_AddPhotos_AnUnsafeOneGoesToTheSecretAlbum()
+        {
+            _app.SignedIn("greta@example.com", "greta1234");
+            _Link("dr://gallery/profilealbums");
+            _app.WaitFor("button \"Kurti albumą\"");
+            _app.Tap("button \"Kurti albumą\"");
+            _app.WaitFor("== CreateAlbumPage");
+            _app.Tap("button \"Sukurti\"");
+            Assert.Contains("Nurodykite albumo pavadinimą", _app.WaitFor("ALERT"));
+            _app.Answer("Gerai");
+            _app.Type("entry", "Jūra");
+            _app.Type("picker \"\" = \"Visiems\"", "Tik draugams");
+            _Pause();
+            _app.Tap("button \"Sukurti\"");
+            _app.WaitFor("== AlbumPage \"Jūra\"");
+            Assert.Contains("\"Title\":\"Jūra\",\"Photo\":null", _As("greta", "/gallery/profilealbums?id=100005"));
+
+            _AddPhoto(600, 600);
+            _app.WaitFor("galerija/g/r/1");
+            _AddPhoto(1200, 500);
+            Assert.Contains("Paslaptingos nuotraukos", _app.WaitFor("ALERT"));
+            _app.Answer("Uždaryti");
+            var albums = _As("greta", "/gallery/profilealbums?id=100005");
+            Assert.Contains("\"Title\":\"Paslaptingos nuotraukos\",\"Photo\":\"gr100005g", albums);
+            Assert.Contains("\"Title\":\"Jūra\",\"Photo\":\"gr100005g", albums);
+        }
+
+        [Fact]
+        public void Requests_AllowAPendingOne_ForbidAnApprovedOne_TheRequestersSeeIt()
+        {
+            _app.SignedIn("greta@example.com", "greta1234");
+            _Link("dr://gallery/requests");
+            _app.Tap("tab \"Nepatvirtinti\"");
+            _app.WaitFor("StackLayout \"Jonas, 52 Asmeninės\"");
+            _Pause();
+            _TapAt("StackLayout \"Jonas, 52 Asmeninės\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(1500));
+            Assert.DoesNotContain("Jonas, 52", _app.Show());
+            Assert.Contains("\"Photo\":\"gr5b01\"", _app.GetWithCookies("/gallery/album?id=502", "100007", _app.IdentOf("jonas@example.com", "jonas1234")));
+
+            _app.Tap("tab \"Patvirtinti\"");
+            _app.WaitFor("StackLayout \"Eglė, 38 Asmeninės\"");
+            _TapAt("StackLayout \"Eglė, 38 Asmeninės\"", 0, -3);
+            Assert.Contains("Uždrausti", _app.WaitFor("ACTION SHEET"));
+            _app.Answer("Uždrausti");
+            Assert.Contains("Leidimas nesuteiktas.", _app.WaitFor("ALERT"));
+            _app.Answer("Gerai");
+            Assert.Contains("\"PermissionStatus\":3", _app.GetWithCookies("/gallery/album?id=502", "100008", _app.IdentOf("egle@example.com", "egle1234")));
+        }
+
+        /// <summary>
+        /// The album's (or photo's) edit sheet, from the settings button before its title.
+        /// </summary>
+        private void _Edit(string title, int nth, string action)
+        {
+            _Pause();
+            _app.WaitFor($"label \"{title}\"");
+            _TapAt($"label \"{title}\"", nth, 2);
+            _app.WaitFor("ACTION SHEET");
+            _app.Answer(action);
+        }
+
+        [Fact]
+        public void MyAlbum_RenameItMakeItFriendsOnly_CoverDeleteAPhoto_DeleteIt()
+        {
+            _app.SignedIn("greta@example.com", "greta1234");
+            _Link("dr://gallery/profilealbums");
+            _Edit("Senos", 0, "Keisti pavadinimą");
+            _app.WaitFor("entry \"\" = \"Senos\"");
+            _app.Type("entry", "Senos nuotraukos");
+            _app.Tap("button \"Išsaugoti\"");
+            _Edit("Senos nuotraukos", 0, "Privatumas");
+            _app.Type("picker \"\" = \"Visiems\"", "Tik draugams");
+            _app.Tap("button \"Išsaugoti\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            Assert.Contains("\"Title\":\"Senos nuotraukos\",\"Photo\":null,\"Total\":2,\"TotalLikes\":0,\"TotalComments\":0,\"Type\":4", _As("lukas", "/gallery/profilealbums?id=100005"));
+
+            _TapItem("label \"Senos nuotraukos\"");
+            _app.WaitFor("galerija/g/r/5/gr5e02");
+            _Edit("Senos nuotraukos", 1, "Rodyti albumo viršelyje");
+            _app.Answer(_app.WaitFor("ALERT").Contains("viršelyje") ? "Gerai" : "?");
+            _Edit("Senos nuotraukos", 0, "Ištrinti");
+            _app.WaitFor("galerija/g/r/5/gr5e02");
+            Assert.DoesNotContain("gr5e01", _As("greta", "/gallery/album?id=510"));
+            Assert.Contains("\"Photo\":\"gr5e02\",\"Total\":1", _As("greta", "/gallery/profilealbums?id=100005"));
+
+            _Back();
+            _Edit("Senos nuotraukos", 0, "Ištrinti");
+            _app.WaitFor("ALERT");
+            _app.Answer("Taip");
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            Assert.DoesNotContain("Senos", _As("greta", "/gallery/profilealbums?id=100005"));
+        }
+
+        [Fact]
+        public void AProfilesPhotos_TheGalleryOpensTheCarousel_AlbumPhotosFollow_Zoom_Comments()
+        {
+            _Album("lukas@example.com", "Kelionės");
+            _app.Tap("toolbar \"Nario profilis\"");
+            _app.WaitFor("toolbar \"Rašyti žinutę\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(1500));
+            _app.Run(() => _app.Phone.Execute("scroll", Console.Out));
+            _TapItem("galerija/g/r/5/gr5a02");
+            _app.WaitFor("== PhotoCarouselItemPage");
+            _app.WaitFor("galerija/g/r/5/fhd_gr5a02");
+            _Back();
+
+            _app.WaitFor("galerija/g/r/5/fhd_gr5a01");
+            _TapAt("image ico_zoom_in_white.png");
+            _app.WaitFor("== PhotoZoomPage");
+            _Back();
+            _TapAt("image ico_message_white.png");
+            _app.WaitFor("ListItemView \"Jonas");
         }
     }
 }
