@@ -130,6 +130,7 @@ namespace Server
             _MapUserSettings(app);
             _MapPayments(app);
             _MapChats(app);
+            _MapVoice(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 

@@ -22,6 +22,7 @@ namespace Host.Services
             DependencyService.Register<IWebAuthenticator, WebAuthenticator>();
             DependencyService.Register<IWebSync, WebSync>();
             DependencyService.Register<IHuaweiInAppBilling, HuaweiInAppBilling>();
+            DependencyService.Register<Common.Models.IAudioRecorderService, AudioRecorderService>();
         }
     }
 }
