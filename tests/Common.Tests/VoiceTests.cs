@@ -52,10 +52,7 @@ namespace Common.Tests
             Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(file, 0, 4));
 
             // Eglė answers by voice: Jonas plays it, and sleep stops the player.
-            var answer = new MultipartFormDataContent { { new ByteArrayContent(file), "audio", "voice.wav" } };
-            var request = new HttpRequestMessage(HttpMethod.Post, $"{_app.ServerUrl}/messages/sendaudio?id=100007") { Content = answer };
-            request.Headers.Add("Cookie", $"CI=100008; IDENT={egle}");
-            http.Send(request);
+            _SendAudio(file, egle);
             _app.WaitFor("Spustelk dukart");
             _app.Tap("image ico_play.png");
             _app.WaitFor("image ico_pause.png");
@@ -74,6 +71,27 @@ namespace Common.Tests
 
             _Execute("back");
             _app.Forget(egle, "100008", "100007");
+        }
+
+        [Fact]
+        public void SendAudio_AnEmptyFile_IsRefused()
+        {
+            var egle = _app.IdentOf("egle@example.com", "egle1234");
+            Assert.Contains("\"Data\":null", _SendAudio(Array.Empty<byte>(), egle));
+        }
+
+        /// <summary>
+        /// Eglė sends the file to Jonas as a voice message; the server's answer.
+        /// </summary>
+        private string _SendAudio(byte[] file, string egle)
+        {
+            using var http = new HttpClient();
+            var request = new HttpRequestMessage(HttpMethod.Post, $"{_app.ServerUrl}/messages/sendaudio?id=100007")
+            {
+                Content = new MultipartFormDataContent { { new ByteArrayContent(file), "audio", "voice.wav" } }
+            };
+            request.Headers.Add("Cookie", $"CI=100008; IDENT={egle}");
+            return http.Send(request).Content.ReadAsStringAsync().GetAwaiter().GetResult();
         }
 
         private void _Execute(string command)
