@@ -132,6 +132,7 @@ namespace Server
             _MapChats(app);
             _MapGifts(app);
             _MapThreadCards(app);
+            _MapVoice(app);
             app.MapGet("/rateapp/logpositivefeedback", (HttpContext context) => _RateApp(context, null));
             app.MapGet("/rateapp/lognegativefeedback", (HttpContext context) => _RateApp(context, _Query(context, "message") ?? string.Empty));
 
