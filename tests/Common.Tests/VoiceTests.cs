@@ -8,7 +8,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// Voice messages (issue 15, G9): Jonas records and sends through the app; Eglė's calls are
+    /// Voice messages (issue 15, G9): Jonas records and sends through the app; Ieva's calls are
     /// made outside the app, as a second phone would make them.
     /// </summary>
     [Collection("App")]
@@ -28,11 +28,11 @@ namespace Common.Tests
         {
             // The player's item lasts a minute, longer than the app takes to settle.
             Environment.SetEnvironmentVariable(MediaManager.CrossMediaManager.DurationVariable, "60");
-            var egle = _app.IdentOf("egle@example.com", "egle1234");
-            _app.GetWithCookies("/messages/send?id=100007&message=Labas%2C%20Jonai", "100008", egle);
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            _app.GetWithCookies("/messages/send?id=100007&message=Labas%2C%20Jonai", "100003", ieva);
             if (_app.SignedIn("jonas@example.com", "jonas1234").Contains("Ar patinka Valdetec.lt"))
                 _app.Answer("Priminti vėliau");
-            _Execute("link dr://messages/profile?id=100008");
+            _Execute("link dr://messages/profile?id=100003");
             _app.WaitFor("ThreadListTextBoxView \"Labas, Jonai\"");
 
             // The mic action opens the recorder; the microphone records until send.
@@ -43,16 +43,16 @@ namespace Common.Tests
             _app.Tap("image ico_send.png");
             _app.WaitFor("ThreadListAttachmentTypeAudioView");
 
-            // Eglė gets the audio message; its file is the recording, a WAV.
-            var sent = JsonDocument.Parse(_app.GetWithCookies("/messages/profile?id=100007", "100008", egle)).RootElement.GetProperty("Data").GetProperty("List")[0];
+            // Ieva gets the audio message; its file is the recording, a WAV.
+            var sent = JsonDocument.Parse(_app.GetWithCookies("/messages/profile?id=100007", "100003", ieva)).RootElement.GetProperty("Data").GetProperty("List")[0];
             Assert.Equal(30, sent.GetProperty("AttachmentType").GetInt32());
             var name = JsonSerializer.Deserialize<string[]>(sent.GetProperty("Attachment").GetString())[0];
             using var http = new HttpClient();
             var file = _app.Await(http.GetByteArrayAsync($"{_app.ServerUrl}/audio/{name[0]}/{name[1]}/{name[2]}/{name}"));
             Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(file, 0, 4));
 
-            // Eglė answers by voice: Jonas plays it, and sleep stops the player.
-            _SendAudio(file, egle);
+            // Ieva answers by voice: Jonas plays it, and sleep stops the player.
+            _SendAudio(file, ieva);
             _app.WaitFor("Spustelk dukart");
             _app.Tap("image ico_play.png");
             _app.WaitFor("image ico_pause.png");
@@ -70,27 +70,27 @@ namespace Common.Tests
             Assert.False(_app.Run(() => AudioRecorderManager.Current.IsRecording));
 
             _Execute("back");
-            _app.Forget(egle, "100008", "100007");
+            _app.Forget(ieva, "100003", "100007");
         }
 
         [Fact]
         public void SendAudio_AnEmptyFile_IsRefused()
         {
-            var egle = _app.IdentOf("egle@example.com", "egle1234");
-            Assert.Contains("\"Data\":null", _SendAudio(Array.Empty<byte>(), egle));
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            Assert.Contains("\"Data\":null", _SendAudio(Array.Empty<byte>(), ieva));
         }
 
         /// <summary>
-        /// Eglė sends the file to Jonas as a voice message; the server's answer.
+        /// Ieva sends the file to Jonas as a voice message; the server's answer.
         /// </summary>
-        private string _SendAudio(byte[] file, string egle)
+        private string _SendAudio(byte[] file, string ieva)
         {
             using var http = new HttpClient();
             var request = new HttpRequestMessage(HttpMethod.Post, $"{_app.ServerUrl}/messages/sendaudio?id=100007")
             {
                 Content = new MultipartFormDataContent { { new ByteArrayContent(file), "audio", "voice.wav" } }
             };
-            request.Headers.Add("Cookie", $"CI=100008; IDENT={egle}");
+            request.Headers.Add("Cookie", $"CI=100003; IDENT={ieva}");
             return http.Send(request).Content.ReadAsStringAsync().GetAwaiter().GetResult();
         }
 
