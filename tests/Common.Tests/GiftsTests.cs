@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using Common.Models;
 using Xunit;
 
 namespace Common.Tests
@@ -70,7 +72,7 @@ namespace Common.Tests
             _app.Tap("button \"Dovanoti\"");
             _app.WaitFor("Tavo sąskaitoje yra nepakankamai kreditų.");
             _app.Answer("Pirkti kreditų");
-            _app.WaitFor("== CreditsOtherPage \"Pirkti kreditų\"");
+            _app.WaitFor("== CreditsPage \"Pirkti kreditų\"");
         }
 
         [Fact]
@@ -127,7 +129,7 @@ namespace Common.Tests
             _app.Tap("button \"Sužinoti\"");
             _app.WaitFor("Tapk VIP ir sužinok ar tavo žinutę perskaitė!");
             _app.Tap("button \"Tapk VIP nariu!\"");
-            _app.WaitFor("== VipOtherPage");
+            _app.WaitFor("== VipPage \"Tapk VIP nariu!\"");
             _app.Run(() => _app.Phone.Execute("back", System.Console.Out));
 
             _app.WaitFor("toolbar \"Trinti susirašinėjimą\"");
@@ -186,8 +188,10 @@ namespace Common.Tests
             _app.Tap("button \"Gauti žinutės idėją\"");
             _app.WaitFor("Labas, Mantas! Matau, kad tau patinka krepšinis.");
             _app.Tap("button \"Tapk VIP nariu!\"");
-            _app.WaitFor("== VipOtherPage");
+            _app.WaitFor("== VipPage \"Tapk VIP nariu!\"");
 
+            // The rate-app sheet a Greta session may ask is put off, as a week after an ask.
+            PropertyStorage.RateAppRequestNextOccurrence = DateTime.UtcNow.AddDays(7);
             _app.SignedIn("greta@example.com", "greta1234");
             _Thread("100007", "image ico_chat_star.png");
             _TapAbove("image ico_chat_star.png", "ActionView");
