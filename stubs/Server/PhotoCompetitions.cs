@@ -143,8 +143,8 @@ namespace Server
         }
 
         /// <summary>
-        /// Grade 1-5 for photo "img", once, not one's own; answers the next photo to vote for, or
-        /// no data when none is left.
+        /// Grade 1-5 for photo "img", once, not one's own (its author gets the live "vote");
+        /// answers the next photo to vote for, or no data when none is left.
         /// </summary>
         private static object _VotePhoto(HttpContext context, Member me, PhotoCompetition competition)
         {
@@ -154,6 +154,8 @@ namespace Server
             {
                 photo.Votes[me.Id] = grade;
                 _store.Data.Votes.Add(new Activity { From = me.Id, To = photo.From, SubType = 8, SubId = photo.Id, New = true, Date = DateTime.Now });
+                if (_store.Find(photo.From) is { } author)
+                    _Publish(author, me, "vote", true, new Dictionary<string, object> { ["Title"] = me.Name, ["Text"] = "Įvertino tavo nuotrauką", ["Photo"] = _PhotoAddress(me) });
             }
 
             var next = _NextToVote(competition, me);
