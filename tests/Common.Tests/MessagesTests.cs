@@ -116,7 +116,7 @@ namespace Common.Tests
             _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100003", System.Console.Out));
             _app.WaitFor("ThreadListTextBoxView \"Kaip sekasi?\"");
 
-            _Hold("ThreadListTextBoxView \"Kaip sekasi?\"");
+            _app.Hold("ThreadListTextBoxView \"Kaip sekasi?\"");
             _app.Answer("Patinka");
             _app.Run(() => _app.Phone.Loop.RunFor(500));
             Assert.Contains("\"IsLiked\":true", _app.GetWithCookies("/messages/profile?id=100005", "100003", ieva));
@@ -124,7 +124,7 @@ namespace Common.Tests
             _app.Type("editor \"Rašyti žinutę\"", "Klaidinga");
             _app.Tap("editor \"Rašyti žinutę\"");
             _app.WaitFor("Nusiųsta");
-            _Hold("ThreadListTextBoxView \"Klaidinga\"");
+            _app.Hold("ThreadListTextBoxView \"Klaidinga\"");
             Assert.Contains("ThreadListTextBoxView \"Žinutė ištrinta\"", _app.Answer("Trinti"));
             _app.Run(() => _app.Phone.Loop.RunFor(500));
             Assert.DoesNotContain("Klaidinga", _app.GetWithCookies("/messages/profile?id=100005", "100003", ieva));
@@ -153,11 +153,6 @@ namespace Common.Tests
                 _app.Phone.Tap(_app.Phone.Screen.Target(int.Parse(item.Substring(0, 3).Trim())));
                 _app.Phone.Settle();
             });
-        }
-
-        private void _Hold(string text)
-        {
-            _app.Hold(text);
         }
 
         private void _Back()

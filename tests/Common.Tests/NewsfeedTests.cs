@@ -69,14 +69,14 @@ namespace Common.Tests
             Assert.Contains(Store.Data.NewsfeedEntries.Single(x => x.Id == 304).Comments, x => x.From == 100003 && x.Text == "Prie Platelių ežero?");
             // Jonas has it in his comment stats till it is deleted.
             Assert.Contains(Store.Data.Comments, x => x.From == 100003 && x.To == 100007 && x.SubId == 304 && x.Text == "Prie Platelių ežero?");
-            _Hold("ThreadListTextBoxView \"Prie Platelių ežero?\"");
+            _app.Hold("ThreadListTextBoxView \"Prie Platelių ežero?\"");
             _app.Answer("Trinti");
             _app.Answer("Taip");
             Assert.DoesNotContain("Prie Platelių ežero?", _app.WaitFor("ThreadListTextBoxView \"Kur tai?\""));
             Assert.DoesNotContain(Store.Data.NewsfeedEntries.Single(x => x.Id == 304).Comments, x => x.Text == "Prie Platelių ežero?");
             Assert.DoesNotContain(Store.Data.Comments, x => x.From == 100003 && x.Text == "Prie Platelių ežero?");
 
-            _Hold("ThreadListTextBoxView \"Kur tai?\"");
+            _app.Hold("ThreadListTextBoxView \"Kur tai?\"");
             _app.Answer("Pranešti");
             Assert.Contains("Apie netinkamą komentarą buvo pranešta.", _app.Show());
             Assert.Contains(Store.Data.Reports, x => x.From == 100003 && x.To == 100005 && x.Text == "Kur tai?");
@@ -225,12 +225,6 @@ namespace Common.Tests
         }
 
         private void _Link(string url) => _app.Run(() => _app.Phone.Execute("link " + url, Console.Out));
-
-        private void _Hold(string text)
-        {
-            var line = _app.Show().Split('\n').First(x => x.Contains(text));
-            _app.Run(() => _app.Phone.Execute("hold " + line.Substring(0, 3).Trim(), Console.Out));
-        }
 
         /// <summary>
         /// The native entry page, as the voting stats would open it (nothing in the app reaches it).
