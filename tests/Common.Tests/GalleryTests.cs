@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Common.Models;
 using SkiaSharp;
 using Xunit;
@@ -326,9 +327,11 @@ namespace Common.Tests
             _app.WaitFor("toolbar \"Rašyti žinutę\"");
             _app.Run(() => _app.Phone.Loop.RunFor(1500));
             _app.Run(() => _app.Phone.Execute("scroll", Console.Out));
-            _TapItem("galerija/g/r/5/gr5a02");
+            // The profile shows three gallery photos picked at random.
+            var shown = Regex.Match(_app.Show(), "720x720/galerija/g/r/5/(gr5[a-z0-9]+)").Groups[1].Value;
+            _TapItem("720x720/galerija/g/r/5/" + shown);
             _app.WaitFor("== PhotoCarouselItemPage");
-            _app.WaitFor("galerija/g/r/5/fhd_gr5a02");
+            _app.WaitFor("galerija/g/r/5/fhd_" + shown);
             _Back();
 
             _app.WaitFor("galerija/g/r/5/fhd_gr5a01");
