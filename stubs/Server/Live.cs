@@ -155,8 +155,11 @@ namespace Server
             var me = _User(context);
             if (me == null)
                 return _Container(context, null, null);
-            if (!int.TryParse(_Query(context, "id"), out var id) || _store.Find(id) is not { } member || member.State != StateActive)
+            if (!int.TryParse(_Query(context, "id"), out var id) || _store.Find(id) is not { } member || member.State == StateDeleted)
                 return _Container(context, me, new { Id = id, IsDeleted = true });
+            // A member who has not finished joining (basic, unconfirmed) has no profile to show.
+            if (member.State != StateActive)
+                return _Container(context, me, null);
 
             object item;
             lock (_store.Gate)

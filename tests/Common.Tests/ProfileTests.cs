@@ -74,13 +74,17 @@ namespace Common.Tests
     
 
         [Fact]
-        public void ADeletedMembersProfile_FromALinkInAWebPage_ShowsTheNotice()
+        public void ADeletedOrUnfinishedMembersProfile_FromALink_ShowsItsNotice()
         {
             _Open("Ieva, 25");
             _app.Tap("StackLayout \"Astrologija\"");
             _app.WaitFor("title \"fortuna/member\"");
             _app.Go("https://www.valdetec.lt/nariai/narys/100011");
             _app.WaitFor("label \"Narys panaikino anketą.\"");
+
+            // Lina has not finished joining: the server sends no profile.
+            _app.Run(() => _app.Phone.Execute("link https://www.valdetec.lt/nariai/narys/100010", System.Console.Out));
+            _app.WaitFor("label \"Klubo nario anketos peržiūrėti negalima.\"");
         }
 
         [Fact]
