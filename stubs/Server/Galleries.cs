@@ -1,14 +1,17 @@
 // Photo galleries: members' albums with their photos, likes and comments; who may see an album
 // (open, friends only, only the owner, by permission, for credits) and the requests and payments
-// that open a locked one. Lists: the newest and top albums (with the Album filter), a member's
-// albums, an album's photos, a photo with its comments. A like and a comment also reach the
-// owner's stats (voting/index2, comments/index) and live channel. An upload below 500x500 is
-// refused; by this stand-in's rule a photo more than twice as wide as it is tall is "unsafe" and
-// goes to the owner's album "Paslaptingos nuotraukos" (seen only by permission).
+// that open a locked one (each leaves a card in the owner's thread). Lists: the newest and top
+// albums (with the Album filter), a member's albums, an album's photos, a photo with its comments.
+// A like and a comment also reach the owner's stats (voting/index2, comments/index) and live
+// channel. An upload below 500x500 is refused; by this stand-in's rule a photo more than twice as
+// wide as it is tall is "unsafe" and goes to the owner's album "Paslaptingos nuotraukos" (seen only
+// by permission).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -67,6 +70,7 @@ namespace Server
     {
         private const int VisibleAll = 1, VisibleFriends = 2, VisibleByPermission = 3, VisibleOnlyMe = 4, VisiblePaid = 5;
         // The app's AlbumPermissionType.
+        private const int AttachmentAlbumRequest = 8, AttachmentPaidAlbum = 10;
         private const int TypeAllowed = 1, TypeNeedPermission = 2, TypeRequestSent = 3, TypeFriendsOnly = 4, TypeOnlyMe = 5, TypeNeedToPay = 6, TypeRequestDenied = 7;
         // AlbumAccess: SubType of a request (pending, granted, denied) or a payment.
         private const int AccessPending = 0, AccessGranted = 1, AccessDenied = 2, AccessPaid = 3;
@@ -574,6 +578,7 @@ namespace Server
                 case TypeNeedPermission when album.Owner != me.Id:
                     _store.Data.AlbumAccess.RemoveAll(x => x.From == me.Id && x.SubId == album.Id);
                     _store.Data.AlbumAccess.Add(new Activity { From = me.Id, To = album.Owner, SubId = album.Id, SubType = AccessPending, New = true, Date = DateTime.Now });
+                    _AddMessage(me, _store.Find(album.Owner), string.Empty, AttachmentAlbumRequest, JsonSerializer.Serialize(new { AlbumId = album.Id, album.Title, Type = 1 }));
                     return "Prašymas peržiūrėti albumą išsiųstas. Lauk atsakymo!";
                 default:
                     return "Leidimo prašyti nereikia.";
@@ -593,6 +598,7 @@ namespace Server
 
             me.Credits -= album.Price;
             _store.Data.AlbumAccess.Add(new Activity { From = me.Id, To = album.Owner, SubId = album.Id, SubType = AccessPaid, Date = DateTime.Now });
+            _AddMessage(me, _store.Find(album.Owner), string.Empty, AttachmentPaidAlbum, JsonSerializer.Serialize(new { AlbumId = album.Id, album.Title, Credits = album.Price }));
             return "OK";
         }
 
@@ -636,6 +642,17 @@ namespace Server
                 request.Date = DateTime.Now;
                 return answer == AccessGranted ? "Leidimas suteiktas." : "Leidimas nesuteiktas.";
             });
+        }
+
+        /// <summary>
+        /// An album request's card as it is now: answered once the request is no longer pending.
+        /// </summary>
+        private static string _AlbumRequestCard(Message message)
+        {
+            var card = JsonNode.Parse(message.Attachment)!.AsObject();
+            var album = (int)card["AlbumId"]!;
+            card["Answered"] = !_store.Data.AlbumAccess.Any(x => x.From == message.From && x.SubId == album && x.SubType == AccessPending);
+            return card.ToJsonString();
         }
 
         #endregion

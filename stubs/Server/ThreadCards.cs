@@ -157,13 +157,15 @@ namespace Server
 
         /// <summary>
         /// The card's JSON as it is now: an answered invitation says whether the two became
-        /// friends; the game buttons whether the viewer voted for the other member.
+        /// friends; the game buttons whether the viewer voted for the other member; an album request
+        /// whether it was answered.
         /// </summary>
         private static string _CardAttachment(Message message, Member viewer)
         {
             var other = message.From == viewer.Id ? message.To : message.From;
             return _CardType(message, viewer) == 25 ? JsonSerializer.Serialize(new { Accepted = _store.Data.Friends.Any(x => x.Contains(message.From) && x.Contains(message.To)) })
                 : message.AttachmentType == 26 ? JsonSerializer.Serialize(new { QuestionGameVoted = _store.Data.GameVotes.Any(x => x.From == viewer.Id && x.To == other) })
+                : message.AttachmentType == AttachmentAlbumRequest ? _AlbumRequestCard(message)
                 : message.Attachment;
         }
 

@@ -313,6 +313,8 @@ namespace Common.Tests
         /// </summary>
         public string SignedIn(string email, string password)
         {
+            // The rate-app ask is put off a week, as after "Priminti vėliau"; its own test asks it.
+            Models.PropertyStorage.RateAppRequestNextOccurrence = DateTime.UtcNow.AddDays(7);
             Login(email, password);
             // A popup the first tab opens (new cards, a promotion) is closed, as the user would.
             var clock = Stopwatch.StartNew();

@@ -166,7 +166,7 @@ namespace Common.Tests
         }
 
         [Fact]
-        public void ALockedAlbum_RequestedOnce_APaidOneOpensForCredits()
+        public void ALockedAlbum_RequestedOnce_APaidOneOpensForCredits_TheOwnerGrantsFromTheThread()
         {
             _Galleries("Kelionės", "Greta, 31");
             _TapItem("1.album.locked.png");
@@ -187,6 +187,17 @@ namespace Common.Tests
             _app.WaitFor("== AlbumPage \"Mokamos\"");
             _app.WaitFor("galerija/g/r/5/gr5c01");
             Assert.Contains("\"Credits\":10", _As("lukas", "/account/index"));
+
+            // Greta finds both in her thread with Lukas and grants the request there.
+            var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
+            _app.SignedIn("greta@example.com", "greta1234");
+            _Link("dr://messages/profile?id=100006");
+            _app.WaitFor("Peržiūrėjau tavo albumą");
+            _app.Tap("button \"Patvirtinti\"");
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            Assert.DoesNotContain("button \"Patvirtinti\"", _app.Show());
+            Assert.Contains("\"Id\":100006", _As("greta", "/gallery/openedrequests"));
+            _app.Forget(lukas, "100006", "100005");
         }
 
         [Fact]

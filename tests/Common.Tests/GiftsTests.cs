@@ -190,8 +190,6 @@ namespace Common.Tests
             _app.Tap("button \"Tapk VIP nariu!\"");
             _app.WaitFor("== VipPage \"Tapk VIP nariu!\"");
 
-            // The rate-app sheet a Greta session may ask is put off, as a week after an ask.
-            PropertyStorage.RateAppRequestNextOccurrence = DateTime.UtcNow.AddDays(7);
             _app.SignedIn("greta@example.com", "greta1234");
             _Thread("100007", "image ico_chat_star.png");
             _TapAbove("image ico_chat_star.png", "ActionView");
