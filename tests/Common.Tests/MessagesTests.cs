@@ -108,6 +108,24 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Requests_ACardsX_DeletesTheThread()
+        {
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            _app.GetWithCookies("/messages/send?id=100005&message=Nepastebesi", "100003", ieva);
+            _app.SignedIn("greta@example.com", "greta1234");
+            _app.Tap("tab \"Žinutės\"");
+            _app.Tap("tab \"Užklausos\"");
+            var lines = _app.WaitFor("label \"Nepastebesi\"").Split('\n').ToList();
+            var x = lines.Skip(lines.FindIndex(l => l.Contains("label \"Nepastebesi\""))).First(l => l.Contains("image ico_check_x_white.png"));
+            _app.Run(() => _app.Phone.Execute("tap " + x.Substring(0, 3).Trim(), System.Console.Out));
+            _app.Run(() => _app.Phone.Loop.RunFor(1500));
+            Assert.DoesNotContain("Nepastebesi", _app.Show());
+            Assert.DoesNotContain("Nepastebesi", _app.GetWithCookies("/messages/indexv2?type=Requests", "100005", Auth.Ident));
+
+            _Forget(ieva, "100003", "100005");
+        }
+
+        [Fact]
         public void MessageSheet_LikesTheirs_DeletesOwnForVip()
         {
             var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
