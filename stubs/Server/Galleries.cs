@@ -99,6 +99,7 @@ namespace Server
             app.MapGet("/account/defaultsearchvalues", () => _Json(new { AgeFrom = SearchAgeFrom, AgeTo = SearchAgeTo, Sex = 0 }));
             app.MapGet("/gallery/album", (HttpContext context) => _AlbumPhotoList(context, true));
             app.MapGet("/gallery/albumphotos", (HttpContext context) => _AlbumPhotoList(context, false));
+            app.MapGet("/gallery/selectprofilephoto", _OwnPhotos);
             app.MapGet("/gallery/dynamicalbum", (HttpContext context) => _AlbumPhotoList(context, false, "list"));
             app.MapGet("/gallery/photo", _Photo);
             app.MapGet("/gallery/like", (HttpContext context) => _OnPhoto(context, "id", _Like));
@@ -300,6 +301,29 @@ namespace Server
                 page["Member"] = _ListItem(_store.Find(album.Owner), null, me);
                 page["PublicAlbumCount"] = 0;
                 page["PermissionStatus"] = _Type(me, album) switch { TypeRequestSent => 1, TypeRequestDenied => 3, TypeAllowed when album.Owner != me.Id && album.Visible == VisibleByPermission => 2, _ => 0 };
+                return _Container(context, me, page);
+            }
+        }
+
+        /// <summary>
+        /// PhotoListPaginator of the member's own album photos, newest first: a profile photo is
+        /// picked from them.
+        /// </summary>
+        private static IResult _OwnPhotos(HttpContext context)
+        {
+            var me = _User(context);
+            if (me == null)
+                return _Container(context, null, null);
+
+            lock (_store.Gate)
+            {
+                var photos = _store.Data.Albums.Where(x => x.Owner == me.Id)
+                    .SelectMany(album => _PhotosOf(album).Select(photo => (Photo: photo, Album: album)))
+                    .OrderByDescending(x => x.Photo.Date)
+                    .Select(x => _PhotoItem(x.Photo, x.Album, me))
+                    .ToList();
+                var page = _Page(context, photos, AlbumPageSize);
+                page["Member"] = _ListItem(me, null, me);
                 return _Container(context, me, page);
             }
         }

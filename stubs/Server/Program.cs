@@ -729,7 +729,7 @@ namespace Server
         /// Media paths: [/{profile|crop|preview}/{w}x{h} | /blur/{r}/{s}/{w}x{h}] then
         /// /nuotraukos/dideles[2]/{xx}/{name} (a member's photo), /galerija/{a}/{b}/{c}/{name} (an
         /// album photo) or /images/app/... (the app's static images); answered with a blank PNG of
-        /// that size.
+        /// that size (unsized: 200x200; an album photo's full-HD "fhd_" version 1080x1620).
         /// </summary>
         private static IResult _Image(HttpContext context, string path)
         {
@@ -758,6 +758,8 @@ namespace Server
                 var name = Path.GetFileNameWithoutExtension(segments[segments.Count - 1]);
                 if (!_store.Data.Members.Any(x => x.Photos.Any(photo => name.EndsWith(photo, StringComparison.Ordinal))) && !_IsAlbumPhoto(name))
                     return _NotFound(context);
+                if (skip == 0 && name.StartsWith("fhd_", StringComparison.Ordinal))
+                    (width, height) = (1080, 1620);
             }
             else if (!(segments.Count > 2 && segments[0].Equals("images", StringComparison.OrdinalIgnoreCase) && segments[1].Equals("app", StringComparison.OrdinalIgnoreCase)))
             {
@@ -833,7 +835,7 @@ namespace Server
                 AdsVisibility = 0,
                 MembershipPricing = 0,
                 IsMessageSummaryEnabled = true,
-                IsGalleryEmpty = true
+                IsGalleryEmpty = !_store.Data.Albums.Any(x => x.Owner == me.Id && _PhotosOf(x).Count > 0)
             };
         }
 

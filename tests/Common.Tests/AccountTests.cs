@@ -287,6 +287,23 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void ProfilePhoto_PickedFromMyGallery_ItsSuggestedCropIsSaved()
+        {
+            _OnJonas(() =>
+            {
+                _MyProfile();
+                _PhotoSheet("Pasirinkti iš fotogalerijos");
+                _app.WaitFor("== ProfilePhotoPage");
+                _app.Tap("item");
+                _app.Tap("image StreamImageSource");
+                Assert.Contains("\"Profilio nuotrauka išsaugota.\"", _app.WaitFor("ALERT"));
+                _app.Answer("Gerai");
+                _app.WaitFor("Grid \"Pagrindiniai duomenys\"", 15000);
+                Assert.Matches("^jo100007u\\d+$", _Jonas.Photos[0]);
+            });
+        }
+
+        [Fact]
         public void ProfilePhoto_ALandscapePhotoHasNoFace_TheTipsShowAndItIsDiscarded()
         {
             _OnJonas(() =>
