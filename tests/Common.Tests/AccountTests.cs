@@ -259,6 +259,17 @@ namespace Common.Tests
             return _app.Answer(choice);
         }
 
+        /// <summary>
+        /// The saved alert answered, the profile back with Jonas's uploaded photo first.
+        /// </summary>
+        private void _PhotoSaved()
+        {
+            Assert.Contains("\"Profilio nuotrauka išsaugota.\"", _app.WaitFor("ALERT"));
+            _app.Answer("Gerai");
+            _app.WaitFor("Grid \"Pagrindiniai duomenys\"", 15000);
+            Assert.Matches("^jo100007u\\d+$", _Jonas.Photos[0]);
+        }
+
         [Fact]
         public void ProfilePhoto_TooSmallIsRefused_CroppedByHandAndTurned_ThenDeleted()
         {
@@ -274,10 +285,7 @@ namespace Common.Tests
                 _app.Tap("button \"Noriu iškirpti pats\"");
                 _app.Tap("button \"Pasukti\"");
                 _app.Tap("button \"Kirpti\"");
-                Assert.Contains("\"Profilio nuotrauka išsaugota.\"", _app.WaitFor("ALERT"));
-                _app.Answer("Gerai");
-                _app.WaitFor("Grid \"Pagrindiniai duomenys\"", 15000);
-                Assert.Matches("^jo100007u\\d+$", _Jonas.Photos[0]);
+                _PhotoSaved();
 
                 _PhotoSheet("Trinti");
                 _app.Answer("Taip");
@@ -296,10 +304,7 @@ namespace Common.Tests
                 _app.WaitFor("== ProfilePhotoPage");
                 _app.Tap("item");
                 _app.Tap("image StreamImageSource");
-                Assert.Contains("\"Profilio nuotrauka išsaugota.\"", _app.WaitFor("ALERT"));
-                _app.Answer("Gerai");
-                _app.WaitFor("Grid \"Pagrindiniai duomenys\"", 15000);
-                Assert.Matches("^jo100007u\\d+$", _Jonas.Photos[0]);
+                _PhotoSaved();
             });
         }
 
