@@ -802,7 +802,8 @@ namespace Server
                 me.CityId,
                 Location = new { me.City, me.CityId, Country = "Lietuva", CountryId = 1 },
                 me.Name,
-                me.Photo,
+                // None when the member has no photo: the menu then offers to upload one.
+                Photo = me.Photos.Count > 0 ? me.Photo : null,
                 HasPhotoWithFace = me.Photos.Count > 0,
                 IsEroClubMember = false,
                 IsVipShare = false,

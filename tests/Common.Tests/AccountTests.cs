@@ -271,7 +271,7 @@ namespace Common.Tests
         }
 
         [Fact]
-        public void ProfilePhoto_TooSmallIsRefused_CroppedByHandAndTurned_ThenDeleted()
+        public void ProfilePhoto_TooSmallIsRefused_CroppedByHandAndTurned_ThenDeleted_TheMenuOffersOne()
         {
             _OnJonas(() =>
             {
@@ -291,6 +291,11 @@ namespace Common.Tests
                 _app.Answer("Taip");
                 _app.WaitFor("button \"Pridėti nuotrauką\"");
                 Assert.Empty(_Jonas.Photos);
+                // Without a photo the menu offers to upload one.
+                _app.Run(() => _app.Phone.Execute("back", Console.Out));
+                _app.Tap("dėmesio! Įkelti dabar\"");
+                Assert.Contains("answer \"Fotografuoti\"", _app.WaitFor("ACTION SHEET"));
+                _app.Answer("Uždaryti");
             });
         }
 
