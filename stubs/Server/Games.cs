@@ -34,6 +34,10 @@ namespace Server
             app.MapGet("/questiongameplus/votev2", _GameVoteAndNext);
             app.MapGet("/questiongameplus/vote", _GameVote);
             app.MapGet("/questiongameplus/updatefilter", _GameFilter);
+            // The would-like and be-mine games are pages of the site, which keep no plays here: each
+            // member is still to be played (type 0, the game's own title).
+            app.MapGet("/wouldlike/game/getuserstate", () => _Json(new { type = 0, text = string.Empty }));
+            app.MapGet("/beminegame/getuserstate", (HttpContext context) => _Container(context, _User(context), new { type = 0, text = string.Empty }));
             app.MapGet("/games/index", (HttpContext context) => _GameList(context, x => x.Category == 0));
             app.MapGet("/games/list", (HttpContext context) => _GameList(context, x => x.Category != 0 && x.Category.ToString() == _Query(context, "id")));
             app.MapGet("/games/keyword", (HttpContext context) => _GameList(context, x => x.Category != 0 && x.Keywords.Contains(_Query(context, "name"))));

@@ -198,10 +198,14 @@ namespace Common.Tests
         }
 
         [Fact]
-        public void Cards_TheConversationRated_AWrongProfanityFlagReported_TheFriendInvitationConfirmed()
+        public void Cards_AGameButton_TheConversationRated_AWrongProfanityFlagReported_TheFriendInvitationConfirmed()
         {
             _app.SignedIn("egle@example.com", "egle1234");
             _Thread("100002", "Ši žinutė gali turėti neigiamo turinio.");
+            // The game buttons open a game aimed at Tomas.
+            _app.Tap("StackLayout \"Merginų norai\"");
+            Assert.Contains("ads_id=1662&id=100002", _app.WaitFor("== WouldLikeGamePage"));
+            _app.Run(() => _app.Phone.Execute("back", System.Console.Out));
             _app.Tap("Grid \"Draugiškas\"");
             var egle = _app.IdentOf("egle@example.com", "egle1234");
             _app.WaitFor("Ši žinutė");
