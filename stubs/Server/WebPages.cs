@@ -19,7 +19,7 @@ namespace Server
             "user/confirm", "user/continuewithoutactivation",
             "account/choosedetails", "christmas/index", "kaledos/narys", "usersettings/hideprofile",
             "verify/whatisphotoverification", "notifications/index", "fortuna/index", "fortuna/member",
-            "membertests", "newsfeed/index", "newsfeed/top", "newsfeed/my", "newsfeed/feed",
+            "membertests", "newsfeed/index", "newsfeed/top", "newsfeed/my", "newsfeed/feed", "newsfeed/create",
             "questiongameplus/index", "questiongameplus/filter", "questiongameplus/opened",
             "questiongameplus/closed", "questiongameplus/bothwants", "questiongameplus/youwant",
             "questiongameplus/help", "questiongame/index", "wouldlikegame/index", "beminegame/index",

@@ -25,7 +25,7 @@ namespace Common.Tests
         private global::Server.Store Store => _app.Server.Services.GetRequiredService<global::Server.Store>();
 
         [Fact]
-        public void TheFilter_ReloadsNaujausiAndTop_MyProfilesSrautasOpensMano()
+        public void TheFilter_ReloadsNaujausiAndTop_PostingStaysInTheFeed_MyProfilesSrautasOpensMano()
         {
             _app.SignedIn("ieva@example.com", "ieva1234");
             _Link("dr://newsfeed/index");
@@ -40,6 +40,9 @@ namespace Common.Tests
             Assert.Contains("amzius=30&amzius2=70&fromfilter=true&lytis=1 title \"newsfeed/top\"", _app.Show());
             _app.Tap("tab \"Naujausi\"");
             Assert.Contains("amzius=30&amzius2=70&fromfilter=true&lytis=1 title \"newsfeed/index\"", _app.WaitFor("title \"newsfeed/index\""));
+            // Posting stays in the web feed.
+            _app.Go(_app.ServerUrl + "/newsfeed/create");
+            _app.WaitFor("title \"newsfeed/create\"");
 
             _app.Run(() => _app.Phone.Execute("back", Console.Out));
             _app.Tap("tab \"Meniu\"");
