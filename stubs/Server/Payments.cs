@@ -31,6 +31,11 @@ namespace Server
         /// closed, then the watchers popup at most once a day while she has watchers.
         /// </summary>
         public bool Promotions { get; set; }
+        /// <summary>
+        /// The member is offered the VIP share promotion (seeded): the menu's "VIP akcija" and the
+        /// VIP plans with 25% more.
+        /// </summary>
+        public bool VipShare { get; set; }
         public bool VipSilverClosed { get; set; }
         public DateTime WatchersPopupAt { get; set; }
     }
@@ -50,6 +55,8 @@ namespace Server
         {
             ("com.draugas.dr.vipg1m.2406", 9.99, 1), ("com.draugas.dr.vipg3m.2406", 23.99, 3),
             ("com.draugas.dr.vips1m.2406", 5.99, 1), ("com.draugas.dr.vips3m.2406", 14.99, 3),
+            ("com.draugas.dr.vipg1mplus25p.2406", 9.99, 1), ("com.draugas.dr.vipg3mplus25p.2406", 23.99, 3),
+            ("com.draugas.dr.vips1mplus25p.2406", 5.99, 1), ("com.draugas.dr.vips3mplus25p.2406", 14.99, 3),
             ("com.draugas.dr.credit900", 2.99, 0), ("com.draugas.dr.credit2100", 5.99, 0), ("com.draugas.dr.credit3750", 9.99, 0),
             ("com.draugas.dr.credit900plus25p", 2.99, 0), ("com.draugas.dr.credit2100plus25p", 5.99, 0), ("com.draugas.dr.credit3750plus25p", 9.99, 0)
         };

@@ -806,7 +806,7 @@ namespace Server
                 Photo = me.Photos.Count > 0 ? me.Photo : null,
                 HasPhotoWithFace = me.Photos.Count > 0,
                 IsEroClubMember = false,
-                IsVipShare = false,
+                IsVipShare = me.VipShare,
                 IsBillingEnabled = true,
                 IsProfileComplete = me.ProfileComplete,
                 IsVipDiamond = me.Vip == "diamond",

@@ -27,6 +27,16 @@ namespace Common.Tests
         private global::Server.Member Saule => SettingsTests.SauleOf(_app);
 
         [Fact]
+        public void VipShare_TheMenusVipAkcijaOpensThePlansWithMore()
+        {
+            _app.SignedIn("mantas@example.com", "mantas1234");
+            _app.Tap("tab \"Meniu\"");
+            _app.Tap("button \"VIP akcija\"");
+            _app.WaitFor("== VipPage \"VIP akcija\"");
+            Assert.Contains("VIP SILVER 1 mėnuo  5,99 € 5,99 €/mėn. +8 d. dovana", _app.WaitFor("GroupedCardViewModel"));
+        }
+
+        [Fact]
         public void Unpaid_TheServersPlansAndRecentVips_PirktiLeavesHerAsSheWas_TermsAndOtherPaymentsOpenTheSite()
         {
             _Signed(() =>
