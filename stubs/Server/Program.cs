@@ -830,7 +830,7 @@ namespace Server
                 BannersUpdated = 0,
                 AppTheme = 0,
                 me.Registered,
-                IsImportFacebookPhotosEnabled = false,
+                IsImportFacebookPhotosEnabled = me.FacebookImport,
                 IsWebViewAdsEnabled = false,
                 IsAppExpired = _IsAppExpired(context),
                 AdsVisibility = 0,

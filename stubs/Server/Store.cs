@@ -96,6 +96,10 @@ namespace Server
         /// The member made a quiz (a page of the site) for others to solve.
         /// </summary>
         public bool HasQuiz { get; set; }
+        /// <summary>
+        /// The member may import photos from Facebook (the site's page, after its sign-in).
+        /// </summary>
+        public bool FacebookImport { get; set; }
 
         public bool IsVip => !string.IsNullOrEmpty(Vip);
         /// <summary>

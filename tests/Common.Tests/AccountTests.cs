@@ -380,5 +380,15 @@ namespace Common.Tests
             _Shortcut(shortcut, "");
             _app.WaitFor($"title \"{path}\"");
         }
+
+        [Fact]
+        public void FacebookImport_WhenTheServerEnablesIt_EndsWithTheCancelledSignIn()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _app.Run(() => _app.Phone.Execute("link dr://account/index", Console.Out));
+            _app.WaitFor("Grid \"Įkelti nuotraukas iš Facebook\"");
+            Assert.Contains("externalapplogin/facebook", _app.Printed(() => _app.Tap("Grid \"Įkelti nuotraukas iš Facebook\"")));
+            Assert.Contains("== MainPage \"Rasa, 29\"", _app.Show());
+        }
     }
 }
