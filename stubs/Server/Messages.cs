@@ -254,6 +254,7 @@ namespace Server
                 message.Id,
                 message.Status,
                 message.ThreadId,
+                message.AdId,
                 Message = _ShownText(message),
                 Date = _DateText(message.Date),
                 DateTime = message.Date,

@@ -586,7 +586,7 @@ namespace Server
 
         private static IEnumerable<Member> _Others(Member me)
         {
-            return _store.Data.Members.Where(x => x.Id != me.Id && x.State == StateActive);
+            return _store.Data.Members.Where(x => x.Id != me.Id && x.State == StateActive && !x.IsAdmin);
         }
 
         /// <summary>

@@ -97,6 +97,11 @@ namespace Server
         /// </summary>
         public bool HasQuiz { get; set; }
         /// <summary>
+        /// The site's administration (seeded): kept out of the member lists; its messages may carry
+        /// the app's buttons.
+        /// </summary>
+        public bool IsAdmin { get; set; }
+        /// <summary>
         /// The member may import photos from Facebook (the site's page, after its sign-in).
         /// </summary>
         public bool FacebookImport { get; set; }
@@ -151,6 +156,11 @@ namespace Server
         /// </summary>
         public bool Liked { get; set; }
         public long? QuotedId { get; set; }
+        /// <summary>
+        /// An administration message (seeded): its text is the app's markup, [text]…[/text] and
+        /// [btn=address]title[/btn].
+        /// </summary>
+        public long? AdId { get; set; }
         /// <summary>
         /// The app's MessageAttachmentType (0 text) and its Attachment JSON.
         /// </summary>

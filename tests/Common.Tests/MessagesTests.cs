@@ -126,6 +126,25 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void TheAdministration_ItsButtonOpensTheLink_AMessageToItIsRedirected()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=555555", System.Console.Out));
+            _app.WaitFor("button \"Mano anketa\"");
+            _app.Tap("button \"Mano anketa\"");
+            _app.WaitFor("== MainPage \"Rasa, 29\"");
+            _Back();
+
+            _app.Type("editor \"Rašyti žinutę\"", "Kaip pakeisti nuotrauką?");
+            _app.Tap("editor \"Rašyti žinutę\"");
+            Assert.Contains("peradresuota pagalbos administratorei Ievai", _app.WaitFor("ALERT"));
+            _app.Answer("Gerai");
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            Assert.Contains("Kaip pakeisti nuotrauką?", _app.GetWithCookies("/messages/profile?id=4551753", "100001", Auth.Ident));
+            _app.GetWithCookies("/messages/remove?threadId=" + JsonDocument.Parse(_app.GetWithCookies("/messages/threadid?id=4551753", "100001", Auth.Ident)).RootElement.GetProperty("Data").GetString(), "100001", Auth.Ident);
+        }
+
+        [Fact]
         public void MessageSheet_LikesTheirs_DeletesOwnForVip()
         {
             var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
