@@ -69,8 +69,9 @@ namespace Server
     public static partial class Program
     {
         private const int VisibleAll = 1, VisibleFriends = 2, VisibleByPermission = 3, VisibleOnlyMe = 4, VisiblePaid = 5;
-        // The app's AlbumPermissionType.
+        // The app's MessageAttachmentType of the cards a request and a payment leave.
         private const int AttachmentAlbumRequest = 8, AttachmentPaidAlbum = 10;
+        // The app's AlbumPermissionType.
         private const int TypeAllowed = 1, TypeNeedPermission = 2, TypeRequestSent = 3, TypeFriendsOnly = 4, TypeOnlyMe = 5, TypeNeedToPay = 6, TypeRequestDenied = 7;
         // AlbumAccess: SubType of a request (pending, granted, denied) or a payment.
         private const int AccessPending = 0, AccessGranted = 1, AccessDenied = 2, AccessPaid = 3;

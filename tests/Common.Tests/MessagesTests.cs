@@ -80,12 +80,7 @@ namespace Common.Tests
         [Fact]
         public void Requests_TheExplanationAndFilter_AnAnswerMovesTheThreadToChats()
         {
-            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
-            _app.GetWithCookies("/messages/send?id=100005&message=Labas%2C%20Greta", "100003", ieva);
-            _app.SignedIn("greta@example.com", "greta1234");
-            _app.Tap("tab \"Žinutės\"");
-            _app.Tap("tab \"Užklausos\"");
-            _app.WaitFor("label \"Labas, Greta\"");
+            var ieva = _IevasRequestToGreta("Labas, Greta");
             _app.Run(() => _app.Phone.Execute("scroll", System.Console.Out));
             _app.WaitFor("Jei nariui atrašysi, žinutės persikels į \"Susirašinėjimai\"");
 
@@ -110,12 +105,10 @@ namespace Common.Tests
         [Fact]
         public void Requests_ACardsX_DeletesTheThread()
         {
-            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
-            _app.GetWithCookies("/messages/send?id=100005&message=Nepastebesi", "100003", ieva);
-            _app.SignedIn("greta@example.com", "greta1234");
-            _app.Tap("tab \"Žinutės\"");
-            _app.Tap("tab \"Užklausos\"");
-            var lines = _app.WaitFor("label \"Nepastebesi\"").Split('\n').ToList();
+            var ieva = _IevasRequestToGreta("Nepastebesi");
+            // The 1000 ms guard of the tabs' taps passes.
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
+            var lines = _app.Show().Split('\n').ToList();
             var x = lines.Skip(lines.FindIndex(l => l.Contains("label \"Nepastebesi\""))).First(l => l.Contains("image ico_check_x_white.png"));
             _app.Run(() => _app.Phone.Execute("tap " + x.Substring(0, 3).Trim(), System.Console.Out));
             _app.Run(() => _app.Phone.Loop.RunFor(1500));
@@ -141,7 +134,7 @@ namespace Common.Tests
             _app.Answer("Gerai");
             _app.Run(() => _app.Phone.Loop.RunFor(1000));
             Assert.Contains("Kaip pakeisti nuotrauką?", _app.GetWithCookies("/messages/profile?id=4551753", "100001", Auth.Ident));
-            _app.GetWithCookies("/messages/remove?threadId=" + JsonDocument.Parse(_app.GetWithCookies("/messages/threadid?id=4551753", "100001", Auth.Ident)).RootElement.GetProperty("Data").GetString(), "100001", Auth.Ident);
+            _app.Forget(Auth.Ident, "100001", "4551753");
         }
 
         [Fact]
@@ -181,8 +174,25 @@ namespace Common.Tests
         /// <summary>
         /// Taps the list item whose lines have the text.
         /// </summary>
+        /// <summary>
+        /// Ieva writes the text to Greta from another device; Greta signs in and opens her
+        /// requests, where it shows. Ieva's ident.
+        /// </summary>
+        private string _IevasRequestToGreta(string text)
+        {
+            var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
+            _app.GetWithCookies("/messages/send?id=100005&message=" + System.Uri.EscapeDataString(text), "100003", ieva);
+            _app.SignedIn("greta@example.com", "greta1234");
+            _app.Tap("tab \"Žinutės\"");
+            _app.Tap("tab \"Užklausos\"");
+            _app.WaitFor($"label \"{text}\"");
+            return ieva;
+        }
+
         private void _TapItemWith(string text)
         {
+            // The 1000 ms guard of the tabs' taps passes.
+            _app.Run(() => _app.Phone.Loop.RunFor(1000));
             var lines = _app.Show().Split('\n').ToList();
             var item = lines.Take(lines.FindIndex(x => x.Contains(text))).Last(x => x.Contains("* item"));
             _app.Run(() =>
