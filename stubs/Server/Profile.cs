@@ -1,7 +1,7 @@
 // What a member does from another's profile beyond Friendship.cs: cancels a friend invitation,
-// reports the member, rates their conversation, opens their friends (the gallery: Galleries.cs). The
-// profile (members/profile, Live.cs) shows what is between the viewer and the member from the
-// same state (_Between).
+// reports the member, rates their conversation, gives an epithet, opens their friends (the gallery:
+// Galleries.cs). The profile (members/profile, Live.cs) shows what is between the viewer and the
+// member from the same state (_Between).
 using System;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
@@ -31,6 +31,10 @@ namespace Server
             /// else null (the app hides the card).
             /// </summary>
             public object RateConversationButton;
+            /// <summary>
+            /// The epithet the viewer gave the member; 0 none (the app offers its picker).
+            /// </summary>
+            public int Epithet;
         }
 
         private static void _MapProfile(WebApplication app)
@@ -44,6 +48,7 @@ namespace Server
                 return "Pranešimas išsiųstas.";
             }));
             app.MapPost("/messages/rateconversation", (HttpContext context) => _WithMember(context, (me, other) => _RateConversation(context, me, other)));
+            app.MapPost("/members/giveepithet", (HttpContext context) => _WithMember(context, (me, other) => _GiveEpithet(context, me, other)));
         }
 
         private static Relation _Between(Member viewer, Member member)
@@ -64,7 +69,8 @@ namespace Server
                 HasCommunicatedBefore = fromMember != null && fromViewer,
                 IsQuestionGameVoted = _store.Data.GameVotes.Any(x => x.From == viewer.Id && x.To == member.Id),
                 IsQuestionGameVotedForMe = _store.Data.GameVotes.Any(x => x.From == member.Id && x.To == viewer.Id),
-                RateConversationButton = fromMember != null && fromViewer && !rated ? new { ThreadId = fromMember.ThreadId, MessageId = fromMember.Id } : null
+                RateConversationButton = fromMember != null && fromViewer && !rated ? new { ThreadId = fromMember.ThreadId, MessageId = fromMember.Id } : null,
+                Epithet = _store.Data.Epithets.FirstOrDefault(x => x.From == viewer.Id && x.To == member.Id)?.SubType ?? 0
             };
         }
 
@@ -81,6 +87,18 @@ namespace Server
 
             _store.Data.Ratings.Add(new Activity { From = me.Id, To = other.Id, SubId = threadId, SubType = rating, Date = DateTime.Now });
             return "Ačiū, pokalbis įvertintas.";
+        }
+
+        /// <summary>
+        /// The member gives the other an epithet ("type", one of the app's keys 1 to 10), once.
+        /// </summary>
+        private static string _GiveEpithet(HttpContext context, Member me, Member other)
+        {
+            if (!int.TryParse(_Query(context, "type"), out var type) || type < 1 || type > 10 || _Between(me, other).Epithet != 0)
+                return "Emocijos nusiųsti negalima.";
+
+            _store.Data.Epithets.Add(new Activity { From = me.Id, To = other.Id, SubType = type, Date = DateTime.Now });
+            return "Emocija nusiųsta.";
         }
     }
 }

@@ -315,6 +315,7 @@ namespace Server
                 between.IsQuestionGameVoted,
                 between.IsQuestionGameVotedForMe,
                 between.RateConversationButton,
+                between.Epithet,
                 IsVipDiamond = member.Vip == "diamond",
                 IsVipGold = member.Vip == "gold",
                 IsVipSilver = member.Vip == "silver",

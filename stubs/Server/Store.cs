@@ -284,6 +284,10 @@ namespace Server
         /// Conversations rated: From rated the thread (SubId) with To; SubType the rating.
         /// </summary>
         public List<Activity> Ratings { get; set; } = new List<Activity>();
+        /// <summary>
+        /// Epithets given: From gave To the epithet SubType (the app's key), once a pair.
+        /// </summary>
+        public List<Activity> Epithets { get; set; } = new List<Activity>();
         public Dictionary<string, List<MenuItem>> Navigation { get; set; } = new Dictionary<string, List<MenuItem>>();
         public List<Album> Albums { get; set; } = new List<Album>();
         public List<AlbumPhoto> AlbumPhotos { get; set; } = new List<AlbumPhoto>();

@@ -176,6 +176,23 @@ namespace Common.Tests
             _Open("Tomas, 34");
             Assert.DoesNotContain("Anonimiškai įvertink bendravimą", _app.Show());
         }
+
+        [Fact]
+        public void Epithet_OfferedToTheOppositeSex_PickedOnce_TheReloadShowsItGiven()
+        {
+            // Ieva is a woman, as Rasa: no picker.
+            Assert.DoesNotContain("epithet_", _Open("Ieva, 25"));
+
+            _Open("Tomas, 34");
+            _app.Requests.Clear();
+            _app.Tap("image epithet_man.png");
+            _app.Run(() => _app.Phone.Settle(1000));
+            Assert.Contains(_app.Requests, x => x.StartsWith("/members/giveepithet?") && x.Contains("id=100002") && x.Contains("type=3"));
+
+            var screen = _Open("Tomas, 34");
+            Assert.Contains("label \"Tu nusiuntei emociją:\"", screen);
+            Assert.DoesNotContain("* image epithet_", screen);
+        }
     
 
         [Fact]

@@ -88,6 +88,10 @@ namespace Common.Models.Views.Profile {
             // True when the signed-in member is viewing their own profile; a null me counts as
             // someone else's.
             var my = me != null && me.Id == item.Id;
+            if (EpithetView.Enabled(item)) {
+                Children.Add(new EpithetView(item, epithetGivenCallback));
+            }
+
             var location = new InfoGroupView(Translation.T("Vietovė"), PropertyStorage.IsDarkModeEnabled ? "ico_place_white.png" : "ico_place.png", padding) {
                 Margin = new Thickness(0, 20, 0, 0),
             };
