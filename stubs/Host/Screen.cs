@@ -99,7 +99,7 @@ namespace Host
                     _Add(flyout.IsPresented ? "menu (open)" : "menu", '*', flyout);
                 if (page is IPageContainer<Page> container && !(page is NavigationPage))
                     foreach (var child in ((IElementController)page).LogicalChildren.OfType<Page>())
-                        _Add($"tab {Quote(child.Title)}" + (child == container.CurrentPage ? " (current)" : ""), '*', new Tab { Parent = page, Child = child });
+                        _Add($"tab {Quote(child.Title)}" + (child == container.CurrentPage ? " (current)" : "") + _Badge(child), '*', new Tab { Parent = page, Child = child });
                 if (page is ContentPage content && content.Content != null)
                     _Walk(content.Content);
             }
@@ -111,6 +111,13 @@ namespace Host
         {
             _targets.Add(target);
             _out.WriteLine($"{_targets.Count,3}{mark} {new string(' ', _indent * 2)}{text}");
+        }
+
+        /// <summary>The tab page's badge (the app's BadgeStorage) as " (N)", or nothing.</summary>
+        private static string _Badge(Page page)
+        {
+            var badge = Common.Models.BadgeStorage.Instance.NumericValue(page);
+            return badge > 0 ? $" ({badge})" : "";
         }
 
         private static string _Source(ImageSource source)

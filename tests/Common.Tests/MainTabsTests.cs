@@ -1,6 +1,3 @@
-using System.Diagnostics;
-using System.Linq;
-using Common.Models;
 using Xunit;
 
 namespace Common.Tests
@@ -38,17 +35,12 @@ namespace Common.Tests
         }
 
         [Fact]
-        public void MessagesTabBadge_CountsTheUnreadThreads()
+        public void MessagesTabBadge_CountsTheUnreadThreads_BesideTheTitle()
         {
             _app.SignedIn("rasa@example.com", "rasa1234");
-            var messages = _app.Run(() => ((Pages.MainPage)Host.Screen.Chain().First(x => x is Pages.MainPage)).Children.OfType<Pages.Messages.MainPage>().Single());
 
             // installation/badges: Rasa has unread messages from Tomas and from Jonas.
-            var clock = Stopwatch.StartNew();
-            while (BadgeStorage.Instance.NumericValue(messages) == 0 && clock.ElapsedMilliseconds < 10000)
-                _app.Run(() => _app.Phone.Settle(100));
-
-            Assert.Equal(2, BadgeStorage.Instance.NumericValue(messages));
+            _app.WaitFor("tab \"Žinutės\" (2)");
         }
     }
 }
