@@ -1,7 +1,7 @@
 // Stands in for the Android phone: its main loop and platform, the app's lifecycle (start, sleep,
 // resume), the screen, and the user's touches and typing as commands read line by line:
-// show, tap N, type N TEXT, back, answer ..., go N URL, scroll, link URL, push URL, network ACCESS, sleep,
-// resume, wait MS, quit.
+// show, tap N, type N TEXT, back, answer ..., go N URL, scroll, swipe N left|right, link URL, push URL,
+// network ACCESS, sleep, resume, wait MS, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -198,6 +198,9 @@ namespace Host
                 case "scroll":
                     Scroll();
                     break;
+                case "swipe":
+                    Swipe(_Target(parts), parts.Length > 2 ? parts[2] : "");
+                    break;
                 case "link":
                     // A push notification's tap or a deep link, as the Android head hands it on.
                     Common.Models.Messaging.SendNavigateTo(rest);
@@ -211,7 +214,7 @@ namespace Host
                     Loop.RunFor(1500);
                     break;
                 default:
-                    output.WriteLine("host: commands: show, tap N, hold N, double N, type N TEXT, back, answer ..., go N URL, scroll, link URL, push URL, network None|Internet, sleep, resume, wait MS, quit");
+                    output.WriteLine("host: commands: show, tap N, hold N, double N, type N TEXT, back, answer ..., go N URL, scroll, swipe N left|right, link URL, push URL, network None|Internet, sleep, resume, wait MS, quit");
                     break;
             }
         }
@@ -235,6 +238,22 @@ namespace Host
                 default:
                     throw new ArgumentException("nothing to scroll");
             }
+        }
+
+        /// <summary>
+        /// The user swipes the CollectionView or CarouselView on the line (an item, or a view in
+        /// one) left, to its next item, or right, to the one before.
+        /// </summary>
+        public void Swipe(object target, string direction)
+        {
+            var element = target is Screen.ItemsRow row ? row.View : target as Element;
+            while (element != null && !(element is ItemsView))
+                element = element.Parent;
+            if (!(element is ItemsView items) || (direction != "left" && direction != "right"))
+                throw new ArgumentException("swipe N left|right: N on a list's item");
+            var index = _screen.Position(items) + (direction == "left" ? 1 : -1);
+            if (index >= 0 && index < (items.ItemsSource?.Cast<object>().Count() ?? 0))
+                items.ScrollTo(index, position: ScrollToPosition.Center);
         }
 
         private static Element _FirstScrollable(Element element)

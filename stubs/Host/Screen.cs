@@ -17,6 +17,8 @@ namespace Host
         private readonly List<object> _targets = new List<object>();
         private readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews =
             new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+        private readonly ConditionalWeakTable<ItemsView, StrongBox<int>> _positions =
+            new ConditionalWeakTable<ItemsView, StrongBox<int>>();
         private TextWriter _out;
         private int _indent;
 
@@ -45,6 +47,9 @@ namespace Host
 
         /// <summary>The element behind line N of the last print, or null.</summary>
         public object Target(int n) => n >= 1 && n <= _targets.Count ? _targets[n - 1] : null;
+
+        /// <summary>The index of the item a CollectionView or CarouselView was last scrolled to.</summary>
+        public int Position(ItemsView view) => _positions.TryGetValue(view, out var position) ? position.Value : 0;
 
         /// <summary>The page on top: the last modal page, or MainPage.</summary>
         public static Page TopPage()
@@ -299,6 +304,12 @@ namespace Host
 
         private void _Items(ItemsView itemsView)
         {
+            // On screen: its renderer carries out the app's ScrollTo.
+            if (!_positions.TryGetValue(itemsView, out _))
+            {
+                _positions.Add(itemsView, new StrongBox<int>());
+                itemsView.ScrollToRequested += _ScrollTo;
+            }
             if (itemsView is StructuredItemsView structured && structured.Header is View header)
                 _Walk(header);
             var selectable = itemsView is SelectableItemsView s && s.SelectionMode != SelectionMode.None;
@@ -323,6 +334,26 @@ namespace Host
             }
             if (itemsView is StructuredItemsView structuredFooter && structuredFooter.Footer is View footer)
                 _Walk(footer);
+        }
+
+        /// <summary>
+        /// Scrolls to the item (by its index or itself), as the renderer does: a CarouselView's
+        /// position and current item follow, then Scrolled is raised with the item in the centre.
+        /// </summary>
+        private void _ScrollTo(object sender, ScrollToRequestEventArgs e)
+        {
+            var view = (ItemsView)sender;
+            var items = view.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            var index = e.Mode == ScrollToMode.Position ? e.Index : items.IndexOf(e.Item);
+            if (index < 0 || index >= items.Count)
+                return;
+            _positions.GetOrCreateValue(view).Value = index;
+            if (view is CarouselView carousel)
+            {
+                carousel.SetValueFromRenderer(CarouselView.PositionProperty, index);
+                carousel.SetValueFromRenderer(CarouselView.CurrentItemProperty, items[index]);
+            }
+            view.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = index, CenterItemIndex = index, LastVisibleItemIndex = index });
         }
 
         private void _Item(ItemsView itemsView, object item, bool selectable)

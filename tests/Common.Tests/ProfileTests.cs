@@ -202,5 +202,18 @@ namespace Common.Tests
             _app.Tap("Draugai\"");
             _app.WaitFor("StackLayout \"Eglė, 38\"");
         }
+
+        [Fact]
+        public void PhotoStrip_SwipedLeftAndBack_CountsItsPhotos()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _app.Run(() => _app.Phone.Execute("link https://www.valdetec.lt/nariai/narys/100002/", Console.Out));
+            var item = _app.WaitFor("label \"1 / 2\"").Split('\n').First(x => x.EndsWith(" item")).Substring(0, 3).Trim();
+
+            _app.Run(() => _app.Phone.Execute($"swipe {item} left", Console.Out));
+            _app.WaitFor("label \"2 / 2\"");
+            _app.Run(() => _app.Phone.Execute($"swipe {item} right", Console.Out));
+            _app.WaitFor("label \"1 / 2\"");
+        }
     }
 }
