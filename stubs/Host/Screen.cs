@@ -98,6 +98,9 @@ namespace Host
             foreach (var page in chain)
             {
                 output.WriteLine($"== {page.GetType().Name}" + (string.IsNullOrEmpty(page.Title) ? "" : " " + Quote(page.Title)));
+                // The navigation bar's title view where it takes taps (a thread's: the other member).
+                if (page.Parent is NavigationPage && NavigationPage.GetHasNavigationBar(page) && NavigationPage.GetTitleView(page) is View titleView && Tappable(titleView))
+                    _Walk(titleView);
                 foreach (var item in page.ToolbarItems)
                     _Add($"toolbar {Quote(item.Text)}", '*', item);
                 if (page is FlyoutPage flyout)
