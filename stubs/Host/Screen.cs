@@ -17,6 +17,8 @@ namespace Host
         private readonly List<object> _targets = new List<object>();
         private readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _itemViews =
             new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
+        private readonly ConditionalWeakTable<ItemsView, StrongBox<int>> _positions =
+            new ConditionalWeakTable<ItemsView, StrongBox<int>>();
         private TextWriter _out;
         private int _indent;
 
@@ -45,6 +47,9 @@ namespace Host
 
         /// <summary>The element behind line N of the last print, or null.</summary>
         public object Target(int n) => n >= 1 && n <= _targets.Count ? _targets[n - 1] : null;
+
+        /// <summary>The index of the item a CollectionView or CarouselView was last scrolled to.</summary>
+        public int Position(ItemsView view) => _positions.TryGetValue(view, out var position) ? position.Value : 0;
 
         /// <summary>The page on top: the last modal page, or MainPage.</summary>
         public static Page TopPage()
@@ -93,13 +98,16 @@ namespace Host
             foreach (var page in chain)
             {
                 output.WriteLine($"== {page.GetType().Name}" + (string.IsNullOrEmpty(page.Title) ? "" : " " + Quote(page.Title)));
+                // The navigation bar's title view where it takes taps (a thread's: the other member).
+                if (page.Parent is NavigationPage && NavigationPage.GetHasNavigationBar(page) && NavigationPage.GetTitleView(page) is View titleView && Tappable(titleView))
+                    _Walk(titleView);
                 foreach (var item in page.ToolbarItems)
                     _Add($"toolbar {Quote(item.Text)}", '*', item);
                 if (page is FlyoutPage flyout)
                     _Add(flyout.IsPresented ? "menu (open)" : "menu", '*', flyout);
                 if (page is IPageContainer<Page> container && !(page is NavigationPage))
                     foreach (var child in ((IElementController)page).LogicalChildren.OfType<Page>())
-                        _Add($"tab {Quote(child.Title)}" + (child == container.CurrentPage ? " (current)" : ""), '*', new Tab { Parent = page, Child = child });
+                        _Add($"tab {Quote(child.Title)}" + (child == container.CurrentPage ? " (current)" : "") + _Badge(child), '*', new Tab { Parent = page, Child = child });
                 if (page is ContentPage content && content.Content != null)
                     _Walk(content.Content);
             }
@@ -111,6 +119,13 @@ namespace Host
         {
             _targets.Add(target);
             _out.WriteLine($"{_targets.Count,3}{mark} {new string(' ', _indent * 2)}{text}");
+        }
+
+        /// <summary>The tab page's badge (the app's BadgeStorage) as " (N)", or nothing.</summary>
+        private static string _Badge(Page page)
+        {
+            var badge = Common.Models.BadgeStorage.Instance.NumericValue(page);
+            return badge > 0 ? $" ({badge})" : "";
         }
 
         private static string _Source(ImageSource source)
@@ -292,6 +307,12 @@ namespace Host
 
         private void _Items(ItemsView itemsView)
         {
+            // On screen: its renderer carries out the app's ScrollTo.
+            if (!_positions.TryGetValue(itemsView, out _))
+            {
+                _positions.Add(itemsView, new StrongBox<int>());
+                itemsView.ScrollToRequested += _ScrollTo;
+            }
             if (itemsView is StructuredItemsView structured && structured.Header is View header)
                 _Walk(header);
             var selectable = itemsView is SelectableItemsView s && s.SelectionMode != SelectionMode.None;
@@ -316,6 +337,26 @@ namespace Host
             }
             if (itemsView is StructuredItemsView structuredFooter && structuredFooter.Footer is View footer)
                 _Walk(footer);
+        }
+
+        /// <summary>
+        /// Scrolls to the item (by its index or itself), as the renderer does: a CarouselView's
+        /// position and current item follow, then Scrolled is raised with the item in the centre.
+        /// </summary>
+        private void _ScrollTo(object sender, ScrollToRequestEventArgs e)
+        {
+            var view = (ItemsView)sender;
+            var items = view.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            var index = e.Mode == ScrollToMode.Position ? e.Index : items.IndexOf(e.Item);
+            if (index < 0 || index >= items.Count)
+                return;
+            _positions.GetOrCreateValue(view).Value = index;
+            if (view is CarouselView carousel)
+            {
+                carousel.SetValueFromRenderer(CarouselView.PositionProperty, index);
+                carousel.SetValueFromRenderer(CarouselView.CurrentItemProperty, items[index]);
+            }
+            view.SendScrolled(new ItemsViewScrolledEventArgs { FirstVisibleItemIndex = index, CenterItemIndex = index, LastVisibleItemIndex = index });
         }
 
         private void _Item(ItemsView itemsView, object item, bool selectable)
