@@ -173,7 +173,9 @@ namespace Server
             page["NotAnsweredCount"] = all.Count(x => x.Last.To == me.Id);
             lock (_store.Gate)
                 page["GameCount"] = _QuickieCards(context, me).Count;
-            _ListCards(me, page);
+            // The requests' grid can't draw the list cards: the chats' list alone has them.
+            if (!(_Query(context, "type") ?? string.Empty).EndsWith("Requests", StringComparison.OrdinalIgnoreCase))
+                _ListCards(me, page);
             page["ImportantCount"] = 0;
             page["ChatsCount"] = all.Count(x => !x.IsRequest);
             page["RequestsCount"] = all.Count(x => x.IsRequest);

@@ -44,6 +44,13 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void ListCards_TheRequestsGridGetsNone()
+        {
+            // Jonas gets the ero-club and suggestion cards and has no requests.
+            _MessagesTab("jonas@example.com", "Užklausos", "Užklausų nėra.");
+        }
+
+        [Fact]
         public void MultiSelect_HidesAThread_TheArchiveKeepsIt()
         {
             var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
