@@ -168,7 +168,8 @@ namespace Server
                 }).ToList();
             }
 
-            var page = _Page(context, items, 20);
+            // The lists ask for page 0 first and build their header on CurrentPage 0.
+            var page = _Page(context, items, 20, 0);
             page["UnreadCount"] = all.Count(x => x.Unread > 0);
             page["NotAnsweredCount"] = all.Count(x => x.Last.To == me.Id);
             lock (_store.Gate)

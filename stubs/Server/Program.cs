@@ -896,25 +896,26 @@ namespace Server
         }
 
         /// <summary>
-        /// GenericPaginator fields: page (from 1; none or 0 is the first), perpage.
+        /// GenericPaginator fields: page (from first, 1 unless given; none or less is the first),
+        /// perpage.
         /// </summary>
-        private static Dictionary<string, object> _Page<T>(HttpContext context, List<T> all, int pageSize)
+        private static Dictionary<string, object> _Page<T>(HttpContext context, List<T> all, int pageSize, int first = 1)
         {
             int.TryParse(_Query(context, "page"), out var page);
-            page = Math.Max(page, 1);
+            page = Math.Max(page, first);
             if (int.TryParse(_Query(context, "perpage"), out var perPage) && perPage > 0)
                 pageSize = perPage;
 
-            var hasNext = page * pageSize < all.Count;
+            var hasNext = (page - first + 1) * pageSize < all.Count;
             return new Dictionary<string, object>
             {
                 ["Member"] = null,
-                ["List"] = all.Skip((page - 1) * pageSize).Take(pageSize).ToList(),
+                ["List"] = all.Skip((page - first) * pageSize).Take(pageSize).ToList(),
                 ["CurrentPage"] = page,
                 ["PageSize"] = pageSize,
-                ["PreviousPage"] = page > 1 ? page - 1 : 0,
+                ["PreviousPage"] = page > first ? page - 1 : 0,
                 ["NextPage"] = hasNext ? page + 1 : 0,
-                ["HasPreviousPage"] = page > 1,
+                ["HasPreviousPage"] = page > first,
                 ["HasNextPage"] = hasNext,
                 ["TotalCount"] = all.Count
             };

@@ -44,6 +44,23 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Filter_OverAListWithItems_TheChipShows()
+        {
+            _MessagesTab("rasa@example.com", "Susirašinėjimai", "label \"Gal norėtum susitikti kavos?\"");
+            try
+            {
+                // Tomas's question waits for Rasa's answer.
+                _app.Tap("toolbar \"Neatsakytos\"");
+                Assert.Contains("label \"Gal norėtum susitikti kavos?\"", _app.WaitFor("MessagesFilterView \"Filtras: Neatsakytos Išjungti\""));
+                _app.Tap("Frame \"Išjungti\"");
+            }
+            finally
+            {
+                _app.Run(() => Common.Models.Route.Router.ResetFilter("Message"));
+            }
+        }
+
+        [Fact]
         public void ListCards_TheRequestsGridGetsNone()
         {
             // Jonas gets the ero-club and suggestion cards and has no requests.
