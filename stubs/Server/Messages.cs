@@ -249,6 +249,9 @@ namespace Server
             var other = _store.Find(message.From == viewer.Id ? message.To : message.From);
             var quoted = quote && message.QuotedId != null ? _store.Data.Messages.FirstOrDefault(x => x.Id == message.QuotedId) : null;
             var lastRead = _store.Data.Messages.Where(x => x.ThreadId == message.ThreadId && x.From == viewer.Id && x.Read).OrderByDescending(x => x.Date).FirstOrDefault();
+            // As the lists have the thread: the viewer has written (a chat, no request), both have.
+            var thread = _MessagesOf(viewer).Where(x => x.ThreadId == message.ThreadId).ToList();
+            var answered = thread.Any(x => x.From == viewer.Id);
 
             return new
             {
@@ -268,6 +271,8 @@ namespace Server
                 IsNew = message.To == viewer.Id && !message.Read,
                 IsNewReceiver = message.From == viewer.Id && !message.Read,
                 IsAnswered = message.From == viewer.Id,
+                IsReceiverAnsweredAtLeastOnce = answered,
+                IsAnsweredAtLeastOnce = answered && thread.Any(x => x.From != viewer.Id),
                 QuotedMessage = quoted == null ? null : _MessageItem(quoted, viewer, false),
                 IsLastReceiverReadMessage = lastRead == message
             };

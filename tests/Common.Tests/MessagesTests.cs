@@ -78,6 +78,22 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Chats_ALiveMessageInARunningChat_KeepsItThere()
+        {
+            var mantas = _app.IdentOf("mantas@example.com", "mantas1234");
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _app.GetWithCookies("/messages/send?id=100004&message=Labas%2C%20Mantai", "100001", Auth.Ident);
+            _app.GetWithCookies("/messages/send?id=100001&message=Sveika%2C%20Rasa", "100004", mantas);
+            _app.Tap("tab \"Žinutės\"");
+            _app.WaitFor("label \"Sveika, Rasa\"");
+
+            _app.GetWithCookies("/messages/send?id=100001&message=Ar%20rytoj%20gali%3F", "100004", mantas);
+            Assert.Contains(_app.WaitFor("label \"Ar rytoj gali?\"").Split('\n'), x => x.Contains("Grid \"Mantas, 41") && x.Contains("Ar rytoj gali?"));
+
+            _Forget(mantas, "100004");
+        }
+
+        [Fact]
         public void Requests_TheExplanationAndFilter_AnAnswerMovesTheThreadToChats()
         {
             var ieva = _IevasRequestToGreta("Labas, Greta");
