@@ -234,7 +234,7 @@ namespace Server
             page["IsVipMailBannerVisible"] = false;
             page["MemberLockTimeLeft"] = null;
             page["Heading"] = null;
-            page["IsTranslateEnabled"] = false;
+            page["IsTranslateEnabled"] = me.TranslatedWith.Contains(other.Id);
 
             return _Container(context, me, page);
         }

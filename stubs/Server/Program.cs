@@ -124,6 +124,7 @@ namespace Server
             _MapFilters(app);
             _MapProfile(app);
             _MapMessages(app);
+            _MapTranslate(app);
             _MapAccount(app);
             _MapGalleries(app);
             _MapNewsfeed(app);
@@ -822,7 +823,7 @@ namespace Server
                 Ident = ident,
                 CookieToken = ident,
                 State = 1,
-                IsForeigner = false,
+                IsForeigner = _IsForeigner(me),
                 ShowRateAppRequest = me.RateApp,
                 ShowWatchersPopup = _ShowWatchersPopup(me),
                 WatchersCount = _store.Data.Visits.Where(x => x.To == me.Id).Select(x => x.From).Distinct().Count(),

@@ -309,6 +309,10 @@ namespace Server
         public List<Activity> Gifts { get; set; } = new List<Activity>();
         public ListCards ListCards { get; set; }
         /// <summary>
+        /// The translation stand-in's word list: a Lithuanian word (lower case), its English.
+        /// </summary>
+        public Dictionary<string, string> Translations { get; set; } = new Dictionary<string, string>();
+        /// <summary>
         /// The Christmas season is on: profiles show the tree cards.
         /// </summary>
         public bool ChristmasSeason { get; set; }

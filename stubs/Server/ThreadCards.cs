@@ -146,19 +146,21 @@ namespace Server
 
         /// <summary>
         /// A friend invitation's card (22) turns into the answer (25) once the invitation is gone;
-        /// the rate-conversation buttons (34) into the answered card (35) once the viewer rated.
+        /// the rate-conversation buttons (34) into the answered card (35) once the viewer rated;
+        /// the other's text into a translated one (39) while the viewer translates the thread.
         /// </summary>
         private static int _CardType(Message message, Member viewer)
         {
             return message.AttachmentType == 22 && _store.Data.Invites.All(x => x.From != message.From || x.To != message.To) ? 25
                 : message.AttachmentType == 34 && _store.Data.Ratings.Any(x => x.From == viewer.Id && x.SubId == message.ThreadId) ? 35
+                : _AutoTranslated(message, viewer) ? AttachmentTranslate
                 : message.AttachmentType;
         }
 
         /// <summary>
         /// The card's JSON as it is now: an answered invitation says whether the two became
         /// friends; the game buttons whether the viewer voted for the other member; an album request
-        /// whether it was answered.
+        /// whether it was answered; a translated text its translation.
         /// </summary>
         private static string _CardAttachment(Message message, Member viewer)
         {
@@ -166,6 +168,7 @@ namespace Server
             return _CardType(message, viewer) == 25 ? JsonSerializer.Serialize(new { Accepted = _store.Data.Friends.Any(x => x.Contains(message.From) && x.Contains(message.To)) })
                 : message.AttachmentType == 26 ? JsonSerializer.Serialize(new { QuestionGameVoted = _store.Data.GameVotes.Any(x => x.From == viewer.Id && x.To == other) })
                 : message.AttachmentType == AttachmentAlbumRequest ? _AlbumRequestCard(message)
+                : _AutoTranslated(message, viewer) ? _Translated(message.Text)
                 : message.Attachment;
         }
 

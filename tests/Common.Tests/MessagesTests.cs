@@ -180,6 +180,30 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Translate_ForAVipWhoUsesEnglish_ShowsTheTranslation()
+        {
+            var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
+            _app.GetWithCookies("/messages/send?id=100008&message=Labas%2C%20Egle", "100006", lukas);
+            _app.GetWithCookies("/messages/send?id=100008&message=Kaip%20sekasi%3F", "100006", lukas);
+            _app.SignedIn("egle@example.com", "egle1234");
+            try
+            {
+                _app.GetWithCookies("/account/setlocale?locale=eng", "100008", Auth.Ident);
+                _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100006", System.Console.Out));
+                _app.WaitFor("ThreadListTextBoxView \"Kaip sekasi?\"");
+                _app.Hold("ThreadListTextBoxView \"Kaip sekasi?\"");
+                _app.Answer("Išversti");
+                _app.WaitFor("ThreadListTextBoxView \"How are you?\"");
+                _Back();
+            }
+            finally
+            {
+                _app.GetWithCookies("/account/setlocale?locale=", "100008", Auth.Ident);
+                _app.Forget(lukas, "100006", "100008", Auth.Ident);
+            }
+        }
+
+        [Fact]
         public void Send_RefusesEmptyAndTooLongTexts()
         {
             var ieva = _app.IdentOf("ieva@example.com", "ieva1234");
