@@ -866,6 +866,7 @@ namespace Server
                 member.Name,
                 member.Age,
                 member.Sex,
+                member.IsAdmin,
                 Subtitle = activity?.Text ?? string.Empty,
                 Location = member.City,
                 member.Photo,
