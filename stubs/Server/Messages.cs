@@ -278,9 +278,13 @@ namespace Server
             };
         }
 
+        /// <summary>
+        /// The text, a deleted message's a notice (never empty: the app draws the notice only over
+        /// a text).
+        /// </summary>
         private static string _ShownText(Message message)
         {
-            return message.Status == StatusDeleted ? string.Empty : message.Text;
+            return message.Status == StatusDeleted ? "Žinutė ištrinta" : message.Text;
         }
 
         /// <summary>
