@@ -261,7 +261,7 @@ namespace Server
                 message.Status,
                 message.ThreadId,
                 message.AdId,
-                Message = _ShownText(message),
+                Message = _CardText(message, viewer),
                 Date = _DateText(message.Date),
                 DateTime = message.Date,
                 AttachmentType = _CardType(message, viewer),

@@ -158,6 +158,17 @@ namespace Server
         }
 
         /// <summary>
+        /// The message's text; the answered rate card's says how the viewer rated (the app draws
+        /// that card as a text).
+        /// </summary>
+        private static string _CardText(Message message, Member viewer)
+        {
+            var rating = _CardType(message, viewer) == 35 ? _store.Data.Ratings.First(x => x.From == viewer.Id && x.SubId == message.ThreadId) : null;
+            return rating == null ? _ShownText(message)
+                : $"Pokalbį įvertinai: {(rating.SubType == 0 ? "draugiškas" : rating.SubType == 2 ? "nedraugiškas" : "neutralus")}.";
+        }
+
+        /// <summary>
         /// The card's JSON as it is now: an answered invitation says whether the two became
         /// friends; the game buttons whether the viewer voted for the other member; an album request
         /// whether it was answered; a translated text its translation.
