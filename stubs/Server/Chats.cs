@@ -162,7 +162,7 @@ namespace Server
                     User = _ListItem(x.Other, null, me),
                     OtherUser = _ListItem(x.Other, null, me),
                     x.Last.ThreadId,
-                    Message = _ShownText(x.Last),
+                    Message = _PreviewText(x.Last),
                     Date = _DateText(x.Last.Date),
                     DateTime = x.Last.Date,
                     IsNew = x.Unread > 0

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -154,7 +155,7 @@ namespace Server
                         x.Last.Id,
                         x.Last.Status,
                         x.Last.ThreadId,
-                        Message = _ShownText(x.Last),
+                        Message = _PreviewText(x.Last),
                         Date = _DateText(x.Last.Date),
                         DateTime = x.Last.Date,
                         x.Last.AttachmentType,
@@ -285,6 +286,15 @@ namespace Server
         private static string _ShownText(Message message)
         {
             return message.Status == StatusDeleted ? "Žinutė ištrinta" : message.Text;
+        }
+
+        /// <summary>
+        /// The lists' preview of the message: its text, an administration message's markup
+        /// ([text]…[/text], [btn=…]…[/btn]) as its plain text.
+        /// </summary>
+        private static string _PreviewText(Message message)
+        {
+            return message.AdId == null ? _ShownText(message) : Regex.Replace(_ShownText(message), @"\[btn=[^\]]*\].*?\[/btn\]|\[/?text\]", string.Empty).Trim();
         }
 
         /// <summary>
