@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -154,7 +155,7 @@ namespace Server
                         x.Last.Id,
                         x.Last.Status,
                         x.Last.ThreadId,
-                        Message = _ShownText(x.Last),
+                        Message = _PreviewText(x.Last),
                         Date = _DateText(x.Last.Date),
                         DateTime = x.Last.Date,
                         x.Last.AttachmentType,
@@ -168,12 +169,15 @@ namespace Server
                 }).ToList();
             }
 
-            var page = _Page(context, items, 20);
+            // The lists ask for page 0 first and build their header on CurrentPage 0.
+            var page = _Page(context, items, 20, 0);
             page["UnreadCount"] = all.Count(x => x.Unread > 0);
             page["NotAnsweredCount"] = all.Count(x => x.Last.To == me.Id);
             lock (_store.Gate)
                 page["GameCount"] = _QuickieCards(context, me).Count;
-            _ListCards(me, page);
+            // The requests' grid can't draw the list cards: the chats' list alone has them.
+            if (!(_Query(context, "type") ?? string.Empty).EndsWith("Requests", StringComparison.OrdinalIgnoreCase))
+                _ListCards(me, page);
             page["ImportantCount"] = 0;
             page["ChatsCount"] = all.Count(x => !x.IsRequest);
             page["RequestsCount"] = all.Count(x => x.IsRequest);
@@ -231,7 +235,7 @@ namespace Server
             page["IsVipMailBannerVisible"] = false;
             page["MemberLockTimeLeft"] = null;
             page["Heading"] = null;
-            page["IsTranslateEnabled"] = false;
+            page["IsTranslateEnabled"] = me.TranslatedWith.Contains(other.Id);
 
             return _Container(context, me, page);
         }
@@ -246,6 +250,9 @@ namespace Server
             var other = _store.Find(message.From == viewer.Id ? message.To : message.From);
             var quoted = quote && message.QuotedId != null ? _store.Data.Messages.FirstOrDefault(x => x.Id == message.QuotedId) : null;
             var lastRead = _store.Data.Messages.Where(x => x.ThreadId == message.ThreadId && x.From == viewer.Id && x.Read).OrderByDescending(x => x.Date).FirstOrDefault();
+            // As the lists have the thread: the viewer has written (a chat, no request), both have.
+            var thread = _MessagesOf(viewer).Where(x => x.ThreadId == message.ThreadId).ToList();
+            var answered = thread.Any(x => x.From == viewer.Id);
 
             return new
             {
@@ -255,7 +262,7 @@ namespace Server
                 message.Status,
                 message.ThreadId,
                 message.AdId,
-                Message = _ShownText(message),
+                Message = _CardText(message, viewer),
                 Date = _DateText(message.Date),
                 DateTime = message.Date,
                 AttachmentType = _CardType(message, viewer),
@@ -265,14 +272,29 @@ namespace Server
                 IsNew = message.To == viewer.Id && !message.Read,
                 IsNewReceiver = message.From == viewer.Id && !message.Read,
                 IsAnswered = message.From == viewer.Id,
+                IsReceiverAnsweredAtLeastOnce = answered,
+                IsAnsweredAtLeastOnce = answered && thread.Any(x => x.From != viewer.Id),
                 QuotedMessage = quoted == null ? null : _MessageItem(quoted, viewer, false),
                 IsLastReceiverReadMessage = lastRead == message
             };
         }
 
+        /// <summary>
+        /// The text, a deleted message's a notice (never empty: the app draws the notice only over
+        /// a text).
+        /// </summary>
         private static string _ShownText(Message message)
         {
-            return message.Status == StatusDeleted ? string.Empty : message.Text;
+            return message.Status == StatusDeleted ? "Žinutė ištrinta" : message.Text;
+        }
+
+        /// <summary>
+        /// The lists' preview of the message: its text, an administration message's markup
+        /// ([text]…[/text], [btn=…]…[/btn]) as its plain text.
+        /// </summary>
+        private static string _PreviewText(Message message)
+        {
+            return message.AdId == null ? _ShownText(message) : Regex.Replace(_ShownText(message), @"\[btn=[^\]]*\].*?\[/btn\]|\[/?text\]", string.Empty).Trim();
         }
 
         /// <summary>

@@ -78,6 +78,22 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void Chats_ALiveMessageInARunningChat_KeepsItThere()
+        {
+            var mantas = _app.IdentOf("mantas@example.com", "mantas1234");
+            _app.SignedIn("rasa@example.com", "rasa1234");
+            _app.GetWithCookies("/messages/send?id=100004&message=Labas%2C%20Mantai", "100001", Auth.Ident);
+            _app.GetWithCookies("/messages/send?id=100001&message=Sveika%2C%20Rasa", "100004", mantas);
+            _app.Tap("tab \"Žinutės\"");
+            _app.WaitFor("label \"Sveika, Rasa\"");
+
+            _app.GetWithCookies("/messages/send?id=100001&message=Ar%20rytoj%20gali%3F", "100004", mantas);
+            Assert.Contains(_app.WaitFor("label \"Ar rytoj gali?\"").Split('\n'), x => x.Contains("Grid \"Mantas, 41") && x.Contains("Ar rytoj gali?"));
+
+            _Forget(mantas, "100004");
+        }
+
+        [Fact]
         public void Requests_TheExplanationAndFilter_AnAnswerMovesTheThreadToChats()
         {
             var ieva = _IevasRequestToGreta("Labas, Greta");
@@ -161,6 +177,30 @@ namespace Common.Tests
 
             _Back();
             _Forget(ieva, "100003", "100005");
+        }
+
+        [Fact]
+        public void Translate_ForAVipWhoUsesEnglish_ShowsTheTranslation()
+        {
+            var lukas = _app.IdentOf("lukas@example.com", "lukas1234");
+            _app.GetWithCookies("/messages/send?id=100008&message=Labas%2C%20Egle", "100006", lukas);
+            _app.GetWithCookies("/messages/send?id=100008&message=Kaip%20sekasi%3F", "100006", lukas);
+            _app.SignedIn("egle@example.com", "egle1234");
+            try
+            {
+                _app.GetWithCookies("/account/setlocale?locale=eng", "100008", Auth.Ident);
+                _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100006", System.Console.Out));
+                _app.WaitFor("ThreadListTextBoxView \"Kaip sekasi?\"");
+                _app.Hold("ThreadListTextBoxView \"Kaip sekasi?\"");
+                _app.Answer("Išversti");
+                _app.WaitFor("ThreadListTextBoxView \"How are you?\"");
+                _Back();
+            }
+            finally
+            {
+                _app.GetWithCookies("/account/setlocale?locale=", "100008", Auth.Ident);
+                _app.Forget(lukas, "100006", "100008", Auth.Ident);
+            }
         }
 
         [Fact]
