@@ -337,7 +337,7 @@ namespace Server
         {
             return _OnPhoto(context, "id", (me, photo, album) =>
             {
-                var comments = _store.Data.PhotoComments.Where(x => x.Photo == photo.Id).OrderBy(x => x.Date).Select(x => _CommentItem(x, me)).ToList();
+                var comments = _store.Data.PhotoComments.Where(x => x.Photo == photo.Id).OrderBy(x => x.Date).Select(x => _CommentItem(x, album, me)).ToList();
                 var page = _Page(context, comments, Math.Max(comments.Count, 1));
                 page["Member"] = _ListItem(_store.Find(album.Owner), null, me);
                 return new
@@ -351,13 +351,15 @@ namespace Server
         }
 
         /// <summary>
-        /// ThreadListItem of a comment; a sticker is the app's "[pack-name]" message.
+        /// ThreadListItem of a comment: User its writer, OtherUser the album's owner; a sticker is
+        /// the app's "[pack-name]" message.
         /// </summary>
-        private static object _CommentItem(PhotoComment comment, Member viewer)
+        private static object _CommentItem(PhotoComment comment, Album album, Member viewer)
         {
             return new
             {
                 User = _ListItem(_store.Find(comment.From), null, viewer),
+                OtherUser = _ListItem(_store.Find(album.Owner), null, viewer),
                 comment.Id,
                 Message = comment.Sticker ? $"[{comment.Text}]" : comment.Text,
                 Date = _DateText(comment.Date),
@@ -427,7 +429,7 @@ namespace Server
                     _store.Data.Comments.Add(new Activity { From = me.Id, To = owner.Id, SubType = 1, SubId = photo.Id, Text = sticker ? "Lipdukas" : comment.Text, New = true, Date = comment.Date });
                     _Publish(owner, me, "comment", true, new Dictionary<string, object> { ["Title"] = me.Name, ["Text"] = sticker ? "Lipdukas" : comment.Text, ["Photo"] = _PhotoAddress(me) });
                 }
-                return _CommentItem(comment, me);
+                return _CommentItem(comment, album, me);
             });
         }
 

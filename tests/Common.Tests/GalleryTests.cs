@@ -151,6 +151,18 @@ namespace Common.Tests
             Assert.Contains("Labai gražu", _As("lukas", "/gallery/photo?id=5003"));
         }
 
+        [Fact]
+        public void AComment_IsMarkedSent()
+        {
+            _Album("lukas@example.com", "Kelionės");
+            _TapAt("image ico_message_white.png", 1);
+            _app.WaitFor("Komentarų nėra.");
+            _app.Type("editor \"Parašyk komentarą...\"", "Puiki vieta");
+            _app.Tap("editor \"Parašyk komentarą...\"");
+            // A sent comment is a ListItemView, its time before the text.
+            Assert.DoesNotContain("Siunčiama", _app.WaitFor(" Puiki vieta\""));
+        }
+
         /// <summary>
         /// Lukas opens the owner's galleries from the profile reached from the album of that title.
         /// </summary>
