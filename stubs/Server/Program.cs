@@ -291,7 +291,8 @@ namespace Server
                 Photos = member.Photos.Select((photo, i) => new { Position = i + 1, Photo = photo }).ToDictionary(x => x.Position.ToString(), x => x.Photo),
                 GalleryPhotos = _store.Data.Albums.Where(x => x.Owner == member.Id && _Type(viewer ?? member, x) == TypeAllowed).SelectMany(x => _PhotosOf(x).Select(p => _PhotoItem(p, x, viewer ?? member))).ToList(),
                 GalleryAlbums = _store.Data.Albums.Where(x => x.Owner == member.Id).Select(x => _AlbumItem(x, viewer ?? member)).ToList(),
-                Gifts = _GiftsOf(member),
+                // Others don't see the gifts of a member who chose "Nerodyti".
+                Gifts = viewer != null && viewer.Id != member.Id && member.GiftSetting == 2 ? new List<object>() : _GiftsOf(member),
                 Tags = _TagItems(member, null),
                 LocationCityId = member.CityId,
                 LocationCity = member.City,

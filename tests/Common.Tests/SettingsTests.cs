@@ -59,6 +59,20 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void GiftsNotShown_AnotherMembersViewOfTheProfileHasNone()
+        {
+            var store = _app.Server.Services.GetRequiredService<global::Server.Store>();
+            lock (store.Gate)
+                store.Data.Gifts.Add(new global::Server.Activity { From = 100007, To = 100012, SubId = 12, Date = DateTime.Now });
+            _app.SignedIn("saule@example.com", "saule1234");
+            _Open("Gautų dovanų rodymas");
+            _app.Type("picker", "Nerodyti");
+            _app.Tap("button \"Išsaugoti\"");
+            _Alert("Nustatymai išsaugoti.");
+            Assert.DoesNotContain("Tulpės", _app.GetWithCookies("/members/profile?id=100012", "100001", _app.IdentOf("rasa@example.com", "rasa1234")));
+        }
+
+        [Fact]
         public void StatsSwitchesAreSaved_TheLastVotingKindCannotBeTurnedOff()
         {
             _app.SignedIn("egle@example.com", "egle1234");
