@@ -402,8 +402,8 @@ namespace Server
             {
                 var data = _store.Data;
                 var visits = data.Visits.Count(x => x.To == me.Id && x.New);
-                var votes = data.Votes.Count(x => x.To == me.Id && x.New);
-                var comments = data.Comments.Count(x => x.To == me.Id && x.New);
+                var votes = data.Votes.Count(x => x.To == me.Id && x.New && _StatCounted(me, x, false));
+                var comments = data.Comments.Count(x => x.To == me.Id && x.New && _StatCounted(me, x, true));
                 var myGameVotes = data.GameVotes.Where(x => x.From == me.Id).Select(x => x.To).ToHashSet();
                 var covered = data.GameVotes.Where(x => x.To == me.Id && !myGameVotes.Contains(x.From)).ToList();
                 var threads = _FilteredThreads(context, me, null);

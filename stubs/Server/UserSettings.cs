@@ -159,6 +159,16 @@ namespace Server
         }
 
         /// <summary>
+        /// Whether the member's badges count the vote or comment: its kind (SubType 7 the profile,
+        /// 1 a gallery photo, 2 a newsfeed entry; others have no switch) is not turned off.
+        /// </summary>
+        private static bool _StatCounted(Member me, Activity activity, bool comment)
+        {
+            var kind = activity.SubType switch { 7 => "Profile", 1 => "Gallery", 2 => "Feed", _ => null };
+            return kind == null || !me.StatsOff.Contains((comment ? "CommentSettings." : "VotingSettings.") + kind);
+        }
+
+        /// <summary>
         /// Each kind sent as True or False; at least one kind of votes and one of comments stays
         /// on, as the page's switches keep it.
         /// </summary>

@@ -73,6 +73,22 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void AStatsKindTurnedOff_TheBadgesDontCountIt()
+        {
+            var store = _app.Server.Services.GetRequiredService<global::Server.Store>();
+            lock (store.Gate)
+                store.Data.Votes.Add(new global::Server.Activity { From = 100007, To = 100012, SubType = 7, New = true, Date = DateTime.Now });
+            _app.SignedIn("saule@example.com", "saule1234");
+            _Open("Veiksmai anketoje");
+            // "Nario anketa", the first switch, off.
+            _app.Tap("switch on");
+            _app.Tap("button \"Išsaugoti\"");
+            _Alert("Nustatymai išsaugoti.");
+            Assert.Contains("\"Type\":18,\"NotificationType\":0", _app.GetWithCookies("/installation/badges", "100012", _app.IdentOf("saule@example.com", "saule1234")));
+            Saule.StatsOff.Clear();
+        }
+
+        [Fact]
         public void StatsSwitchesAreSaved_TheLastVotingKindCannotBeTurnedOff()
         {
             _app.SignedIn("egle@example.com", "egle1234");
