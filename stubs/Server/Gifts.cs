@@ -95,7 +95,7 @@ namespace Server
             Message message = null;
             lock (_store.Gate)
             {
-                if (_Marked(_store.Data.Blocks, other, me))
+                if (_Marked(_store.Data.Blocks, other, me) || !_PassesVipFilter(other, me))
                     return _Container(context, me, "Klaida! Narys tavęs nenori.");
                 if (me.FreeGifts > 0 && !gift.Special)
                     me.FreeGifts--;

@@ -286,7 +286,8 @@ namespace Server
 
         /// <summary>
         /// Sends the message made (null: refused) to member "id", quoting quotedMessageId of their
-        /// thread when given; refused (no message) when either blocked the other. The receiver
+        /// thread when given; refused (no message) when either blocked the other or the receiver's
+        /// VIP filter keeps the sender out, as messages/prewritecheckup tells. The receiver
         /// gets the live "message".
         /// </summary>
         private static IResult _SendMessage(HttpContext context, Func<Member, Member, Message> make)
@@ -303,7 +304,7 @@ namespace Server
             object item;
             lock (_store.Gate)
             {
-                if (_Marked(_store.Data.Blocks, me, other) || _Marked(_store.Data.Blocks, other, me) || _Refused(other, me))
+                if (_Marked(_store.Data.Blocks, me, other) || _Marked(_store.Data.Blocks, other, me) || _Refused(other, me) || !_PassesVipFilter(other, me))
                     return _Container(context, me, null);
 
                 long.TryParse(_Query(context, "quotedMessageId"), out var quotedId);

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.Json;
 using Common.Models;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Common.Tests
@@ -51,6 +52,30 @@ namespace Common.Tests
             }
 
             _Forget(egle, "100008");
+        }
+
+        [Fact]
+        public void SendFromALinkedThread_TheReceiversVipFilterKeepsItOut()
+        {
+            var egle = _app.Server.Services.GetRequiredService<global::Server.Store>().Find(100008);
+            // Eglė (VIP) lets only men write: Saulė's message is refused.
+            (egle.VipFilter, egle.FilterSex) = (true, 2);
+            try
+            {
+                _app.SignedIn("saule@example.com", "saule1234");
+                _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100008", System.Console.Out));
+                _app.WaitFor("Siųsk žinutę ir pradėk pokalbį!");
+                _app.Type("editor \"Rašyti žinutę\"", "Labas, Egle");
+                _app.Tap("editor \"Rašyti žinutę\"");
+                _app.Run(() => _app.Phone.Loop.RunFor(1500));
+                Assert.DoesNotContain("Nusiųsta", _app.Show());
+                Assert.DoesNotContain("Labas, Egle", _app.GetWithCookies("/messages/profile?id=100012", "100008", _app.IdentOf("egle@example.com", "egle1234")));
+                _Back();
+            }
+            finally
+            {
+                (egle.VipFilter, egle.FilterSex) = (false, 0);
+            }
         }
 
         [Fact]
