@@ -13,6 +13,7 @@
 // (messages/filter).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
@@ -66,11 +67,18 @@ namespace Server
             {
                 var file = context.Request.HasFormContentType ? (await context.Request.ReadFormAsync()).Files.GetFile("image") : null;
                 var size = file == null ? null : _ImageSize(file.OpenReadStream());
-                return _SendMessage(context, (me, other) => size == null || !_HasAnswered(other, me) ? null : new Message
+                using var data = new MemoryStream();
+                if (size != null)
+                    await file.CopyToAsync(data);
+                return _SendMessage(context, (me, other) =>
                 {
-                    Text = string.Empty,
-                    AttachmentType = AttachmentPhoto,
-                    Attachment = JsonSerializer.Serialize(new { Name = $"zinute/{Guid.NewGuid():N}", size.Value.Width, size.Value.Height })
+                    if (size == null || !_HasAnswered(other, me))
+                        return null;
+                    // Kept, and served as a gallery photo of its name.
+                    var name = Guid.NewGuid().ToString("N");
+                    lock (_store.Gate)
+                        _KeepPhoto(name, data.ToArray());
+                    return new Message { Text = string.Empty, AttachmentType = AttachmentPhoto, Attachment = JsonSerializer.Serialize(new { Name = name, size.Value.Width, size.Value.Height }) };
                 });
             });
             app.MapMethods("/messages/giphy", GetOrPost, (HttpContext context) => _SendMessage(context, (me, other) =>

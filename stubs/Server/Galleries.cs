@@ -575,6 +575,7 @@ namespace Server
                 var photo = new AlbumPhoto { Id = _store.Data.AlbumPhotos.Select(x => x.Id).DefaultIfEmpty(5000).Max() + 1, Album = album.Id, Date = DateTime.Now };
                 photo.Name = $"{prefix}{me.Id}g{photo.Id}";
                 _store.Data.AlbumPhotos.Add(photo);
+                _KeepPhoto(photo.Name, data.ToArray());
                 return _Container(context, me, new { Id = (int)photo.Id, photo.Name, Success = true, IsSafe = safe, ErrorMessage = (string)null });
             }
         }

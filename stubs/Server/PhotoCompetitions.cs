@@ -3,6 +3,7 @@
 // voting stats, SubType 8), finished ones only show. A photo's rating is its votes' average.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -163,7 +164,8 @@ namespace Server
         }
 
         /// <summary>
-        /// The "image" file kept under a new name (the answer's Data) until it enters a competition.
+        /// The "image" file kept under a new name (the answer's Data), served as a gallery photo; it
+        /// waits there until it enters a competition.
         /// </summary>
         private static async Task<IResult> _CompetitionUpload(HttpContext context)
         {
@@ -173,11 +175,14 @@ namespace Server
             var file = context.Request.HasFormContentType ? (await context.Request.ReadFormAsync()).Files.GetFile("image") : null;
             if (file == null || _ImageSize(file.OpenReadStream()) == null)
                 return _Container(context, me, null);
+            using var data = new MemoryStream();
+            await file.CopyToAsync(data);
 
             lock (_store.Gate)
             {
-                var name = $"pc{me.Id}{_store.Data.PhotoCompetitionUploads.Count + 1}";
+                var name = $"pc{me.Id}u{++_store.PhotoCount}";
                 _store.Data.PhotoCompetitionUploads.Add(new CompetitionPhoto { From = me.Id, Photo = name });
+                _KeepPhoto(name, data.ToArray());
                 return _Container(context, me, name);
             }
         }

@@ -155,7 +155,7 @@ namespace Server
         }
 
         /// <summary>
-        /// The uploaded photo, under a new name, takes its slot (position 1 is the profile photo);
+        /// The uploaded photo, kept under a new name, takes its slot (position 1 is the profile photo);
         /// a slot past the last one adds a photo.
         /// </summary>
         private static void _TakeUploadedPhoto(Member me)
@@ -167,6 +167,7 @@ namespace Server
                 me.Photos[index] = name;
             else
                 me.Photos.Add(name);
+            _KeepPhoto(name, me.UploadedPhoto);
             me.UploadedPhoto = null;
         }
 

@@ -729,13 +729,15 @@ namespace Server
         /// <summary>
         /// Media paths: [/{profile|crop|preview}/{w}x{h} | /blur/{r}/{s}/{w}x{h}] then
         /// /nuotraukos/dideles[2]/{xx}/{name} (a member's photo), /galerija/{a}/{b}/{c}/{name} (an
-        /// album photo) or /images/app/... (the app's static images); answered with a blank PNG of
-        /// that size (unsized: 200x200; an album photo's full-HD "fhd_" version 1080x1620).
+        /// album photo) or /images/app/... (the app's static images); a photo a member uploaded is
+        /// drawn at that size (unsized: as sent), the others are a blank PNG of that size (unsized:
+        /// 200x200; an album photo's full-HD "fhd_" version 1080x1620).
         /// </summary>
         private static IResult _Image(HttpContext context, string path)
         {
             var segments = (path ?? string.Empty).Split('/', StringSplitOptions.RemoveEmptyEntries).ToList();
             int width = 200, height = 200;
+            float.TryParse(segments.Count > 2 && segments[0].Equals("blur", StringComparison.OrdinalIgnoreCase) ? segments[2] : null, out var sigma);
 
             var skip = segments.Count > 0 && segments[0].Equals("blur", StringComparison.OrdinalIgnoreCase) ? 3
                 : segments.Count > 0 && new[] { "profile", "crop", "preview" }.Contains(segments[0], StringComparer.OrdinalIgnoreCase) ? 1
@@ -757,6 +759,12 @@ namespace Server
             {
                 // A gallery photo's name may carry a size prefix before the stored name.
                 var name = Path.GetFileNameWithoutExtension(segments[segments.Count - 1]);
+                var kept = _KeptPhoto(name);
+                if (kept != null)
+                {
+                    kept = _Fitted(kept, skip > 0 ? width : 0, skip > 0 ? height : 0, sigma);
+                    return Results.Bytes(kept, kept[0] == 0x89 ? "image/png" : "image/jpeg");
+                }
                 if (!_store.Data.Members.Any(x => x.Photos.Any(photo => name.EndsWith(photo, StringComparison.Ordinal))) && !_IsAlbumPhoto(name))
                     return _NotFound(context);
                 if (skip == 0 && name.StartsWith("fhd_", StringComparison.Ordinal))

@@ -330,6 +330,10 @@ namespace Server
         /// </summary>
         public int PhotoCount { get; set; }
         /// <summary>
+        /// The photos members uploaded (profile, album, competition, thread), as sent, by name.
+        /// </summary>
+        public Dictionary<string, byte[]> Photos { get; } = new Dictionary<string, byte[]>();
+        /// <summary>
         /// The members' negative rate-app feedback, in order.
         /// </summary>
         public List<(int Member, string Text)> Feedback { get; } = new List<(int, string)>();

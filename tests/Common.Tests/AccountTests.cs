@@ -238,14 +238,17 @@ namespace Common.Tests
         }
 
         /// <summary>
-        /// The phone's camera and gallery give a blank PNG of the size from now on.
+        /// The phone's camera and gallery give a blank PNG (or one of the colour) of the size from now on.
         /// </summary>
-        private static void _PhotoOfSize(int width, int height)
+        private static void _PhotoOfSize(int width, int height, uint colour = 0)
         {
-            var photo = Path.Combine(Path.GetTempPath(), $"account-{width}x{height}.png");
+            var photo = Path.Combine(Path.GetTempPath(), $"account-{width}x{height}-{colour:x}.png");
             using (var bitmap = new SkiaSharp.SKBitmap(width, height))
-            using (var data = bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
+            {
+                bitmap.Erase(new SkiaSharp.SKColor(colour));
+                using var data = bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100);
                 File.WriteAllBytes(photo, data.ToArray());
+            }
             Environment.SetEnvironmentVariable(Plugin.Media.CrossMedia.PhotoVariable, photo);
         }
 
@@ -296,6 +299,24 @@ namespace Common.Tests
                 _app.Tap("dėmesio! Įkelti dabar\"");
                 Assert.Contains("answer \"Fotografuoti\"", _app.WaitFor("ACTION SHEET"));
                 _app.Answer("Uždaryti");
+            });
+        }
+
+        [Fact]
+        public void ProfilePhoto_TheUploadedPhotoIsServedAtItsAddress_AtTheAskedSize()
+        {
+            _OnJonas(() =>
+            {
+                _MyProfile();
+                _PhotoOfSize(600, 900, 0xFFFF0000);
+                _PhotoSheet("Įkelti nuotrauką");
+                _app.Tap("image StreamImageSource");
+                _PhotoSaved();
+                var address = $"{_app.ServerUrl}/crop/300x100/nuotraukos/dideles/jo/{_Jonas.Photos[0]}";
+                using var photo = SkiaSharp.SKBitmap.Decode(new System.Net.Http.HttpClient().GetByteArrayAsync(address).GetAwaiter().GetResult());
+                Assert.Equal((300, 100), (photo.Width, photo.Height));
+                // Red, not the grey placeholder.
+                Assert.True(photo.GetPixel(150, 50).Red > 200 && photo.GetPixel(150, 50).Green < 80);
             });
         }
 

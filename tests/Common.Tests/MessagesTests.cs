@@ -79,6 +79,44 @@ namespace Common.Tests
         }
 
         [Fact]
+        public void APhotoSentInAThread_IsServedAtTheAddressItsMessageGives()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "g8-red.png");
+            using (var bitmap = new SkiaSharp.SKBitmap(800, 600))
+            {
+                bitmap.Erase(SkiaSharp.SKColors.Red);
+                using var data = bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100);
+                System.IO.File.WriteAllBytes(file, data.ToArray());
+            }
+            System.Environment.SetEnvironmentVariable(NativeMedia.MediaGallery.PhotoVariable, file);
+            var tomas = _app.IdentOf("tomas@example.com", "tomas1234");
+            var jonas = _app.IdentOf("jonas@example.com", "jonas1234");
+            try
+            {
+                // Jonas has written and Tomas answered: Jonas may send a photo.
+                _app.GetWithCookies("/messages/send?id=100002&message=Labas", "100007", jonas);
+                _app.GetWithCookies("/messages/send?id=100007&message=Sveikas", "100002", tomas);
+                _app.SignedIn("jonas@example.com", "jonas1234");
+                _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100002", System.Console.Out));
+                _app.WaitFor("ThreadListTextBoxView \"Sveikas\"");
+                _app.Run(() => _app.Phone.Loop.RunFor(1000));
+                var action = _app.Show().Split('\n').First(x => x.Contains("ico_photo.png"));
+                _app.Run(() => _app.Phone.Execute("tap " + (int.Parse(action.Substring(0, 3).Trim()) - 1), System.Console.Out));
+                var address = System.Text.RegularExpressions.Regex.Match(_app.WaitFor("/galerija/"), @"http://\S+/(\d+)x(\d+)/galerija/\S+");
+                using var photo = SkiaSharp.SKBitmap.Decode(new System.Net.Http.HttpClient().GetByteArrayAsync(address.Value).GetAwaiter().GetResult());
+                Assert.Equal(address.Groups[1].Value + "x" + address.Groups[2].Value, photo.Width + "x" + photo.Height);
+                // Red, not the grey placeholder.
+                Assert.True(photo.GetPixel(photo.Width / 2, photo.Height / 2).Red > 200 && photo.GetPixel(photo.Width / 2, photo.Height / 2).Green < 80);
+                _Back();
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable(NativeMedia.MediaGallery.PhotoVariable, null);
+                _app.Forget(tomas, "100002", "100007", jonas);
+            }
+        }
+
+        [Fact]
         public void Chats_NewestFirst_ReloadWhenTheNewestThreadChanges()
         {
             _app.SignedIn("rasa@example.com", "rasa1234");
