@@ -115,13 +115,14 @@ namespace Server
         }
 
         /// <summary>
-        /// The gifts the member got, newest first (MemberGiftsItem).
+        /// The gifts the member got, newest first (MemberGiftsItem); the app loads their Url as
+        /// it is, so it is on this server's own address.
         /// </summary>
         private static List<object> _GiftsOf(Member member)
         {
             var catalogue = _store.Data.GiftGroups.SelectMany(x => x.Gifts).ToDictionary(x => x.Id);
             return _store.Data.Gifts.Where(x => x.To == member.Id && catalogue.ContainsKey(x.SubId)).OrderByDescending(x => x.Date)
-                .Select(x => (object)new { Id = (long?)x.SubId, catalogue[x.SubId].Title, Url = "https:" + catalogue[x.SubId].Photo }).ToList();
+                .Select(x => (object)new { Id = (long?)x.SubId, catalogue[x.SubId].Title, Url = Origin.Value + catalogue[x.SubId].Photo.Substring(catalogue[x.SubId].Photo.IndexOf('/', 2)) }).ToList();
         }
     }
 }

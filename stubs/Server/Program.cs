@@ -48,6 +48,11 @@ namespace Server
 
         private static Store _store => Current.Value;
 
+        /// <summary>
+        /// The scheme and host the current request came to: the server's own address.
+        /// </summary>
+        private static readonly AsyncLocal<string> Origin = new AsyncLocal<string>();
+
         public static void Main(string[] args)
         {
             Build(args).Run();
@@ -76,6 +81,7 @@ namespace Server
             app.Use(async (context, next) =>
             {
                 Current.Value = store;
+                Origin.Value = context.Request.Scheme + "://" + context.Request.Host;
                 // "//account/login" and "/account/login" alike.
                 context.Request.Path = new PathString("/" + context.Request.Path.Value?.TrimStart('/'));
                 await next();
@@ -727,9 +733,10 @@ namespace Server
         #region === Images ===
 
         /// <summary>
-        /// Media paths: [/{profile|crop|preview}/{w}x{h} | /blur/{r}/{s}/{w}x{h}] then
+        /// Media paths: [/{profile|crop|preview|blur}/{w}x{h} | /blur/{r}/{s}/{w}x{h}] then
         /// /nuotraukos/dideles[2]/{xx}/{name} (a member's photo), /galerija/{a}/{b}/{c}/{name} (an
-        /// album photo) or /images/app/... (the app's static images); a photo a member uploaded is
+        /// album photo) or /images/app/... (the app's static images); /media/... names a seeded GIF
+        /// by its Giphy id (a blank PNG of its size); a photo a member uploaded is
         /// drawn at that size (unsized: as sent), the others are a blank PNG of that size (unsized:
         /// 200x200; an album photo's full-HD "fhd_" version 1080x1620).
         /// </summary>
@@ -737,10 +744,13 @@ namespace Server
         {
             var segments = (path ?? string.Empty).Split('/', StringSplitOptions.RemoveEmptyEntries).ToList();
             int width = 200, height = 200;
-            float.TryParse(segments.Count > 2 && segments[0].Equals("blur", StringComparison.OrdinalIgnoreCase) ? segments[2] : null, out var sigma);
+            var blur = segments.Count > 1 && segments[0].Equals("blur", StringComparison.OrdinalIgnoreCase);
+            // /blur/{r}/{s}/{w}x{h}, or /blur/{w}x{h} blurred by 10.
+            var sized = blur && segments[1].Contains('x');
+            var sigma = !blur ? 0 : !sized && float.TryParse(segments.ElementAtOrDefault(2), out var value) ? value : 10;
 
-            var skip = segments.Count > 0 && segments[0].Equals("blur", StringComparison.OrdinalIgnoreCase) ? 3
-                : segments.Count > 0 && new[] { "profile", "crop", "preview" }.Contains(segments[0], StringComparer.OrdinalIgnoreCase) ? 1
+            var skip = blur && !sized ? 3
+                : segments.Count > 0 && new[] { "profile", "crop", "preview", "blur" }.Contains(segments[0], StringComparer.OrdinalIgnoreCase) ? 1
                 : 0;
             if (skip > 0)
             {
@@ -769,6 +779,13 @@ namespace Server
                     return _NotFound(context);
                 if (skip == 0 && name.StartsWith("fhd_", StringComparison.Ordinal))
                     (width, height) = (1080, 1620);
+            }
+            else if (segments.Count > 1 && segments[0].Equals("media", StringComparison.OrdinalIgnoreCase))
+            {
+                var gif = _store.Data.Gifs.FirstOrDefault(x => path.Contains(x.Id, StringComparison.Ordinal));
+                if (gif == null)
+                    return _NotFound(context);
+                (width, height) = (gif.Width, gif.Height);
             }
             else if (!(segments.Count > 2 && segments[0].Equals("images", StringComparison.OrdinalIgnoreCase) && segments[1].Equals("app", StringComparison.OrdinalIgnoreCase)))
             {
