@@ -142,7 +142,7 @@ namespace Server
         }
 
         /// <summary>
-        /// The author's own entry only; the author's count of entries follows.
+        /// The author's own entry only.
         /// </summary>
         private static object _DeleteEntry(Member me, NewsfeedEntry entry)
         {
@@ -150,7 +150,6 @@ namespace Server
                 return null;
 
             _store.Data.NewsfeedEntries.Remove(entry);
-            me.NewsfeedPosts = Math.Max(0, me.NewsfeedPosts - 1);
             return string.Empty;
         }
 

@@ -236,11 +236,14 @@ namespace Server
         }
 
         /// <summary>
-        /// The member the CI and IDENT cookies name, or null.
+        /// The member the CI and IDENT cookies name, or null; the call keeps the member online.
         /// </summary>
         private static Member _User(HttpContext context)
         {
-            return _store.Identify(context.Request.Cookies[KeyCookieId] ?? string.Empty, context.Request.Cookies[KeyCookieIdent]);
+            var me = _store.Identify(context.Request.Cookies[KeyCookieId] ?? string.Empty, context.Request.Cookies[KeyCookieIdent]);
+            if (me != null)
+                me.LastCall = DateTime.Now;
+            return me;
         }
 
         #endregion
@@ -312,7 +315,7 @@ namespace Server
                 Registered = member.Registered.ToString("yyyy-MM-dd"),
                 TotalPhotos = member.Photos.Count,
                 TotalFriends = _FriendsOf(member).Count(),
-                TotalNewsfeed = member.NewsfeedPosts,
+                TotalNewsfeed = _store.Data.NewsfeedEntries.Count(x => x.From == member.Id),
                 between.IsFriend,
                 between.IsFollowed,
                 between.IsBlocked,
@@ -564,7 +567,8 @@ namespace Server
         /// </summary>
         private static readonly Dictionary<int, (double Lat, double Lng)> CityCoordinates = new Dictionary<int, (double, double)>
         {
-            [1] = (54.6872, 25.2797), [2] = (54.8985, 23.9036), [3] = (55.7033, 21.1443)
+            [1] = (54.6872, 25.2797), [2] = (54.8985, 23.9036), [3] = (55.7033, 21.1443),
+            [4] = (55.7348, 24.3575), [5] = (54.6379, 24.9347), [6] = (55.2883, 23.9740)
         };
 
         /// <summary>

@@ -24,6 +24,10 @@ namespace Server
         public int CityId { get; set; }
         public bool Online { get; set; }
         /// <summary>
+        /// When the server last had a call from the member: online for OnlineMinutes after it.
+        /// </summary>
+        public DateTime LastCall { get; set; }
+        /// <summary>
         /// "diamond", "gold", "silver", or empty for none.
         /// </summary>
         public string Vip { get; set; }
@@ -84,10 +88,6 @@ namespace Server
         public Dictionary<string, int> Properties { get; set; } = new Dictionary<string, int>();
 
         /// <summary>
-        /// The member's posts in the newsfeed (the site's pages).
-        /// </summary>
-        public int NewsfeedPosts { get; set; }
-        /// <summary>
         /// The member's credits (the seed's, and what a paid purchase adds) and free gifts to send.
         /// </summary>
         public int Credits { get; set; }
@@ -108,9 +108,10 @@ namespace Server
 
         public bool IsVip => !string.IsNullOrEmpty(Vip);
         /// <summary>
-        /// Online as other members see it.
+        /// Online as other members see it: as seeded, or with a call in the last OnlineMinutes.
         /// </summary>
-        public bool ShownOnline => Online && !InvisibleOnlineStatus;
+        public bool ShownOnline => (Online || LastCall > DateTime.Now.AddMinutes(-OnlineMinutes)) && !InvisibleOnlineStatus;
+        public const int OnlineMinutes = 10;
         public bool Adult => Age >= 18 && Age <= 70;
         /// <summary>
         /// The profile photo's name, or the sex ("1"/"2") that the app shows as the default avatar.

@@ -113,9 +113,9 @@ namespace Common.Tests
                 _app.Run(() => _app.Phone.Loop.RunFor(1000));
                 _app.Tap("button \"Nustatyti buvimo vietą\"");
                 var screen = _app.WaitFor("StackLayout \"Mantas, 41\"");
-                // Klaipėda first, then Kaunas, then Vilnius.
+                // Klaipėda first, then Kaunas, then Panevėžys (Vilnius is past the first page).
                 Assert.True(screen.IndexOf("Mantas, 41", StringComparison.Ordinal) < screen.IndexOf("Tomas, 34", StringComparison.Ordinal));
-                Assert.True(screen.IndexOf("Tomas, 34", StringComparison.Ordinal) < screen.IndexOf("Jonas, 52", StringComparison.Ordinal));
+                Assert.True(screen.IndexOf("Tomas, 34", StringComparison.Ordinal) < screen.IndexOf("Eglė, 38", StringComparison.Ordinal));
             }
             finally
             {

@@ -106,7 +106,7 @@ namespace Common.Tests
             _app.Answer("Taip");
             _app.Run(() => _app.Phone.Settle(500));
             Assert.DoesNotContain(Store.Data.NewsfeedEntries, x => x.Id == 305);
-            Assert.Equal(1, Store.Find(100007).NewsfeedPosts);
+            Assert.Contains("\"TotalNewsfeed\":1,", _app.GetWithCookies("/members/profile?id=100007", Models.Auth.Id, Models.Auth.Ident));
         }
 
         [Fact]
