@@ -740,9 +740,9 @@ namespace Server
         /// Media paths: [/{profile|crop|preview|blur}/{w}x{h} | /blur/{r}/{s}/{w}x{h}] then
         /// /nuotraukos/dideles[2]/{xx}/{name} (a member's photo), /galerija/{a}/{b}/{c}/{name} (an
         /// album photo) or /images/app/... (the app's static images); /media/... names a seeded GIF
-        /// by its Giphy id (a blank PNG of its size); a photo a member uploaded is
-        /// drawn at that size (unsized: as sent), the others are a blank PNG of that size (unsized:
-        /// 200x200; an album photo's full-HD "fhd_" version 1080x1620).
+        /// by its Giphy id (a blank PNG of its size). A photo a member uploaded is drawn at that
+        /// size (unsized: as sent), the others are a blank PNG of that size (unsized: 200x200; an
+        /// album photo's full-HD "fhd_" version 1080x1620).
         /// </summary>
         private static IResult _Image(HttpContext context, string path)
         {
