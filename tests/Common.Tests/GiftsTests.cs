@@ -96,9 +96,9 @@ namespace Common.Tests
         public void AMembersQuiz_AndInTheSeasonTheirChristmasTree_OpenTheirWebPages()
         {
             _app.SignedIn("rasa@example.com", "rasa1234");
-            _app.Tap("tab \"Nariai\"");
-            _app.Tap("tab \"Visi\"");
-            _app.Tap("StackLayout \"Eglė, 38\"");
+            // Her profile by its address: who is online (first in "Visi") depends on the tests before.
+            _Link("https://www.valdetec.lt/nariai/narys/100008/");
+            _app.WaitFor("toolbar \"Rašyti žinutę\"");
             _app.Tap("image ico_question_circle_white.png");
             _app.WaitFor("title \"membertests/solve/100008\"");
             _app.Run(() => _app.Phone.Execute("back", System.Console.Out));
