@@ -48,6 +48,11 @@ namespace Server
 
         private static Store _store => Current.Value;
 
+        /// <summary>
+        /// The scheme and host the current request came to: the server's own address.
+        /// </summary>
+        private static readonly AsyncLocal<string> Origin = new AsyncLocal<string>();
+
         public static void Main(string[] args)
         {
             Build(args).Run();
@@ -76,6 +81,7 @@ namespace Server
             app.Use(async (context, next) =>
             {
                 Current.Value = store;
+                Origin.Value = context.Request.Scheme + "://" + context.Request.Host;
                 // "//account/login" and "/account/login" alike.
                 context.Request.Path = new PathString("/" + context.Request.Path.Value?.TrimStart('/'));
                 await next();
@@ -231,11 +237,14 @@ namespace Server
         }
 
         /// <summary>
-        /// The member the CI and IDENT cookies name, or null.
+        /// The member the CI and IDENT cookies name, or null; the call keeps the member online.
         /// </summary>
         private static Member _User(HttpContext context)
         {
-            return _store.Identify(context.Request.Cookies[KeyCookieId] ?? string.Empty, context.Request.Cookies[KeyCookieIdent]);
+            var me = _store.Identify(context.Request.Cookies[KeyCookieId] ?? string.Empty, context.Request.Cookies[KeyCookieIdent]);
+            if (me != null)
+                me.LastCall = DateTime.Now;
+            return me;
         }
 
         #endregion
@@ -292,7 +301,8 @@ namespace Server
                 Photos = member.Photos.Select((photo, i) => new { Position = i + 1, Photo = photo }).ToDictionary(x => x.Position.ToString(), x => x.Photo),
                 GalleryPhotos = _store.Data.Albums.Where(x => x.Owner == member.Id && _Type(viewer ?? member, x) == TypeAllowed).SelectMany(x => _PhotosOf(x).Select(p => _PhotoItem(p, x, viewer ?? member))).ToList(),
                 GalleryAlbums = _store.Data.Albums.Where(x => x.Owner == member.Id).Select(x => _AlbumItem(x, viewer ?? member)).ToList(),
-                Gifts = _GiftsOf(member),
+                // Others don't see the gifts of a member who chose "Nerodyti".
+                Gifts = viewer != null && viewer.Id != member.Id && member.GiftSetting == 2 ? new List<object>() : _GiftsOf(member),
                 Tags = _TagItems(member, null),
                 LocationCityId = member.CityId,
                 LocationCity = member.City,
@@ -306,7 +316,7 @@ namespace Server
                 Registered = member.Registered.ToString("yyyy-MM-dd"),
                 TotalPhotos = member.Photos.Count,
                 TotalFriends = _FriendsOf(member).Count(),
-                TotalNewsfeed = member.NewsfeedPosts,
+                TotalNewsfeed = _store.Data.NewsfeedEntries.Count(x => x.From == member.Id),
                 between.IsFriend,
                 between.IsFollowed,
                 between.IsBlocked,
@@ -403,8 +413,8 @@ namespace Server
             {
                 var data = _store.Data;
                 var visits = data.Visits.Count(x => x.To == me.Id && x.New);
-                var votes = data.Votes.Count(x => x.To == me.Id && x.New);
-                var comments = data.Comments.Count(x => x.To == me.Id && x.New);
+                var votes = data.Votes.Count(x => x.To == me.Id && x.New && _StatCounted(me, x, false));
+                var comments = data.Comments.Count(x => x.To == me.Id && x.New && _StatCounted(me, x, true));
                 var myGameVotes = data.GameVotes.Where(x => x.From == me.Id).Select(x => x.To).ToHashSet();
                 var covered = data.GameVotes.Where(x => x.To == me.Id && !myGameVotes.Contains(x.From)).ToList();
                 var threads = _FilteredThreads(context, me, null);
@@ -559,7 +569,8 @@ namespace Server
         /// </summary>
         private static readonly Dictionary<int, (double Lat, double Lng)> CityCoordinates = new Dictionary<int, (double, double)>
         {
-            [1] = (54.6872, 25.2797), [2] = (54.8985, 23.9036), [3] = (55.7033, 21.1443)
+            [1] = (54.6872, 25.2797), [2] = (54.8985, 23.9036), [3] = (55.7033, 21.1443),
+            [4] = (55.7348, 24.3575), [5] = (54.6379, 24.9347), [6] = (55.2883, 23.9740)
         };
 
         /// <summary>
@@ -728,18 +739,24 @@ namespace Server
         #region === Images ===
 
         /// <summary>
-        /// Media paths: [/{profile|crop|preview}/{w}x{h} | /blur/{r}/{s}/{w}x{h}] then
+        /// Media paths: [/{profile|crop|preview|blur}/{w}x{h} | /blur/{r}/{s}/{w}x{h}] then
         /// /nuotraukos/dideles[2]/{xx}/{name} (a member's photo), /galerija/{a}/{b}/{c}/{name} (an
-        /// album photo) or /images/app/... (the app's static images); answered with a blank PNG of
-        /// that size (unsized: 200x200; an album photo's full-HD "fhd_" version 1080x1620).
+        /// album photo) or /images/app/... (the app's static images); /media/... names a seeded GIF
+        /// by its Giphy id (a blank PNG of its size). A photo a member uploaded is drawn at that
+        /// size (unsized: as sent), the others are a blank PNG of that size (unsized: 200x200; an
+        /// album photo's full-HD "fhd_" version 1080x1620).
         /// </summary>
         private static IResult _Image(HttpContext context, string path)
         {
             var segments = (path ?? string.Empty).Split('/', StringSplitOptions.RemoveEmptyEntries).ToList();
             int width = 200, height = 200;
+            var blur = segments.Count > 1 && segments[0].Equals("blur", StringComparison.OrdinalIgnoreCase);
+            // /blur/{r}/{s}/{w}x{h}, or /blur/{w}x{h} blurred by 10.
+            var sized = blur && segments[1].Contains('x');
+            var sigma = !blur ? 0 : !sized && float.TryParse(segments.ElementAtOrDefault(2), out var value) ? value : 10;
 
-            var skip = segments.Count > 0 && segments[0].Equals("blur", StringComparison.OrdinalIgnoreCase) ? 3
-                : segments.Count > 0 && new[] { "profile", "crop", "preview" }.Contains(segments[0], StringComparer.OrdinalIgnoreCase) ? 1
+            var skip = blur && !sized ? 3
+                : segments.Count > 0 && new[] { "profile", "crop", "preview", "blur" }.Contains(segments[0], StringComparer.OrdinalIgnoreCase) ? 1
                 : 0;
             if (skip > 0)
             {
@@ -758,10 +775,23 @@ namespace Server
             {
                 // A gallery photo's name may carry a size prefix before the stored name.
                 var name = Path.GetFileNameWithoutExtension(segments[segments.Count - 1]);
+                var kept = _KeptPhoto(name);
+                if (kept != null)
+                {
+                    kept = _Fitted(kept, skip > 0 ? width : 0, skip > 0 ? height : 0, sigma);
+                    return Results.Bytes(kept, kept[0] == 0x89 ? "image/png" : "image/jpeg");
+                }
                 if (!_store.Data.Members.Any(x => x.Photos.Any(photo => name.EndsWith(photo, StringComparison.Ordinal))) && !_IsAlbumPhoto(name))
                     return _NotFound(context);
                 if (skip == 0 && name.StartsWith("fhd_", StringComparison.Ordinal))
                     (width, height) = (1080, 1620);
+            }
+            else if (segments.Count > 1 && segments[0].Equals("media", StringComparison.OrdinalIgnoreCase))
+            {
+                var gif = _store.Data.Gifs.FirstOrDefault(x => path.Contains(x.Id, StringComparison.Ordinal));
+                if (gif == null)
+                    return _NotFound(context);
+                (width, height) = (gif.Width, gif.Height);
             }
             else if (!(segments.Count > 2 && segments[0].Equals("images", StringComparison.OrdinalIgnoreCase) && segments[1].Equals("app", StringComparison.OrdinalIgnoreCase)))
             {

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.Json;
 using Common.Models;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Common.Tests
@@ -51,6 +52,68 @@ namespace Common.Tests
             }
 
             _Forget(egle, "100008");
+        }
+
+        [Fact]
+        public void SendFromALinkedThread_TheReceiversVipFilterKeepsItOut()
+        {
+            var egle = _app.Server.Services.GetRequiredService<global::Server.Store>().Find(100008);
+            // Eglė (VIP) lets only men write: Saulė's message is refused.
+            (egle.VipFilter, egle.FilterSex) = (true, 2);
+            try
+            {
+                _app.SignedIn("saule@example.com", "saule1234");
+                _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100008", System.Console.Out));
+                _app.WaitFor("Siųsk žinutę ir pradėk pokalbį!");
+                _app.Type("editor \"Rašyti žinutę\"", "Labas, Egle");
+                _app.Tap("editor \"Rašyti žinutę\"");
+                _app.Run(() => _app.Phone.Loop.RunFor(1500));
+                Assert.DoesNotContain("Nusiųsta", _app.Show());
+                Assert.DoesNotContain("Labas, Egle", _app.GetWithCookies("/messages/profile?id=100012", "100008", _app.IdentOf("egle@example.com", "egle1234")));
+                _Back();
+            }
+            finally
+            {
+                (egle.VipFilter, egle.FilterSex) = (false, 0);
+            }
+        }
+
+        [Fact]
+        public void APhotoSentInAThread_IsServedAtTheAddressItsMessageGives()
+        {
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "g8-red.png");
+            using (var bitmap = new SkiaSharp.SKBitmap(800, 600))
+            {
+                bitmap.Erase(SkiaSharp.SKColors.Red);
+                using var data = bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100);
+                System.IO.File.WriteAllBytes(file, data.ToArray());
+            }
+            System.Environment.SetEnvironmentVariable(NativeMedia.MediaGallery.PhotoVariable, file);
+            var tomas = _app.IdentOf("tomas@example.com", "tomas1234");
+            var jonas = _app.IdentOf("jonas@example.com", "jonas1234");
+            try
+            {
+                // Jonas has written and Tomas answered: Jonas may send a photo.
+                _app.GetWithCookies("/messages/send?id=100002&message=Labas", "100007", jonas);
+                _app.GetWithCookies("/messages/send?id=100007&message=Sveikas", "100002", tomas);
+                _app.SignedIn("jonas@example.com", "jonas1234");
+                _app.Run(() => _app.Phone.Execute("link dr://messages/profile?id=100002", System.Console.Out));
+                _app.WaitFor("ThreadListTextBoxView \"Sveikas\"");
+                _app.Run(() => _app.Phone.Loop.RunFor(1000));
+                var action = _app.Show().Split('\n').First(x => x.Contains("ico_photo.png"));
+                _app.Run(() => _app.Phone.Execute("tap " + (int.Parse(action.Substring(0, 3).Trim()) - 1), System.Console.Out));
+                var address = System.Text.RegularExpressions.Regex.Match(_app.WaitFor("/galerija/"), @"http://\S+/(\d+)x(\d+)/galerija/\S+");
+                using var photo = SkiaSharp.SKBitmap.Decode(new System.Net.Http.HttpClient().GetByteArrayAsync(address.Value).GetAwaiter().GetResult());
+                Assert.Equal(address.Groups[1].Value + "x" + address.Groups[2].Value, photo.Width + "x" + photo.Height);
+                // Red, not the grey placeholder.
+                Assert.True(photo.GetPixel(photo.Width / 2, photo.Height / 2).Red > 200 && photo.GetPixel(photo.Width / 2, photo.Height / 2).Green < 80);
+                _Back();
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable(NativeMedia.MediaGallery.PhotoVariable, null);
+                _app.Forget(tomas, "100002", "100007", jonas);
+            }
         }
 
         [Fact]
