@@ -15,6 +15,7 @@ using Common.Models.Locale;
 using Host;
 using Host.Services;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Xamarin.Forms;
 using Xunit;
 
@@ -315,6 +316,9 @@ namespace Common.Tests
         {
             // The rate-app ask is put off a week, as after "Priminti vėliau"; its own test asks it.
             Models.PropertyStorage.RateAppRequestNextOccurrence = DateTime.UtcNow.AddDays(7);
+            // The members other tests signed in are offline again, as minutes later.
+            foreach (var member in Server.Services.GetRequiredService<global::Server.Store>().Data.Members)
+                member.LastCall = default;
             Login(email, password);
             // A popup the first tab opens (new cards, a promotion) is closed, as the user would.
             var clock = Stopwatch.StartNew();

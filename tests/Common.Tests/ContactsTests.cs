@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Common.Models;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Common.Tests
@@ -83,8 +82,6 @@ namespace Common.Tests
         [Fact]
         public void MyContacts_OnlineFriendsMarkedAndBlocked_EachInItsTab_ACardOpensTheProfile()
         {
-            // Greta is offline: no call of hers in the last minutes.
-            _app.Server.Services.GetRequiredService<global::Server.Store>().Find(100005).LastCall = default;
             _app.SignedIn("rasa@example.com", "rasa1234");
             _Link("dr://friendship/online");
 

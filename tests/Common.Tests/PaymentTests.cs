@@ -145,6 +145,8 @@ namespace Common.Tests
         public void ThePromotions_TheVipSilverGiftUntilClosed_ThenTheWatchersPopupOnceADay()
         {
             var visits = _app.Server.Services.GetRequiredService<global::Server.Store>().Data.Visits;
+            // Other tests' views of her profile (SettingsTests) are not this test's watchers.
+            visits.RemoveAll(x => x.To == 100012);
             try
             {
                 _Menu("Dovanojame 3 dienas VIP SILVER narystės!");
