@@ -187,10 +187,14 @@ namespace Common.Tests
             var ieva = _IevasRequestToGreta("Nepastebesi");
             // The 1000 ms guard of the tabs' taps passes.
             _app.Run(() => _app.Phone.Loop.RunFor(1000));
-            var lines = _app.Show().Split('\n').ToList();
-            var x = lines.Skip(lines.FindIndex(l => l.Contains("label \"Nepastebesi\""))).First(l => l.Contains("image ico_check_x_white.png"));
-            _app.Run(() => _app.Phone.Execute("tap " + x.Substring(0, 3).Trim(), System.Console.Out));
-            _app.Run(() => _app.Phone.Loop.RunFor(1500));
+            // The X is tapped again when the list was drawn anew between the print and the tap.
+            for (var tries = 0; tries < 3 && _app.Show().Contains("Nepastebesi"); tries++)
+            {
+                var lines = _app.Show().Split('\n').ToList();
+                var x = lines.Skip(lines.FindIndex(l => l.Contains("label \"Nepastebesi\""))).First(l => l.Contains("image ico_check_x_white.png"));
+                _app.Run(() => _app.Phone.Execute("tap " + x.Substring(0, 3).Trim(), System.Console.Out));
+                _app.Run(() => _app.Phone.Loop.RunFor(2000));
+            }
             Assert.DoesNotContain("Nepastebesi", _app.Show());
             Assert.DoesNotContain("Nepastebesi", _app.GetWithCookies("/messages/indexv2?type=Requests", "100005", Auth.Ident));
 
