@@ -164,7 +164,7 @@ namespace Server
             object item;
             lock (_store.Gate)
             {
-                item = _MemberItem(member, me);
+                item = _MemberItem(member, me, context);
                 if (member.Id == me.Id || me.InvisibleBrowse)
                     return _Container(context, me, item);
                 _store.Data.Visits.Add(new Activity { From = me.Id, To = member.Id, New = true, Date = DateTime.Now });

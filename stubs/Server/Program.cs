@@ -288,8 +288,9 @@ namespace Server
         /// MemberItem: a member's profile, one's own or another's; with the viewer, what is
         /// between the two (see _Between).
         /// </summary>
-        private static object _MemberItem(Member member, Member viewer = null)
+        private static object _MemberItem(Member member, Member viewer = null, HttpContext context = null)
         {
+            var distance = context != null && viewer != null && viewer.Id != member.Id ? _Distance(context, viewer, member) : null;
             var between = _Between(viewer ?? member, member);
             return _WithAccount(member, new
             {
@@ -310,6 +311,7 @@ namespace Server
                 LocationRegion = _City(member.CityId)?.Region,
                 LocationCountryId = CountryId,
                 LocationCountry = Country,
+                DistanceToCurrentUser = distance > 0 ? $"{Math.Ceiling(distance.Value)} km" : null,
                 Status = member.ShownOnline ? 1 : 0,
                 StatusText = member.ShownOnline ? (member.Sex == 1 ? "Prisijungusi" : "Prisijungęs") : string.Empty,
                 member.Birthday,
@@ -574,27 +576,43 @@ namespace Server
         };
 
         /// <summary>
+        /// The phone's location: the _lat and _lng every request carries, if it has one.
+        /// </summary>
+        private static (double Lat, double Lng)? _Location(HttpContext context)
+        {
+            var culture = System.Globalization.CultureInfo.InvariantCulture;
+            if (!double.TryParse(_Query(context, "_lat"), System.Globalization.NumberStyles.Float, culture, out var lat) ||
+                !double.TryParse(_Query(context, "_lng"), System.Globalization.NumberStyles.Float, culture, out var lng))
+                return null;
+            return (lat, lng);
+        }
+
+        /// <summary>
+        /// The distance in km to a member's city from the phone's location, or without one from
+        /// the viewer's own city; null when a city has no coordinates.
+        /// </summary>
+        private static double? _Distance(HttpContext context, Member me, Member member)
+        {
+            var from = _Location(context);
+            if (from == null && CityCoordinates.TryGetValue(me.CityId, out var own))
+                from = own;
+            if (from is not { } start || !CityCoordinates.TryGetValue(member.CityId, out var city))
+                return null;
+            // Haversine.
+            double Rad(double degrees) => degrees * Math.PI / 180;
+            var a = Math.Pow(Math.Sin(Rad(city.Lat - start.Lat) / 2), 2) + Math.Cos(Rad(start.Lat)) * Math.Cos(Rad(city.Lat)) * Math.Pow(Math.Sin(Rad(city.Lng - start.Lng) / 2), 2);
+            return 2 * 6371 * Math.Asin(Math.Sqrt(a));
+        }
+
+        /// <summary>
         /// Members nearest first from the phone's location (the _lat and _lng every request
         /// carries); without one, those in the member's city.
         /// </summary>
         private static IEnumerable<Member> _Around(HttpContext context, Member me, IEnumerable<Member> all)
         {
-            var culture = System.Globalization.CultureInfo.InvariantCulture;
-            if (!double.TryParse(_Query(context, "_lat"), System.Globalization.NumberStyles.Float, culture, out var lat) ||
-                !double.TryParse(_Query(context, "_lng"), System.Globalization.NumberStyles.Float, culture, out var lng))
+            if (_Location(context) == null)
                 return all.Where(x => x.CityId == me.CityId);
-
-            double Distance(Member member)
-            {
-                if (!CityCoordinates.TryGetValue(member.CityId, out var city))
-                    return double.MaxValue;
-                // Haversine, in km.
-                double Rad(double degrees) => degrees * Math.PI / 180;
-                var a = Math.Pow(Math.Sin(Rad(city.Lat - lat) / 2), 2) + Math.Cos(Rad(lat)) * Math.Cos(Rad(city.Lat)) * Math.Pow(Math.Sin(Rad(city.Lng - lng) / 2), 2);
-                return 2 * 6371 * Math.Asin(Math.Sqrt(a));
-            }
-
-            return all.OrderBy(Distance).ThenBy(x => x.Id);
+            return all.OrderBy(x => _Distance(context, me, x) ?? double.MaxValue).ThenBy(x => x.Id);
         }
 
         private static IEnumerable<Member> _Others(Member me)
@@ -717,7 +735,8 @@ namespace Server
                     x.Name,
                     x.Age,
                     x.City,
-                    Distance = x.CityId == me.CityId ? 0 : 100,
+                    // In metres; 0 where a city has no coordinates.
+                    Distance = (int)Math.Round((_Distance(context, me, x) ?? 0) * 1000),
                     Photos = _Photos(x),
                     PhotoVerified = false
                 }),

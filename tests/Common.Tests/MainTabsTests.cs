@@ -23,7 +23,7 @@ namespace Common.Tests
             foreach (var (tab, page, content) in new[]
             {
                 ("Peržiūros", "== WatchersPage", "nuotraukos/dideles/to/to100002a"),
-                ("Susitikime", "== GamePage", "label \"Mantas, 41 (~ 1 km)\""),
+                ("Susitikime", "== GamePage", "label \"Mantas, 41\""),
                 ("Nariai", "== AllPage", "label \"Tomas, 34\""),
                 ("Žinutės", "== ChatsPage", "label \"Gal norėtum susitikti kavos?\""),
                 ("Meniu", "== MenuPage", "label \"Rasa\"")

@@ -120,6 +120,8 @@ namespace Common.Tests
             finally
             {
                 Environment.SetEnvironmentVariable(Xamarin.Essentials.Geolocation.LocationVariable, null);
+                // The phone keeps the location it got; the tests after this one run without it.
+                _app.Run(() => Models.PropertyStorage.GeolocationLat = null);
             }
         }
 
