@@ -316,6 +316,8 @@ namespace Common.Tests
         {
             // The rate-app ask is put off a week, as after "Priminti vėliau"; its own test asks it.
             Models.PropertyStorage.RateAppRequestNextOccurrence = DateTime.UtcNow.AddDays(7);
+            // The location a test before gave the phone, which every request carries, is dropped.
+            Models.PropertyStorage.GeolocationLat = null;
             // The members other tests signed in are offline again, as minutes later.
             foreach (var member in Server.Services.GetRequiredService<global::Server.Store>().Data.Members)
                 member.LastCall = default;

@@ -120,8 +120,6 @@ namespace Common.Tests
             finally
             {
                 Environment.SetEnvironmentVariable(Xamarin.Essentials.Geolocation.LocationVariable, null);
-                // The phone keeps the location it got; the tests after this one run without it.
-                _app.Run(() => Models.PropertyStorage.GeolocationLat = null);
             }
         }
 
