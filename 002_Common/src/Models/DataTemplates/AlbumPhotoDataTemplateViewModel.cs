@@ -50,10 +50,13 @@ namespace Common.Models.DataTemplates
             if (!(BindingContext is AlbumListItem item))
                 return;
 
-            // An empty photo leaves the previous source, so a recycled tile can keep the old
+            // An empty photo clears the previous source, so a recycled tile does not keep the old
             // image.
             if (string.IsNullOrEmpty(item.Photo))
+            {
+                _photo.Source = null;
                 return;
+            }
 
             _photo.Source = ImageSource.FromUri(new Uri(item.Photo));
         }
