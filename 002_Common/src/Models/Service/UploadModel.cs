@@ -51,9 +51,9 @@ namespace Common.Models.Service
             if (albumResponse.User != null) {
                 Auth.SetUser(albumResponse.User);
             }
-            // The response is not null here, but Data is read without a null check. Only a
+            // The response is not null here, and Data is checked before it is read. Only a
             // successful upload with a positive id is posted to the wall.
-            if (albumResponse.Data.Success && albumResponse.Data.Id > 0) {
+            if (albumResponse.Data != null && albumResponse.Data.Success && albumResponse.Data.Id > 0) {
                 // The album id is cast to int for PostToWall, so ids above int.MaxValue would not
                 // survive the cast.
                 await GalleryModel.PostToWall((int)id, albumResponse.Data.Id, albumResponse.Data.Name, justCreated);
@@ -80,7 +80,7 @@ namespace Common.Models.Service
             if (albumResponse.User != null) {
                 Auth.SetUser(albumResponse.User);
             }
-            if (albumResponse.Data.Success && albumResponse.Data.Id > 0) {
+            if (albumResponse.Data != null && albumResponse.Data.Success && albumResponse.Data.Id > 0) {
                 await GalleryModel.PostToWall((int)id, albumResponse.Data.Id, albumResponse.Data.Name, justCreated);
             }
             return albumResponse;
