@@ -34,6 +34,18 @@ namespace Common.Models
             foreach (var item in list)
                 this.Add(item);
         }
+
+        protected override void ClearItems()
+        {
+            var removed = new List<T>(this);
+            base.ClearItems();
+            foreach (var item in removed)
+            {
+                var notifier = item as INotifyPropertyChanged;
+                if (notifier != null)
+                    notifier.PropertyChanged -= ItemPropertyChanged;
+            }
+        }
         private void FullObservableCollectionCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.NewItems != null)
