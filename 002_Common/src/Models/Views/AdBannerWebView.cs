@@ -35,9 +35,9 @@ namespace Common.Models.Views
                     // counts only if that callback runs before Navigating returns.
                     ExtendedMainThread.BeginInvokeOnMainThread(async () =>
                     {
-                        // Any URL without this host goes to the browser and the banner is
-                        // reloaded; the checks below still run for it afterwards.
-                        if (!args.Url.Contains("friendsite.example"))
+                        // Any other URL without this host goes to the browser and the banner is
+                        // reloaded; ad host and app scheme links are left to the checks below.
+                        if (!args.Url.Contains("friendsite.example") && !Router.IsAdHost(args.Url) && !Router.IsAppSchema(args.Url))
                         {
                             args.Cancel = true;
                             try
@@ -54,6 +54,7 @@ namespace Common.Models.Views
                             {
                                 Url = _Url(size, source)
                             };
+                            return;
                         }
                         // Ad host links open in the in-app web page instead of the banner.
                         if (Router.IsAdHost(args.Url))
