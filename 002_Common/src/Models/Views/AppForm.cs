@@ -224,9 +224,9 @@ namespace Common.Models.Views
                     picker.Items.Add(value);
                     if (value == selected)
                     {
-                        // Count is read after the add, so it is one more than the index of the
-                        // matching value.
-                        picker.SelectedIndex = picker.Items.Count;
+                        // Count is read after the add, so the index of the matching value is one
+                        // less.
+                        picker.SelectedIndex = picker.Items.Count - 1;
                     }
                 }
             }
@@ -310,9 +310,9 @@ namespace Common.Models.Views
             const string patternEmail = @"(?(\"")(\"".+?(?<!\\)\""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))" + @"(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-0-9a-z]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))";
             const string patternLink = @"(https?://\S+|www\.\S+)";
 
-            if (!Regex.IsMatch(input, patternEmail))
+            if (!Regex.IsMatch(input ?? string.Empty, patternEmail, RegexOptions.IgnoreCase))
             {
-                if (!Regex.IsMatch(input, patternLink))
+                if (!Regex.IsMatch(input ?? string.Empty, patternLink))
                 {
                     return true;
                 }
