@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Common.Helpers;
 using Xamarin.Essentials;
 using MediaManager.Player;
+using PositionChangedEventArgs = MediaManager.Playback.PositionChangedEventArgs;
 
 namespace Common.Models.Views
 {
@@ -58,36 +59,7 @@ namespace Common.Models.Views
             // The handlers below are on the shared player, so every instance sees every item's
             // events.
             _player.Notification.Enabled = false;
-            _player.StateChanged += (sender, e) =>
-            {
-                ExtendedMainThread.BeginInvokeOnMainThread(() =>
-                {
-                    // Events for another URL reset this view to its stopped look.
-                    if (!url.Equals(_player.Queue?.Current?.MediaUri))
-                    {
-                        _Update(state: MediaPlayerState.Stopped);
-                    }
-                    else
-                    {
-                        _Update(state: e.State, position: _player.Position);
-                    }
-                });
-            };
-
-            _player.PositionChanged += (s, e) =>
-            {
-                ExtendedMainThread.BeginInvokeOnMainThread(() =>
-                {
-                    if (!url.Equals(_player.Queue?.Current?.MediaUri))
-                    {
-                        _Update(state: MediaPlayerState.Stopped);
-                    }
-                    else
-                    {
-                        _Update(state: _player.State, position: e.Position);
-                    }
-                });
-            };
+            new PlayerEventRelay(_player, this);
 
             _button = AppButton.Image(IconPlay, _ButtonEventHandler, Size, Size, "ImageButton");
 
@@ -135,6 +107,84 @@ namespace Common.Models.Views
             Children.Add(_label, 3, 0);
 		}
         
+        private void _OnStateChanged(StateChangedEventArgs e)
+        {
+            ExtendedMainThread.BeginInvokeOnMainThread(() =>
+            {
+                // Events for another URL reset this view to its stopped look.
+                if (!_url.Equals(_player.Queue?.Current?.MediaUri))
+                {
+                    _Update(state: MediaPlayerState.Stopped);
+                }
+                else
+                {
+                    _Update(state: e.State, position: _player.Position);
+                }
+            });
+        }
+
+        private void _OnPositionChanged(PositionChangedEventArgs e)
+        {
+            ExtendedMainThread.BeginInvokeOnMainThread(() =>
+            {
+                if (!_url.Equals(_player.Queue?.Current?.MediaUri))
+                {
+                    _Update(state: MediaPlayerState.Stopped);
+                }
+                else
+                {
+                    _Update(state: _player.State, position: e.Position);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Forwards shared player events to a view held weakly, and detaches once the view is gone.
+        /// </summary>
+        private sealed class PlayerEventRelay
+        {
+            private readonly IMediaManager _player;
+            private readonly WeakReference<AudioPlayerView> _view;
+
+            public PlayerEventRelay(IMediaManager player, AudioPlayerView view)
+            {
+                _player = player;
+                _view = new WeakReference<AudioPlayerView>(view);
+                _player.StateChanged += OnStateChanged;
+                _player.PositionChanged += OnPositionChanged;
+            }
+
+            private void OnStateChanged(object sender, StateChangedEventArgs e)
+            {
+                if (_view.TryGetTarget(out var view))
+                {
+                    view._OnStateChanged(e);
+                }
+                else
+                {
+                    Detach();
+                }
+            }
+
+            private void OnPositionChanged(object sender, PositionChangedEventArgs e)
+            {
+                if (_view.TryGetTarget(out var view))
+                {
+                    view._OnPositionChanged(e);
+                }
+                else
+                {
+                    Detach();
+                }
+            }
+
+            private void Detach()
+            {
+                _player.StateChanged -= OnStateChanged;
+                _player.PositionChanged -= OnPositionChanged;
+            }
+        }
+
         /// <summary>
         /// Tapping the current item toggles play and stop; tapping another URL stops any playback
         /// and starts this one.
