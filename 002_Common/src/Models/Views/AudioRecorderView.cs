@@ -39,15 +39,6 @@ namespace Common.Models.Views
         private TimeSpan _duration;
 
         /// <summary>
-        /// Runs on the finalizer thread, so it goes through the same stop-and-reset path as
-        /// detaching from the parent.
-        /// </summary>
-        ~AudioRecorderView()
-        {
-            _DisplayActions(false, true);
-        }
-
-        /// <summary>
         /// Leaving the visual tree stops the timer and the recorder, so recording does not continue
         /// off screen.
         /// </summary>
@@ -243,8 +234,14 @@ namespace Common.Models.Views
         {
             var button = AppButton.Image("ico_send.png", async (sender, args) =>
             {
-                // Resetting before stopping clears the label straight away; the timer keeps
-                // ticking until _Callback hides the progress row.
+                if (!_send.IsEnabled)
+                    return;
+
+                _send.IsEnabled = false;
+                _StopTimer();
+
+                // Resetting before stopping clears the label straight away; the timer is stopped
+                // so it cannot enable send again before _Callback hides the progress row.
                 _duration = new TimeSpan(0, 0, 0, 0);
                 _label.Text = _duration.ToString(Format);
 
