@@ -85,7 +85,7 @@ namespace Common.Models.Views
                 Padding = new Thickness(15),
                 Children =
                 {
-                    TitleLabel,
+                    _TitleCopy(),
                     grid
                 }
             };
@@ -123,7 +123,7 @@ namespace Common.Models.Views
                 Padding = new Thickness(15),
                 Children =
                 {
-                    TitleLabel,
+                    _TitleCopy(),
                     grid
                 }
             };
@@ -246,6 +246,17 @@ namespace Common.Models.Views
         /// Sex 1 selects the female list; every other value, including 0, selects the male list.
         /// </summary>
         private static Dictionary<int, Tuple<string,string,bool>> _List(int sex) => sex == 1 ? Female : Male;
+
+        private static Label _TitleCopy() => new Label
+        {
+            Text = TitleLabel.Text,
+            Margin = TitleLabel.Margin,
+            FontAttributes = TitleLabel.FontAttributes,
+            Style = TitleLabel.Style,
+            HorizontalTextAlignment = TitleLabel.HorizontalTextAlignment,
+            TextColor = TitleLabel.TextColor,
+            IsVisible = TitleLabel.IsVisible
+        };
 
         private static Tuple<string,string,bool> _Item(MemberItem member)
         {
