@@ -17,7 +17,7 @@ namespace Common.Models.Views
                 return;
             }
             
-            Direction = FlexDirection.Column;
+            Direction = FlexDirection.Row;
             Wrap = FlexWrap.Wrap;
             Margin = new Thickness(0, 0, 0, bottomMargin);
 
