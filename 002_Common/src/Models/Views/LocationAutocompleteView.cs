@@ -28,6 +28,7 @@ namespace Common.Models.Views
         /// the tap's own text change does not reopen the list.
         /// </summary>
         private string _selected;
+        private int _searchVersion;
 
         /**
          * Auth
@@ -222,7 +223,11 @@ namespace Common.Models.Views
             content.IsVisible = true;
             content.Children.Add(new PreloaderLayoutView());
 
+            var version = ++_searchVersion;
             var results = await LocationModel.Search(text);
+
+            if (version != _searchVersion)
+                return;
 
             if (content.Children.Any())
                 content.Children.Clear();
