@@ -223,11 +223,11 @@ namespace Common.Models.Views
 								else if (item.MessageType == TypeQuestionGame)
 								{
 									// FirstOrDefault returns a default pair when a key is missing,
-									// so its Value is null and ToString throws.
+									// so its Value may be null.
 									var photo = item.Properties.FirstOrDefault(x => x.Key == "Photo");
 									var title = item.Properties.FirstOrDefault(x => x.Key == "Title");
 
-									if (photo.Value.ToString().Contains("closed") || title.Value.ToString().Contains("Sužinok ka"))
+									if (photo.Value?.ToString()?.Contains("closed") == true || title.Value?.ToString()?.Contains("Sužinok ka") == true)
 									{
 										typeToOpen = typeof(Pages.QuestionGame.CoveredListPage);
 									}
