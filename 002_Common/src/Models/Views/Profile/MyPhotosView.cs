@@ -22,8 +22,6 @@ namespace Common.Models.Views.Profile
         readonly double _dimensionWidth;
         readonly double _dimensionHeight;
 
-        readonly Frame _alert;
-
         public MyPhotosView(
             MemberItem item,
             NavigationUserItem me,
@@ -37,9 +35,9 @@ namespace Common.Models.Views.Profile
             // scaling.
             _dimensionHeight = App.ScreenSize.Width * 1.5;
 
-            // One alert frame instance is shared; a Xamarin.Forms view can have only one parent,
-            // so adding it to several bars moves it to the last one added.
-            _alert = new Frame
+            // Each bar gets its own alert frame, since a Xamarin.Forms view can have only one
+            // parent.
+            Frame Alert() => new Frame
             {
                 Padding = 10,
                 CornerRadius = 10,
@@ -69,22 +67,26 @@ namespace Common.Models.Views.Profile
                 Orientation = StackOrientation.Vertical
             };
 
-            // The same badges layout is passed to every photo slot, so like the alert it ends up
-            // shown only on the last slot built.
-            StackLayout badges = new StackLayout
+            // Each photo slot gets its own badges layout, like the alert.
+            StackLayout Badges()
             {
-                Padding = 10,
-                Orientation = StackOrientation.Vertical
-            };
+                StackLayout badges = new StackLayout
+                {
+                    Padding = 10,
+                    Orientation = StackOrientation.Vertical
+                };
 
-            if (item.IsVipDiamond || item.IsVipGold || item.IsVipSilver || item.IsAdmin)
-            {
-                badges.Children.Add(new VipView(item.IsVipDiamond, item.IsVipGold, item.IsAdmin, false));
-            }
+                if (item.IsVipDiamond || item.IsVipGold || item.IsVipSilver || item.IsAdmin)
+                {
+                    badges.Children.Add(new VipView(item.IsVipDiamond, item.IsVipGold, item.IsAdmin, false));
+                }
 
-            if (item.IsPhotoVerified)
-            {
-                badges.Children.Add(new VerifiedView());
+                if (item.IsPhotoVerified)
+                {
+                    badges.Children.Add(new VerifiedView());
+                }
+
+                return badges;
             }
 
             if (item.Photos != null && item.Photos.Any())
@@ -134,7 +136,7 @@ namespace Common.Models.Views.Profile
                     // Members with no face photo see the upload prompt and no verify button.
                     if (!me.HasPhotoWithFace)
                     {
-                        bar.Children.Add(_alert);
+                        bar.Children.Add(Alert());
                     }
 
                     verify.IsVisible = me.HasPhotoWithFace;
@@ -186,7 +188,7 @@ namespace Common.Models.Views.Profile
 
                     bar.Children.Add(options);
 
-                    root.Children.Add(_Photo(url, badges, bar));
+                    root.Children.Add(_Photo(url, Badges(), bar));
                 }
             }
 
@@ -207,7 +209,7 @@ namespace Common.Models.Views.Profile
 
                 if (!me.HasPhotoWithFace)
                 {
-                    bar.Children.Add(_alert);
+                    bar.Children.Add(Alert());
                 }
 
                 // The add button appears only on an empty profile, which is the only case this
@@ -232,7 +234,7 @@ namespace Common.Models.Views.Profile
                     bar.Children.Add(cancel);
                 }
 
-                root.Children.Add(_Photo(Media.DefaultImg(item.Sex, null, null, null, i.ToString()), badges, bar));
+                root.Children.Add(_Photo(Media.DefaultImg(item.Sex, null, null, null, i.ToString()), Badges(), bar));
             }
 
             WidthRequest = _dimensionWidth;
