@@ -44,8 +44,8 @@ namespace Common.Models.Views
         #region load
 
         /// <summary>
-        /// Only the first item's User is checked. A later item with a null User would throw inside
-        /// the Select.
+        /// Only the first item's User is checked. A later item with a null User is left out of
+        /// the cards.
         /// </summary>
         public void Load(List<MessageGameItem> data)
         {
@@ -60,7 +60,7 @@ namespace Common.Models.Views
             // Current ids come from the first item, which is taken as the card shown on top.
             CurrentMemberId = first.User.Id;
 
-            Load(data.Select(x => new TinderViewData
+            Load(data.Where(x => x?.User != null).Select(x => new TinderViewData
             {
                 UserId = x.User.Id,
                 Status = x.User.Status,
