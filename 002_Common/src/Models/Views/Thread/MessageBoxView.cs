@@ -179,6 +179,7 @@ namespace Common.Models.Views.Thread {
             // without the spaces, and the word that reaches 100 is kept. For words of 40, 40 and
             // 30 characters the sums are 40, 80 and 110, so all three are kept: 112 characters
             // plus "...".
+            var originalMessage = item.Message;
             if (quoted && !string.IsNullOrEmpty(item.Message) && item.Message.Length > 100) {
                 var tmp = new List<string>();
                 foreach (var word in item.Message.Split(' ')) {
@@ -188,19 +189,25 @@ namespace Common.Models.Views.Thread {
                     }
                 }
 
-                // This overwrites item.Message itself, so the shortened text stays on the item
-                // after this call.
+                // The shortened text is set on item.Message only while the view is built, and
+                // the original text is put back before returning, unless the text box replaced it
+                // with the deleted notice.
                 item.Message = string.Join(" ", tmp) + "...";
             }
 
             // Negative messages get the warning wrapper only when they come from the other member.
             // The inner text box is passed an extra 0 argument in that case.
+            Frame frame;
             if (item.IsNegative && !isMe) {
-                return new ThreadListNegativeMessageWarningView(item,
+                frame = new ThreadListNegativeMessageWarningView(item,
                     new ThreadListTextBoxView(item, isMe, quoted, longPressedCallback, doubleClickCallback, yellow, 0));
+            } else {
+                frame = new ThreadListTextBoxView(item, isMe, quoted, longPressedCallback, doubleClickCallback, yellow);
             }
 
-            return new ThreadListTextBoxView(item, isMe, quoted, longPressedCallback, doubleClickCallback, yellow);
+            if (item.Status != MessageStatus.Deleted)
+                item.Message = originalMessage;
+            return frame;
         }
 
         public static Frame AttachmentTypeLink(ThreadListItem item, bool isMe, bool quoted, Action longPressedCallback, Action doubleClickCallback) {
