@@ -82,7 +82,7 @@ namespace Common.Models.Views.Thread
                                 ColorPalette.White.Text));
 
                         break;
-                    case TypeImg:
+                    case TypeImg when !string.IsNullOrEmpty(StringHelpers.FixSchema(m1.Groups[KeyInput].Value, "http")):
                         content.Children.Add(_Photo(new AppImage
                         {
                             HorizontalOptions = LayoutOptions.FillAndExpand,
