@@ -37,11 +37,11 @@ namespace Common.Models.Views.Thread
                 // A missing or malformed attachment is ignored and leaves width and height at 0,
                 // which makes _GetDimmensions measure the image instead.
                 var att = JsonConvert.DeserializeObject<ThreadAttachmentTypeGiphy>(item.Attachment);
-                if (att == null)
-                    return;
-
-                width = att.Width;
-                height = att.Height;
+                if (att != null)
+                {
+                    width = att.Width;
+                    height = att.Height;
+                }
             }
             catch
             {
