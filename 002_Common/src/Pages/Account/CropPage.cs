@@ -32,7 +32,7 @@ namespace Common.Pages.Account
         private readonly Action _cancelCallback;
         /// <summary>
         /// One AnimationView is shared by every CropPage and by both _Media and _Layout. Each use
-        /// adds this same instance to a new parent layout.
+        /// takes this same instance out of its previous parent before adding it to a new one.
         /// </summary>
         private static readonly AnimationView Animation;
         private const double LayoutPadding = 20;
@@ -185,6 +185,7 @@ namespace Common.Pages.Account
             {
                 // Write content
                 var canvas = new SKCanvasView();
+                var delivered = false;
                 // Encoding happens inside PaintSurface, so no result is produced until the canvas
                 // built below is laid out and drawn.
                 canvas.PaintSurface += (o, args) =>
@@ -201,8 +202,10 @@ namespace Common.Pages.Account
                     canvasSub.DrawBitmap(resize, info.Rect, BitmapStretchType.Uniform, BitmapAlignmentType.Center,
                         BitmapAlignmentType.Center);
 
-                    // JPEG at quality 100. This handler runs every time the canvas paints, so
-                    // _callback gets the encoded bytes once per paint.
+                    // JPEG at quality 100. This handler runs every time the canvas paints, but
+                    // _callback gets the encoded bytes only on the first paint.
+                    if (delivered) return;
+                    delivered = true;
                     var data = resize.Encode(SKEncodedImageFormat.Jpeg, 100);
 
                     // Return the byte to callback
@@ -333,6 +336,7 @@ namespace Common.Pages.Account
             AbsoluteLayout.SetLayoutFlags(view, AbsoluteLayoutFlags.All);
 
             // Absolute
+            (Animation.Parent as Layout<View>)?.Children.Remove(Animation);
             var absolute = new AbsoluteLayout
             {
                 BackgroundColor = PropertyStorage.IsDarkModeEnabled ? Color.Black : Color.White,
@@ -413,6 +417,7 @@ namespace Common.Pages.Account
         {
             var layout = new StackLayout();
 
+            (Animation.Parent as Layout<View>)?.Children.Remove(Animation);
             layout.Children.Add(Animation);
             layout.Children.Add(_TitleText(title));
             layout.Children.Add(_Text(text));
