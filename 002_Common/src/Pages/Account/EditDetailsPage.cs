@@ -191,10 +191,11 @@ namespace Common.Pages.Account
                             data.Drinking.Selected[0] > 0
                             )
                         {
-                            // This reads the page below this one. It assumes the stack holds at
-                            // least two pages, because the Count check further down runs only
-                            // after this index.
-                            var previousPage = Navigation.NavigationStack[Navigation.NavigationStack.Count - 2];
+                            // This reads the page below this one, or null when this page is the
+                            // only one on the stack.
+                            var previousPage = Navigation.NavigationStack.Count >= 2
+                                ? Navigation.NavigationStack[Navigation.NavigationStack.Count - 2]
+                                : null;
 
                             // When the user came from a MainPage whose current tab is the messages
                             // main page, the chats list is flagged for reload and the user returns
