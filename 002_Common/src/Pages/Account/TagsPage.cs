@@ -99,12 +99,13 @@ namespace Common.Pages.Account
                         await DisplayNoInternetAlert();
                         return;
                     }
-                    // The preloader replaces the content. On a failed add, Update is never called,
-                    // so the page keeps the preloader.
+                    // The preloader replaces the content. On a failed add, Update restores the list
+                    // as it was.
                     PreloaderPage();
 
                     if (await AccountModel.AddTag(tapped.Id) == null)
                     {
+                        await Update(false);
                         return;
                     }
 
@@ -187,11 +188,12 @@ namespace Common.Pages.Account
                         return;
                     }
 
-                    // A failed delete also leaves the preloader in place, as with a failed add.
+                    // A failed delete also restores the list as it was, as with a failed add.
                     PreloaderPage();
 
                     if (await AccountModel.DeleteTag(items.TagId.Value) == null)
                     {
+                        await Update(false);
                         return;
                     }
 
