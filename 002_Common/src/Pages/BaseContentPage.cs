@@ -545,7 +545,7 @@ namespace Common.Pages
             try
             {
                 // Sets the lock so that returning from the system picker does not trigger this
-                // page's appearing logic. If PickPhotoStream throws, the lock is not cleared.
+                // page's appearing logic. If PickPhotoStream throws, the lock is cleared below.
                 SetIsLockedOnAppearing(true);
                 var stream = await DeviceMedia.PickPhotoStream();
                 SetIsLockedOnAppearing(false);
@@ -572,6 +572,7 @@ namespace Common.Pages
                 Reports.Exception(e);
             }
 
+            SetIsLockedOnAppearing(false);
             await Notify(Locale.Translation.T("Nuotraukos pasirinkti nepavyko, pabandykite " +
                                             "pasirinkti kitą nuotrauką."), _actionSheetCamera);
             return null;
@@ -615,6 +616,7 @@ namespace Common.Pages
                 Reports.Exception(e);
             }
 
+            SetIsLockedOnAppearing(false);
             await Notify(Locale.Translation.T("Nuotraukos pasirinkti nepavyko, pabandykite " +
                                             "pasirinkti kitą nuotrauką."), _actionSheetChoose);
             return null;
