@@ -2024,7 +2024,7 @@ namespace Common.Pages
                         )
                     );
                 }
-                else
+                else if (info.IsInvited)
                 {
                     // Unfriend from invitation option
                     ToolbarItems.Add(
