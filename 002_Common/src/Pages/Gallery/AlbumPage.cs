@@ -39,6 +39,8 @@ namespace Common.Pages.Gallery
 
         private AlbumListItem? _item;
 
+        private long? _ownerId;
+
         private IGenericPaginator<AlbumListItem>? _list;
 
         private readonly string _actionSheetCamera = Translation.T("Nufotografuoti");
@@ -145,6 +147,7 @@ namespace Common.Pages.Gallery
         protected override void MemberCallback(MemberListItem? item)
         {
             if (item == null) return;
+            _ownerId = item.Id;
             // Inside a tabbed parent only the parent's title is updated; toolbar and owner state
             // are left as they are.
             if (_parent != null)
@@ -445,7 +448,7 @@ namespace Common.Pages.Gallery
                         else if (action == _actionSheetDelete)
                         {
                             // Deletion is blocked while offline before the preloader is shown. A
-                            // null delete result leaves the page and caches untouched.
+                            // null delete result leaves the caches untouched and shows the page again.
                             if (Connectivity.IsConnected == false)
                             {
                                 await DisplayNoInternetAlert();
@@ -453,7 +456,11 @@ namespace Common.Pages.Gallery
                             }
                             PreloaderPage();
                             var delete = await GalleryModel.Delete(obj.Id, _item!.Id);
-                            if (delete == null) return;
+                            if (delete == null)
+                            {
+                                await Update(force: false);
+                                return;
+                            }
                             Reports.Click(GetType(), "Ištrinti");
                             PropertyStorage.SetShouldReloadPage(typeof(MyPage));
                             Messaging.SetAccountPageReload();
@@ -478,7 +485,7 @@ namespace Common.Pages.Gallery
                         Translation.T("Peržiūrėti profilį"),
                         async (sender, args) =>
                         {
-                            await Navigation.PushAsync(new Members.ProfilePage(0));
+                            await Navigation.PushAsync(new Members.ProfilePage(_ownerId ?? _item?.UserId ?? 0));
                         },
                         null,
                         FontAttributes.None,
