@@ -209,13 +209,26 @@ namespace Common.Pages.Gallery
                     }
 
                     var counter = 0;
+
+                    // Releases the lock and reloads the pages that the uploads changed.
+                    async Task ReloadAfterUploads()
+                    {
+                        SetIsLockedOnAppearing(false);
+                        PropertyStorage.SetShouldReloadPage(typeof(MyPage));
+                        PropertyStorage.SetShouldReloadPage(typeof(AlbumPage));
+                        Messaging.SetAccountPageReload();
+                        queue = new List<int>();
+                        await DropCache();
+                        await Update(true, true);
+                    }
+
                     foreach (var photo in photos)
                     {
                         if (photo != null)
                         {
                             // The page stays locked against reloading on appearing while uploads
-                            // run. The lock is released only when every photo is counted or an
-                            // exception is caught.
+                            // run. The lock is released when every photo is counted, when an
+                            // exception is caught, or after the loop.
                             SetIsLockedOnAppearing(true);
                             try
                             {
@@ -229,13 +242,10 @@ namespace Common.Pages.Gallery
                                     var uploadResult = await UploadModel.AlbumUpload(id, resized, justCreated);
                                     if (uploadResult == null)
                                     {
-                                        // A null upload result ends the whole callback. The photos
-                                        // left are skipped, and the lock and final reload are
-                                        // skipped too.
-                                        return;
+                                        // A null upload result is still counted below, so the
+                                        // photos left are uploaded and the final step runs.
                                     }
-
-                                    if (!uploadResult.Data.IsSafe)
+                                    else if (uploadResult.Data?.IsSafe == false)
                                     {
                                         atleastOnePhotoWasNonSafe = true;
                                     }
@@ -261,17 +271,11 @@ namespace Common.Pages.Gallery
                                 queue.Add(++counter);
                                 PreloaderPage(null, string.Format(Translation.T("Įkeliama {0} iš {1}"), queue.Count, photos.Count));
                                 // This runs only once every photo is counted. A null photo or an
-                                // exception never adds to the queue, so in those cases the reload
-                                // and the summary alerts do not run.
+                                // exception never adds to the queue, so in those cases the summary
+                                // alerts do not run and the reload runs after the loop.
                                 if (queue.Count.Equals(photos.Count))
                                 {
-                                    SetIsLockedOnAppearing(false);
-                                    PropertyStorage.SetShouldReloadPage(typeof(MyPage));
-                                    PropertyStorage.SetShouldReloadPage(typeof(AlbumPage));
-                                    Messaging.SetAccountPageReload();
-                                    queue = new List<int>();
-                                    await DropCache();
-                                    await Update(true, true);
+                                    await ReloadAfterUploads();
 
                                     // The single-photo case already got this alert inside the
                                     // loop.
@@ -307,6 +311,11 @@ namespace Common.Pages.Gallery
                                     "Nuotraukos įkelti nepavyko, pabandykite pasirinkti kitą nuotrauką."),
                                 title);
                         }
+                    }
+
+                    if (queue.Count > 0)
+                    {
+                        await ReloadAfterUploads();
                     }
                 });
             }
