@@ -174,10 +174,10 @@ namespace Common.Pages.Gallery
 					return;
 				}
 
-				// These index reads assume every picker has a selection. The price picker is read
-				// even when it is hidden.
+				// These index reads assume every picker but the price picker has a selection. The
+				// price picker is read even when it is hidden.
 				string visibleSelected = visible.Items[visible.SelectedIndex];
-				string visiblePriceCreditsSelected = visiblePriceCredits.Items[visiblePriceCredits.SelectedIndex];
+				string visiblePriceCreditsSelected = visiblePriceCredits.SelectedIndex >= 0 ? visiblePriceCredits.Items[visiblePriceCredits.SelectedIndex] : null;
 				string commentsReadSelected = commentsRead.Items[commentsRead.SelectedIndex];
 				string commentsWriteSelected = commentsWrite.Items[commentsWrite.SelectedIndex];
 
