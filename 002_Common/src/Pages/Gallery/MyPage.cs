@@ -208,8 +208,12 @@ namespace Common.Pages.Gallery
                         PreloaderPage();
 
                         var up = await UploadModel.AlbumUpload(item.Id, stream);
-                        // A null result stops before cache and list refresh.
-                        if (up == null) return;
+                        // A null result skips the cache drop; the list is still refreshed.
+                        if (up == null)
+                        {
+                            await Update(true, true);
+                            return;
+                        }
 
                         // The cache is dropped before the refresh so the update reloads from the
                         // server.
@@ -222,6 +226,7 @@ namespace Common.Pages.Gallery
                         Reports.Exception(e);
                         await Notify(Translation.T("Nuotraukos įkelti nepavyko, pabandykite pasirinkti kitą nuotrauką."),
                             _actionSheetCamera);
+                        await Update(true, true);
                     }
                 });
             }
