@@ -276,7 +276,6 @@ namespace Common.Pages.Gallery
             layout.Children.Add(content);
             layout.Children.Add(layoutLeft);
             layout.Children.Add(layoutRight);
-            layout.Children.Add(content);
 
             if (tapLeftCallback != null)
             {
