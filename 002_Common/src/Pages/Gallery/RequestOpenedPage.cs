@@ -118,12 +118,10 @@ namespace Common.Pages.Gallery
                 // The third argument here is always 0, while the pending tab passes the item's
                 // SubType.
                 var error = await GalleryModel.DenyAlbumView((long)item.SubId, item.Id, 0);
-                if (error == default)
-                    return;
-                
-                // The cache is dropped and the list reloaded only after the error message has been
+                // The cache is dropped and the list reloaded after any error message has been
                 // shown.
-                await this.Notify(error, this.Title);
+                if (error != default)
+                    await this.Notify(error, this.Title);
                 
                 await this.DropCache();
                 await this.Update();
