@@ -641,10 +641,11 @@ namespace Common.Pages
                 Content = content,
                 Command = new Command(async () =>
                 {
-                    // Offline pulls are ignored, and IsRefreshing is never set, so no spinner is
+                    // Offline pulls are ignored, and IsRefreshing is cleared, so no spinner is
                     // left running.
                     if (!Connectivity.IsConnected)
                     {
+                        _refreshView.IsRefreshing = false;
                         return;
                     }
 
@@ -683,9 +684,9 @@ namespace Common.Pages
             var layout = new AbsoluteLayout();
 
             AbsoluteLayout.SetLayoutBounds(
-                CollectionListView, new Rectangle(1, 1, 1, 1));
+                _refreshView, new Rectangle(1, 1, 1, 1));
             AbsoluteLayout.SetLayoutFlags(
-                CollectionListView, AbsoluteLayoutFlags.All);
+                _refreshView, AbsoluteLayoutFlags.All);
 
             // Horizontally centered near the bottom; Android puts it lower, at 0.96 of the height
             // instead of 0.90.
