@@ -1328,9 +1328,9 @@ namespace Common.Pages
                         actionSheet.Insert(0, ActionSheetReply);
                     }
 
-                    // Insert at index 1 relies on the action list already holding at least one
-                    // entry, the share or reply option.
-                    actionSheet.Insert(1, item.IsLiked ? ActionSheetRemoveLike : ActionSheetLike);
+                    // The like option goes at index 1, after the share or reply option, or first
+                    // when the action list is still empty.
+                    actionSheet.Insert(Math.Min(1, actionSheet.Count), item.IsLiked ? ActionSheetRemoveLike : ActionSheetLike);
                 }
 
                 // Own text messages offer edit and delete, other own messages delete only;
