@@ -13,6 +13,7 @@ namespace Common.Pages.Guest
     {
         private readonly Entry _email;
         private readonly Entry _password;
+        private EventHandler _passwordCompleted;
 
         public LoginPage()
         {
@@ -198,7 +199,8 @@ namespace Common.Pages.Guest
 
             // Pressing Enter in the password field follows the same path as tapping submit,
             // including disabling the button.
-            _password.Completed += (sender, e) =>
+            _password.Completed -= _passwordCompleted;
+            _passwordCompleted = (sender, e) =>
             {
                 // ReSharper disable once AsyncVoidLambda
                 ExtendedMainThread.BeginInvokeOnMainThread(async () =>
@@ -214,6 +216,7 @@ namespace Common.Pages.Guest
                     submit.Text = label;
                 });
             };
+            _password.Completed += _passwordCompleted;
 
             var page = new StackLayout
             {
