@@ -59,6 +59,7 @@ namespace Common.Pages.Guest
             // The whole layout is rebuilt because the text size and root height depend on the
             // current Height and Width.
             _Content();
+            OnSizeAllocated(Width, Height);
         }
 
         protected override void OnDisappearing()
@@ -211,7 +212,11 @@ namespace Common.Pages.Guest
                     {
                         // A language change rebuilds the page on the main thread so every
                         // translated text is created again.
-                        ExtendedMainThread.BeginInvokeOnMainThread(_Content);
+                        ExtendedMainThread.BeginInvokeOnMainThread(() =>
+                        {
+                            _Content();
+                            OnSizeAllocated(Width, Height);
+                        });
                     })
                 }
             }, 0, 0);
