@@ -180,7 +180,7 @@ namespace Common.Pages
 							break;
 
 						case BadgeType.QuestionGameNew:
-							if (PropertyStorage.Adult == false) return;
+							if (PropertyStorage.Adult == false) break;
 							if (_badge.Value.NotificationType == NotificationType.Red)
 							{
 								BadgeStorage.Instance.Set(questionGamePage, _badge.Value.Value.ToString(), ColorPalette.Red.Background);
