@@ -251,7 +251,7 @@ namespace Common.Pages.Messages
 
         /// <summary>
         /// Paginator is stored before the null check, so a null page leaves Paginator null and
-        /// later restore calls that read it would throw.
+        /// later restore calls skip it.
         /// </summary>
         protected override void PaginatorCallback(
             ThreadListPaginator data,
@@ -1023,9 +1023,12 @@ namespace Common.Pages.Messages
                 // Cards are restored from Paginator, the last loaded page, in order: suggestion at
                 // 0, club at 0 above it, then banner at 2. A later page's paginator has no club
                 // message, so it is not restored.
-                _RestoreCustomSuggestion(Paginator);
-                _RestoreEroClub(Paginator);
-                _RestoreAdBanner(Paginator);
+                if (Paginator != null)
+                {
+                    _RestoreCustomSuggestion(Paginator);
+                    _RestoreEroClub(Paginator);
+                    _RestoreAdBanner(Paginator);
+                }
 
                 _UpdateHeader(Paginator);
             }
@@ -1146,11 +1149,9 @@ namespace Common.Pages.Messages
 
         private void _RemoveItem(Type target, bool insideAllPages = false)
         {
-            if (insideAllPages)
+            if (insideAllPages && this.Parent is MainPage parent)
             {
-                // The parent is cast directly, so an insideAllPages call without a MainPage parent
-                // throws.
-                var parent = (MainPage)this.Parent;
+                // Without a MainPage parent, only this page's list is updated.
 
                 foreach (var child in parent.Children)
                 {
