@@ -443,9 +443,9 @@ namespace Common.Pages.Messages
                 becomeVipButton.Margin = new Thickness(60, 0);
 
                 StackLayout popupButtonLayout = null;
-                // _data.Data is reached without ?. here. If _data exists but Data is null, this
-                // throws.
-                if (_data?.Data.ThreadLock?.Type == "upload_photo_or_buy_vip")
+                // _data.Data is reached with ?. here. If _data exists but Data is null, no lock
+                // type matches.
+                if (_data?.Data?.ThreadLock?.Type == "upload_photo_or_buy_vip")
                 {
                     heading = _item.Name.ToUpper();
                     message = "";
@@ -501,7 +501,7 @@ namespace Common.Pages.Messages
 
                 // Both lock types set popupButtonLayout. If both matched, this later one would
                 // win. The two types are different strings, so only one can match.
-                if (_data?.Data.ThreadLock?.Type == "not_interested_buy_vip")
+                if (_data?.Data?.ThreadLock?.Type == "not_interested_buy_vip")
                 {
                     heading = _item.Name.ToUpper();
                     message = "";
