@@ -101,6 +101,7 @@ namespace Common.Pages.QuestionGame
                 return;
             }
 
+            _isGoingToBeMutual = data.GoingToBeMutual;
             _tinderView?.Load(data);
         }
 
