@@ -75,6 +75,7 @@ namespace Common.Pages.UserSettings
 							// A null result means the request gave nothing to show, so the stored
 							// email stays as it was.
 							if(result==null) {
+								_Content();
 								return;
 							}
 							// The local sign-in email is updated only after the service accepts
