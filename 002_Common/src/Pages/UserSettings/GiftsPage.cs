@@ -86,8 +86,8 @@ namespace Common.Pages.UserSettings
                     await DisplayNoInternetAlert(); return;
                 }
 
-                // The preloader replaces the content before the request. A null result returns
-                // without rebuilding, so the page depends on Notify and Update(false) to restore
+                // The preloader replaces the content before the request. A null result rebuilds
+                // the page from the current data; otherwise Notify and Update(false) restore
                 // it.
                 PreloaderPage();
 
@@ -96,6 +96,7 @@ namespace Common.Pages.UserSettings
 
                 if (result == null)
                 {
+                    _Content(data, type);
                     return;
                 }
 
