@@ -84,8 +84,9 @@ namespace Common.Pages.UserSettings
                     await DisplayNoInternetAlert(); return;
                 }
 
-                // A null result returns with the preloader still in place. Only a non-null result
+                // A null result restores the form shown before the preloader. Only a non-null result
                 // reaches Notify and the Update(false) reload.
+                var previousContent = Content;
                 PreloaderPage();
 
                 // The selection is read from the picker when Save is tapped.
@@ -93,6 +94,7 @@ namespace Common.Pages.UserSettings
 
                 if (result == null)
                 {
+                    Content = previousContent;
                     return;
                 }
 
