@@ -85,7 +85,9 @@ namespace Common.Pages.UserSettings
                 }
 
                 // The preloader covers the page during the request. A null result skips Notify and
-                // Update(false), so nothing reloads the content.
+                // Update(false) and puts the previous content back.
+                var previousContent = Content;
+
                 PreloaderPage();
 
                 // The value comes from the picker's selection at the moment the button is tapped.
@@ -93,6 +95,7 @@ namespace Common.Pages.UserSettings
 
                 if (result == null)
                 {
+                    Content = previousContent;
                     return;
                 }
 
