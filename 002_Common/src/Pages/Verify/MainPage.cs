@@ -375,6 +375,7 @@ namespace Common.Pages.Verify
 		}
 		static StackLayout _Media(string title, string text)
 		{
+			if (Animation.Parent is Layout<View> parent) parent.Children.Remove(Animation);
 			return new StackLayout
 			{
 				Children =
