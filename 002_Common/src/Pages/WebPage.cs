@@ -46,6 +46,7 @@ namespace Common.Pages
 		private CustomWebView _webView;
 		private PreloaderLayoutView _preloader;
 		private StackLayout _content;
+		private readonly EventHandler<Xamarin.Essentials.ConnectivityChangedEventArgs> _connectivityChanged;
 		
 		protected bool IsLoaded { get; private set; }
 		public bool IsPageLoaded { get; private set; }
@@ -78,22 +79,31 @@ namespace Common.Pages
 			_navbar = navbar;
 			Title = title ?? Settings.DefaultTitle;
 			var networkAccess = Xamarin.Essentials.Connectivity.NetworkAccess;
-			Xamarin.Essentials.Connectivity.ConnectivityChanged += (sender, e) =>
+			_connectivityChanged = (sender, e) =>
 			{
 				var access = networkAccess;
 				networkAccess = e.NetworkAccess;
 				if (access == networkAccess) return;
 				_Content(_url, Helpers.Connectivity.IsConnected);
 			};
+			Xamarin.Essentials.Connectivity.ConnectivityChanged += _connectivityChanged;
 		}
 		
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
+			Xamarin.Essentials.Connectivity.ConnectivityChanged -= _connectivityChanged;
+			Xamarin.Essentials.Connectivity.ConnectivityChanged += _connectivityChanged;
 			if (!NavigationHelper.ValidatesOnAppearing(Navigation, this)) return;
 			if (IsLoaded && !ShouldReloadPage()) return;
 			IsLoaded = !IsLoaded;
 			_Content(_url, Helpers.Connectivity.IsConnected);
+		}
+
+		protected override void OnDisappearing()
+		{
+			base.OnDisappearing();
+			Xamarin.Essentials.Connectivity.ConnectivityChanged -= _connectivityChanged;
 		}
 
 		/// <summary>
@@ -975,7 +985,7 @@ namespace Common.Pages
 					return true;
 				}
 			}
-			if (source.ToLower().Contains("valdetec.lt/srautas") || source.ToLower().Contains("valdetec.lt/neewsfeed")) {
+			if (source.ToLower().Contains("valdetec.lt/srautas") || source.ToLower().Contains("valdetec.lt/newsfeed")) {
 				if (source.ToLower().Contains("fromfilter=true")) {
 					await SemaphoreSlimLocker.WaitAsync();
 					try {
