@@ -153,7 +153,11 @@ namespace Common.Pages.UserSettings
                 PreloaderPage();
                 GenericContainer<string>? data = await UserSettingsModel.StatsNotifications(votingProfile.IsToggled, false, votingGallery.IsToggled, votingFeed.IsToggled, galleryComment.IsToggled, feedComment.IsToggled);
 
-                if (data == null) return;
+                if (data == null)
+                {
+                    await Update(false);
+                    return;
+                }
                 await Notify(data, Title);
 
                 await Update(false);
