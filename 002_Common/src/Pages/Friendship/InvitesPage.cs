@@ -170,13 +170,14 @@ namespace Common.Pages.Friendship
                     return;
                 }
 
-                // The preloader is shown before the call. If the result is null, the method
-                // returns without dropping the cache or updating the list.
+                // The preloader is shown before the call. If the result is null, the list is shown
+                // again without dropping the cache.
                 this.PreloaderPage();
 
                 var res = await AccountModel.AgreeInvite(obj.Id);
                 if (res == null)
                 {
+                    await Update(false, true);
                     return;
                 }
 
@@ -197,6 +198,7 @@ namespace Common.Pages.Friendship
                 var res = await AccountModel.IgnoreInvite(obj.Id);
                 if (res == null)
                 {
+                    await Update(false, true);
                     return;
                 }
 
