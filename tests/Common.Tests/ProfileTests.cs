@@ -145,8 +145,8 @@ namespace Common.Tests
             _app.Tap("button \"Blokuoti nepranešant\"");
             _app.Run(() => _app.Phone.Loop.RunFor(1100));
             _app.Tap("button \"Blokuoti\"");
-            // The profile reloads: the member is blocked (F4).
-            _app.WaitFor("toolbar \"Atblokuoti\"");
+            // The profile reloads: the member is blocked (F4), and no invitation is offered to cancel.
+            Assert.DoesNotContain("toolbar \"Atšaukti kvietimą\"", _app.WaitFor("toolbar \"Atblokuoti\""));
             Assert.Contains("\"Name\":\"Jonas\"", _app.GetWithCookies("/friendship/blocked", "100001", Common.Models.Auth.Ident));
 
             _app.Tap("toolbar \"Pranešti\"");
