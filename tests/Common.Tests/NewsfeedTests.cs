@@ -65,6 +65,11 @@ namespace Common.Tests
             _app.Tap("editor");
             Assert.Contains("\"juodąjį sąrašą\"", _app.Show());
             _app.Answer("Gerai");
+            // So is an e-mail address, in capitals too.
+            _app.Type("editor", "Rašyk IEVA@EXAMPLE.COM");
+            _app.Tap("editor");
+            Assert.Contains("\"juodąjį sąrašą\"", _app.Show());
+            _app.Answer("Gerai");
 
             _app.Type("editor", "Prie Platelių ežero?");
             _app.Tap("editor");
