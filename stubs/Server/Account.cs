@@ -1,4 +1,4 @@
-// The member's own profile forms (issue 16): "Pagrindiniai duomenys" (account/edit), "Daugiau
+// The member's own profile forms: "Pagrindiniai duomenys" (account/edit), "Daugiau
 // apie mane" (account/editdetails), both at once (account/maininfo), "Papildoma informacija"
 // (account/otherinfo), "Su kuo noriu susipažinti" (account/interested) and "Pomėgiai"
 // (account/tags, addtag, deletetag). Each form answers the member's values as ListPropertyItems and

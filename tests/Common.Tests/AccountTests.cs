@@ -8,7 +8,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// My profile and its forms (issue 16: H1-H9, H14) against the server stand-in. Only Jonas
+    /// My profile and its forms against the server stand-in. Only Jonas
     /// (100007) is changed, and each test puts back what it changed.
     /// </summary>
     [Collection("App")]

@@ -9,7 +9,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// Messages (issue 15: G3 filters, G4 multi-select, G10 emotions): the other member's calls are
+    /// Messages (filters, multi-select, emotions): the other member's calls are
     /// made outside the app, as a second phone would make them.
     /// </summary>
     [Collection("App")]

@@ -8,7 +8,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// "Mano pažintys" (F1-F5) and a member card's quick actions (D10) against the server
+    /// "Mano pažintys" and a member card's quick actions against the server
     /// stand-in; another member's calls are made outside the app, as a second phone would make
     /// them. Each test leaves the seeded friendships, invitations, marks and blocks as they were.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// Photo galleries (issue 17: I1-I8; issue 14: E2, E14) against the server stand-in's seeded
+    /// Photo galleries against the server stand-in's seeded
     /// albums. Only Greta's (100005) albums and Lukas's (100006) likes, comments, requests and
     /// credits change.
     /// </summary>

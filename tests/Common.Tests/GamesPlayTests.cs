@@ -6,7 +6,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// The games (issue 18: L1-L10): Jonas (100007) plays; Ieva (100003) votes for him.
+    /// The games: Jonas (100007) plays; Ieva (100003) votes for him.
     /// </summary>
     [Collection("App")]
     public class GamesPlayTests

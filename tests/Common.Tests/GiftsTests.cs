@@ -6,7 +6,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// Gifts (issue 14 E11, issue 15 G11) and the thread's cards and toolbar (issue 15 G13-G17).
+    /// Gifts and the thread's cards and toolbar.
     /// Jonas (credits and a free gift) gives to Mantas; Eglė's credits buy gifts for herself.
     /// </summary>
     [Collection("App")]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// The signed-out jobs (issue 11: A2's other branches, A3-A9, A11) against the server
+    /// The signed-out jobs against the server
     /// stand-in; the site's forms are submitted with `go`, as a user's tap in the page.
     /// </summary>
     [Collection("App")]

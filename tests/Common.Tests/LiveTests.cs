@@ -6,7 +6,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// The live channel and the shell's other jobs (issue 12: B5-B9, BG jobs): another member's
+    /// The live channel and the shell's other jobs: another member's
     /// calls are made outside the app, as a second phone would make them.
     /// </summary>
     [Collection("App")]

@@ -9,7 +9,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// Signing in and out (issue 7: A1, A2, A12, H13) against the server stand-in.
+    /// Signing in and out against the server stand-in.
     /// </summary>
     [Collection("App")]
     public class LoginTests
@@ -64,7 +64,7 @@ namespace Common.Tests
         }
 
         /// <summary>
-        /// A1. App.Instance is made once per process, so the next start is played by what a new
+        /// App.Instance is made once per process, so the next start is played by what a new
         /// process would have: no cookies in memory (the HTTP clients reset), the preloader page,
         /// then the app's own start path, Display(), with the session stored in the data folder.
         /// </summary>

@@ -3,7 +3,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// B1: the main tabs of a signed-in member and their badges, from the server stand-in.
+    /// The main tabs of a signed-in member and their badges, from the server stand-in.
     /// </summary>
     [Collection("App")]
     public class MainTabsTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// D8 the member filter (sex, age, a place, the VIP-only detailed criteria) and D11 the lists
+    /// The member filter (sex, age, a place, the VIP-only detailed criteria) and the lists
     /// a profile links to (a tag, the tag group, the place, the friends): their paging, their empty
     /// state and a card's tap.
     /// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// The activity tab and the member lists (issue 13: C1-C3, D1-D7) against the server stand-in.
+    /// The activity tab and the member lists against the server stand-in.
     /// </summary>
     [Collection("App")]
     public class MemberListsTests

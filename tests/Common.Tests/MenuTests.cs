@@ -10,7 +10,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// B2-B4 and A10: the Menu tab built from the server's NavigationItem.
+    /// The Menu tab built from the server's NavigationItem.
     /// </summary>
     [Collection("App")]
     public class MenuTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// Messages (issue 15: G1-G17): the other member's calls are made outside the app, as a second
+    /// Messages: the other member's calls are made outside the app, as a second
     /// phone would make them.
     /// </summary>
     [Collection("App")]

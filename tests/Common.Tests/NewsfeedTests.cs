@@ -8,7 +8,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// The newsfeed's native parts and the photo competitions (issue 18: J1-J3, K1-K3): Ieva
+    /// The newsfeed's native parts and the photo competitions: Ieva
     /// (100003) and Jonas (100007) act on the seeded entries 301-305 and competitions 10-12; Ieva's
     /// three entries stay.
     /// </summary>

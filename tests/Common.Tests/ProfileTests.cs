@@ -6,7 +6,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// A member's profile and what is done from it (issue 14: E1-E10) against the server
+    /// A member's profile and what is done from it against the server
     /// stand-in. Each test leaves the seeded friendships, invitations, marks, blocks and votes as
     /// they were.
     /// </summary>
@@ -62,7 +62,7 @@ namespace Common.Tests
             _Open("Jonas, 52");
             Assert.Contains("TOAST Narys pakviestas draugauti.", _app.Printed(() => _app.Tap("StackLayout \"Draugauti\"")));
             _app.WaitFor("StackLayout \"Atšaukti\"");
-            // Jonas sees the invitation (F5).
+            // Jonas sees the invitation.
             Assert.Contains("\"Name\":\"Rasa\"", _app.GetWithCookies("/friendship/invites", "100007", _app.IdentOf("jonas@example.com", "jonas1234")));
 
             _Pause();
@@ -145,7 +145,7 @@ namespace Common.Tests
             _app.Tap("button \"Blokuoti nepranešant\"");
             _app.Run(() => _app.Phone.Loop.RunFor(1100));
             _app.Tap("button \"Blokuoti\"");
-            // The profile reloads: the member is blocked (F4), and no invitation is offered to cancel.
+            // The profile reloads: the member is blocked, and no invitation is offered to cancel.
             Assert.DoesNotContain("toolbar \"Atšaukti kvietimą\"", _app.WaitFor("toolbar \"Atblokuoti\""));
             Assert.Contains("\"Name\":\"Jonas\"", _app.GetWithCookies("/friendship/blocked", "100001", Common.Models.Auth.Ident));
 

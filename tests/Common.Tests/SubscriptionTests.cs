@@ -8,7 +8,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// Subscriptions to a member search (D9): made on the subscriptions page or from a list's
+    /// Subscriptions to a member search: made on the subscriptions page or from a list's
     /// notice, their members, their deletion and the e-mail's links. Each test deletes what it
     /// saved.
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// Voice messages (issue 15, G9): Jonas records and sends through the app; Ieva's calls are
+    /// Voice messages: Jonas records and sends through the app; Ieva's calls are
     /// made outside the app, as a second phone would make them.
     /// </summary>
     [Collection("App")]

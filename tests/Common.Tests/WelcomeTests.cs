@@ -3,7 +3,7 @@ using Xunit;
 namespace Common.Tests
 {
     /// <summary>
-    /// The start (issue 6): the WelcomePage of a guest, its language choice and its way to the
+    /// The start: the WelcomePage of a guest, its language choice and its way to the
     /// login form.
     /// </summary>
     [Collection("App")]
