@@ -13,9 +13,9 @@ namespace Common.Models.Views
         #region public properties
 
         /// <summary>
-        /// Not read anywhere in this class.
+        /// Height the cards' photos give up while the notice shows; not read anywhere in this class.
         /// </summary>
-        public int ReservedHorizontalSpace = 40;
+        public int ReservedVerticalSpace = 40;
 
         #endregion
 

@@ -196,7 +196,7 @@ public class QuickiePage : GenericJsonContentPage<GenericContainer<List<ThreadLi
                 _quickieInfoCellView.IsVisible = true;
                 // The photo is shrunk by the space the card takes so the card and the photo fit
                 // together.
-                _tinderView.UpdatePhotoHeight(_quickieInfoCellView.ReservedHorizontalSpace);
+                _tinderView.UpdatePhotoHeight(_quickieInfoCellView.ReservedVerticalSpace);
             }
 
             // The popup opens only when there is data, so an empty game never shows it.
