@@ -102,10 +102,9 @@ namespace Common.Models.Views.Thread
                                 var link = m1.Groups[KeyAttribute].Value;
                                 if (!string.IsNullOrEmpty(link))
                                 {
-                                    var link1 = link;
                                     // A link containing "openexternal" opens outside the app.
-                                    var external = link1.Contains("openexternal");
-                                    var command = SingleRunCommand.Create(async () => await _Open(link1, null, external));
+                                    var external = link.Contains("openexternal");
+                                    var command = SingleRunCommand.Create(async () => await _Open(link, null, external));
                                     var tapGestureRecognizer = new TapGestureRecognizer { Command = command };
                                     photo.GestureRecognizers.Add(tapGestureRecognizer);
                                 }
