@@ -86,12 +86,12 @@ namespace Common.Pages
 				if (access == networkAccess) return;
 				_Content(_url, Helpers.Connectivity.IsConnected);
 			};
-			Xamarin.Essentials.Connectivity.ConnectivityChanged += _connectivityChanged;
 		}
 		
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
+			// Held only while the page is shown; the -= keeps a repeated appearing from adding it twice.
 			Xamarin.Essentials.Connectivity.ConnectivityChanged -= _connectivityChanged;
 			Xamarin.Essentials.Connectivity.ConnectivityChanged += _connectivityChanged;
 			if (!NavigationHelper.ValidatesOnAppearing(Navigation, this)) return;
