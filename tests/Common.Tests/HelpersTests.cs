@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Common.Extensions;
 using Common.Helpers;
+using Common.Models;
 using Xunit;
 
 namespace Common.Tests
@@ -139,6 +141,34 @@ namespace Common.Tests
             Assert.Equal(2, query.Count);
             Assert.Equal("1", query["a"]);
             Assert.Null(query["b"]);
+        }
+
+        [Fact]
+        public async Task SingleRun_ATurnedAwayCall_LeavesTheBlockToTheRunThatSetIt()
+        {
+            // A task that runs past the delay: the calls that come while it runs are turned away.
+            var first = new TaskCompletionSource<bool>();
+            var runs = 0;
+            var running = SingleRunFunction.SingleRun(async () => { runs++; await first.Task; }, 50);
+            await SingleRunFunction.SingleRun(async () => { runs++; await Task.CompletedTask; }, 50);
+            await SingleRunFunction.SingleRun(() => runs++, 50);
+            Assert.Equal(1, runs);
+            first.SetResult(true);
+            await running;
+
+            // A command's taps: the second comes halfway through the first run's delay.
+            var taps = 0;
+            var command = SingleRunCommand.Create(() => taps++, 2000);
+            command.Execute(null);
+            await Task.Delay(1000);
+            command.Execute(null);
+            while (!command.CanExecute(null))
+                await Task.Delay(10);
+            command.Execute(null);
+            // Past the end of the second tap's wait, within the third tap's run.
+            await Task.Delay(1500);
+            command.Execute(null);
+            Assert.Equal(2, taps);
         }
     }
 }

@@ -15,16 +15,16 @@ namespace Common.Models
             var running = false;
             return new Command(async () =>
             {
+                // A repeated tap while running only waits and returns, so execute is not run
+                // again and the flag stays with the run that set it.
+                if (running)
+                {
+                    await ExtendedTask.Delay(milliseconds);
+                    return;
+                }
+
                 try
                 {
-                    // A repeated tap while running only waits and returns, so execute is not run
-                    // again.
-                    if (running)
-                    {
-                        await ExtendedTask.Delay(milliseconds);
-                        return;
-                    }
-
                     running = true;
                     execute?.Invoke();
                     // The flag stays set for the whole delay after execute, which blocks repeat
@@ -50,13 +50,13 @@ namespace Common.Models
 
         public static async Task SingleRun(Action task, int milliseconds = Milliseconds)
         {
+            if (_running)
+            {
+                await ExtendedTask.Delay(milliseconds);
+                return;
+            }
             try
             {
-                if (_running)
-                {
-                    await ExtendedTask.Delay(milliseconds);
-                    return;
-                }
                 _running = true;
                 task.Invoke();
                 await ExtendedTask.Delay(milliseconds);
@@ -69,13 +69,13 @@ namespace Common.Models
 
         public static async Task SingleRun(Func<Task> task, int milliseconds = Milliseconds)
         {
+            if (_running)
+            {
+                await ExtendedTask.Delay(milliseconds);
+                return;
+            }
             try
             {
-                if (_running)
-                {
-                    await ExtendedTask.Delay(milliseconds);
-                    return;
-                }
                 _running = true;
                 // The flag is held while the task is awaited and then through the delay.
                 await task();
