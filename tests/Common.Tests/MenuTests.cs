@@ -1,10 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Web;
+using Common.DataModels;
 using Common.Extensions;
 using Common.Models;
+using Common.Models.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Common.Tests
@@ -95,6 +100,50 @@ namespace Common.Tests
             foreach (var title in _SeededTitles("TitleEng"))
                 Assert.Contains($"label \"{title}\"", screen);
             Assert.DoesNotContain("label \"Srautas\"", screen);
+        }
+
+        private static FeaturedButtonViewModel _FeaturedButton() => new FeaturedButtonViewModel(new NavigationListItem
+        {
+            Title = "Mano pažintys", Icon = "//img.media.example/images/app/menu/friends.png", BadgeType = BadgeType.FriendshipOnline
+        }, null);
+
+        /// <summary>
+        /// A featured button of a menu that was built again: nothing else holds it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static WeakReference _LeftBehindFeaturedButton() => new WeakReference(_FeaturedButton());
+
+        [Fact]
+        public void FeaturedButton_FollowsItsBadge_AndOneLeftBehindIsNotKept()
+        {
+            var storage = BadgeStorage.Instance;
+            var before = storage.Value(BadgeType.FriendshipOnline);
+            try
+            {
+                _app.Run(() =>
+                {
+                    var button = _FeaturedButton();
+                    storage.Update(new Dictionary<BadgeType, NotificationItem>
+                    {
+                        { BadgeType.FriendshipOnline, new NotificationItem { Type = BadgeType.FriendshipOnline, NotificationType = NotificationType.Red, Value = 4, IntValue = 4 } }
+                    });
+                    var badge = ((Grid)button.Content).Children.OfType<BadgeView>().Single();
+                    Assert.Equal("4", ((Label)badge.Content).Text);
+                });
+            }
+            finally
+            {
+                storage.Update(new Dictionary<BadgeType, NotificationItem> { { BadgeType.FriendshipOnline, before } });
+            }
+
+            var left = _app.Run(_LeftBehindFeaturedButton);
+            // The icon's load ends first, so only the badges could still hold the button.
+            _app.Run(() => _app.Phone.Settle(500));
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+
+            Assert.False(left.IsAlive);
         }
     }
 }

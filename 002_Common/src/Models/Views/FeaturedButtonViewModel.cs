@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Common.DataModels;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
@@ -77,15 +78,24 @@ namespace Common.Models.Views
             CornerRadius = 5;
             Content = topPanel;
             
-            // The handler is never removed, so the shared storage keeps this view and its badge
-            // alive and updates them for as long as the storage exists.
-            BadgeStorage.Instance.BadgeUpdated += badges =>
+            // The handler holds the badge weakly and leaves the shared storage once the badge is
+            // gone, so the buttons of a rebuilt menu are not kept alive and updated.
+            var target = new WeakReference<BadgeView>(badge);
+            Action<Dictionary<BadgeType, NotificationItem>> updated = null;
+            updated = badges =>
             {
+                if (!target.TryGetTarget(out var view))
+                {
+                    BadgeStorage.Instance.BadgeUpdated -= updated;
+                    return;
+                }
+
                 // Updates for other badge types leave this badge unchanged.
                 if (!badges.TryGetValue(item.BadgeType, out var value)) return;
                 
-                badge.Update(new BadgeValue(value));
+                view.Update(new BadgeValue(value));
             };
+            BadgeStorage.Instance.BadgeUpdated += updated;
         }
     }
 }
