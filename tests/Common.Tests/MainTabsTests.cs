@@ -1,3 +1,8 @@
+using System;
+using System.Runtime.CompilerServices;
+using Common.DataModels;
+using Common.Models;
+using Common.Models.Views;
 using Xunit;
 
 namespace Common.Tests
@@ -41,6 +46,43 @@ namespace Common.Tests
 
             // installation/badges: Rasa has unread messages from Tomas and from Jonas.
             _app.WaitFor("tab \"Žinutės\" (2)");
+        }
+
+        /// <summary>
+        /// What a rebuilt menu leaves behind (a featured button), and the game's and the messages'
+        /// tabs that a thread's button or a link makes, which the main page drops for its own tab.
+        /// The next ones made take over their pages' one-callback Messaging subscriptions.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static WeakReference[] _LeftBehind()
+        {
+            var left = new[]
+            {
+                new WeakReference(new FeaturedButtonViewModel(new NavigationListItem
+                {
+                    Title = "Mano pažintys", Icon = "//img.media.example/images/app/menu/friends.png", BadgeType = BadgeType.FriendshipOnline
+                }, null)),
+                new WeakReference(new Pages.QuestionGame.MainPage()),
+                new WeakReference(new Pages.Messages.MainPage())
+            };
+            _ = new Pages.QuestionGame.MainPage();
+            _ = new Pages.Messages.MainPage();
+            return left;
+        }
+
+        [Fact]
+        public void BadgeFollowers_LeftBehind_AreNotKeptByTheBadges()
+        {
+            _app.SignedIn("rasa@example.com", "rasa1234");
+
+            var left = _app.Run(_LeftBehind);
+            // Their loads end first, so only the badges could still hold them.
+            _app.Run(() => _app.Phone.Settle(6000));
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+
+            Assert.All(left, x => Assert.False(x.IsAlive));
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text.Json;
 using System.Web;
 using Common.DataModels;
@@ -102,19 +101,8 @@ namespace Common.Tests
             Assert.DoesNotContain("label \"Srautas\"", screen);
         }
 
-        private static FeaturedButtonViewModel _FeaturedButton() => new FeaturedButtonViewModel(new NavigationListItem
-        {
-            Title = "Mano pažintys", Icon = "//img.media.example/images/app/menu/friends.png", BadgeType = BadgeType.FriendshipOnline
-        }, null);
-
-        /// <summary>
-        /// A featured button of a menu that was built again: nothing else holds it.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static WeakReference _LeftBehindFeaturedButton() => new WeakReference(_FeaturedButton());
-
         [Fact]
-        public void FeaturedButton_FollowsItsBadge_AndOneLeftBehindIsNotKept()
+        public void FeaturedButton_FollowsItsBadge()
         {
             var storage = BadgeStorage.Instance;
             var before = storage.Value(BadgeType.FriendshipOnline);
@@ -122,7 +110,10 @@ namespace Common.Tests
             {
                 _app.Run(() =>
                 {
-                    var button = _FeaturedButton();
+                    var button = new FeaturedButtonViewModel(new NavigationListItem
+                    {
+                        Title = "Mano pažintys", Icon = "//img.media.example/images/app/menu/friends.png", BadgeType = BadgeType.FriendshipOnline
+                    }, null);
                     storage.Update(new Dictionary<BadgeType, NotificationItem>
                     {
                         { BadgeType.FriendshipOnline, new NotificationItem { Type = BadgeType.FriendshipOnline, NotificationType = NotificationType.Red, Value = 4, IntValue = 4 } }
@@ -135,15 +126,6 @@ namespace Common.Tests
             {
                 storage.Update(new Dictionary<BadgeType, NotificationItem> { { BadgeType.FriendshipOnline, before } });
             }
-
-            var left = _app.Run(_LeftBehindFeaturedButton);
-            // The icon's load ends first, so only the badges could still hold the button.
-            _app.Run(() => _app.Phone.Settle(500));
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            GC.Collect();
-
-            Assert.False(left.IsAlive);
         }
     }
 }

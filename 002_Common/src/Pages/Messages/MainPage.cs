@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Models;
@@ -65,10 +66,23 @@ namespace Common.Pages.Messages
                 CurrentPage = Children.FirstOrDefault(x => x.GetType() == _preferredPage) ?? _chatsPage;
             }
 
-            BadgeStorage.Instance.BadgeUpdated += badges =>
+            // The handler holds the page weakly and leaves the badge store once the page is gone;
+            // its own block keeps the page out of the handler's closure.
             {
-                _UpdateBadges();
-            };
+                var page = new WeakReference<MainPage>(this);
+                Action<Dictionary<BadgeType, DataModels.NotificationItem>> updated = null;
+                updated = badges =>
+                {
+                    if (!page.TryGetTarget(out var target))
+                    {
+                        BadgeStorage.Instance.BadgeUpdated -= updated;
+                        return;
+                    }
+
+                    target._UpdateBadges();
+                };
+                BadgeStorage.Instance.BadgeUpdated += updated;
+            }
             // Sets badges straight away so the tabs do not wait for the first update event.
             _UpdateBadges();
         }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Common.Helpers;
 using Common.Models;
 using Common.Models.Locale;
@@ -144,11 +146,20 @@ namespace Common.Pages.QuestionGame
       OpenedTabItem = BasePage.VotesTabItem(this);
       MutualTabItem = BasePage.MutualVotesTabItem(this);
 
-      // The subscription lives as long as the badge store and is never removed.
-      BadgeStorage.Instance.BadgeUpdated += (badges) =>
+      // The handler holds the page weakly and leaves the badge store once the page is gone.
+      var page = new WeakReference<MainPage>(this);
+      Action<Dictionary<BadgeType, DataModels.NotificationItem>> updated = null;
+      updated = (badges) =>
       {
-        _UpdateBadges();
+        if (!page.TryGetTarget(out var target))
+        {
+          BadgeStorage.Instance.BadgeUpdated -= updated;
+          return;
+        }
+
+        target._UpdateBadges();
       };
+      BadgeStorage.Instance.BadgeUpdated += updated;
       // Sets badges straight away so the tabs do not wait for the first update event.
       _UpdateBadges();
 
