@@ -41,6 +41,28 @@ namespace Common.Models
         public event Action<Dictionary<BadgeType, NotificationItem>> BadgeUpdated;
 
         /// <summary>
+        /// Calls handler with the owner on every BadgeUpdated while the owner lives: the owner is
+        /// held weakly, and the subscription leaves the event at the first update after the owner
+        /// is gone. The handler gets the owner as its argument, so it must not capture it.
+        /// </summary>
+        public void SubscribeWhileAlive<T>(T owner, Action<T, Dictionary<BadgeType, NotificationItem>> handler) where T : class
+        {
+            var reference = new WeakReference<T>(owner);
+            Action<Dictionary<BadgeType, NotificationItem>> updated = null;
+            updated = badges =>
+            {
+                if (!reference.TryGetTarget(out var target))
+                {
+                    BadgeUpdated -= updated;
+                    return;
+                }
+
+                handler(target, badges);
+            };
+            BadgeUpdated += updated;
+        }
+
+        /// <summary>
         /// A snapshot of the stored counts.
         /// </summary>
         public IEnumerable<KeyValuePair<BadgeType, NotificationItem>> Badges

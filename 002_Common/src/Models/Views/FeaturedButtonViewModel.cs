@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Common.DataModels;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
@@ -78,24 +77,15 @@ namespace Common.Models.Views
             CornerRadius = 5;
             Content = topPanel;
             
-            // The handler holds the badge weakly and leaves the shared storage once the badge is
-            // gone, so the buttons of a rebuilt menu are not kept alive and updated.
-            var target = new WeakReference<BadgeView>(badge);
-            Action<Dictionary<BadgeType, NotificationItem>> updated = null;
-            updated = badges =>
+            // The storage holds the badge weakly, so the buttons of a rebuilt menu are not kept
+            // alive and updated.
+            BadgeStorage.Instance.SubscribeWhileAlive(badge, (view, badges) =>
             {
-                if (!target.TryGetTarget(out var view))
-                {
-                    BadgeStorage.Instance.BadgeUpdated -= updated;
-                    return;
-                }
-
                 // Updates for other badge types leave this badge unchanged.
                 if (!badges.TryGetValue(item.BadgeType, out var value)) return;
                 
                 view.Update(new BadgeValue(value));
-            };
-            BadgeStorage.Instance.BadgeUpdated += updated;
+            });
         }
     }
 }

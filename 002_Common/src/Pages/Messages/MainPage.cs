@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Models;
@@ -66,23 +65,11 @@ namespace Common.Pages.Messages
                 CurrentPage = Children.FirstOrDefault(x => x.GetType() == _preferredPage) ?? _chatsPage;
             }
 
-            // The handler holds the page weakly and leaves the badge store once the page is gone;
-            // its own block keeps the page out of the handler's closure.
+            // The badge store holds the page weakly, so a page that is dropped is not kept.
+            BadgeStorage.Instance.SubscribeWhileAlive(this, (page, badges) =>
             {
-                var page = new WeakReference<MainPage>(this);
-                Action<Dictionary<BadgeType, DataModels.NotificationItem>> updated = null;
-                updated = badges =>
-                {
-                    if (!page.TryGetTarget(out var target))
-                    {
-                        BadgeStorage.Instance.BadgeUpdated -= updated;
-                        return;
-                    }
-
-                    target._UpdateBadges();
-                };
-                BadgeStorage.Instance.BadgeUpdated += updated;
-            }
+                page._UpdateBadges();
+            });
             // Sets badges straight away so the tabs do not wait for the first update event.
             _UpdateBadges();
         }

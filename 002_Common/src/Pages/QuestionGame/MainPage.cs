@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using Common.Helpers;
 using Common.Models;
 using Common.Models.Locale;
@@ -146,20 +144,11 @@ namespace Common.Pages.QuestionGame
       OpenedTabItem = BasePage.VotesTabItem(this);
       MutualTabItem = BasePage.MutualVotesTabItem(this);
 
-      // The handler holds the page weakly and leaves the badge store once the page is gone.
-      var page = new WeakReference<MainPage>(this);
-      Action<Dictionary<BadgeType, DataModels.NotificationItem>> updated = null;
-      updated = (badges) =>
+      // The badge store holds the page weakly, so a page that is dropped is not kept.
+      BadgeStorage.Instance.SubscribeWhileAlive(this, (page, badges) =>
       {
-        if (!page.TryGetTarget(out var target))
-        {
-          BadgeStorage.Instance.BadgeUpdated -= updated;
-          return;
-        }
-
-        target._UpdateBadges();
-      };
-      BadgeStorage.Instance.BadgeUpdated += updated;
+        page._UpdateBadges();
+      });
       // Sets badges straight away so the tabs do not wait for the first update event.
       _UpdateBadges();
 
